@@ -1714,6 +1714,65 @@ namespace WEBBL
 
             return xmlDoc.InnerXml;
         }
+
+        public static int ConvertFromMappedSegmentIdToNormal(int iMappedSegmentId)
+        {
+            return FT.TradingBL.CommonMethods.ConvertFromMappedSegmentIdToNormal(iMappedSegmentId);
+        }
+
+        /// <summary>
+        /// Reloads the old-to-new product type names from the database when dynamic product types
+        /// are ON.
+        /// </summary>
+        public static void UpdateProductTypeNameFromDB(string strDynamicProductTypes)
+        {
+            if (strDynamicProductTypes == "ON")
+            {
+                FT.TradingBL.CommonMethods.ProductTypeNameMaping = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory
+                    .CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetProductTypeNames").Tables[0];
+            }
+        }
+
+        /// <summary>
+        /// The product type names as "old:new$old:new".
+        /// </summary>
+        public static string GetOldNewProductTypeMapping()
+        {
+            DataTable dtMapping = FT.TradingBL.CommonMethods.ProductTypeNameMaping;
+            if (dtMapping == null)
+            {
+                return string.Empty;
+            }
+            return string.Join("$", dtMapping.Rows.Cast<DataRow>().Select(dr => dr["OLD_NAME"] + ":" + dr["NEW_NAME"]));
+        }
+
+        /// <summary>
+        /// The OC server's clock as "yyyy|MM|dd|HH|mm|ss" in the first cell.
+        /// </summary>
+        public static DataSet GetOCDateTime(string strOCProfileDBConString, string strUserCode)
+        {
+            return Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetOCDateTime", strUserCode);
+        }
+
+        /// <summary>
+        /// Seconds between the manager's and the OC server's clocks, in column sClo2.
+        /// </summary>
+        public static DataSet GetMangerOCDiff(string strOCProfileDBConString, string strUserCode)
+        {
+            return Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetManagerOCDiff", strUserCode);
+        }
+
+        /// <summary>
+        /// Decrypts a base64 text that the client encrypted with the RSA public key of the given size.
+        /// </summary>
+        public static string Decryption(string strEncrypted, int iKeySize)
+        {
+            using (System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider(iKeySize))
+            {
+                rsa.FromXmlString(ConfigManager.RSA_PRIVATE_KEY);
+                return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(strEncrypted), false));
+            }
+        }
     }
 
 }

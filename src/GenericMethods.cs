@@ -5,6 +5,7 @@ using System.Text;
 using FT.GenericBL;
 using System.Configuration;
 using System.Web;
+using System.IO;
 
 namespace WEBBL
 {
@@ -197,6 +198,18 @@ namespace WEBBL
             }
 
             return strTemp.ToString();
+        }
+
+        /// <summary>
+        /// Inflates a base64 text of zlib-compressed UTF-8.
+        /// </summary>
+        public static string UnCompress(string strCompressed)
+        {
+            using (Stream input = new NZlib.Streams.InflaterInputStream(new MemoryStream(Convert.FromBase64String(strCompressed))))
+            using (StreamReader reader = new StreamReader(input, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 

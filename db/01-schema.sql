@@ -1,0 +1,88 @@
+-- WEBBL schema on MariaDB: the tables and stored procedures that WEBBL and its stand-ins call.
+DELIMITER //
+
+CREATE TABLE tbl_WAMenus (
+  nMenuId INT NOT NULL PRIMARY KEY,
+  sPlatform VARCHAR(10) NOT NULL,          -- WINRT or SL
+  sTemplateId VARCHAR(20) NOT NULL DEFAULT '',
+  nParentId INT NOT NULL DEFAULT 0,
+  sMenuName VARCHAR(100) NOT NULL,
+  sUrl VARCHAR(200) NOT NULL DEFAULT '',
+  nSequence INT NOT NULL DEFAULT 0
+)//
+
+CREATE PROCEDURE stp_WAGetMenusForWinRT()
+BEGIN
+  SELECT nMenuId, nParentId, sMenuName, sUrl, nSequence FROM tbl_WAMenus
+  WHERE sPlatform = 'WINRT' ORDER BY nSequence, nMenuId;
+END//
+
+CREATE PROCEDURE stp_WAGetMenusForSL(IN p_sTemplateId VARCHAR(20))
+BEGIN
+  SELECT nMenuId, nParentId, sMenuName, sUrl, nSequence FROM tbl_WAMenus
+  WHERE sPlatform = 'SL' AND sTemplateId = IFNULL(p_sTemplateId, '') ORDER BY nSequence, nMenuId;
+END//
+
+-- Service-instruction templates: where a template's users trade.
+CREATE TABLE tbl_SITemplates (
+  sTemplateId VARCHAR(20) NOT NULL PRIMARY KEY,
+  sOMIP VARCHAR(50) NOT NULL DEFAULT '',
+  sOCInteractiveIP VARCHAR(50) NOT NULL DEFAULT '',
+  nOCInteractivePort INT NOT NULL DEFAULT 0,
+  nOCInteractivePort2 INT NOT NULL DEFAULT 0,
+  sOCBroadcastIP VARCHAR(50) NOT NULL DEFAULT '',
+  nOCBroadcastPort INT NOT NULL DEFAULT 0,
+  nOCPolicyPort INT NOT NULL DEFAULT 0,
+  nOCBcastPolicyPort INT NOT NULL DEFAULT 0,
+  nOCInteractiveWSSPort INT NOT NULL DEFAULT 0,
+  nOCBroadcastWSSPort INT NOT NULL DEFAULT 0,
+  sSBSBinaryIP VARCHAR(50) NOT NULL DEFAULT '',
+  nSBSBinaryPort INT NOT NULL DEFAULT 0,
+  sMultiOC VARCHAR(10) NOT NULL DEFAULT 'OFF',
+  sMDaaSURL VARCHAR(200) NOT NULL DEFAULT '',
+  bMDaaSStatus TINYINT NOT NULL DEFAULT 0,
+  sDPAutoHold VARCHAR(10) NOT NULL DEFAULT 'OFF'
+)//
+
+CREATE PROCEDURE stp_GetSITemplates()
+BEGIN
+  SELECT sTemplateId, sOMIP FROM tbl_SITemplates;
+END//
+
+-- Sessions opened by a login; bLive is 0 once logged out.
+CREATE TABLE tbl_Sessions (
+  sSessionId VARCHAR(64) NOT NULL PRIMARY KEY,
+  sUserId VARCHAR(50) NOT NULL,
+  sGroupId VARCHAR(20) NOT NULL,
+  sOCTransactionId VARCHAR(64) NOT NULL DEFAULT '',
+  sProduct VARCHAR(30) NOT NULL DEFAULT '',
+  bLive TINYINT NOT NULL DEFAULT 1,
+  dCreated DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  dLastAccess DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+)//
+
+-- nResponseCode: 0 live (and touched), 1 no such session, 2 session ended.
+CREATE PROCEDURE stp_CheckAndUpdateSession(IN p_sSessionId VARCHAR(64), IN p_sProduct VARCHAR(30))
+BEGIN
+  DECLARE v_bLive TINYINT DEFAULT NULL;
+  SELECT bLive INTO v_bLive FROM tbl_Sessions WHERE sSessionId = p_sSessionId;
+  IF v_bLive = 1 THEN
+    UPDATE tbl_Sessions SET dLastAccess = NOW(), sProduct = p_sProduct WHERE sSessionId = p_sSessionId;
+  END IF;
+  SELECT CASE WHEN v_bLive IS NULL THEN 1 WHEN v_bLive = 1 THEN 0 ELSE 2 END AS nResponseCode;
+END//
+
+-- Code-to-text lookups of the trading helpers (SEGMENT, EXCHANGE, ORDERTYPE ...).
+CREATE TABLE tbl_Lookups (
+  sKind VARCHAR(20) NOT NULL,
+  sCode VARCHAR(20) NOT NULL,
+  sText VARCHAR(100) NOT NULL,
+  PRIMARY KEY (sKind, sCode)
+)//
+
+CREATE PROCEDURE stp_GetLookups()
+BEGIN
+  SELECT sKind, sCode, sText FROM tbl_Lookups;
+END//
+
+DELIMITER ;

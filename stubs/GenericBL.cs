@@ -1,0 +1,125 @@
+// Stand-in for the maker's FT.GenericBL library: settings read from web.config, message texts
+// read from App_Data/Messages.xml, the service-instruction template cache read from MariaDB.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Web.Hosting;
+using System.Xml;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+
+namespace FT.GenericBL
+{
+    internal static class Settings
+    {
+        internal static string Get(string strKey)
+        {
+            return ConfigurationManager.AppSettings[strKey] ?? string.Empty;
+        }
+
+        internal static int GetInt(string strKey)
+        {
+            return Convert.ToInt32(Get(strKey));
+        }
+
+        internal static bool GetBool(string strKey)
+        {
+            return Get(strKey).Equals("true", StringComparison.OrdinalIgnoreCase) || Get(strKey) == "ON";
+        }
+    }
+
+    public static class ConfigManager
+    {
+        public static string NOTICE_PAGE_STATUS { get { return Settings.Get("NOTICE_PAGE_STATUS"); } }
+        public static string NOTICE_PAGE { get { return Settings.Get("NOTICE_PAGE"); } }
+        public static string CONST_SECONDLEVEL_AUTH_STATUS { get { return Settings.Get("CONST_SECONDLEVEL_AUTH_STATUS"); } }
+        public static string CONST_NEWS_ALLOWED { get { return Settings.Get("CONST_NEWS_ALLOWED"); } }
+        public static string RECOMMENDATIONS_ALLOWED { get { return Settings.Get("RECOMMENDATIONS_ALLOWED"); } }
+        public static string MAIN_PAGE_TITLE_HTML5 { get { return Settings.Get("MAIN_PAGE_TITLE_HTML5"); } }
+        public static string CHART_COMPRESS_LEVEL { get { return Settings.Get("CHART_COMPRESS_LEVEL"); } }
+        public static int TEMPLATEMASTER_CACHETIME { get { return Settings.GetInt("TEMPLATEMASTER_CACHETIME"); } }
+        public static string BANNED_SCRIP_POPUP { get { return Settings.Get("BANNED_SCRIP_POPUP"); } }
+        public static int HTML5_AUTOHOLD_DBPOLL_COUNT { get { return Settings.GetInt("HTML5_AUTOHOLD_DBPOLL_COUNT"); } }
+        public static int HTML5_AUTOHOLD_SLEEP_INTERVAL { get { return Settings.GetInt("HTML5_AUTOHOLD_SLEEP_INTERVAL"); } }
+        public static string VAS_TWOWAYAUTH_URL { get { return Settings.Get("VAS_TWOWAYAUTH_URL"); } }
+        public static string RSA_PRIVATE_KEY { get { return Settings.Get("RSA_PRIVATE_KEY"); } }
+        public static string VAS_USER_REGISTER_URL { get { return Settings.Get("VAS_USER_REGISTER_URL"); } }
+    }
+
+    public static class GenericConfigManager
+    {
+        public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
+        public static string AUTH_SER_CONN_STRING { get { return Settings.Get("AUTH_SER_CONN_STRING"); } }
+        public static string OCPROFILEDB_CONN_STRING { get { return Settings.Get("OCPROFILEDB_CONN_STRING"); } }
+        public static bool IS_AXIS_SSO_ENABLED { get { return Settings.GetBool("IS_AXIS_SSO_ENABLED"); } }
+        public static bool IS_THIRD_PARTY_SSOKEY { get { return Settings.GetBool("IS_THIRD_PARTY_SSOKEY"); } }
+        public static string DynamicProductTypes { get { return Settings.Get("DynamicProductTypes"); } }
+    }
+
+    public static class PGConfigManager
+    {
+        public static string PG_RALLETIX_SIBHOLD { get { return Settings.Get("PG_RALLETIX_SIBHOLD"); } }
+        public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
+    }
+
+    /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
+    public static class MsgManager
+    {
+        private static Dictionary<string, string> dcMessages;
+
+        public static string GetMsgCodeValue(string strMsgCode)
+        {
+            if (dcMessages == null)
+            {
+                Dictionary<string, string> dcLoaded = new Dictionary<string, string>();
+                XmlDocument doc = new XmlDocument();
+                doc.Load(HostingEnvironment.MapPath("~/App_Data/Messages.xml"));
+                foreach (XmlElement msg in doc.GetElementsByTagName("Msg"))
+                {
+                    dcLoaded[msg.GetAttribute("code")] = msg.InnerText;
+                }
+                dcMessages = dcLoaded;
+            }
+            string strText;
+            return dcMessages.TryGetValue(strMsgCode, out strText) ? strText : strMsgCode;
+        }
+    }
+
+    public static class ErrorLog
+    {
+        public static void WriteLog(string strPageName, string strFunctionName, string strMessage)
+        {
+            System.Diagnostics.Trace.WriteLine(strPageName + "," + strFunctionName + "," + strMessage);
+        }
+    }
+
+    /// <summary>A service-instruction template: where the template's users trade and keep their data.</summary>
+    public class SITemplate
+    {
+        public string TemplateId { get; set; }
+        public string OMIP { get; set; }
+        public string OMConString { get; set; }
+        public string OCProfileDBConString { get; set; }
+        public string OCTransactionDBConString { get; set; }
+
+        /// <summary>Every template by id, from the templates table.</summary>
+        public static Dictionary<string, object> GetTemplate()
+        {
+            Dictionary<string, object> dcTemplates = new Dictionary<string, object>();
+            DataSet ds = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetSITemplates");
+            foreach (DataRow dr in ds.Tables[0].Rows)
+            {
+                SITemplate objTemplate = new SITemplate
+                {
+                    TemplateId = Convert.ToString(dr["sTemplateId"]),
+                    OMIP = Convert.ToString(dr["sOMIP"]),
+                    OMConString = Settings.Get("OM_CONN_STRING"),
+                    OCProfileDBConString = GenericConfigManager.OCPROFILEDB_CONN_STRING,
+                    OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING")
+                };
+                dcTemplates[objTemplate.TemplateId] = objTemplate;
+            }
+            return dcTemplates;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in: namespaces of the maker's libraries that src imports but whose types it does not use
+// (yet); an internal marker type makes each namespace exist.
+namespace NZipLib { internal static class Marker { } }
+namespace FT.ConstantsBL { internal static class Marker { } }
+namespace FT.UserBL { internal static class Marker { } }
+namespace FT.PGBL { internal static class Marker { } }
+namespace FT.eBuzzBL { internal static class Marker { } }
+namespace PGBL { internal static class Marker { } }

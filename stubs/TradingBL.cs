@@ -1,0 +1,226 @@
+// Stand-in for the maker's FT.TradingBL library: users, sessions, scrips and reports, answered from
+// the MariaDB tables in db/ through the EntLib Data stand-in.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using FT.Constant;
+using FT.GenericBL;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+
+namespace FT.TradingBL
+{
+    internal static class Db
+    {
+        internal static Database Admin { get { return DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true); } }
+
+        internal static DataRow FirstRow(DataSet ds)
+        {
+            return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0] : null;
+        }
+
+        internal static Dictionary<string, string> ToDictionary(DataSet ds, int iTable)
+        {
+            Dictionary<string, string> dc = new Dictionary<string, string>();
+            if (ds.Tables.Count > iTable)
+            {
+                foreach (DataRow dr in ds.Tables[iTable].Rows)
+                {
+                    dc[Convert.ToString(dr[0])] = Convert.ToString(dr[1]);
+                }
+            }
+            return dc;
+        }
+    }
+
+    /// <summary>Where a user's template connects: one row of stp_GetUserInfo.</summary>
+    public class UserInfo
+    {
+        private readonly DataRow drInfo;
+
+        public UserInfo(string strUserId, string strGroupId, string strSingleInterfaceFlag, object objReserved)
+        {
+            drInfo = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_GetUserInfo", strUserId, strGroupId));
+        }
+
+        private string Col(string strName)
+        {
+            return drInfo != null && drInfo.Table.Columns.Contains(strName) ? Convert.ToString(drInfo[strName]) : string.Empty;
+        }
+
+        public string TemplateId { get { return Col("sTemplateId"); } }
+        public string OMIP { get { return Col("sOMIP"); } }
+        public string OCInteractiveIPAddress { get { return Col("sOCInteractiveIP"); } }
+        public string OCInteractivePort { get { return Col("nOCInteractivePort"); } }
+        public string OCInteractivePort2 { get { return Col("nOCInteractivePort2"); } }
+        public string OCBroadcastIPAddress { get { return Col("sOCBroadcastIP"); } }
+        public string OCBroadcastPort { get { return Col("nOCBroadcastPort"); } }
+        public string OCPolicyPort { get { return Col("nOCPolicyPort"); } }
+        public string OCBcastPolicyPort { get { return Col("nOCBcastPolicyPort"); } }
+        public string OCInteractiveWSSPort { get { return Col("nOCInteractiveWSSPort"); } }
+        public string OCBroadcastWSSPort { get { return Col("nOCBroadcastWSSPort"); } }
+        public string SBSBINARYIP { get { return Col("sSBSBinaryIP"); } }
+        public string SBSBINARYPort { get { return Col("nSBSBinaryPort"); } }
+        public string MultiOC { get { return Col("sMultiOC"); } }
+        public string sMDaaSURL { get { return Col("sMDaaSURL"); } }
+        public bool bMDaaSStatus { get { return Col("bMDaaSStatus") == "1"; } }
+        public string sDPAutoHold { get { return Col("sDPAutoHold"); } }
+        public string OCProfileDBConString { get { return GenericConfigManager.OCPROFILEDB_CONN_STRING; } }
+    }
+
+    /// <summary>
+    /// A trading user, read from the users table and its related rows. The long constructor is the
+    /// login: it checks the password and opens a session.
+    /// </summary>
+    public class User
+    {
+        private DataRow drUser;
+
+        /// <summary>Login (tag 64 = 101) or, with blCreateTPin, the T-PIN creation.</summary>
+        public User(string strUserId, string strPassword, string strTokenPassword, string strGroupId, string strClientIP,
+            int iTerminalNo, string strAppSessionId, bool blIsChatAllowed, bool blIsOrderStatusAllowed, bool blIsWeb,
+            string strMessageType, bool blCreateTPin, string strFwdToken, bool blIsHTML5)
+        {
+            UserId = strUserId;
+            GroupId = strGroupId;
+            AppSessionId = strAppSessionId;
+            DataSet ds = Db.Admin.ExecuteDataSet("stp_UserLogin", strUserId, strGroupId, CommonMethods.ConvertToHexStr(strPassword), strClientIP);
+            DataRow drResult = Db.FirstRow(ds);
+            AuthCode = Convert.ToInt32(drResult["nAuthCode"]);
+            AuthMsg = Convert.ToString(drResult["sAuthMsg"]);
+            IsLogonSuccess = AuthCode == 0;
+            if (IsLogonSuccess)
+            {
+                OCToken = Convert.ToString(drResult["sOCToken"]);
+                OCTransactionId = Convert.ToString(drResult["sOCTransactionId"]);
+                Load(ds, 1);
+            }
+        }
+
+        public User(string strUserId, string strGroupId)
+        {
+            UserId = strUserId;
+            GroupId = strGroupId;
+            Load(Db.Admin.ExecuteDataSet("stp_GetUser", strUserId, strGroupId), 0);
+        }
+
+        private void Load(DataSet ds, int iFirst)
+        {
+            drUser = ds.Tables[iFirst].Rows.Count > 0 ? ds.Tables[iFirst].Rows[0] : null;
+            LoginAllowed = Db.ToDictionary(ds, iFirst + 1);
+            ExchangesAllowed = Db.ToDictionary(ds, iFirst + 2);
+            if (drUser != null)
+            {
+                UserInfo = new UserInfo(UserId, GroupId, "ON", null);
+            }
+        }
+
+        private string Col(string strName)
+        {
+            return drUser != null && drUser.Table.Columns.Contains(strName) && drUser[strName] != DBNull.Value ? Convert.ToString(drUser[strName]) : string.Empty;
+        }
+
+        private int IntCol(string strName)
+        {
+            string strValue = Col(strName);
+            return strValue.Length > 0 ? Convert.ToInt32(strValue) : 0;
+        }
+
+        public string UserId { get; private set; }
+        public string GroupId { get; private set; }
+        public string AppSessionId { get; private set; }
+        public int AuthCode { get; private set; }
+        public string AuthMsg { get; private set; }
+        public bool IsLogonSuccess { get; private set; }
+        public string OCToken { get; private set; }
+        public string OCTransactionId { get; private set; }
+        public UserInfo UserInfo { get; private set; }
+        public Dictionary<string, string> LoginAllowed { get; private set; }
+        public Dictionary<string, string> ExchangesAllowed { get; private set; }
+
+        public string UserCode { get { return Col("sUserCode"); } }
+        public string UserName { get { return Col("sUserName"); } }
+        public string FirstName { get { return Col("sFirstName"); } }
+        public string LastName { get { return Col("sLastName"); } }
+        public string MobileNo { get { return Col("sMobileNo"); } }
+        public string EMailId { get { return Col("sEMailId"); } }
+        public string PANNo { get { return Col("sPANNo"); } }
+        public string GroupCode { get { return Col("sGroupCode"); } }
+        public int PwdExpiryDays { get { return IntCol("nPwdExpiryDays"); } }
+        public DateTime DateLastLogin { get { return drUser != null && drUser["dLastLogin"] != DBNull.Value ? Convert.ToDateTime(drUser["dLastLogin"]) : DateTime.MinValue; } }
+        public string LastLoginIPAddr { get { return Col("sLastLoginIP"); } }
+        public string LastLoginMACAddr { get { return Col("sLastLoginMAC"); } }
+        public int LoginMode { get { return IntCol("nLoginMode"); } }
+        public bool SSOEnabled { get { return IntCol("bSSOEnabled") == 1; } }
+        public string NSEEQParticipantID { get { return Col("sNSEEQParticipantID"); } }
+        public string NSEDERVParticipantID { get { return Col("sNSEDERVParticipantID"); } }
+        public string BSEPartType { get { return Col("sBSEPartType"); } }
+        public string NSXParticipantID { get { return Col("sNSXParticipantID"); } }
+        public string DGCXParticipantID { get { return Col("sDGCXParticipantID"); } }
+        public string UserProduct { get { return Col("sUserProduct"); } }
+        public string ProductsAllowedList { get { return Col("sProductsAllowedList"); } }
+        public string ManagerVersion { get { return Col("sManagerVersion"); } }
+        public string OdinUser { get { return Col("sOdinUser"); } }
+        public bool LoginThroughOdin { get { return IntCol("bLoginThroughOdin") == 1; } }
+        public int OrderCount { get { return IntCol("nOrderCount"); } }
+        public int MaxSORID { get { return IntCol("nMaxSORID"); } }
+        public string StreamingAllowed { get { return Col("sStreamingAllowed"); } }
+        public string AMOLicenseAllowedForUser { get { return Col("sAMOLicenseAllowed"); } }
+        public string AdminSquareOffAllowed { get { return Col("sAdminSquareOffAllowed"); } }
+        public string VendorId { get { return Col("sVendorId"); } }
+        public string PTNType { get { return Col("sPTNType"); } }
+        public string NewsVendorId { get { return Col("sNewsVendorId"); } }
+        public string NewsCategories { get { return Col("sNewsCategories"); } }
+        public string MCXSXEQ_DQPerc { get { return Col("sMCXSXEQ_DQPerc"); } }
+        public string MCXSXFAO_DQPerc { get { return Col("sMCXSXFAO_DQPerc"); } }
+        public string OEProductString { get { return Col("sOEProductString"); } }
+        public bool IsNSEFAOCOLAllowed { get { return IntCol("bNSEFAOCOLAllowed") == 1; } }
+        public bool IsJUMPBothLTPAndTrigPrice { get { return IntCol("bJUMPBothLTPAndTrigPrice") == 1; } }
+        public string OdinCategory { get { return Col("sOdinCategory"); } }
+        public string TSLAllowed { get { return Col("sTSLAllowed"); } }
+        public string strGTDConfiguration { get { return Col("sGTDConfiguration"); } }
+        public string strGTDAllowedProducts { get { return Col("sGTDAllowedProducts"); } }
+        public Dictionary<string, string> BrokerageDetails { get { return Pairs("sBrokerageDetails"); } }
+        public Dictionary<string, string> CRPProductTypesAllowed { get { return Pairs("sCRPProductTypes"); } }
+        public Dictionary<string, string> MarginPlusAllowed { get { return Pairs("sMarginPlusAllowed"); } }
+
+        public Dictionary<int, int> MarketProtectionPercentage
+        {
+            get { return Pairs("sMarketProtection").ToDictionary(x => Convert.ToInt32(x.Key), x => Convert.ToInt32(x.Value)); }
+        }
+
+        public string GetProductTypeAllowed()
+        {
+            return Col("sProductTypesAllowed");
+        }
+
+        public string GetProductAllowed()
+        {
+            return Col("sProductsAllowed");
+        }
+
+        /// <summary>A column holding "key:value$key:value".</summary>
+        private Dictionary<string, string> Pairs(string strName)
+        {
+            return Col(strName).Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(x => x.Split(':')).ToDictionary(x => x[0], x => x.Length > 1 ? x[1] : string.Empty);
+        }
+    }
+
+    public static class NetNetSession
+    {
+        /// <summary>
+        /// True when the session is live; it is then kept alive. Otherwise iResponseCode tells why:
+        /// the code comes from stp_CheckAndUpdateSession.
+        /// </summary>
+        public static bool CheckAndUpdateWCFSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            Constants.RequestProduct ReqProduct, string strOCTransactionId, out int iResponseCode)
+        {
+            DataRow dr = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_CheckAndUpdateSession", strSessionId, ReqProduct.ToString()));
+            iResponseCode = Convert.ToInt32(dr["nResponseCode"]);
+            return iResponseCode == 0;
+        }
+    }
+}
