@@ -41,12 +41,13 @@ CREATE TABLE tbl_SITemplates (
   sMultiOC VARCHAR(10) NOT NULL DEFAULT 'OFF',
   sMDaaSURL VARCHAR(200) NOT NULL DEFAULT '',
   bMDaaSStatus TINYINT NOT NULL DEFAULT 0,
-  sDPAutoHold VARCHAR(10) NOT NULL DEFAULT 'OFF'
+  sDPAutoHold VARCHAR(10) NOT NULL DEFAULT 'OFF',
+  sOCMsmqPath VARCHAR(100) NOT NULL DEFAULT ''
 )//
 
 CREATE PROCEDURE stp_GetSITemplates()
 BEGIN
-  SELECT sTemplateId, sOMIP FROM tbl_SITemplates;
+  SELECT sTemplateId, sOMIP, sOCMsmqPath FROM tbl_SITemplates;
 END//
 
 -- Sessions opened by a login; bLive is 0 once logged out.
@@ -65,11 +66,12 @@ CREATE TABLE tbl_Sessions (
 CREATE PROCEDURE stp_CheckAndUpdateSession(IN p_sSessionId VARCHAR(64), IN p_sProduct VARCHAR(30))
 BEGIN
   DECLARE v_bLive TINYINT DEFAULT NULL;
-  SELECT bLive INTO v_bLive FROM tbl_Sessions WHERE sSessionId = p_sSessionId;
+  DECLARE v_sProduct VARCHAR(30) DEFAULT '';
+  SELECT bLive, sProduct INTO v_bLive, v_sProduct FROM tbl_Sessions WHERE sSessionId = p_sSessionId;
   IF v_bLive = 1 THEN
     UPDATE tbl_Sessions SET dLastAccess = NOW(), sProduct = p_sProduct WHERE sSessionId = p_sSessionId;
   END IF;
-  SELECT CASE WHEN v_bLive IS NULL THEN 1 WHEN v_bLive = 1 THEN 0 ELSE 2 END AS nResponseCode;
+  SELECT CASE WHEN v_bLive IS NULL THEN 1 WHEN v_bLive = 1 THEN 0 ELSE 2 END AS nResponseCode, v_sProduct AS sProduct;
 END//
 
 -- Code-to-text lookups of the trading helpers (SEGMENT, EXCHANGE, ORDERTYPE ...).

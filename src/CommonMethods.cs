@@ -1746,20 +1746,14 @@ namespace WEBBL
             return string.Join("$", dtMapping.Rows.Cast<DataRow>().Select(dr => dr["OLD_NAME"] + ":" + dr["NEW_NAME"]));
         }
 
-        /// <summary>
-        /// The OC server's clock as "yyyy|MM|dd|HH|mm|ss" in the first cell.
-        /// </summary>
         public static DataSet GetOCDateTime(string strOCProfileDBConString, string strUserCode)
         {
-            return Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetOCDateTime", strUserCode);
+            return FT.TradingBL.CommonMethods.GetOCDateTime(strOCProfileDBConString, strUserCode);
         }
 
-        /// <summary>
-        /// Seconds between the manager's and the OC server's clocks, in column sClo2.
-        /// </summary>
         public static DataSet GetMangerOCDiff(string strOCProfileDBConString, string strUserCode)
         {
-            return Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetManagerOCDiff", strUserCode);
+            return FT.TradingBL.CommonMethods.GetMangerOCDiff(strOCProfileDBConString, strUserCode);
         }
 
         /// <summary>

@@ -569,7 +569,7 @@ namespace WEBBL
                             strResponse.Append(5052 + "=" + Convert.ToString(dsColumDetails.Tables[0].Rows[0]["sColumnFreezeTill"]) + "|");
 
                             string strDefColWidth = "1003$40$Remove$TrendIndicator$1001$2$3$5$6$8$9$73$74$75$77$78$76$79$88$99$80$81$82$380$393";
-                            if (dsColumDetails.Tables[0].Rows[0]["sDefaultColumnPreference"] != null)
+                            if (dsColumDetails.Tables[0].Rows[0]["sDefaultColumnPreference"] != DBNull.Value)
                             {
                                 strDefColWidth = Convert.ToString(dsColumDetails.Tables[0].Rows[0]["sDefaultColumnPreference"]);
                             }

@@ -44,3 +44,16 @@ namespace FT.Constant
         }
     }
 }
+
+namespace FT.TradingBL.Constants
+{
+    /// <summary>The trading library's own name for the profile tags of FT.Constant.</summary>
+    public static class TagValues
+    {
+        public enum Profile
+        {
+            ProfileId = FT.Constant.TagValues.Profile.ProfileId,
+            TemplateId = FT.Constant.TagValues.Profile.TemplateId
+        }
+    }
+}

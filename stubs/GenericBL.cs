@@ -42,6 +42,7 @@ namespace FT.GenericBL
         public static int HTML5_AUTOHOLD_DBPOLL_COUNT { get { return Settings.GetInt("HTML5_AUTOHOLD_DBPOLL_COUNT"); } }
         public static int HTML5_AUTOHOLD_SLEEP_INTERVAL { get { return Settings.GetInt("HTML5_AUTOHOLD_SLEEP_INTERVAL"); } }
         public static string VAS_TWOWAYAUTH_URL { get { return Settings.Get("VAS_TWOWAYAUTH_URL"); } }
+        public static string DEFAULT_PROFILE_VALUE { get { return Settings.Get("DEFAULT_PROFILE_VALUE"); } }
         public static string RSA_PRIVATE_KEY { get { return Settings.Get("RSA_PRIVATE_KEY"); } }
         public static string VAS_USER_REGISTER_URL { get { return Settings.Get("VAS_USER_REGISTER_URL"); } }
     }
@@ -101,6 +102,7 @@ namespace FT.GenericBL
         public string OMConString { get; set; }
         public string OCProfileDBConString { get; set; }
         public string OCTransactionDBConString { get; set; }
+        public string OCMsmqpath { get; set; }
 
         /// <summary>Every template by id, from the templates table.</summary>
         public static Dictionary<string, object> GetTemplate()
@@ -115,7 +117,8 @@ namespace FT.GenericBL
                     OMIP = Convert.ToString(dr["sOMIP"]),
                     OMConString = Settings.Get("OM_CONN_STRING"),
                     OCProfileDBConString = GenericConfigManager.OCPROFILEDB_CONN_STRING,
-                    OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING")
+                    OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING"),
+                    OCMsmqpath = Convert.ToString(dr["sOCMsmqPath"])
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }

@@ -7,10 +7,11 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace NetNetSL
 {
+    /// <summary>A job's answer; it counts as a success (ResponseStatus true) until the job says otherwise.</summary>
     [Serializable]
     public class WebGenericResponse
     {
-        public bool ResponseStatus { get; set; }
+        public bool ResponseStatus { get; set; } = true;
         public string ResponseString { get; set; }
         public int ResponseCode { get; set; }
         public object ResponseObject { get; set; }

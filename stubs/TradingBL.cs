@@ -78,43 +78,83 @@ namespace FT.TradingBL
     {
         private DataRow drUser;
 
-        /// <summary>Login (tag 64 = 101) or, with blCreateTPin, the T-PIN creation.</summary>
+        /// <summary>Login: checks the password and, when it matches, opens a session.</summary>
         public User(string strUserId, string strPassword, string strTokenPassword, string strGroupId, string strClientIP,
             int iTerminalNo, string strAppSessionId, bool blIsChatAllowed, bool blIsOrderStatusAllowed, bool blIsWeb,
             string strMessageType, bool blCreateTPin, string strFwdToken, bool blIsHTML5)
         {
-            UserId = strUserId;
-            GroupId = strGroupId;
             AppSessionId = strAppSessionId;
-            DataSet ds = Db.Admin.ExecuteDataSet("stp_UserLogin", strUserId, strGroupId, CommonMethods.ConvertToHexStr(strPassword), strClientIP);
-            DataRow drResult = Db.FirstRow(ds);
+            LoadSession(strUserId, strGroupId, Db.Admin.ExecuteDataSet("stp_UserLogin", strUserId, strGroupId, CommonMethods.ConvertToHexStr(strPassword), strClientIP));
+        }
+
+        /// <summary>The user of a live session.</summary>
+        public User(string strUserId, string strGroupId, string strOCToken)
+        {
+            LoadSession(strUserId, strGroupId, Db.Admin.ExecuteDataSet("stp_GetUserObject", strUserId, strGroupId, strOCToken));
+        }
+
+        /// <summary>Authentication: checks the password and, when a new one is given, changes it; opens no session.</summary>
+        public User(string strUserId, string strPassword, string strNewPassword, string strVendorCode, string strClientIP,
+            int iOrderCount, string strReserved, bool blIsSklLoginMode, bool blIsBSEFloorReq)
+        {
+            UserId = strUserId;
+            DataRow drResult = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_UserAuthenticate", strUserId, CommonMethods.ConvertToHexStr(strPassword),
+                string.IsNullOrEmpty(strNewPassword) ? string.Empty : CommonMethods.ConvertToHexStr(strNewPassword), strClientIP));
             AuthCode = Convert.ToInt32(drResult["nAuthCode"]);
             AuthMsg = Convert.ToString(drResult["sAuthMsg"]);
+            GroupId = Convert.ToString(drResult["sGroupId"]);
             IsLogonSuccess = AuthCode == 0;
-            if (IsLogonSuccess)
-            {
-                OCToken = Convert.ToString(drResult["sOCToken"]);
-                OCTransactionId = Convert.ToString(drResult["sOCTransactionId"]);
-                Load(ds, 1);
-            }
         }
 
         public User(string strUserId, string strGroupId)
         {
-            UserId = strUserId;
-            GroupId = strGroupId;
-            Load(Db.Admin.ExecuteDataSet("stp_GetUser", strUserId, strGroupId), 0);
+            Load(strUserId, strGroupId, Db.Admin.ExecuteDataSet("stp_GetUser", strUserId, strGroupId), 0);
         }
 
-        private void Load(DataSet ds, int iFirst)
+        /// <summary>The user by id; an empty group id finds the user's group.</summary>
+        public User(string strUserId, string strGroupId, bool blIsUser, bool blIsBranch, string strReserved1, string strReserved2)
+            : this(strUserId, strGroupId)
         {
-            drUser = ds.Tables[iFirst].Rows.Count > 0 ? ds.Tables[iFirst].Rows[0] : null;
+        }
+
+        private void LoadSession(string strUserId, string strGroupId, DataSet ds)
+        {
+            DataRow drResult = Db.FirstRow(ds);
+            AuthCode = Convert.ToInt32(drResult["nAuthCode"]);
+            AuthMsg = Convert.ToString(drResult["sAuthMsg"]);
+            IsLogonSuccess = AuthCode == 0;
+            OCToken = Convert.ToString(drResult["sOCToken"]);
+            OCTransactionId = Convert.ToString(drResult["sOCTransactionId"]);
+            Load(strUserId, strGroupId, ds, 1);
+        }
+
+        private void Load(string strUserId, string strGroupId, DataSet ds, int iFirst)
+        {
+            drUser = ds.Tables.Count > iFirst && ds.Tables[iFirst].Rows.Count > 0 ? ds.Tables[iFirst].Rows[0] : null;
+            UserId = strUserId;
+            GroupId = drUser != null ? Convert.ToString(drUser["sGroupId"]) : strGroupId;
             LoginAllowed = Db.ToDictionary(ds, iFirst + 1);
             ExchangesAllowed = Db.ToDictionary(ds, iFirst + 2);
-            if (drUser != null)
+            UserInfo = new UserInfo(UserId, GroupId, "ON", null);
+        }
+
+        /// <summary>Ends the session, or all the user's sessions; 0 when a session was ended, else 1.</summary>
+        public static int SendLogoutRequest(string strUserId, string strGroupId, string strOCToken, bool blLogOutAll, string strClientIP,
+            string strOCProfileDBConString, string strWebAdminConString, string strOCMsmqPath, string strProduct, bool blIsRest, string strReserved)
+        {
+            object objEnded = DatabaseFactory.CreateDatabase(strWebAdminConString, true).ExecuteScalar("stp_LogoutSession", strUserId, strGroupId, strOCToken, blLogOutAll);
+            return Convert.ToInt32(objEnded) > 0 ? 0 : 1;
+        }
+
+        /// <summary>Stores the order of the user's profiles; each entry starts with the profile id before '#'. Answers "0".</summary>
+        public static string SaveProfileSequence(System.Collections.ObjectModel.Collection<string> profileSequence, string strOCProfileDBConString, string strUserCode)
+        {
+            Database database = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true);
+            for (int i = 0; i < profileSequence.Count; i++)
             {
-                UserInfo = new UserInfo(UserId, GroupId, "ON", null);
+                database.ExecuteNonQuery("stp_SetProfileSequence", strUserCode, Convert.ToInt32(profileSequence[i].Split('#')[0]), i + 1);
             }
+            return "0";
         }
 
         private string Col(string strName)
@@ -216,10 +256,19 @@ namespace FT.TradingBL
         /// the code comes from stp_CheckAndUpdateSession.
         /// </summary>
         public static bool CheckAndUpdateWCFSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
-            Constants.RequestProduct ReqProduct, string strOCTransactionId, out int iResponseCode)
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, out int iResponseCode)
+        {
+            string strProduct;
+            return CheckAndUpdateWCFSessionWithInstanceId(strSessionId, objSITemplate, blEncrypted, ReqProduct, strOCTransactionId, out iResponseCode, out strProduct);
+        }
+
+        /// <summary>The same check; strProduct tells the product the session was opened from.</summary>
+        public static bool CheckAndUpdateWCFSessionWithInstanceId(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, out int iResponseCode, out string strProduct)
         {
             DataRow dr = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_CheckAndUpdateSession", strSessionId, ReqProduct.ToString()));
             iResponseCode = Convert.ToInt32(dr["nResponseCode"]);
+            strProduct = Convert.ToString(dr["sProduct"]);
             return iResponseCode == 0;
         }
     }

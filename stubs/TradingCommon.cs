@@ -134,6 +134,18 @@ namespace FT.TradingBL
             return sb.ToString();
         }
 
+        /// <summary>The OC server's clock as "yyyy|MM|dd|HH|mm|ss" in the first cell.</summary>
+        public static DataSet GetOCDateTime(string strOCProfileDBConString, string strUserCode)
+        {
+            return DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetOCDateTime", strUserCode);
+        }
+
+        /// <summary>Seconds between the manager's and the OC server's clocks, in column sClo2.</summary>
+        public static DataSet GetMangerOCDiff(string strOCProfileDBConString, string strUserCode)
+        {
+            return DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetManagerOCDiff", strUserCode);
+        }
+
         public static DataTable GetNetNetColumns()
         {
             return Db.Admin.ExecuteDataSet("stp_GetNetNetColumns").Tables[0];

@@ -1,13 +1,14 @@
-// Stand-in for the maker's SLAESEncryptDecrypt (client protocol): a request is
-// base64(IV + AES-CBC ciphertext of its UTF-8 text), keyed by the AES_KEY setting (base64) unless
-// a key is given.
 using System;
 using System.Configuration;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace NetNetSL
+namespace WEBBL
 {
+    /// <summary>
+    /// The client protocol's request encryption: a request is base64(IV + AES-CBC ciphertext of its
+    /// UTF-8 text), keyed by the AES_KEY setting (base64) unless a key is given.
+    /// </summary>
     public static class SLAESEncryptDecrypt
     {
         public static string Decrypt(string strCipherText, string strKey)

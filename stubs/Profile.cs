@@ -1,0 +1,83 @@
+// Stand-in for the maker's FT.TradingBL market-watch profiles: a user's profiles and their scrips,
+// kept in tbl_Profiles and tbl_ProfileScrips; column templates in tbl_ColumnTemplates.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+
+namespace FT.TradingBL
+{
+    public class Profile
+    {
+        public string UserCode { get; set; }
+        public string ProfileId { get; set; }
+        public string ProfileName { get; set; }
+
+        /// <summary>The user's profiles (ProfileId, ProfileName) in their saved order.</summary>
+        public static DataSet GetProfileListFromDb(string strUserCode, string strOCProfileDBConString, bool blIsWeb)
+        {
+            return DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetProfileList", strUserCode);
+        }
+
+        /// <summary>The scrips of one profile, each row's ScripDetail a "|segment$token" field.</summary>
+        public static DataSet GetProfileListForSL(string strUserCode, string strProfileId, string strOCProfileDBConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetProfileScrips", strUserCode, Convert.ToInt32(strProfileId));
+        }
+
+        /// <summary>0 when the user's profile was renamed, 1 when there is no such profile.</summary>
+        public int ProfileRename(string strUserCode, string strProfileName, string strNewProfileName, int iProfileId, string strOCProfileDBConString)
+        {
+            object objRenamed = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteScalar("stp_RenameProfile", strUserCode, iProfileId, strNewProfileName);
+            return Convert.ToInt32(objRenamed) > 0 ? 0 : 1;
+        }
+
+        /// <summary>0 when the profile and its scrips were removed, 1 when there is no such profile.</summary>
+        public int Remove(string strOCProfileDBConString)
+        {
+            object objRemoved = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteScalar("stp_RemoveProfile", UserCode, Convert.ToInt32(ProfileId));
+            return Convert.ToInt32(objRemoved) > 0 ? 0 : 1;
+        }
+    }
+
+    public static class Template
+    {
+        /// <summary>The column template (name, column preference, default, sort, freeze) of a user's market watch.</summary>
+        public static DataSet GetTemplateDetailsForSL(string strUserCode, string strTemplateId, int iColProfileId)
+        {
+            return Db.Admin.ExecuteDataSet("stp_GetColumnTemplate", strTemplateId);
+        }
+    }
+
+    public static class GatewayManager
+    {
+        /// <summary>Tag of the scrip list "segment$token#segment$token" in a save-profile request.</summary>
+        private const int ScripListTag = 306;
+
+        /// <summary>
+        /// Saves a profile from the request: a new one when its ProfileId is empty or -1, else the
+        /// user's existing one, with the scrips of the request in place of its old ones. Answers
+        /// "ProfileId|ProfileName".
+        /// </summary>
+        public static string ParseModifyProfileRequest(string strRequest, string strUserCode, string strOCProfileDBConString)
+        {
+            Dictionary<string, string> dcFields = strRequest.Split('|').Where(x => x.Contains("="))
+                .Select(x => x.Split(new[] { '=' }, 2)).GroupBy(x => x[0]).ToDictionary(x => x.Key, x => x.First()[1]);
+            string strValue;
+            string strProfileId = dcFields.TryGetValue(((int)FT.Constant.TagValues.Profile.ProfileId).ToString(), out strValue) && strValue.Length > 0 ? strValue : "-1";
+            string strProfileName = dcFields.TryGetValue(((int)FT.Constant.TagValues.Profile.ProfileName).ToString(), out strValue) ? strValue : string.Empty;
+            string strScrips = dcFields.TryGetValue(ScripListTag.ToString(), out strValue) ? strValue : string.Empty;
+
+            Database database = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true);
+            int iProfileId = Convert.ToInt32(database.ExecuteScalar("stp_SaveProfile", strUserCode, Convert.ToInt32(strProfileId), strProfileName));
+            int iSequence = 0;
+            foreach (string strScrip in strScrips.Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] arrScrip = strScrip.Split('$');
+                database.ExecuteNonQuery("stp_AddProfileScrip", iProfileId, Convert.ToInt32(arrScrip[0]), Convert.ToInt32(arrScrip[1]), ++iSequence);
+            }
+            return iProfileId + "|" + strProfileName;
+        }
+    }
+}
