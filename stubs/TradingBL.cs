@@ -4,9 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Text;
-using System.Xml;
-using FT.Constant;
 using FT.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -19,6 +16,12 @@ namespace FT.TradingBL
         internal static DataRow FirstRow(DataSet ds)
         {
             return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0] : null;
+        }
+
+        /// <summary>A column of the row as text; empty when there is no row, no such column or a null.</summary>
+        internal static string Text(DataRow dr, string strName)
+        {
+            return dr != null && dr.Table.Columns.Contains(strName) ? Convert.ToString(dr[strName]) : string.Empty;
         }
 
         internal static Dictionary<string, string> ToDictionary(DataSet ds, int iTable)
@@ -47,7 +50,7 @@ namespace FT.TradingBL
 
         private string Col(string strName)
         {
-            return drInfo != null && drInfo.Table.Columns.Contains(strName) ? Convert.ToString(drInfo[strName]) : string.Empty;
+            return Db.Text(drInfo, strName);
         }
 
         public string TemplateId { get { return Col("sTemplateId"); } }
@@ -159,7 +162,7 @@ namespace FT.TradingBL
 
         private string Col(string strName)
         {
-            return drUser != null && drUser.Table.Columns.Contains(strName) && drUser[strName] != DBNull.Value ? Convert.ToString(drUser[strName]) : string.Empty;
+            return Db.Text(drUser, strName);
         }
 
         private int IntCol(string strName)
