@@ -42,12 +42,13 @@ CREATE TABLE tbl_SITemplates (
   sMDaaSURL VARCHAR(200) NOT NULL DEFAULT '',
   bMDaaSStatus TINYINT NOT NULL DEFAULT 0,
   sDPAutoHold VARCHAR(10) NOT NULL DEFAULT 'OFF',
-  sOCMsmqPath VARCHAR(100) NOT NULL DEFAULT ''
+  sOCMsmqPath VARCHAR(100) NOT NULL DEFAULT '',
+  sRMSMsmqPath VARCHAR(100) NOT NULL DEFAULT 'rmsqueue'
 )//
 
 CREATE PROCEDURE stp_GetSITemplates()
 BEGIN
-  SELECT sTemplateId, sOMIP, sOCMsmqPath FROM tbl_SITemplates;
+  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath FROM tbl_SITemplates;
 END//
 
 -- Sessions opened by a login; bLive is 0 once logged out.
@@ -85,6 +86,17 @@ CREATE TABLE tbl_Lookups (
 CREATE PROCEDURE stp_GetLookups()
 BEGIN
   SELECT sKind, sCode, sText FROM tbl_Lookups;
+END//
+
+-- The catalogue of report columns: id (as the reports name their columns) and display name.
+CREATE TABLE tbl_NetNetColumns (
+  sColumnId VARCHAR(50) NOT NULL PRIMARY KEY,
+  sColumnName VARCHAR(100) NOT NULL
+)//
+
+CREATE PROCEDURE stp_GetNetNetColumns()
+BEGIN
+  SELECT sColumnId, sColumnName FROM tbl_NetNetColumns ORDER BY sColumnId;
 END//
 
 DELIMITER ;

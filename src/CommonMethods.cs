@@ -1761,11 +1761,7 @@ namespace WEBBL
         /// </summary>
         public static string Decryption(string strEncrypted, int iKeySize)
         {
-            using (System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider(iKeySize))
-            {
-                rsa.FromXmlString(ConfigManager.RSA_PRIVATE_KEY);
-                return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(strEncrypted), false));
-            }
+            return FT.TradingBL.CommonMethods.Decryption(strEncrypted, iKeySize);
         }
     }
 

@@ -364,7 +364,7 @@ namespace WEBBL
                 }
 
                 oWebResp.ResponseObject = strVendorId;
-                oWebResp.ResponseString = FT.TradingBL.CommonMethods.Encryption2FA(DateTime.Now.ToString("mmddyyyy hhmmss") + "|" + strReturn, 512);
+                oWebResp.ResponseString = FT.TradingBL.CommonMethods.Encryption2FA(DateTime.Now.ToString("MMddyyyy HHmmss") + "|" + strReturn, 512);
                 oWebResp.ResponseStatus = true;
             }
             catch (Exception Ex)
@@ -554,7 +554,7 @@ namespace WEBBL
             try
             {
                 string combination = "";
-                int len = strAllowedChars.Replace(",", "").Length - 1;
+                int len = strAllowedChars.Replace(",", "").Length;
                 string[] saAllowedCharacters;
                 saAllowedCharacters = strAllowedChars.Split(',');
 
@@ -714,7 +714,7 @@ namespace WEBBL
                 AddCacheObject("Dictionary", ds.Tables[0]);
             }
 
-            DataView dv = ((DataTable)HttpContext.Current.Cache["Dictionary"]).AsDataView();
+            DataView dv = new DataView((DataTable)HttpContext.Current.Cache["Dictionary"]);
             dv.RowFilter = "sCulture = '" + (strCulture ?? string.Empty).Replace("'", "''") + "'";
 
             foreach (DataRow dr in dv.ToTable().Rows)

@@ -12,7 +12,8 @@ namespace WEBBL
     /// The start (Service.ashx): a POST with op=Class.Method, a public static method of a WEBBL
     /// class, and its arguments as repeated arg fields. The WebGenericResponse it returns is
     /// processed for the client named in the field product (HTML5 unless SL or Diet) and written
-    /// as JSON.
+    /// as JSON. A DataTable argument is sent as JSON; a job that returns nothing answers its ref
+    /// arguments.
     /// </summary>
     public class Service : IHttpHandler
     {
@@ -47,7 +48,7 @@ namespace WEBBL
                     values[i] = i < arrArgs.Length ? ConvertArgument(arrArgs[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
                 }
             }
-            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is OverflowException)
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is OverflowException || ex is JsonException)
             {
                 context.Response.StatusCode = 400;
                 context.Response.Write("Bad argument: " + ex.Message);
@@ -55,6 +56,15 @@ namespace WEBBL
             }
 
             object result = method.Invoke(null, values);
+            if (method.ReturnType == typeof(void))
+            {
+                // A job that answers through its ref arguments (a menus table it filters) answers those.
+                result = values.Where((value, i) => parameters[i].ParameterType.IsByRef).ToArray();
+            }
+            else if (result is HtmlAgilityPack.HtmlNode)
+            {
+                result = ((HtmlAgilityPack.HtmlNode)result).OuterHtml;
+            }
             WebGenericResponse objResponse = result as WebGenericResponse;
             if (objResponse != null)
             {
@@ -77,6 +87,14 @@ namespace WEBBL
 
         private static object ConvertArgument(string strValue, Type type)
         {
+            if (type.IsByRef)
+            {
+                type = type.GetElementType();
+            }
+            if (type == typeof(System.Data.DataTable))
+            {
+                return JsonConvert.DeserializeObject<System.Data.DataTable>(strValue);
+            }
             return type.IsEnum ? Enum.Parse(type, strValue) : Convert.ChangeType(strValue, type, CultureInfo.InvariantCulture);
         }
     }

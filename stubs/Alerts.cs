@@ -1,6 +1,10 @@
 // Stand-in for the maker's FT.TradingBL alert messages: the fields of the set-alert and
-// filter-watch requests that WEBBL fills before they are sent to the alert engine.
+// filter-watch requests that WEBBL fills before they are sent to the alert engine, and the
+// user's alerts read from the alerts table.
 using System.Collections.Generic;
+using System.Data;
+using System.Xml;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace FT.TradingBL
 {
@@ -88,6 +92,33 @@ namespace FT.TradingBL
         public Dictionary<string, string> PredefinedIds { get; set; }
         public string EvtScannerRemarks { get; set; }
         public Dictionary<string, string> QueryStampIds { get; set; }
+
+        /// <summary>The user's alerts on the scrips of the XML (&lt;SDS&gt;&lt;SD MSID="segment" TN="token"/&gt;...&lt;/SDS&gt;).</summary>
+        public DataTable GetNesperAlertsDataForSS(string strOMConString, string strUserId, string strScripsXml)
+        {
+            HashSet<string> scrips = new HashSet<string>();
+            foreach (XmlElement sd in ScripElements(strScripsXml))
+            {
+                scrips.Add(sd.GetAttribute("MSID") + "$" + sd.GetAttribute("TN"));
+            }
+            DataTable dtAlerts = DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetUserAlerts", strUserId).Tables[0];
+            foreach (DataRow dr in dtAlerts.Select())
+            {
+                if (!scrips.Contains(dr["nMarketSegmentId"] + "$" + dr["nToken"]))
+                {
+                    dr.Delete();
+                }
+            }
+            dtAlerts.AcceptChanges();
+            return dtAlerts;
+        }
+
+        private static XmlNodeList ScripElements(string strXml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(strXml);
+            return doc.GetElementsByTagName("SD");
+        }
     }
 
     public class FilterWatchAlert

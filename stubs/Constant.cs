@@ -45,6 +45,42 @@ namespace FT.Constant
     }
 }
 
+namespace FT.Constant
+{
+    /// <summary>
+    /// Tags of the portfolio, workspace and scrip-detail requests: ints, read both as FindValue keys
+    /// and through ToString(). Where src writes the same field as a literal, that number is used
+    /// (4 session, 7 token, 67 account, 396 account number, 397 login id, 5015 template); the
+    /// others are numbered here from 5201.
+    /// </summary>
+    public static class GenericTags
+    {
+        public const int OCSession = 4;
+        public const int so_CurrentSessionId = 4;
+        public const int so_ScripCode = 7;
+        public const int UserOrAccount = 67;
+        public const int UserorAccountNumber = 396;
+        public const int UserID = 397;
+        public const int TemplateId = 5015;
+        public const int so_SITemplateID = 5015;
+        public const int RequestorIP = 5201;
+        public const int so_ForOneCode = 5202;
+        public const int so_ISINOrBroadcast = 5203;
+        public const int so_SectorCode = 5204;
+        public const int so_AssetClass = 5205;
+        public const int AlertsDataForSS = 5206;
+        public const int WindowID = 5207;
+        public const int WidthOfWindow = 5208;
+        public const int HeightOfWindow = 5209;
+        public const int TopOfWindow = 5210;
+        public const int GroupingFlag = 5211;
+        public const int WindowReqFields = 5212;
+        public const int WindowName = 5213;
+        public const int CurrentWindowCount = 5214;
+        public const int Clientcode = 5215;
+    }
+}
+
 namespace FT.TradingBL.Constants
 {
     /// <summary>The trading library's own name for the profile tags of FT.Constant.</summary>

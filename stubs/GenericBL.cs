@@ -45,6 +45,11 @@ namespace FT.GenericBL
         public static string DEFAULT_PROFILE_VALUE { get { return Settings.Get("DEFAULT_PROFILE_VALUE"); } }
         public static string RSA_PRIVATE_KEY { get { return Settings.Get("RSA_PRIVATE_KEY"); } }
         public static string VAS_USER_REGISTER_URL { get { return Settings.Get("VAS_USER_REGISTER_URL"); } }
+        public static string DP_ALLOWEDBANKS { get { return Settings.Get("DP_ALLOWEDBANKS"); } }
+        public static string EQSIP_EQUITY_INVESTMENT { get { return Settings.Get("EQSIP_EQUITY_INVESTMENT"); } }
+        public static string EQSIP_EQUITY_WITHDRAWAL { get { return Settings.Get("EQSIP_EQUITY_WITHDRAWAL"); } }
+        public static string NO_OF_DYNAMIC_SSOLINKS { get { return Settings.Get("NO_OF_DYNAMIC_SSOLINKS"); } }
+        public static string XPLAZA_ACTIVE_STATUS { get { return Settings.Get("XPLAZA_ACTIVE_STATUS"); } }
     }
 
     public static class GenericConfigManager
@@ -55,6 +60,17 @@ namespace FT.GenericBL
         public static bool IS_AXIS_SSO_ENABLED { get { return Settings.GetBool("IS_AXIS_SSO_ENABLED"); } }
         public static bool IS_THIRD_PARTY_SSOKEY { get { return Settings.GetBool("IS_THIRD_PARTY_SSOKEY"); } }
         public static string DynamicProductTypes { get { return Settings.Get("DynamicProductTypes"); } }
+        public static bool MF_ACTIVE_STATUS { get { return Settings.GetBool("MF_ACTIVE_STATUS"); } }
+        public static bool IPO_ACTIVE_STATUS { get { return Settings.GetBool("IPO_ACTIVE_STATUS"); } }
+        public static bool PG_ACTIVE_STATUS { get { return Settings.GetBool("PG_ACTIVE_STATUS"); } }
+        public static bool DPGATEWAY_ACTIVE_STATUS { get { return Settings.GetBool("DPGATEWAY_ACTIVE_STATUS"); } }
+        public static bool MARKETANALYTICS_ACTIVE_STATUS { get { return Settings.GetBool("MARKETANALYTICS_ACTIVE_STATUS"); } }
+        public static bool IS_SSO_ENABLED { get { return Settings.GetBool("IS_SSO_ENABLED"); } }
+        public static string EXCEPTION_STACKTRACE_STATUS { get { return Settings.Get("EXCEPTION_STACKTRACE_STATUS"); } }
+        public static string DISPLAY_MAPPED_DP_BANK { get { return Settings.Get("DISPLAY_MAPPED_DP_BANK"); } }
+        public static string SINGLEINTERFACE_ACTIVE_STATUS { get { return Settings.Get("SINGLEINTERFACE_ACTIVE_STATUS"); } }
+        public static string DPGATEWAY_CONN_STRING { get { return Settings.Get("DPGATEWAY_CONN_STRING"); } }
+        public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
     }
 
     public static class PGConfigManager
@@ -92,6 +108,12 @@ namespace FT.GenericBL
         {
             System.Diagnostics.Trace.WriteLine(strPageName + "," + strFunctionName + "," + strMessage);
         }
+
+        /// <summary>Logs the exception; its stack trace too when strStackTraceStatus is ON.</summary>
+        public static void WriteLog(string strPageName, string strFunctionName, string strStackTraceStatus, Exception ex)
+        {
+            WriteLog(strPageName, strFunctionName, strStackTraceStatus == "ON" ? ex.ToString() : ex.Message);
+        }
     }
 
     /// <summary>A service-instruction template: where the template's users trade and keep their data.</summary>
@@ -103,6 +125,8 @@ namespace FT.GenericBL
         public string OCProfileDBConString { get; set; }
         public string OCTransactionDBConString { get; set; }
         public string OCMsmqpath { get; set; }
+        public string RMSMsmqpath { get; set; }
+        public string OFConString { get; set; }
 
         /// <summary>Every template by id, from the templates table.</summary>
         public static Dictionary<string, object> GetTemplate()
@@ -118,11 +142,80 @@ namespace FT.GenericBL
                     OMConString = Settings.Get("OM_CONN_STRING"),
                     OCProfileDBConString = GenericConfigManager.OCPROFILEDB_CONN_STRING,
                     OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING"),
-                    OCMsmqpath = Convert.ToString(dr["sOCMsmqPath"])
+                    OCMsmqpath = Convert.ToString(dr["sOCMsmqPath"]),
+                    RMSMsmqpath = Convert.ToString(dr["sRMSMsmqPath"]),
+                    OFConString = Settings.Get("OF_CONN_STRING")
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
             return dcTemplates;
         }
+    }
+
+    public static class GenericMethods
+    {
+        /// <summary>"a,b" as "'a','b'", for an IN (...) filter.</summary>
+        public static string FormatStringinInQueryFormat(string strValues)
+        {
+            return string.Join(",", Array.ConvertAll(strValues.Split(','), x => "'" + x.Trim().Replace("'", "''") + "'"));
+        }
+    }
+
+    public enum enMasters
+    {
+        Dictionary
+    }
+
+    /// <summary>The masters that the web administration keeps, read whole for a cache.</summary>
+    public static class AdminMaster
+    {
+        /// <summary>The Dictionary master: the client's texts (sCulture, sKeyV, sValue).</summary>
+        public static DataSet CreateMasterCache(enMasters master)
+        {
+            return DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_WAGet" + master);
+        }
+    }
+
+    public enum SecondLevelAuthenticationStatus
+    {
+        OFF,
+        ON
+    }
+
+    public enum enUserType
+    {
+        Client = 1,
+        Employee = 2
+    }
+
+    /// <summary>Menu ids of the back-office links that the menus table holds (BackOfficeDynamicMenuN is 500 + N).</summary>
+    public enum enMenu
+    {
+        BackOfficeDynamicMenu4 = 504,
+        BackOfficeDynamicMenu5,
+        BackOfficeDynamicMenu6,
+        BackOfficeDynamicMenu7,
+        BackOfficeDynamicMenu8,
+        BackOfficeDynamicMenu9,
+        BackOfficeDynamicMenu10,
+        BackOfficeDynamicMenu11,
+        BackOfficeDynamicMenu12,
+        BackOfficeDynamicMenu13,
+        BackOfficeDynamicMenu14,
+        BackOfficeDynamicMenu15,
+        BackOfficeDynamicMenu16,
+        BackOfficeDynamicMenu17,
+        BackOfficeDynamicMenu18,
+        BackOfficeDynamicMenu19,
+        BackOfficeDynamicMenu20
+    }
+}
+
+namespace FT.GenericBL.Template
+{
+    /// <summary>Column-template kinds; 4 is the one DataFetcher.6.cs opens for net positions.</summary>
+    public enum TemplateType
+    {
+        OPEN_POSITIONS = 4
     }
 }

@@ -2,7 +2,7 @@
 // (yet); an internal marker type makes each namespace exist.
 namespace NZipLib { internal static class Marker { } }
 namespace FT.ConstantsBL { internal static class Marker { } }
-namespace FT.UserBL { internal static class Marker { } }
 namespace FT.PGBL { internal static class Marker { } }
 namespace FT.eBuzzBL { internal static class Marker { } }
 namespace PGBL { internal static class Marker { } }
+namespace SLDataContracts { internal static class Marker { } }

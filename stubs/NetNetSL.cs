@@ -18,6 +18,7 @@ namespace NetNetSL
         public Dictionary<string, string> ResponseDictionary { get; set; }
         public SLDataSet ResponseSLDataSet { get; set; }
         public byte[] ByteData { get; set; }
+        public List<string> Messages { get; set; } = new List<string>();
     }
 
     [Serializable]

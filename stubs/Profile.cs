@@ -41,8 +41,17 @@ namespace FT.TradingBL
         }
     }
 
-    public static class Template
+    public class Template
     {
+        /// <summary>The user's column template of a kind: the one marked default, else the first (stp_GetUserTemplate).</summary>
+        public Template(string strOCProfileDBConString, string strUserCode, int iTemplateType, bool blIsDefault, bool blReserved)
+        {
+            TemplateName = Db.Text(Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
+                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType)), "sTemplateName");
+        }
+
+        public string TemplateName { get; private set; }
+
         /// <summary>The column template (name, column preference, default, sort, freeze) of a user's market watch.</summary>
         public static DataSet GetTemplateDetailsForSL(string strUserCode, string strTemplateId, int iColProfileId)
         {

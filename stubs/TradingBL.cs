@@ -18,6 +18,14 @@ namespace FT.TradingBL
             return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0] : null;
         }
 
+        /// <summary>The first table, taken out of its data set so that a caller can put it in its own.</summary>
+        internal static DataTable FirstTable(DataSet ds)
+        {
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
+        }
+
         /// <summary>A column of the row as text; empty when there is no row, no such column or a null.</summary>
         internal static string Text(DataRow dr, string strName)
         {
@@ -147,6 +155,12 @@ namespace FT.TradingBL
         {
             object objEnded = DatabaseFactory.CreateDatabase(strWebAdminConString, true).ExecuteScalar("stp_LogoutSession", strUserId, strGroupId, strOCToken, blLogOutAll);
             return Convert.ToInt32(objEnded) > 0 ? 0 : 1;
+        }
+
+        /// <summary>The second-level-authentication vendor of the user; empty when none is set.</summary>
+        public static string Get2FAVendorId(string strUserId, string strGroupId)
+        {
+            return Db.Text(Db.FirstRow(Db.Admin.ExecuteDataSet("stp_WAGetSecondLevelAuthDetails", strUserId, strGroupId)), "nVendorId");
         }
 
         /// <summary>Stores the order of the user's profiles; each entry starts with the profile id before '#'. Answers "0".</summary>

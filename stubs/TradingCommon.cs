@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using FT.GenericBL;
@@ -143,12 +144,62 @@ namespace FT.TradingBL
         /// <summary>Seconds between the manager's and the OC server's clocks, in column sClo2.</summary>
         public static DataSet GetMangerOCDiff(string strOCProfileDBConString, string strUserCode)
         {
-            return DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetManagerOCDiff", strUserCode);
+            return DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetOCManagerDiff", strUserCode);
         }
 
         public static DataTable GetNetNetColumns()
         {
             return Db.Admin.ExecuteDataSet("stp_GetNetNetColumns").Tables[0];
+        }
+
+        /// <summary>A password the client sent: base64 RSA ciphertext under the public half of RSA_PRIVATE_KEY.</summary>
+        public static string Decryption(string strEncrypted, int iKeySize)
+        {
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(iKeySize))
+            {
+                rsa.FromXmlString(ConfigManager.RSA_PRIVATE_KEY);
+                return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(strEncrypted), false));
+            }
+        }
+
+        /// <summary>Text the client encrypted with the client protocol's key: base64(IV + AES-CBC ciphertext) under AES_KEY.</summary>
+        public static string Decrypting(string strEncrypted)
+        {
+            byte[] arrData = Convert.FromBase64String(strEncrypted);
+            using (Aes aes = ClientAes())
+            {
+                byte[] arrIV = new byte[aes.BlockSize / 8];
+                Array.Copy(arrData, arrIV, arrIV.Length);
+                aes.IV = arrIV;
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(arrData, arrIV.Length, arrData.Length - arrIV.Length));
+            }
+        }
+
+        /// <summary>A second-level-authentication answer for the client, in the scheme Decrypting reads.</summary>
+        public static string Encryption2FA(string strPlain, int iKeySize)
+        {
+            using (Aes aes = ClientAes())
+            {
+                byte[] arrPlain = Encoding.UTF8.GetBytes(strPlain);
+                byte[] arrCipher = aes.CreateEncryptor().TransformFinalBlock(arrPlain, 0, arrPlain.Length);
+                byte[] arrData = new byte[aes.IV.Length + arrCipher.Length];
+                aes.IV.CopyTo(arrData, 0);
+                arrCipher.CopyTo(arrData, aes.IV.Length);
+                return Convert.ToBase64String(arrData);
+            }
+        }
+
+        private static Aes ClientAes()
+        {
+            Aes aes = Aes.Create();
+            aes.Key = Convert.FromBase64String(System.Configuration.ConfigurationManager.AppSettings["AES_KEY"]);
+            return aes;
+        }
+
+        /// <summary>The auction status of each segment (stp_GetAllAuctionStatus).</summary>
+        public static DataTable GetAllAuctionStatusForHTML(string strOFConString, string strRequestorIP)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetAllAuctionStatus"));
         }
     }
 
@@ -167,6 +218,17 @@ namespace FT.TradingBL
         public static int GetBannedScripStatus(string strOMConString, int iSegmentId, int iToken)
         {
             return Convert.ToInt32(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteScalar("stp_GetBannedScripStatus", iSegmentId, iToken));
+        }
+
+        /// <summary>"segment|token|symbol|series|instrument" of each scrip with the ISIN (and for-one code, unless empty), joined by '$'.</summary>
+        public static string GetScripDetailsForPMS(string strTemplateId, string strISIN, string strForOneCode)
+        {
+            List<string> lstScrips = new List<string>();
+            foreach (DataRow dr in Db.Admin.ExecuteDataSet("stp_GetScripDetailsForPMS", strISIN, strForOneCode).Tables[0].Rows)
+            {
+                lstScrips.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstScrips);
         }
 
         /// <summary>The GSM row of a scrip as column name to value, with sData "1" when there is one.</summary>
@@ -188,6 +250,41 @@ namespace FT.TradingBL
 
     public static class Reports
     {
+        /// <summary>Asks the risk server to refresh an account's figures: the request goes to its queue; "Y" once written.</summary>
+        public static string GenerateRMSQSRequest(string strOMConString, string strAccount, string strAccountNumber, string strUserId,
+            string strOCSession, int iRequestType, string strRMSMsmqPath, string strTemplateId, string strReserved)
+        {
+            string strRequest = "64=" + iRequestType + "|67=" + strAccount + "|396=" + strAccountNumber + "|397=" + strUserId + "|4=" + strOCSession + "|5015=" + strTemplateId;
+            new MSMQHandler.OrdrEQueuewriter(strRMSMsmqPath, MSMQHandler.MessageFormat.Byte, 0).WriteMessage(Encoding.ASCII.GetBytes(strRequest));
+            return "Y";
+        }
+
+        /// <summary>The account's holdings as the risk server values them.</summary>
+        public static DataTable GetStockView(string strOMConString, string strAccount, string strAccountNumber, int iOrderNo,
+            string strISIN, string strReserved, string strTemplateId, string strOFConString, int iView)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetStockView", strAccount, strAccountNumber));
+        }
+
+        /// <summary>The account's open positions of the day.</summary>
+        public static DataTable GetNetPosition(string strOMConString, string strSegment, string strToken, string strAccount, string strAccountNumber,
+            bool blIsMap, string strReserved1, string strReserved2, string strOFConString, string strTemplateName)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetNetPosition", strAccount, strAccountNumber));
+        }
+
+        /// <summary>Holdings and the day's positions of the user's account, one row a scrip.</summary>
+        public static DataTable GetCombinedPortfolio(User objUser, object objReserved)
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetCombinedPortfolio", objUser.UserId, objUser.GroupId));
+        }
+
+        /// <summary>The product types a scrip may be traded under; -1 or empty filters match all.</summary>
+        public static DataTable GetScripProductTypeMaster(string strOMConString, int iScripCode, string strSector, string strAssetClass)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetScripProductTypeMaster", iScripCode, strSector, strAssetClass));
+        }
+
         public static DataSet GetGTDOrderDetailBook(string strOMConString, string strDealerCode, string strDate, int iPageNo, int iPageSize)
         {
             return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetGTDOrderDetailBook", strDealerCode, strDate, iPageNo, iPageSize);
