@@ -67,6 +67,11 @@ CREATE TABLE tbl_Dictionary (
   PRIMARY KEY (sCulture, sKeyV)
 )//
 
+INSERT INTO tbl_Dictionary VALUES
+  ('en-US', 'LOGIN_TITLE', 'Sign in'), ('en-US', 'USER_ID_HINT', 'User Id'), ('en-US', 'LOGIN_BUTTON', 'Sign in'),
+  ('hi-IN', 'LOGIN_TITLE', 'Pravesh'), ('hi-IN', 'USER_ID_HINT', 'Upayogkarta Id'), ('hi-IN', 'LOGIN_BUTTON', 'Aage'),
+  ('hi-IN', 'CAPTCHA_REFRESH', 'Naya')//
+
 CREATE PROCEDURE stp_WAGetDictionary()
 BEGIN
   SELECT sCulture, sKeyV, sValue FROM tbl_Dictionary;

@@ -1,5 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml.Linq;
 using MySqlConnector;
 using Newtonsoft.Json.Linq;
 
@@ -12,13 +18,19 @@ namespace WEBBL.Tests
 
         internal static JObject Post(string strOp, params string[] arrArgs)
         {
+            return (JObject)PostRaw(strOp, arrArgs);
+        }
+
+        /// <summary>The JSON a job answers when it is no WebGenericResponse (a bool, a map, a table ...).</summary>
+        internal static JToken PostRaw(string strOp, params string[] arrArgs)
+        {
             List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("op", strOp) };
             foreach (string strArg in arrArgs)
             {
                 fields.Add(new KeyValuePair<string, string>("arg", strArg));
             }
             HttpResponseMessage response = client.PostAsync("http://127.0.0.1:8080/Service.ashx", new FormUrlEncodedContent(fields)).Result;
-            return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+            return JToken.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
         /// <summary>A user U of group G, password P, template T1, allowed on segments 1 and 2.</summary>
@@ -56,7 +68,56 @@ namespace WEBBL.Tests
             return JObject.Parse((string)response["ResponseString"]);
         }
 
+        /// <summary>A setting of the host's web.config.</summary>
+        internal static string Setting(string strKey)
+        {
+            return XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/web.config")).Descendants("add")
+                .Where(x => (string)x.Attribute("key") == strKey).Select(x => (string)x.Attribute("value")).First();
+        }
+
+        /// <summary>A password as the client sends it: RSA under RSA_PRIVATE_KEY's public half, base64 with '/' as "::" and '=' as "**".</summary>
+        internal static string EncryptPassword(string strPassword)
+        {
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(512))
+            {
+                rsa.FromXmlString(Setting("RSA_PRIVATE_KEY"));
+                return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(strPassword), false)).Replace("/", "::").Replace("=", "**");
+            }
+        }
+
+        /// <summary>Text in the client protocol's encryption: base64(IV + AES-CBC ciphertext) under AES_KEY.</summary>
+        internal static string Encrypt(string strText)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Convert.FromBase64String(Setting("AES_KEY"));
+                byte[] arrPlain = Encoding.UTF8.GetBytes(strText);
+                return Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(arrPlain, 0, arrPlain.Length)).ToArray());
+            }
+        }
+
+        internal static string Decrypt(string strEncrypted)
+        {
+            byte[] arrData = Convert.FromBase64String(strEncrypted);
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = Convert.FromBase64String(Setting("AES_KEY"));
+                aes.IV = arrData.Take(16).ToArray();
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(arrData, 16, arrData.Length - 16));
+            }
+        }
+
+        internal static string Scalar(string strSql, params object[] values)
+        {
+            return Run(strSql, values, cmd => Convert.ToString(cmd.ExecuteScalar()));
+        }
+
         internal static void Sql(string strSql, params object[] values)
+        {
+            Run(strSql, values, cmd => cmd.ExecuteNonQuery());
+        }
+
+        private static T Run<T>(string strSql, object[] values, Func<MySqlCommand, T> execute)
         {
             using (MySqlConnection con = new MySqlConnection("Server=127.0.0.1;Port=3306;Database=webbl;User ID=webbl;Password=webbl"))
             using (MySqlCommand cmd = new MySqlCommand(strSql, con))
@@ -66,7 +127,7 @@ namespace WEBBL.Tests
                 {
                     cmd.Parameters.AddWithValue("@p" + i, values[i]);
                 }
-                cmd.ExecuteNonQuery();
+                return execute(cmd);
             }
         }
     }

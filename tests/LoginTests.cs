@@ -1,9 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
-using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -35,22 +31,8 @@ namespace WEBBL.Tests
         public void EncryptedLoginIsDecrypted()
         {
             Host.AddUser("LT3", "G1", "p=|/x", "Encrypted User");
-            XElement settings = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/web.config")).Descendants("add")
-                .Where(x => x.Attribute("key") != null).Aggregate(new XElement("s"), (s, x) => { s.SetAttributeValue((string)x.Attribute("key"), (string)x.Attribute("value")); return s; });
-            string strPassword;
-            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(512))
-            {
-                rsa.FromXmlString((string)settings.Attribute("RSA_PRIVATE_KEY"));
-                strPassword = Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes("p=|/x"), false)).Replace("/", "::").Replace("=", "**");
-            }
-            string strRequest = "64=101|67=LT3|68=" + strPassword + "|396=G1|400=1|5005=0|5035=1|4=APP|Encrypted Pwd=true";
-            string strEncrypted;
-            using (Aes aes = Aes.Create())
-            {
-                aes.Key = Convert.FromBase64String((string)settings.Attribute("AES_KEY"));
-                byte[] arrPlain = Encoding.UTF8.GetBytes(strRequest);
-                strEncrypted = Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(arrPlain, 0, arrPlain.Length)).ToArray());
-            }
+            string strRequest = "64=101|67=LT3|68=" + Host.EncryptPassword("p=|/x") + "|396=G1|400=1|5005=0|5035=1|4=APP|Encrypted Pwd=true";
+            string strEncrypted = Host.Encrypt(strRequest);
 
             var fields = Host.Fields(Host.Post("DataFetcher.GetLoginResponse", strEncrypted));
 
