@@ -45,6 +45,7 @@ namespace FT.GenericBL
         public static string DEFAULT_PROFILE_VALUE { get { return Settings.Get("DEFAULT_PROFILE_VALUE"); } }
         public static string RSA_PRIVATE_KEY { get { return Settings.Get("RSA_PRIVATE_KEY"); } }
         public static string VAS_USER_REGISTER_URL { get { return Settings.Get("VAS_USER_REGISTER_URL"); } }
+        public static string VAS_GETBASKET_URL { get { return Settings.Get("VAS_GETBASKET_URL"); } }
         public static string DP_ALLOWEDBANKS { get { return Settings.Get("DP_ALLOWEDBANKS"); } }
         public static string EQSIP_EQUITY_INVESTMENT { get { return Settings.Get("EQSIP_EQUITY_INVESTMENT"); } }
         public static string EQSIP_EQUITY_WITHDRAWAL { get { return Settings.Get("EQSIP_EQUITY_WITHDRAWAL"); } }
