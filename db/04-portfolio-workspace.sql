@@ -140,6 +140,10 @@ CREATE TABLE tbl_UserTemplates (
   nTemplateType INT NOT NULL,
   sTemplateName VARCHAR(100) NOT NULL,
   cIsDefault CHAR(1) NOT NULL DEFAULT 'N',
+  sMarket VARCHAR(20) NOT NULL DEFAULT '',
+  sAssignedColumns VARCHAR(1000) NOT NULL DEFAULT '',
+  sSortColumnId VARCHAR(50) NOT NULL DEFAULT '',
+  sColumnFreezeId VARCHAR(50) NOT NULL DEFAULT '',
   PRIMARY KEY (sUserCode, nTemplateType, sTemplateName)
 )//
 

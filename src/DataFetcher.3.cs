@@ -296,7 +296,7 @@ namespace WEBBL
                         int iErrorCode = 0;
                         if (NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSI, EncOCToken, ReqProduct, strOCTransactionId, out iErrorCode))
                         {
-                            if (strArray.Length > 3)
+                            if (strArray.Length > 4)
                                 strScripMasterXML = Scrip.GetScripMasterString(strArray[0], strArray[1], strArray[2], strArray[3], strArray[4]);
                             else if (strArray.Length > 2)
                                 strScripMasterXML = Scrip.GetScripMasterString(strArray[0], strArray[1], strArray[2]);

@@ -12,7 +12,7 @@ namespace WEBBL
     /// The start (Service.ashx): a POST with op=Class.Method, a public static method of a WEBBL
     /// class, and its arguments as repeated arg fields. The WebGenericResponse it returns is
     /// processed for the client named in the field product (HTML5 unless SL or Diet) and written
-    /// as JSON. A DataTable argument is sent as JSON; a job that returns nothing answers its ref
+    /// as JSON. A DataTable or dictionary argument is sent as JSON; a job that returns nothing answers its ref
     /// arguments.
     /// </summary>
     public class Service : IHttpHandler
@@ -91,9 +91,9 @@ namespace WEBBL
             {
                 type = type.GetElementType();
             }
-            if (type == typeof(System.Data.DataTable))
+            if (type == typeof(System.Data.DataTable) || type == typeof(System.Collections.Generic.Dictionary<string, string>))
             {
-                return JsonConvert.DeserializeObject<System.Data.DataTable>(strValue);
+                return JsonConvert.DeserializeObject(strValue, type);
             }
             return type.IsEnum ? Enum.Parse(type, strValue) : Convert.ChangeType(strValue, type, CultureInfo.InvariantCulture);
         }

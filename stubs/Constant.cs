@@ -42,6 +42,24 @@ namespace FT.Constant
             BSEDerivative = 4,
             MCXDerivative = 5
         }
+
+        /// <summary>
+        /// Tags of the alert and filter-watch requests. AddAlert reads 397, 67, 396, 5016 and 5015 where
+        /// DeleteAlert reads HISTORICALUSER, NAlertNumber, MSECSEGMENT, SCRIPTOKEN and TEMPLTNAME, so those
+        /// take these numbers; the three filter-watch figures, which src never writes as literals, are
+        /// numbered here from 5301.
+        /// </summary>
+        public enum fields
+        {
+            NAlertNumber = 67,
+            MSECSEGMENT = 396,
+            HISTORICALUSER = 397,
+            TEMPLTNAME = 5015,
+            SCRIPTOKEN = 5016,
+            FWVALUEINTERVAL = 5301,
+            FILTERWATCHTIMEINTERVAL = 5302,
+            FILTERWATCHCUMULATIVETRIGGER = 5303
+        }
     }
 }
 

@@ -50,6 +50,11 @@ namespace FT.GenericBL
         public static string EQSIP_EQUITY_WITHDRAWAL { get { return Settings.Get("EQSIP_EQUITY_WITHDRAWAL"); } }
         public static string NO_OF_DYNAMIC_SSOLINKS { get { return Settings.Get("NO_OF_DYNAMIC_SSOLINKS"); } }
         public static string XPLAZA_ACTIVE_STATUS { get { return Settings.Get("XPLAZA_ACTIVE_STATUS"); } }
+        /// <summary>1 selects the old alert engine (MSMQ messages, alerts numbered here); any other value the new ("Nesper") one.</summary>
+        public static int ALERT_ENGINE { get { return Settings.GetInt("ALERT_ENGINE"); } }
+        public static string ALERT_MSMQ_PATH { get { return Settings.Get("ALERT_MSMQ_PATH"); } }
+        public static string NESPER_ALERT_MSMQ_PATH { get { return Settings.Get("NESPER_ALERT_MSMQ_PATH"); } }
+        public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
     }
 
     public static class GenericConfigManager

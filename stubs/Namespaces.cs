@@ -6,3 +6,6 @@ namespace FT.PGBL { internal static class Marker { } }
 namespace FT.eBuzzBL { internal static class Marker { } }
 namespace PGBL { internal static class Marker { } }
 namespace SLDataContracts { internal static class Marker { } }
+namespace CYTAVIO.WebServiceSL { internal static class Marker { } }
+namespace FT.Encryption { internal static class Marker { } }
+namespace FT.GenericDBManipulation { internal static class Marker { } }

@@ -1,5 +1,6 @@
 // Stand-in for the maker's FT.TradingBL market-watch profiles: a user's profiles and their scrips,
-// kept in tbl_Profiles and tbl_ProfileScrips; column templates in tbl_ColumnTemplates.
+// kept in tbl_Profiles and tbl_ProfileScrips; column templates in tbl_ColumnTemplates, a user's own
+// column templates in tbl_UserTemplates over the columns of tbl_TemplateColumns.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -56,6 +57,53 @@ namespace FT.TradingBL
         public static DataSet GetTemplateDetailsForSL(string strUserCode, string strTemplateId, int iColProfileId)
         {
             return Db.Admin.ExecuteDataSet("stp_GetColumnTemplate", strTemplateId);
+        }
+
+        /// <summary>
+        /// The user's column template of a kind by name (with no name, the default one), with the
+        /// columns the kind offers (CompleteColumnList: sColumnId, sColumnName, cIsDefault).
+        /// </summary>
+        public Template(string strOCProfileDBConString, string strUserCode, int iTemplateType, string strMarket, string strTemplateName, bool blIsDefault, bool blReserved)
+        {
+            Database database = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true);
+            DataRow drTemplate = Db.FirstRow(database.ExecuteDataSet("stp_GetUserTemplateDetails", strUserCode, iTemplateType, strTemplateName));
+            TemplateName = Db.Text(drTemplate, "sTemplateName");
+            AssignedColumns = Db.Text(drTemplate, "sAssignedColumns");
+            SortColumnId = Db.Text(drTemplate, "sSortColumnId");
+            ColumnFreezeId = Db.Text(drTemplate, "sColumnFreezeId");
+            IsDefault = Db.Text(drTemplate, "cIsDefault") == "Y";
+            CompleteColumnList = Db.FirstTable(database.ExecuteDataSet("stp_GetTemplateColumns", iTemplateType));
+            Dictionary<string, string> dcNames = CompleteColumnList.Rows.Cast<DataRow>().ToDictionary(x => Convert.ToString(x["sColumnId"]), x => Convert.ToString(x["sColumnName"]));
+            string strName;
+            AssignedColumnNames = string.Join("|", AssignedColumns.Split('|').Select(x => dcNames.TryGetValue(x, out strName) ? strName : x));
+        }
+
+        public DataTable CompleteColumnList { get; private set; }
+        /// <summary>The template's column ids in order, joined by '|'; AssignedColumnNames their names.</summary>
+        public string AssignedColumns { get; private set; }
+        public string AssignedColumnNames { get; private set; }
+        public string SortColumnId { get; private set; }
+        public string ColumnFreezeId { get; private set; }
+        public bool IsDefault { get; private set; }
+
+        /// <summary>The names of the user's column templates of every kind (column nTemplateName).</summary>
+        public static DataSet GetUserTemplateList(string strUserCode)
+        {
+            return Db.Admin.ExecuteDataSet("stp_GetUserTemplateList", strUserCode);
+        }
+
+        /// <summary>Adds or replaces the user's template of a kind; a default one takes the mark from the others.</summary>
+        public static bool SaveTemplateDetailsForSL(int iTemplateType, string strUserCode, string strTemplateName, string strAssignedColumns,
+            string strSortColumnId, string strColumnFreezeId, string strMarket, bool blIsDefault, object objReserved)
+        {
+            return Convert.ToInt32(Db.Admin.ExecuteScalar("stp_SaveUserTemplate", strUserCode, iTemplateType, strTemplateName, strAssignedColumns,
+                strSortColumnId, strColumnFreezeId, strMarket, blIsDefault)) > 0;
+        }
+
+        /// <summary>True when the user had a template of that name (of any kind) and it was deleted.</summary>
+        public static bool DeleteUserTemplate(string strOCProfileDBConString, string strUserCode, string strTemplateName)
+        {
+            return Convert.ToInt32(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteScalar("stp_DeleteUserTemplate", strUserCode, strTemplateName)) > 0;
         }
     }
 

@@ -264,6 +264,12 @@ namespace FT.TradingBL
             return Col(strName).Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(x => x.Split(':')).ToDictionary(x => x[0], x => x.Length > 1 ? x[1] : string.Empty);
         }
+
+        /// <summary>The PTN type in use (nPTNTypeId), from the second-level-authentication settings.</summary>
+        public static DataTable GetUserPTNType()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetUserPTNType"));
+        }
     }
 
     public static class NetNetSession

@@ -201,6 +201,28 @@ namespace FT.TradingBL
         {
             return Db.FirstTable(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetAllAuctionStatus"));
         }
+
+        /// <summary>The broker's membership on each segment: "segment|exchange|member code|member type", joined by '$'.</summary>
+        public static string GetMemberDetailsForSL()
+        {
+            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetMemberDetails").Tables[0]);
+        }
+
+        /// <summary>Each segment's market hours: "segment|exchange|open|close", joined by '$'.</summary>
+        public static string GetMktTimingsForSL()
+        {
+            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetMarketTimings").Tables[0]);
+        }
+
+        private static string JoinRows(DataTable dt)
+        {
+            List<string> lstRows = new List<string>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                lstRows.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstRows);
+        }
     }
 
     public class Scrip
@@ -245,6 +267,57 @@ namespace FT.TradingBL
                 }
             }
             return dcInfo;
+        }
+
+        /// <summary>The scrips of a segment whose symbol starts with strSymbol.</summary>
+        public static string GetScripMasterString(string strTemplateId, string strSegmentId, string strSymbol)
+        {
+            return GetScripMasterString(strTemplateId, strSegmentId, strSymbol, string.Empty, string.Empty);
+        }
+
+        /// <summary>
+        /// The scrips of a segment whose symbol starts with strSymbol, of the instrument and series
+        /// unless empty, as &lt;Scrips&gt;&lt;Scrip MSID="" TN="" SYM="" SER="" INST="" ISIN=""/&gt;...&lt;/Scrips&gt;.
+        /// </summary>
+        public static string GetScripMasterString(string strTemplateId, string strSegmentId, string strSymbol, string strInstrumentName, string strSeries)
+        {
+            XmlDocument doc = new XmlDocument();
+            XmlElement scrips = doc.CreateElement("Scrips");
+            doc.AppendChild(scrips);
+            foreach (DataRow dr in Db.Admin.ExecuteDataSet("stp_GetScripMaster", Convert.ToInt32(strSegmentId), strSymbol, strInstrumentName, strSeries).Tables[0].Rows)
+            {
+                XmlElement scrip = doc.CreateElement("Scrip");
+                scrip.SetAttribute("MSID", Convert.ToString(dr["nMarketSegmentId"]));
+                scrip.SetAttribute("TN", Convert.ToString(dr["nToken"]));
+                scrip.SetAttribute("SYM", Convert.ToString(dr["sSymbol"]));
+                scrip.SetAttribute("SER", Convert.ToString(dr["sSeries"]));
+                scrip.SetAttribute("INST", Convert.ToString(dr["sInstrumentName"]));
+                scrip.SetAttribute("ISIN", Convert.ToString(dr["sISIN"]));
+                scrips.AppendChild(scrip);
+            }
+            return doc.OuterXml;
+        }
+
+        /// <summary>Every index: "exchange|segment|token|symbol".</summary>
+        public static List<string> GetIndexScripMaster(string strTemplateId)
+        {
+            List<string> lstIndices = new List<string>();
+            foreach (DataRow dr in Db.Admin.ExecuteDataSet("stp_GetIndexScrips", string.Empty, string.Empty, string.Empty).Tables[0].Rows)
+            {
+                lstIndices.Add(string.Join("|", dr.ItemArray));
+            }
+            return lstIndices;
+        }
+
+        /// <summary>The indices of an exchange, segment and symbol (an empty one matches all), joined by '$'.</summary>
+        public static string GetIndexScripMaster(string strTemplateId, string strExchange, string strSegmentId, string strSymbol)
+        {
+            List<string> lstIndices = new List<string>();
+            foreach (DataRow dr in Db.Admin.ExecuteDataSet("stp_GetIndexScrips", strExchange, strSegmentId, strSymbol).Tables[0].Rows)
+            {
+                lstIndices.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstIndices);
         }
     }
 
@@ -296,6 +369,24 @@ namespace FT.TradingBL
         {
             return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetTradeBook", strClientCode, iSegmentId,
                 iDataGroup, strScripName, strDealerCode, strInstrumentType, iBackOffice, blTradesOnly, blExecutedOnly);
+        }
+
+        /// <summary>The number the old alert engine gives the next alert.</summary>
+        public static long GetMaxAlertNo(string strUserCode, string strOMConString)
+        {
+            return Convert.ToInt64(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteScalar("stp_GetMaxAlertNo"));
+        }
+
+        /// <summary>The new alert engine's log of the user's alerts (scrip, condition, set and triggered time, remarks).</summary>
+        public static DataTable GetNesperAlertsLog(string strOMConString, string strUserId, string strGroupId, string strUserCode)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetNesperAlertsLog", strUserCode));
+        }
+
+        /// <summary>The log, on the scrips of the XML (&lt;SDS&gt;&lt;SD MSID="segment" TN="token"/&gt;...&lt;/SDS&gt;) only.</summary>
+        public static DataTable GetNesperAlertsLogSS(string strOMConString, string strUserId, string strGroupId, string strUserCode, string strScripsXml)
+        {
+            return SetAlerts.OnScrips(GetNesperAlertsLog(strOMConString, strUserId, strGroupId, strUserCode), strScripsXml, "MarketSegmentID", "Token");
         }
     }
 
