@@ -124,7 +124,8 @@ BEGIN
   ORDER BY dTradeDate DESC LIMIT 1;
 END//
 
--- The conditions the alert engine knows: parameter, operator, parameter (24 is a value).
+-- The conditions the alert engine knows: parameter, operator, parameter (24 is a value); the
+-- texts of the parameters and operators (kept if another topic already gave them).
 CREATE TABLE tbl_AlertPredefined (
   nPredefinedId INT NOT NULL PRIMARY KEY,
   bParam1 INT NOT NULL,
@@ -139,7 +140,7 @@ INSERT INTO tbl_AlertPredefined VALUES
   (1003, 1, 1, 2, 'LTP greater than open'),
   (3061, 0, 0, 0, 'Price up by {0} percent')//
 
-INSERT INTO tbl_Lookups (sKind, sCode, sText) VALUES
+INSERT IGNORE INTO tbl_Lookups (sKind, sCode, sText) VALUES
   ('ALERTPARAM', '1', 'LTP'), ('ALERTPARAM', '2', 'Open'), ('ALERTPARAM', '3', 'Volume'), ('ALERTPARAM', '24', 'Value'),
   ('OPERATOR', '1', '>'), ('OPERATOR', '2', '<'), ('OPERATOR', '3', '=')//
 
