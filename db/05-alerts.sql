@@ -25,7 +25,9 @@ CREATE TABLE tbl_Alerts (
   pRemarks VARCHAR(200) NOT NULL DEFAULT '',
   QueryStampId INT NOT NULL DEFAULT 0,
   PredefinedId INT NOT NULL DEFAULT 0,
-  SetTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+  SetTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  sUserCode VARCHAR(50) NOT NULL DEFAULT '',
+  TriggeredTime DATETIME NULL
 )//
 
 -- The texts of the alert conditions' parameters and operators.
