@@ -30,10 +30,6 @@ CREATE TABLE tbl_Alerts (
   TriggeredTime DATETIME NULL
 )//
 
--- The texts of the alert conditions' parameters and operators.
-INSERT INTO tbl_Lookups VALUES ('ALERTPARAM', '1', 'LTP'), ('ALERTPARAM', '2', 'Bid Price'), ('ALERTPARAM', '3', 'Volume'),
-  ('OPERATOR', '1', '>='), ('OPERATOR', '2', '<='), ('OPERATOR', '3', '=')//
-
 CREATE PROCEDURE stp_GetUserAlerts(IN p_sUserId VARCHAR(50))
 BEGIN
   SELECT * FROM tbl_Alerts WHERE sUserId = p_sUserId ORDER BY nAlertNumber;

@@ -131,7 +131,7 @@ namespace WEBBL.Tests
             JArray rows = Rows(Job("GetAlertDataForSS", "5015=T1|67=PW1|5206=1$9022#1$9007"), "AlertData");
 
             Assert.Equal(new[] { "ACC EQ", "BANK EQ" }, rows.Select(x => (string)x["Scrip Description"]));
-            Assert.Equal(new[] { "LTP >= 130.00", "LTP <= 180.00" }, rows.Select(x => (string)x["Alert Condition"]));
+            Assert.Equal(new[] { "LTP > 130.00", "LTP < 180.00" }, rows.Select(x => (string)x["Alert Condition"]));
             Assert.Equal(new[] { "GTC", "TODAY" }, rows.Select(x => (string)x["GTC"]));
         }
     }
