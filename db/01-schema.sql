@@ -43,12 +43,14 @@ CREATE TABLE tbl_SITemplates (
   bMDaaSStatus TINYINT NOT NULL DEFAULT 0,
   sDPAutoHold VARCHAR(10) NOT NULL DEFAULT 'OFF',
   sOCMsmqPath VARCHAR(100) NOT NULL DEFAULT '',
-  sRMSMsmqPath VARCHAR(100) NOT NULL DEFAULT 'rmsqueue'
+  sRMSMsmqPath VARCHAR(100) NOT NULL DEFAULT 'rmsqueue',
+  sPGMsmqPath VARCHAR(100) NOT NULL DEFAULT 'pgqueue',
+  nOCType INT NOT NULL DEFAULT 0
 )//
 
 CREATE PROCEDURE stp_GetSITemplates()
 BEGIN
-  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath FROM tbl_SITemplates;
+  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath, sPGMsmqPath, nOCType FROM tbl_SITemplates;
 END//
 
 -- Sessions opened by a login; bLive is 0 once logged out.

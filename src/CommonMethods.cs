@@ -1763,6 +1763,14 @@ namespace WEBBL
         {
             return FT.TradingBL.CommonMethods.Decryption(strEncrypted, iKeySize);
         }
+
+        /// <summary>
+        /// The catalogue of report columns (id and display name) that reports send with their data.
+        /// </summary>
+        public static DataTable GetNetNetColumns()
+        {
+            return FT.TradingBL.CommonMethods.GetNetNetColumns();
+        }
     }
 
 }

@@ -260,7 +260,7 @@ namespace WEBBL
                     {
                         DataTable tableFundWithdrawal = new DataTable();
                         DataSet dsDataToReturn = new DataSet();
-                        DataTable tableRequests = new FT.PGBL.PGRMS.clsPGFundAllocation().GetFundWithdrawalRequests(OCTemp.PGConnString, strDealingAccId, strGroupId, lngFromDt, lngToDt, strStatus, 0, iRecordPerPage);
+                        DataTable tableRequests = new FT.PGBL.PGRMS.clsPGFundAllocation().GetFundWithdrawalRequests(OCTemp.PGConnString, strDealingAccId, strGroupId, lngFromDt, lngToDt, strStatus, iPageNo, iRecordPerPage);
                         DataRow dr = null;
                         tableFundWithdrawal.Columns.Add("Cancel");
                         tableFundWithdrawal.Columns.Add("Product Name");

@@ -42,6 +42,111 @@ namespace FT.Constant
             BSEDerivative = 4,
             MCXDerivative = 5
         }
+
+        /// <summary>
+        /// Tags of the fund-report and collateral requests (DataFetcher.10.cs): ints, read both as
+        /// FindValue keys and through ToString(). Where src writes the same field as a literal, that
+        /// number is used (67 dealing account, 396 group, 397 user id, 5015 template); the others are
+        /// numbered here from 5401.
+        /// </summary>
+        public static class ReqVariables
+        {
+            public const int TRADER_ID = 67;
+            public const int UCC = 396;
+            public const int USER_ID = 397;
+            public const int OCID = 5015;
+            public const int CompanyId = 5401;
+            public const int PageNo = 5402;
+            public const int FROM_DT = 5403;
+            public const int TO_DT = 5404;
+            public const int PageIndex = 5405;
+            public const int ReportType = 5406;
+            public const int NoOfRows = 5407;
+            public const int IsMobileApp = 5408;
+            public const int PageSize = 5409;
+            public const int ListSize = 5410;
+            public const int ProductCode = 5411;
+            public const int TransactionType = 5412;
+            public const int InitiatedBy = 5413;
+            public const int FundWithdrawalStatus = 5414;
+            public const int TEMPLATE_ID = 5415;
+            public const int Periodicity = 5416;
+            public const int OAMPTerminalID = 5417;
+        }
+
+        /// <summary>
+        /// Tags of the margin, depth, notice and preference requests (DataFetcher.11.cs), read as
+        /// numbers. Where src writes the same field as a literal, that number is used (4 session,
+        /// 67 user, 396 group, 397 client, 5015 template); the others are numbered here from 5301.
+        /// </summary>
+        public enum RequestParamIDs
+        {
+            SessionInfo = 4,
+            UserId = 67,
+            GroupId = 396,
+            ClientId = 397,
+            SITemplateID = 5015,
+            Flag = 5301,
+            SegmentFlag = 5302,
+            Date = 5303,
+            BookType = 5304,
+            MarketType = 5305,
+            MarketSegment = 5306,
+            SecurityId = 5307,
+            Periodicity = 5308,
+            BookId = 5309,
+            GridRowId = 5310,
+            ThemeId = 5311,
+            ExchangeId = 5312,
+            IsMDController = 5313,
+            IsMDRecorder = 5314,
+            IsUpdatesAllowed = 5315,
+            IsEngIncsBooked = 5316,
+            RefreshRecordCountInPages = 5317,
+            RefreshIntervalInSecs = 5318,
+            PageZoomIn = 5319,
+            PageZoomOut = 5320,
+            OrderLottery = 5321,
+            EntryMode = 5322,
+            GridViewPage = 5323,
+            StartupView = 5324,
+            IsMarketWatch = 5325,
+            MaximizeLimit = 5326,
+            MaximizeThreshold = 5327,
+            GridFontSize = 5328,
+            MarketDepth = 5329,
+            MarketWatchGroupName = 5330,
+            PageIndex = 5331,
+            IsAverageTraded = 5332,
+            CloseCalculation = 5333,
+            ExchangeBroadCast = 5334
+        }
+
+        /// <summary>Risk-server message codes; the margin report is 7, as DataFetcher.13.cs writes it.</summary>
+        public enum enumMsgCode
+        {
+            MARGIN_RPT = 7
+        }
+
+        /// <summary>The margin report's request to the risk server: the same margin-report message (7).</summary>
+        public enum MarginReportMode
+        {
+            MARGINREPORTBODY = 7
+        }
+
+        /// <summary>Risk-server request types besides the literals src writes (2 positions, 4 holdings); numbered here.</summary>
+        public enum BackendMessageTypes
+        {
+            OC_MTM_MSG_TYPE = 9
+        }
+
+        /// <summary>The client a notice was accepted or rejected from.</summary>
+        public enum AddendumNoticeProducts
+        {
+            NETNET_HT = 1,
+            NETNET_HT_TAB = 2,
+            NETNET_HT_MOBILE = 3
+        }
     }
 }
 

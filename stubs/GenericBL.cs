@@ -50,6 +50,7 @@ namespace FT.GenericBL
         public static string EQSIP_EQUITY_WITHDRAWAL { get { return Settings.Get("EQSIP_EQUITY_WITHDRAWAL"); } }
         public static string NO_OF_DYNAMIC_SSOLINKS { get { return Settings.Get("NO_OF_DYNAMIC_SSOLINKS"); } }
         public static string XPLAZA_ACTIVE_STATUS { get { return Settings.Get("XPLAZA_ACTIVE_STATUS"); } }
+        public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
     }
 
     public static class GenericConfigManager
@@ -71,6 +72,7 @@ namespace FT.GenericBL
         public static string SINGLEINTERFACE_ACTIVE_STATUS { get { return Settings.Get("SINGLEINTERFACE_ACTIVE_STATUS"); } }
         public static string DPGATEWAY_CONN_STRING { get { return Settings.Get("DPGATEWAY_CONN_STRING"); } }
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
+        public static string PG_CONN_STRING { get { return Settings.Get("PG_CONN_STRING"); } }
     }
 
     public static class PGConfigManager
@@ -144,12 +146,24 @@ namespace FT.GenericBL
                     OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING"),
                     OCMsmqpath = Convert.ToString(dr["sOCMsmqPath"]),
                     RMSMsmqpath = Convert.ToString(dr["sRMSMsmqPath"]),
-                    OFConString = Settings.Get("OF_CONN_STRING")
+                    OFConString = Settings.Get("OF_CONN_STRING"),
+                    PGConnString = GenericConfigManager.PG_CONN_STRING,
+                    PGMsmqpath = Convert.ToString(dr["sPGMsmqPath"]),
+                    OCType = Convert.ToInt32(dr["nOCType"])
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
             return dcTemplates;
         }
+
+        /// <summary>The payment-gateway database of the template's users.</summary>
+        public string PGConnString { get; set; }
+
+        /// <summary>The queue of the order management server that takes collateral changes.</summary>
+        public string PGMsmqpath { get; set; }
+
+        /// <summary>The kind of OC server; 1 answers risk requests at once, the others need a moment.</summary>
+        public int OCType { get; set; }
     }
 
     public static class GenericMethods
@@ -208,6 +222,18 @@ namespace FT.GenericBL
         BackOfficeDynamicMenu18,
         BackOfficeDynamicMenu19,
         BackOfficeDynamicMenu20
+    }
+}
+
+namespace FT.GenericBL
+{
+    /// <summary>The answer of a business-library call: a status, a text, an object or a data set.</summary>
+    public class GenericResponse
+    {
+        public bool ResponseStatus { get; set; }
+        public string ResponseString { get; set; }
+        public object ResponseObject { get; set; }
+        public DataSet ResponseDataset { get; set; }
     }
 }
 

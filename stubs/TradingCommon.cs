@@ -297,6 +297,46 @@ namespace FT.TradingBL
             return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetTradeBook", strClientCode, iSegmentId,
                 iDataGroup, strScripName, strDealerCode, strInstrumentType, iBackOffice, blTradesOnly, blExecutedOnly);
         }
+
+        /// <summary>The market segment the risk server reports each periodicity of the account under (nPeriodicity, nMarketSegmentId).</summary>
+        public static DataTable GetSegmentForMarginReport(string strOMConString, string strAccount, string strAccountNumber)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetSegmentForMarginReport", strAccount, strAccountNumber));
+        }
+
+        /// <summary>Asks the risk server for a margin-type report: the request goes to its queue; "Y" once written.</summary>
+        public static string GenerateRMSQSReqForMarginReport(string strOMConString, string strAccount, string strAccountNumber, string strField1,
+            string strField2, string strRMSMsmqPath, string strField3, int iBatchIndicator, int iMsgCode, int iSegmentId, int iOCType)
+        {
+            string strRequest = "64=" + iMsgCode + "|67=" + strAccount + "|396=" + strAccountNumber + "|F1=" + strField1 + "|F2=" + strField2
+                + "|F3=" + strField3 + "|BATCH=" + iBatchIndicator + "|SEGMENT=" + iSegmentId + "|OCTYPE=" + iOCType;
+            new MSMQHandler.OrdrEQueuewriter(strRMSMsmqPath, MSMQHandler.MessageFormat.Byte, 0).WriteMessage(Encoding.ASCII.GetBytes(strRequest));
+            return "Y";
+        }
+
+        /// <summary>The account's margin report of a batch (32767 the whole day, else a periodicity).</summary>
+        public static DataTable GetMarginReport(string strOMConString, string strAccount, string strAccountNumber, long lBatchNo, int iFlag)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetMarginReport", strAccount, strAccountNumber, lBatchNo, iFlag));
+        }
+
+        /// <summary>The benefit the account's pledged securities give as collateral, for a periodicity.</summary>
+        public static DataTable GetCollateralBenefitReport(string strOMConString, string strDealerId, string strGroupId, long lPeriodicity)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetCollateralBenefitReport", strDealerId, strGroupId, lPeriodicity));
+        }
+
+        /// <summary>The credit the account gets for the day's sales of its holdings, for a periodicity.</summary>
+        public static DataTable GetCreditForSaleBenefitReport(string strOMConString, string strDealerId, string strGroupId, long lPeriodicity)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetCreditForSaleBenefitReport", strDealerId, strGroupId, lPeriodicity));
+        }
+
+        /// <summary>The account's positions of the day summed over the segments a symbol trades in.</summary>
+        public static DataTable GetConslidatedNetPos(string strOMConString, string strOFConString, string strAccount, string strAccountNumber)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetConslidatedNetPos", strAccount, strAccountNumber));
+        }
     }
 
     public static class InteropConfiguration
