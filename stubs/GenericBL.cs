@@ -227,12 +227,10 @@ namespace FT.GenericBL
 
 namespace FT.GenericBL
 {
-    /// <summary>The answer of a business-library call: a status, a text, an object or a data set.</summary>
+    /// <summary>The answer of a business-library call: a status and a data set.</summary>
     public class GenericResponse
     {
         public bool ResponseStatus { get; set; }
-        public string ResponseString { get; set; }
-        public object ResponseObject { get; set; }
         public DataSet ResponseDataset { get; set; }
     }
 }
