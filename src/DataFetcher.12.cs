@@ -526,7 +526,7 @@ namespace WEBBL
                         FT.TradingBL.CurrencyCalc objComm = new FT.TradingBL.CurrencyCalc();
                         GenericResponse res = objComm.GetCurrencyList(string.Empty, string.Empty, "1", GenericConfigManager.WEBADMIN_CONN_STRING);
                         objWebResp.ResponseStatus = res.ResponseStatus;
-                        objWebResp.ResponseStatus = true;
+                        objWebResp.ResponseStatus = res.ResponseStatus;
                         objWebResp.ResponseObject = res.ResponseDataset;
                     }
                     else
@@ -547,7 +547,7 @@ namespace WEBBL
 
         private static byte[] WCFSerializeData(NetNetSL.SLDataSet ftds)
         {
-            return SilverlightSerializer.Serialize(ftds);
+            return NetNetSL.SilverlightSerializer.Serialize(ftds);
         }
 
         public static NetNetSL.WebGenericResponse GetClientFacilityTemplate(string strRequest, FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId)

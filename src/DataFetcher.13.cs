@@ -354,7 +354,7 @@ namespace WEBBL
                         GenericResponse response = new GenericResponse();
 
                         response.ResponseDataset = oConn.ExecuteDataSet("stp_HotkeyTemplate", Convert.ToChar(strMode), userid, strTempName, strMenuKeys);
-                        respText.ResponseStatus = response.ResponseStatus;
+                        respText.ResponseStatus = true;
                         respText.ResponseObject = response.ResponseDataset;
                     }
                     else
@@ -396,7 +396,7 @@ namespace WEBBL
                         GenericResponse response = new GenericResponse();
 
                         response.ResponseDataset = oConn.ExecuteDataSet("stp_GetHotkeyTemplate", userid);
-                        respText.ResponseStatus = response.ResponseStatus;
+                        respText.ResponseStatus = true;
                         respText.ResponseObject = response.ResponseDataset;
                     }
                     else
@@ -439,7 +439,7 @@ namespace WEBBL
                         Database oConn = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING);
                         GenericResponse response = new GenericResponse();
                         response.ResponseDataset = oConn.ExecuteDataSet("stp_AddUpdateGetHotkeyTemplate", Convert.ToChar(strMode), userid, strTempName, strMenuKeys);
-                        respText.ResponseStatus = response.ResponseStatus;
+                        respText.ResponseStatus = true;
                         respText.ResponseObject = response.ResponseDataset;
                     }
                     else

@@ -42,6 +42,116 @@ namespace FT.Constant
             BSEDerivative = 4,
             MCXDerivative = 5
         }
+
+        // Request tags of the preference, mailbox, bulk-order and pivot-point jobs (DataFetcher.12.cs).
+        // Where src writes the same field as a literal, that number is used: 5015 template, 4 session,
+        // 67 client, 1 segment, 7 token, 29 instrument, 31 symbol, 32 series, 33 expiry, 35 option type,
+        // 72 order type, 471 product type (CommDataFetcher.cs); the others are numbered here from 5401.
+        public const int REQUEST_SITEMPLATE = 5015;
+        public const int REQUEST_SESSIONID = 4;
+        public const int REQUEST_CLIENTID = 67;
+        public const int REQUEST_SEGMENTID = 1;
+        public const int REQUEST_MARKETSEGEMENTID = 1;
+        public const int REQUEST_TOKENNO = 7;
+        public const int REQUEST_INSTRUMENT = 29;
+        public const int REQUEST_SYMBOL = 31;
+        public const int REQUEST_SERIES = 32;
+        public const int REQUEST_EXPIRYDATE = 33;
+        public const int REQUEST_OPTIONTYPE = 35;
+        public const int REQUEST_ORDERTYPE = 72;
+        public const int REQUEST_PRODUCTTYPE = 471;
+        public const int REQUEST_VALIDITY = 5401;
+        public const int REQUEST_ORDERENTRYSHOWDIALOG = 5402;
+        public const int REQUEST_ORDERENTRYQUANTITYMULTIPLIER = 5403;
+        public const int REQUEST_ORDERENTRYPRICEMULTIPLIER = 5404;
+        public const int REQUEST_ORDERENTRYQUANTITYCLEANMODE = 5405;
+        public const int REQUEST_ORDERENTRYPRICECLEANMODE = 5406;
+        public const int REQUEST_ORDERENTRYSTOPLOSSTHRESHOLD = 5407;
+        public const int REQUEST_ORDERENTRYTAKEPROFITTHRESHOLD = 5408;
+        public const int REQUEST_ORDERENTRYDISPLAYQUANTITY = 5409;
+        public const int REQUEST_ORDERENTRYDISCLOSEDQUANTITY = 5410;
+        public const int REQUEST_ORDERENTRYTHRESHOLD = 5411;
+        public const int REQUEST_NID = 5412;
+        public const int REQUEST_FLAG = 5413;
+        public const int REQUEST_FROMDATE = 5414;
+        public const int REQUEST_TODATE = 5415;
+        public const int REQUEST_SUBJECT = 5416;
+        public const int REQUEST_CONTENT = 5417;
+        public const int REQUEST_CLIENTNAME = 5418;
+        public const int REQUEST_ADMINNAME = 5419;
+        public const int REQUEST_SEARCHTYPE = 5420;
+        public const int REQUEST_SELECTEDSEGMENTID = 5421;
+
+        public const string EXCHANGE_NSE = "NSE";
+        public const string EXCHANGE_BSE = "BSE";
+        public const string INSTRUMENT_EQUITIES = "EQUITIES";
+
+        /// <summary>What a request to the risk server answers once it is queued (src compares it with "Y").</summary>
+        public const string MESSAGEY = "Y";
+
+        // Keys of the chain, hotkey and funds jobs (DataFetcher.13.cs): ints, so that GetHashCode() and
+        // ToString() both give the number. Literals of src for the same fields: 67 client, 5015 template,
+        // 4 session, 397 login id, 1 segment; 5043-5052 and 5081-5082 are the column-template fields that
+        // DataFetcher.2.cs writes. The others are numbered here from 5431.
+        public static class EXCHANGEREQUESTKEYS
+        {
+            public const int sClientCode = 67;
+            public const int sITemplateId = 5015;
+            public const int sToken = 4;
+            public const int sUserid = 397;
+            public const int sMarketSegmentId = 1;
+            public const int sScripId = 5431;
+            public const int sScripName = 5432;
+            public const int iUserType = 5433;
+            public const int sCoBrCode = 5434;
+            public const int iOpChToken = 5435;
+            public const int iExchange = 5436;
+        }
+
+        public static class WATCHKEYS
+        {
+            public const int sGreeksAsPrice = 5441;
+            public const int sGreeksVolatility = 5442;
+            public const int sGreeksHistoricalDays = 5443;
+            public const int sGreeksInterestRate = 5444;
+            public const int sGreeksDividendYield = 5445;
+            public const int sGreeksValuationModelId = 5446;
+            public const int iGreeksCalAccordingly = 5447;
+            public const int iGreeksTransposeColTable = 5448;
+            public const int sBrokerCode = 5449;
+        }
+
+        public static class MOBILETRADINGKEYS
+        {
+            public const int sMobileUserCategory = 5451;
+        }
+
+        public static class SORTKEYS
+        {
+            public const int sTemplateName = 5043;
+        }
+
+        public static class TEMPLATEKEYS
+        {
+            public const int sAssignedKeys = 5044;
+            public const int iDefault = 5045;
+            public const int sSortOn = 5046;
+            public const int sFontSize = 5052;
+            public const int sNotAssignedKeys = 5082;
+            public const int iNoOfCol = 5452;
+        }
+
+        public static class Exchangeoptionschainwatchkeys
+        {
+            public const int sDefaultColumnPreference = 5081;
+        }
+
+        public static class StandardExchangeKeys
+        {
+            public const int sRecords = 5453;
+            public const int sForSegmentId = 5454;
+            public const int sFromOrderbook = 5455;
+        }
     }
 }
 

@@ -14,6 +14,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         {
             return new Database(strConnection);
         }
+
+        /// <summary>src passes connection strings here too (the template's and the web administration's).</summary>
+        public static Database CreateDatabase(string strConnection)
+        {
+            return new Database(strConnection);
+        }
     }
 
     public class Database

@@ -127,6 +127,7 @@ namespace FT.GenericBL
         public string OCMsmqpath { get; set; }
         public string RMSMsmqpath { get; set; }
         public string OFConString { get; set; }
+        public string PGConnString { get; set; }
 
         /// <summary>Every template by id, from the templates table.</summary>
         public static Dictionary<string, object> GetTemplate()
@@ -144,7 +145,8 @@ namespace FT.GenericBL
                     OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING"),
                     OCMsmqpath = Convert.ToString(dr["sOCMsmqPath"]),
                     RMSMsmqpath = Convert.ToString(dr["sRMSMsmqPath"]),
-                    OFConString = Settings.Get("OF_CONN_STRING")
+                    OFConString = Settings.Get("OF_CONN_STRING"),
+                    PGConnString = Settings.Get("PG_CONN_STRING")
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
@@ -208,6 +210,16 @@ namespace FT.GenericBL
         BackOfficeDynamicMenu18,
         BackOfficeDynamicMenu19,
         BackOfficeDynamicMenu20
+    }
+}
+
+namespace FT.GenericBL
+{
+    /// <summary>The answer of a library call: did it succeed, and the rows it read.</summary>
+    public class GenericResponse
+    {
+        public bool ResponseStatus { get; set; }
+        public DataSet ResponseDataset { get; set; }
     }
 }
 

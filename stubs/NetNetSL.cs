@@ -19,6 +19,7 @@ namespace NetNetSL
         public SLDataSet ResponseSLDataSet { get; set; }
         public byte[] ByteData { get; set; }
         public List<string> Messages { get; set; } = new List<string>();
+        public List<string> ResponseList { get; set; }
     }
 
     [Serializable]

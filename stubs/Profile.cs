@@ -46,8 +46,9 @@ namespace FT.TradingBL
         /// <summary>The user's column template of a kind: the one marked default, else the first (stp_GetUserTemplate).</summary>
         public Template(string strOCProfileDBConString, string strUserCode, int iTemplateType, bool blIsDefault, bool blReserved)
         {
-            TemplateName = Db.Text(Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
-                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType)), "sTemplateName");
+            drTemplate = Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
+                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType));
+            TemplateName = Db.Text(drTemplate, "sTemplateName");
         }
 
         public string TemplateName { get; private set; }
@@ -57,6 +58,14 @@ namespace FT.TradingBL
         {
             return Db.Admin.ExecuteDataSet("stp_GetColumnTemplate", strTemplateId);
         }
+
+        private readonly DataRow drTemplate;
+
+        /// <summary>The template's columns, "id|id|...".</summary>
+        public string AssignedColumns { get { return Db.Text(drTemplate, "sColumnPreference"); } }
+        public bool IsDefault { get { return Db.Text(drTemplate, "cIsDefault") == "Y"; } }
+        public string SortColumnId { get { return Db.Text(drTemplate, "sSortByColumn"); } }
+        public string ColumnFreezeId { get { return Db.Text(drTemplate, "sColumnFreezeTill"); } }
     }
 
     public static class GatewayManager

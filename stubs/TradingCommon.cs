@@ -201,6 +201,12 @@ namespace FT.TradingBL
         {
             return Db.FirstTable(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetAllAuctionStatus"));
         }
+
+        /// <summary>The cash segment whose scrips underlie a derivative segment (lookups of kind UNDERLYINGSEGMENT); a segment without one is its own.</summary>
+        public static int FindUnderlyingSegmentID(int iSegmentId)
+        {
+            return Convert.ToInt32(Lookup("UNDERLYINGSEGMENT", iSegmentId.ToString()));
+        }
     }
 
     public class Scrip
@@ -245,6 +251,34 @@ namespace FT.TradingBL
                 }
             }
             return dcInfo;
+        }
+
+        public string ExchangeName { get; set; }
+        public int MapMarketSegmentId { get; set; }
+        public int MarketLot { get; set; }
+        public int PriceTick { get; set; }
+
+        /// <summary>
+        /// The scrips of the scrip master that match the segment, symbol and, where given, instrument,
+        /// series, expiry and option type of the scrip; each with its token, market lot and price tick.
+        /// </summary>
+        public static System.Collections.ObjectModel.Collection<Scrip> GetLookupFromDbForBulkOrder(string strOMConString, Scrip objScrip)
+        {
+            System.Collections.ObjectModel.Collection<Scrip> scrips = new System.Collections.ObjectModel.Collection<Scrip>();
+            DataSet ds = DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetLookupFromDbForBulkOrder", objScrip.MarketSegmentId,
+                objScrip.InstrumentName, objScrip.Symbol, objScrip.Series, objScrip.ExpiryDate, objScrip.OptionType);
+            foreach (DataRow dr in ds.Tables[0].Rows)
+            {
+                scrips.Add(new Scrip
+                {
+                    MarketSegmentId = Convert.ToInt32(dr["nMarketSegmentId"]),
+                    TokenNo = Convert.ToInt32(dr["nToken"]),
+                    Symbol = Convert.ToString(dr["sSymbol"]),
+                    MarketLot = Convert.ToInt32(dr["nRegularLot"]),
+                    PriceTick = Convert.ToInt32(dr["nPriceTick"])
+                });
+            }
+            return scrips;
         }
     }
 
@@ -296,6 +330,19 @@ namespace FT.TradingBL
         {
             return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetTradeBook", strClientCode, iSegmentId,
                 iDataGroup, strScripName, strDealerCode, strInstrumentType, iBackOffice, blTradesOnly, blExecutedOnly);
+        }
+
+        /// <summary>
+        /// Asks the risk server for a margin report: the request (message code, user, category or group,
+        /// account, broker, manager version, service, segment) goes to its queue; "Y" once written.
+        /// </summary>
+        public static string GenerateRMSQSReqForMarginReport(string strOMConString, string strUserId, string strGroupOrCategory, string strAccount,
+            string strBrokerCode, string strRMSMsmqPath, string strManagerVersion, int iService, int iMessageCode, long lngSegment, int iOCType)
+        {
+            string strRequest = "64=" + iMessageCode + "|397=" + strUserId + "|396=" + strGroupOrCategory + "|67=" + strAccount + "|BrokerCode=" + strBrokerCode
+                + "|5016=" + strManagerVersion + "|Service=" + iService + "|1=" + lngSegment + "|OCType=" + iOCType;
+            new MSMQHandler.OrdrEQueuewriter(strRMSMsmqPath, MSMQHandler.MessageFormat.Byte, 0).WriteMessage(Encoding.ASCII.GetBytes(strRequest));
+            return "Y";
         }
     }
 
