@@ -254,12 +254,12 @@ namespace WEBBL.Tests
         {
             Host.Sql("REPLACE INTO tbl_RMSMargins VALUES ('PC1', 'RETAIL', 1, 'Intraday', 1000, 250, 750), ('PC1', 'RETAIL', 2, 'Settlement', 500, 100, 400)");
             Host.Sql("REPLACE INTO tbl_RMSClientLimits VALUES ('PC1', 1, 'Intraday', 2000, 0), ('PC1', 1, 'Settlement', 1500, 200), ('PC1', 2, 'Expiry', 800, 50)");
+            string strBroker = Guid.NewGuid().ToString("N");
+
+            JObject response = Host.Post("DataFetcher.GetFundsSummaryForAllPeriodicities", "5015=T1|4=" + strToken + "|397=PC1|5451=RETAIL|67=PC1|5449=" + strBroker + "|5016=10.0.0.5", "NET", "");
+
             string strQueue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/run/queues/rmsqueue");
-            int iQueued = Directory.Exists(strQueue) ? Directory.GetFiles(strQueue).Length : 0;
-
-            JObject response = Host.Post("DataFetcher.GetFundsSummaryForAllPeriodicities", "5015=T1|4=" + strToken + "|397=PC1|5451=RETAIL|67=PC1|5449=B1|5016=10.0.0.5", "NET", "");
-
-            Assert.Equal(iQueued + 1, Directory.GetFiles(strQueue).Length);
+            Assert.Single(Directory.GetFiles(strQueue).Where(x => File.ReadAllText(x).Contains("|67=PC1|BrokerCode=" + strBroker + "|")));
             Assert.Equal(new[] { 750m, 400m }, Table(response).Select(x => (decimal)x["fAvailableMargin"]));
             Assert.Equal(new[] { "Settlement", "Expiry" }, Table(response, "TableClientLimits").Select(x => (string)x["Periodicity"]));
             Assert.NotNull(Table(response, "TablePeriodicityMappings"));
