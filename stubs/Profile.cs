@@ -47,8 +47,13 @@ namespace FT.TradingBL
         /// <summary>The user's column template of a kind: the one marked default, else the first (stp_GetUserTemplate).</summary>
         public Template(string strOCProfileDBConString, string strUserCode, int iTemplateType, bool blIsDefault, bool blReserved)
         {
-            TemplateName = Db.Text(Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
-                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType)), "sTemplateName");
+            DataRow drTemplate = Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
+                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType));
+            TemplateName = Db.Text(drTemplate, "sTemplateName");
+            AssignedColumns = Db.Text(drTemplate, "sAssignedColumns");
+            SortColumnId = Db.Text(drTemplate, "sSortColumnId");
+            ColumnFreezeId = Db.Text(drTemplate, "sColumnFreezeId");
+            IsDefault = Db.Text(drTemplate, "cIsDefault") == "Y";
         }
 
         public string TemplateName { get; private set; }
