@@ -83,6 +83,22 @@ CREATE TABLE tbl_Scrips (
   nForOneCode INT NOT NULL DEFAULT 0,
   sSector VARCHAR(50) NOT NULL DEFAULT '',
   sAssetClass VARCHAR(50) NOT NULL DEFAULT '',
+  -- contract details: derivatives have an expiry (options also a strike and CE/PE) and the token
+  -- of their underlying scrip (nAssetToken)
+  dExpiryDate DATE NULL,
+  nStrikePrice INT NOT NULL DEFAULT 0,
+  sOptionType VARCHAR(2) NOT NULL DEFAULT '',
+  nAssetToken INT NOT NULL DEFAULT 0,
+  nRegularLot INT NOT NULL DEFAULT 1,
+  nPriceTick INT NOT NULL DEFAULT 5,
+  nPriceBdAttribute INT NOT NULL DEFAULT 0,
+  nSPOS INT NOT NULL DEFAULT 0,
+  sGlobalNormalFlag CHAR(1) NOT NULL DEFAULT 'N',
+  nPriceNum INT NOT NULL DEFAULT 1,
+  nPriceDen INT NOT NULL DEFAULT 1,
+  nAVMBuyMargin DECIMAL(18,2) NOT NULL DEFAULT 0,
+  nAVMSellMargin DECIMAL(18,2) NOT NULL DEFAULT 0,
+  nPrevClose DECIMAL(18,2) NOT NULL DEFAULT 0,
   PRIMARY KEY (nMarketSegmentId, nToken)
 )//
 
@@ -149,7 +165,7 @@ CREATE TABLE tbl_UserTemplates (
 
 CREATE PROCEDURE stp_GetUserTemplate(IN p_sUserCode VARCHAR(50), IN p_nTemplateType INT)
 BEGIN
-  SELECT sTemplateName FROM tbl_UserTemplates WHERE sUserCode = p_sUserCode AND nTemplateType = p_nTemplateType
+  SELECT sTemplateName, sAssignedColumns, cIsDefault, sSortColumnId, sColumnFreezeId FROM tbl_UserTemplates WHERE sUserCode = p_sUserCode AND nTemplateType = p_nTemplateType
   ORDER BY cIsDefault = 'Y' DESC, sTemplateName LIMIT 1;
 END//
 

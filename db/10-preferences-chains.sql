@@ -4,19 +4,9 @@
 DELIMITER //
 
 -- Reference rows: the cash segment under each derivative segment (NSE 2 -> 1, BSE 4 -> 3).
-INSERT INTO tbl_Lookups (sKind, sCode, sText) VALUES ('UNDERLYINGSEGMENT', '2', '1'), ('UNDERLYINGSEGMENT', '4', '3')//
+INSERT IGNORE INTO tbl_Lookups (sKind, sCode, sText) VALUES ('UNDERLYINGSEGMENT', '2', '1'), ('UNDERLYINGSEGMENT', '4', '3')//
 
--- Market-watch preferences of a client (saved by SaveUserMWPreferences, DataFetcher.11.cs).
-CREATE TABLE tbl_NetNetSLUserMWPreferences (
-  sClientId VARCHAR(50) NOT NULL PRIMARY KEY,
-  nMarketDepth INT NOT NULL DEFAULT 0,
-  sMarketWatchGroup VARCHAR(100) NOT NULL DEFAULT '',
-  bAverageTraded TINYINT NOT NULL DEFAULT 0,
-  nClosePriceCalc INT NOT NULL DEFAULT 0,
-  sPageId VARCHAR(50) NOT NULL DEFAULT '',
-  sExchange VARCHAR(50) NOT NULL DEFAULT ''
-)//
-
+-- Market-watch preferences of a client (tbl_NetNetSLUserMWPreferences, saved by SaveUserMWPreferences, DataFetcher.11.cs).
 CREATE PROCEDURE stp_NetNetSLRestoreUserMWPreferences(IN p_sClientId VARCHAR(50))
 BEGIN
   SELECT sClientId, nMarketDepth, sMarketWatchGroup, bAverageTraded, nClosePriceCalc, sPageId, sExchange

@@ -17,7 +17,7 @@ namespace WEBBL.Tests
             strToken = Host.Login("PW1", "G1", "pw")["4"];
             Host.Sql("REPLACE INTO tbl_Holdings VALUES ('PW1', 'G1', 1, 9022, 'ACC', 10, 100, 120), ('PW1', 'G1', 1, 9007, 'BANK', 5, 200, 190)");
             Host.Sql("REPLACE INTO tbl_NetPositions VALUES ('PW1', 'G1', 1, 9022, 'ACC', 4, 1, 121, 125, 120), ('PW1', 'G1', 2, 9035, 'NIFTYFUT', 50, 0, 18000, 0, 18100)");
-            Host.Sql("REPLACE INTO tbl_Scrips VALUES (1, 9022, 'ACC', 'EQ', 'EQUITIES', 'INE900A01011', 5001, 'Cement', 'Equity'), " +
+            Host.Sql("REPLACE INTO tbl_Scrips (nMarketSegmentId, nToken, sSymbol, sSeries, sInstrumentName, sISIN, nForOneCode, sSector, sAssetClass) VALUES (1, 9022, 'ACC', 'EQ', 'EQUITIES', 'INE900A01011', 5001, 'Cement', 'Equity'), " +
                 "(3, 9022, 'ACC', 'A', 'EQUITIES', 'INE900A01011', 5001, 'Cement', 'Equity'), (1, 9007, 'BANK', 'EQ', 'EQUITIES', 'INE900B01011', 5002, 'Banking', 'Equity')");
         }
 
@@ -34,12 +34,10 @@ namespace WEBBL.Tests
         [Fact]
         public void HoldingPortfolioAsksTheRiskServerAndValuesTheHoldings()
         {
-            string strQueue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/run/queues/rmsqueue");
-            int iBefore = Directory.Exists(strQueue) ? Directory.GetFiles(strQueue).Length : 0;
-
             JArray rows = Rows(Job("GetHoldingPortfolio", "67=PW1|396=G1|397=PW1|4=" + strToken + "|5015=T1"), "dtData");
 
-            Assert.Equal(iBefore + 1, Directory.GetFiles(strQueue).Length);
+            string strQueue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/run/queues/rmsqueue");
+            Assert.Single(Directory.GetFiles(strQueue), x => File.ReadAllText(x).StartsWith("64=4|67=PW1|396=G1|397=PW1|4=" + strToken + "|"));
             Assert.Equal(new[] { "ACC", "BANK" }, rows.Select(x => (string)x["Symbol"]));
             Assert.Equal(200, (double)rows[0]["UnrealizedGainLoss"]);
             Assert.Equal(-5, (double)rows[1]["PercentUnrealized"]);

@@ -82,7 +82,7 @@ namespace WEBBL.Tests
         [Fact]
         public void MarketWatchPreferencesAreRestored()
         {
-            Host.Sql("REPLACE INTO tbl_NetNetSLUserMWPreferences VALUES ('PC1', 5, 'Banks', 1, 2, 'P1', 'NSE')");
+            Host.Sql("REPLACE INTO tbl_NetNetSLUserMWPreferences (sClientId, nMarketDepth, sMarketWatchGroup, bAverageTraded, nClosePriceCalc, sPageId, sExchange) VALUES ('PC1', 5, 'Banks', 1, 2, 'P1', 'NSE')");
 
             JObject response = Host.Post("DataFetcher.RestoreUserMWPreferences", "5015=T1|67=PC1|4=" + strToken, "NET", "");
 
