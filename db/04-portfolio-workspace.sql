@@ -12,6 +12,10 @@ CREATE TABLE tbl_Holdings (
   nQuantity INT NOT NULL,
   fAvgPrice DECIMAL(18,4) NOT NULL,
   fLTP DECIMAL(18,4) NOT NULL,
+  sExchange VARCHAR(10) NOT NULL DEFAULT 'NSE',
+  nDPQty INT NOT NULL DEFAULT 0,
+  nRecvQty INT NOT NULL DEFAULT 0,
+  nPoolQty INT NOT NULL DEFAULT 0,
   PRIMARY KEY (sAccount, sAccountNumber, nMarketSegmentId, nToken)
 )//
 
@@ -27,6 +31,8 @@ CREATE TABLE tbl_NetPositions (
   fBuyAvg DECIMAL(18,4) NOT NULL DEFAULT 0,
   fSellAvg DECIMAL(18,4) NOT NULL DEFAULT 0,
   fLTP DECIMAL(18,4) NOT NULL,
+  sExchange VARCHAR(10) NOT NULL DEFAULT 'NSE',
+  nPositionType INT NOT NULL DEFAULT 1,
   PRIMARY KEY (sAccount, sAccountNumber, nMarketSegmentId, nToken)
 )//
 
@@ -140,12 +146,13 @@ CREATE TABLE tbl_UserTemplates (
   nTemplateType INT NOT NULL,
   sTemplateName VARCHAR(100) NOT NULL,
   cIsDefault CHAR(1) NOT NULL DEFAULT 'N',
+  sAssignedColumns VARCHAR(500) NOT NULL DEFAULT '',
   PRIMARY KEY (sUserCode, nTemplateType, sTemplateName)
 )//
 
 CREATE PROCEDURE stp_GetUserTemplate(IN p_sUserCode VARCHAR(50), IN p_nTemplateType INT)
 BEGIN
-  SELECT sTemplateName FROM tbl_UserTemplates WHERE sUserCode = p_sUserCode AND nTemplateType = p_nTemplateType
+  SELECT sTemplateName, sAssignedColumns FROM tbl_UserTemplates WHERE sUserCode = p_sUserCode AND nTemplateType = p_nTemplateType
   ORDER BY cIsDefault = 'Y' DESC, sTemplateName LIMIT 1;
 END//
 

@@ -48,7 +48,7 @@ namespace WEBBL
                 User oUser = new User(strInitiatorType, strInitiatorId, strUid);
 
                 SITemplate oSiTemplate = GenericMethods.GetSITemplateObject(strTemplateCode);
-                int rCode;
+                int rCode = 0;
                 if (oSiTemplate != null && NetNetSession.CheckAndUpdateWCFSession(strOCToken, oSiTemplate, EncOCToken, ReqProduct, strOCTransactionId, out rCode))
                 {
                     if (ConfigManager.ALERT_ENGINE != 1)
@@ -61,11 +61,11 @@ namespace WEBBL
                             oResponse.ResponseStatus = true;
                         }
                     }
-                    else
-                    {
-                        oResponse.ResponseStatus = false;
-                        oResponse.ResponseCode = rCode;
-                    }
+                }
+                else
+                {
+                    oResponse.ResponseStatus = false;
+                    oResponse.ResponseCode = rCode;
                 }
             }
             catch (Exception p_oException)

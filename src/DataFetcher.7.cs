@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using FT.Constant;
+using FT.TradingBL;
 using NetNetSL;
 
 namespace WEBBL

@@ -119,6 +119,37 @@ namespace FT.TradingBL
             doc.LoadXml(strXml);
             return doc.GetElementsByTagName("SD");
         }
+
+        /// <summary>Registers the user's event-scanner conditions (tbl_EventScanners); ResponseString is the new query stamp id.</summary>
+        public FT.GenericBL.GenericResponse SetEventScannerConditions(string strOCProfileDBConString, string strQueryId, string strUserId, string strInitiatorType,
+            string strInitiatorId, string strMiscDispName, short nModes, string strQueryStamp, string strCondition)
+        {
+            object objId = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteScalar("stp_SetEventScannerConditions", System.Convert.ToInt32(strQueryId),
+                strUserId, strInitiatorType, strInitiatorId, strMiscDispName, nModes, strQueryStamp, strCondition);
+            return new FT.GenericBL.GenericResponse { ResponseStatus = objId != null, ResponseString = System.Convert.ToString(objId) };
+        }
+
+        /// <summary>Hands the alert engine the query of a registered scanner under its remarks (tbl_EventScannerQueries).</summary>
+        public void SaveEventScannerAlertQueries(string strOMConString, string strUserId, string strCondition, string strQueryStampId, string strRemarks, int iQueryId, short nModes)
+        {
+            DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteNonQuery("stp_SaveEventScannerAlertQueries", System.Convert.ToInt32(strQueryStampId), iQueryId,
+                strUserId, strRemarks, strCondition, nModes);
+        }
+
+        /// <summary>The user's running event scanners.</summary>
+        public FT.GenericBL.GenericResponse GetEventScannerConditions(string strUserId, string strOMConString)
+        {
+            DataSet ds = DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetEventScannerConditions", strUserId);
+            return new FT.GenericBL.GenericResponse { ResponseStatus = true, ResponseDataset = ds };
+        }
+
+        /// <summary>Stops the user's scanners of the initiator and display name; ResponseString is how many stopped.</summary>
+        public FT.GenericBL.GenericResponse StopEventScanner(string strOMConString, string strUserId, string strInitiatorType, string strInitiatorId, string strMiscDispName)
+        {
+            int iStopped = System.Convert.ToInt32(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteScalar("stp_StopEventScanner", strUserId,
+                strInitiatorType, strInitiatorId, strMiscDispName));
+            return new FT.GenericBL.GenericResponse { ResponseStatus = iStopped > 0, ResponseString = iStopped.ToString() };
+        }
     }
 
     public class FilterWatchAlert

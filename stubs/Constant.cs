@@ -31,7 +31,8 @@ namespace FT.Constant
             Diet,
             PG,
             RestAPISession,
-            OtherProducts
+            OtherProducts,
+            ETWEB
         }
 
         public enum Segment
@@ -42,6 +43,132 @@ namespace FT.Constant
             BSEDerivative = 4,
             MCXDerivative = 5
         }
+
+        /// <summary>
+        /// Request tags of DataFetcher.5.cs. Where src writes the same field as a literal, that number
+        /// is used: 4 session, 67 client (account), 68 password, 396 branch (group), 397 user id,
+        /// 5015 template, 5016 manager version. The others are numbered here from 5401.
+        /// </summary>
+        public enum FieldId
+        {
+            SESSIONID = 4,
+            CLIENTID = 67,
+            PWD = 68,
+            BRANCHID = 396,
+            UID = 397,
+            TEMPLATE_CODE = 5015,
+            MANAGER_VERSION = 5016,
+            LEVEL = 5401,
+            QUERY_ID = 5402,
+            INITRTYPE = 5403,
+            INITRID = 5404,
+            MISC_DISP_NAME = 5405,
+            MODES = 5406,
+            FILTER_TYPE = 5407,
+            INDICESDATA = 5408,
+            ADVISOR_ID = 5409,
+            PART_CODE = 5410,
+            ALL_CLIENT = 5411,
+            BRACKET_CODE = 5412,
+            QUERYSTAMPID = 5413
+        }
+
+        /// <summary>
+        /// Request and response tags of DataFetcher.7.cs, as DataFetcher.6.cs and the profile jobs
+        /// write them: 67 account, 396 sub-account, 397 login id, 5004 exchange order, 5016 company
+        /// user number, 465 view, 5015 template (product list), 31 symbol; 1 segment, 7 token,
+        /// 29 instrument, 33 expiry, 34 strike, 35 option type, 399 decimal locator (the alert
+        /// request); 301, 302, 305, 5043-5046, 5052, 5081, 5082 as GetProfileScrips writes them.
+        /// LoginUserSegExch has no literal and is numbered here (5420).
+        /// </summary>
+        public enum RequestParams
+        {
+            MarketSegmentId = 1,
+            Token = 7,
+            InstrumentName = 29,
+            Symbol = 31,
+            ExpiryDate = 33,
+            StrikePrice = 34,
+            OptionType = 35,
+            TradeAccountNumber = 67,
+            ProfileId = 301,
+            ProfileName = 302,
+            ExchangeMetrics = 305,
+            SubtradeAcNo = 396,
+            LoginId = 397,
+            DecimalLocator = 399,
+            AdvanceView = 465,
+            ExchangeOrder = 5004,
+            ProductList = 5015,
+            CompanyUserNo = 5016,
+            TemplateName = 5043,
+            ColumnPreference = 5044,
+            IsDefault = 5045,
+            SortByColumn = 5046,
+            ColumnFreezeTill = 5052,
+            DefaultFeatureOrder = 5081,
+            AlphabeticOrder = 5082,
+            LoginUserSegExch = 5420
+        }
+
+        /// <summary>
+        /// Report column ids of the net position and stock view templates: 1 exchange and 5002 ISIN
+        /// (the stock view's filters), 11 buy/sell, 31 symbol, 32 series, 33 expiry, 34 strike,
+        /// 35 option type, 43 instrument (GetFormatedRecoreds), 67/396/5016 account, sub-account and
+        /// company user number, 5003 user name (as the requests and the login write them). The
+        /// others are numbered here from 5301.
+        /// </summary>
+        public enum VisibleStocksColumns
+        {
+            Exchange = 1,
+            TransactionType = 11,
+            Symbol = 31,
+            Series = 32,
+            ExpiryDate = 33,
+            StrikePrice = 34,
+            OptionType = 35,
+            Instrument = 43,
+            TradeAccountNumber = 67,
+            SubtradeAccount = 396,
+            UserName = 5003,
+            CompanyUserNo = 5016,
+            SourceOfTrade = 5301,
+            TargetCompID = 5302,
+            SenderSubID = 5303,
+            SenderLocID = 5304,
+            TraderMnemonic = 5305,
+            MarketSegmentId = 5306,
+            Product = 5307,
+            Position = 5308
+        }
+
+        /// <summary>Capital-market segments, numbered as Segment (NSE 1, BSE 3); MSE has no literal and is 6 here.</summary>
+        public enum MarketSegmentId
+        {
+            NSECM = 1,
+            BSECM = 3,
+            MSECM = 6
+        }
+
+        /// <summary>Refresh requests to the risk server: 4 is the holdings refresh (GetMWStockViewUpdate writes 4 before the same GetMyHolding).</summary>
+        public enum RMSReqType
+        {
+            RMSPosition = 4
+        }
+    }
+
+    /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>
+    public static class ConstantsBase
+    {
+        public const char REQUEST_FIELD_DELIMITER = '|';
+        public const char REQUEST_PARAM_DELIMITER = '=';
+    }
+
+    /// <summary>The parts of a "tag=value" pair.</summary>
+    public enum RequestParam
+    {
+        FIELD_ID = 0,
+        VALUE = 1
     }
 }
 

@@ -20,9 +20,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
     {
         private readonly string strConnection;
 
+        /// <summary>Every connection string reaches the one database that web.config names, whatever server it carries.</summary>
         public Database(string strConnection)
         {
-            this.strConnection = strConnection;
+            this.strConnection = System.Configuration.ConfigurationManager.AppSettings["WEBADMIN_CONN_STRING"];
         }
 
         /// <summary>Calls the stored procedure with its parameters set by position; every result set is a table.</summary>

@@ -50,6 +50,7 @@ namespace FT.GenericBL
         public static string EQSIP_EQUITY_WITHDRAWAL { get { return Settings.Get("EQSIP_EQUITY_WITHDRAWAL"); } }
         public static string NO_OF_DYNAMIC_SSOLINKS { get { return Settings.Get("NO_OF_DYNAMIC_SSOLINKS"); } }
         public static string XPLAZA_ACTIVE_STATUS { get { return Settings.Get("XPLAZA_ACTIVE_STATUS"); } }
+        public static int ALERT_ENGINE { get { return Settings.GetInt("ALERT_ENGINE"); } }
     }
 
     public static class GenericConfigManager
@@ -208,6 +209,14 @@ namespace FT.GenericBL
         BackOfficeDynamicMenu18,
         BackOfficeDynamicMenu19,
         BackOfficeDynamicMenu20
+    }
+
+    /// <summary>The answer of a library call: status, text and the rows it read.</summary>
+    public class GenericResponse
+    {
+        public bool ResponseStatus { get; set; }
+        public string ResponseString { get; set; }
+        public System.Data.DataSet ResponseDataset { get; set; }
     }
 }
 

@@ -6,3 +6,7 @@ namespace FT.PGBL { internal static class Marker { } }
 namespace FT.eBuzzBL { internal static class Marker { } }
 namespace PGBL { internal static class Marker { } }
 namespace SLDataContracts { internal static class Marker { } }
+namespace FT.DataAccessBL { internal static class Marker { } }
+namespace FT.GenericDBManipulation { internal static class Marker { } }
+namespace eBuzzBL { internal static class Marker { } }
+namespace FT.Web.UserSession { internal static class Marker { } }

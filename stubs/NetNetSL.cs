@@ -19,6 +19,8 @@ namespace NetNetSL
         public SLDataSet ResponseSLDataSet { get; set; }
         public byte[] ByteData { get; set; }
         public List<string> Messages { get; set; } = new List<string>();
+        public int SucessRecords { get; set; }
+        public int TotalRecords { get; set; }
     }
 
     [Serializable]

@@ -46,8 +46,10 @@ namespace FT.TradingBL
         /// <summary>The user's column template of a kind: the one marked default, else the first (stp_GetUserTemplate).</summary>
         public Template(string strOCProfileDBConString, string strUserCode, int iTemplateType, bool blIsDefault, bool blReserved)
         {
-            TemplateName = Db.Text(Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
-                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType)), "sTemplateName");
+            DataRow drTemplate = Db.FirstRow(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true)
+                .ExecuteDataSet("stp_GetUserTemplate", strUserCode, iTemplateType));
+            TemplateName = Db.Text(drTemplate, "sTemplateName");
+            AssignedColumns = Db.Text(drTemplate, "sAssignedColumns");
         }
 
         public string TemplateName { get; private set; }
@@ -57,6 +59,9 @@ namespace FT.TradingBL
         {
             return Db.Admin.ExecuteDataSet("stp_GetColumnTemplate", strTemplateId);
         }
+
+        /// <summary>The template's columns, "id|id|...".</summary>
+        public string AssignedColumns { get; private set; }
     }
 
     public static class GatewayManager

@@ -264,6 +264,13 @@ namespace FT.TradingBL
             return Col(strName).Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(x => x.Split(':')).ToDictionary(x => x[0], x => x.Length > 1 ? x[1] : string.Empty);
         }
+
+        /// <summary>True when the password is the user's, checked as the authentication constructor checks it; changes nothing.</summary>
+        public static bool AuthenticateUserPassword(string strUserId, string strBranchId, string strPassword, string strUserType, string strOCProfileDBConString,
+            string strOCToken, string strProduct, bool blIsChangePassword, string strReserved)
+        {
+            return new User(strUserId, strPassword, string.Empty, string.Empty, string.Empty, 0, string.Empty, false, false).IsLogonSuccess;
+        }
     }
 
     public static class NetNetSession

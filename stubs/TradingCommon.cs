@@ -201,6 +201,23 @@ namespace FT.TradingBL
         {
             return Db.FirstTable(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetAllAuctionStatus"));
         }
+
+        /// <summary>The index master as "id|name|type|segment|token" per index, joined by '$' (stp_GetIndexInfoMaster).</summary>
+        public static string GetIndexInfoMaster(string strOCProfileDBConString)
+        {
+            List<string> lstIndices = new List<string>();
+            foreach (DataRow dr in DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetIndexInfoMaster").Tables[0].Rows)
+            {
+                lstIndices.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstIndices);
+        }
+
+        /// <summary>A session token the client sent encrypted, in the scheme of Decryption.</summary>
+        public static string DecryptionOCToken(string strEncrypted, int iKeySize)
+        {
+            return Decryption(strEncrypted, iKeySize);
+        }
     }
 
     public class Scrip
@@ -239,6 +256,38 @@ namespace FT.TradingBL
             if (dr != null)
             {
                 dcInfo["sData"] = "1";
+                foreach (DataColumn dc in dr.Table.Columns)
+                {
+                    dcInfo[dc.ColumnName] = Convert.ToString(dr[dc]);
+                }
+            }
+            return dcInfo;
+        }
+
+        /// <summary>A holding's scrip as a market-watch profile field "|segment$token"; empty when the scrip master lacks it.</summary>
+        public static string GetMWScripDetailsForStock(string strTemplateId, string strSegmentId, string strReserved, string strScripView, string strSymbol, string strSeries)
+        {
+            DataRow dr = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_GetScripForStock", strSegmentId, strSymbol, strSeries));
+            return dr == null ? string.Empty : "|" + dr["nMarketSegmentId"] + "$" + dr["nToken"];
+        }
+
+        /// <summary>The scrip master row of a scrip as column name to value; empty when there is none.</summary>
+        public static Dictionary<string, string> GetSecurityInfo(string strTemplateId, int iSegmentId, int iToken)
+        {
+            return RowToDictionary(Db.FirstRow(Db.Admin.ExecuteDataSet("stp_GetSecurityInfo", iSegmentId, iToken)));
+        }
+
+        /// <summary>The contract of the scrip (segment, token and symbol) as column name to value; empty when there is none.</summary>
+        public static Dictionary<string, string> GetContractInfo(string strTemplateId, Scrip objScrip)
+        {
+            return RowToDictionary(Db.FirstRow(Db.Admin.ExecuteDataSet("stp_GetContractInfo", objScrip.MarketSegmentId, objScrip.TokenNo, objScrip.Symbol)));
+        }
+
+        private static Dictionary<string, string> RowToDictionary(DataRow dr)
+        {
+            Dictionary<string, string> dcInfo = new Dictionary<string, string>();
+            if (dr != null)
+            {
                 foreach (DataColumn dc in dr.Table.Columns)
                 {
                     dcInfo[dc.ColumnName] = Convert.ToString(dr[dc]);
@@ -297,6 +346,118 @@ namespace FT.TradingBL
             return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetTradeBook", strClientCode, iSegmentId,
                 iDataGroup, strScripName, strDealerCode, strInstrumentType, iBackOffice, blTradesOnly, blExecutedOnly);
         }
+
+        /// <summary>The indices with their values (stp_GetIndexDetails).</summary>
+        public static DataTable GetIndexDetails()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetIndexDetails"));
+        }
+
+        /// <summary>
+        /// The user's orders (all users' when blAllClient): the orders, their count and the assigned
+        /// columns of the user's order-book template (stp_GetOrderBook).
+        /// </summary>
+        public static DataSet GetOrderBook(string strProfileConString, string strTransactionConString, string strUserType, int iUserId, int iAdvisorId,
+            string strDealerId, string strParticipantCode, string strClientId, bool blIsProSetup, string strManagerVersion, string strFilterCode,
+            string strManagerType, int iBracketCode, string strAssetClass, bool blIsWeb, bool blAllClient, bool blIsFrm, FT.Constant.Constants.RequestProduct ReqProduct)
+        {
+            return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetOrderBook", iUserId, blAllClient);
+        }
+
+        /// <summary>The same order book, for the newer clients.</summary>
+        public static DataSet GetOrderBookNew(string strProfileConString, string strTransactionConString, string strUserType, int iUserId, int iAdvisorId,
+            string strDealerId, string strParticipantCode, string strClientId, bool blIsProSetup, string strManagerVersion, string strFilterCode,
+            string strManagerType, int iBracketCode, string strAssetClass, bool blIsWeb, bool blAllClient, bool blIsFrm, FT.Constant.Constants.RequestProduct ReqProduct)
+        {
+            return GetOrderBook(strProfileConString, strTransactionConString, strUserType, iUserId, iAdvisorId, strDealerId, strParticipantCode, strClientId,
+                blIsProSetup, strManagerVersion, strFilterCode, strManagerType, iBracketCode, strAssetClass, blIsWeb, blAllClient, blIsFrm, ReqProduct);
+        }
+
+        /// <summary>
+        /// The account's positions of a type (0 all), of one segment and token when given, in the
+        /// columns of the template (stp_GetNetPositionDetails).
+        /// </summary>
+        public static DataTable GetNetPosition(string strOMConString, string strOrderBy, string strOrderWay, string strAccount, string strAccountNumber,
+            bool blIsMWTransaction, string strSegment, string strToken, DataTable dtTemplate, bool blLoadMWTrades, bool blLoadMyTrades,
+            FT.Constant.Constants.RequestProduct ReqProduct, int iPositionType, string strReserved1, string strReserved2, string strReserved3)
+        {
+            return FillTemplate(dtTemplate, Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetNetPositionDetails",
+                strAccount, strAccountNumber, strSegment, strToken, iPositionType)));
+        }
+
+        /// <summary>
+        /// The account's holdings (of a symbol and ISIN when given, on the allowed exchanges when
+        /// given) in the columns of the template, numbered by ScripOrderNo (stp_GetStockViewDetails).
+        /// </summary>
+        public static DataTable GetStockView(string strOMConString, string strAccount, string strAccountNumber, int iScripOrderNo, string strSymbol,
+            string strISIN, DataTable dtTemplate, string strCompanyUserNo, string strExchangeAllowed, string strOFConString, int iView,
+            bool blCheckSuspProactive, bool blCheckSuspAutoproactive)
+        {
+            DataTable dtRows = Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetStockViewDetails",
+                strAccount, strAccountNumber, strSymbol, strISIN, strExchangeAllowed));
+            DataTable dtStocks = FillTemplate(dtTemplate, dtRows);
+            dtStocks.Columns.Add("ScripOrderNo", typeof(int));
+            for (int i = 0; i < dtStocks.Rows.Count; i++)
+            {
+                dtStocks.Rows[i]["ScripOrderNo"] = i + 1;
+            }
+            return dtStocks;
+        }
+
+        /// <summary>The stocks the broker sells off for a company user number (stp_GetSellOffStock).</summary>
+        public static DataTable GetSellOffStock(string strOMConString, string strCompanyUserNo)
+        {
+            DataTable dt = Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetSellOffStock", strCompanyUserNo));
+            dt.TableName = "dtSellOff";
+            return dt;
+        }
+
+        /// <summary>The catalogue rows of the sell-off list's columns (stp_GetStockListColumns).</summary>
+        public static DataTable GetStockListColumns()
+        {
+            DataTable dt = Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetStockListColumns"));
+            dt.TableName = "dtStockListColumns";
+            return dt;
+        }
+
+        /// <summary>The account's holdings with their depository, receivable and pool quantities (stp_GetMyHolding).</summary>
+        public static DataTable GetMyHolding(int iMode, string strOMConString, string strAccount, string strAccountNumber, int iSourceOfRequest,
+            string strSymbol, string strISIN, DataTable dtTemplate, string strCompanyUserNo, string strExchangeAllowed, string strOFConString, int iView,
+            bool blAddFNOView, bool blHideHoldingRemark, string strProduct, string strReserved1, string strReserved2)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetMyHolding", strAccount, strAccountNumber, strSymbol, strISIN));
+        }
+
+        /// <summary>The broker's messages to the account and to everyone (stp_GetBrokerMessages).</summary>
+        public static DataTable GetBrokerMessages(string strOMConString, string strAccount, string strAccountNumber)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetBrokerMessages", strAccount, strAccountNumber));
+        }
+
+        /// <summary>The exchange's messages of a segment after message iFromId (stp_GetExchangeMessages).</summary>
+        public static DataTable GetExchangeMessages(string strOCProfileDBConString, int iSegmentId, int iLoginUserSegExch, int iFromId)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteDataSet("stp_GetExchangeMessages", iSegmentId, iFromId));
+        }
+
+        /// <summary>The template's columns filled from the rows' columns of the same names; the others stay empty.</summary>
+        private static DataTable FillTemplate(DataTable dtTemplate, DataTable dtRows)
+        {
+            DataTable dtFilled = dtTemplate.Clone();
+            foreach (DataRow drRow in dtRows.Rows)
+            {
+                DataRow dr = dtFilled.NewRow();
+                foreach (DataColumn dc in dtFilled.Columns)
+                {
+                    if (dtRows.Columns.Contains(dc.ColumnName))
+                    {
+                        dr[dc] = Convert.ToString(drRow[dc.ColumnName]);
+                    }
+                }
+                dtFilled.Rows.Add(dr);
+            }
+            return dtFilled;
+        }
     }
 
     public static class InteropConfiguration
@@ -304,6 +465,36 @@ namespace FT.TradingBL
         public static DataTable getInteropDetails(string strTemplateId)
         {
             return Db.Admin.ExecuteDataSet("stp_GetInteropDetails", strTemplateId).Tables[0];
+        }
+    }
+
+    /// <summary>The exchanges' more and global indices kept for the client (tbl_Indices).</summary>
+    public static class ExchangeManager
+    {
+        /// <summary>The indices of a type (MORE, GLOBAL ...) as "name|value|change", joined by '$'.</summary>
+        public static string GetIndicesData(string strFilterType, string strOCTransactionDBConString)
+        {
+            List<string> lstIndices = new List<string>();
+            foreach (DataRow dr in DatabaseFactory.CreateDatabase(strOCTransactionDBConString, true).ExecuteDataSet("stp_GetIndicesData", strFilterType).Tables[0].Rows)
+            {
+                lstIndices.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstIndices);
+        }
+
+        /// <summary>Saves indices given as "type,name,value,change" entries joined by '|'; answers how many were saved.</summary>
+        public static string InsertIndicesData(string strUserId, string strOCTransactionDBConString, string strIndicesData)
+        {
+            Database database = DatabaseFactory.CreateDatabase(strOCTransactionDBConString, true);
+            int iSaved = 0;
+            foreach (string strEntry in strIndicesData.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] arrEntry = strEntry.Split(',');
+                database.ExecuteNonQuery("stp_SaveIndicesData", arrEntry[0], arrEntry[1], Convert.ToDecimal(arrEntry[2], CultureInfo.InvariantCulture),
+                    Convert.ToDecimal(arrEntry[3], CultureInfo.InvariantCulture), strUserId);
+                iSaved++;
+            }
+            return iSaved.ToString();
         }
     }
 }
