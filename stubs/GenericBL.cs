@@ -229,15 +229,13 @@ namespace FT.GenericBL
         BackOfficeDynamicMenu19,
         BackOfficeDynamicMenu20
     }
-}
 
-namespace FT.GenericBL
-{
-    /// <summary>The answer of a business-library call: a status and a data set.</summary>
+    /// <summary>The answer of a library call: status, text and the rows it read.</summary>
     public class GenericResponse
     {
         public bool ResponseStatus { get; set; }
-        public DataSet ResponseDataset { get; set; }
+        public string ResponseString { get; set; }
+        public System.Data.DataSet ResponseDataset { get; set; }
     }
 }
 

@@ -9,3 +9,6 @@ namespace SLDataContracts { internal static class Marker { } }
 namespace CYTAVIO.WebServiceSL { internal static class Marker { } }
 namespace FT.Encryption { internal static class Marker { } }
 namespace FT.GenericDBManipulation { internal static class Marker { } }
+namespace FT.DataAccessBL { internal static class Marker { } }
+namespace eBuzzBL { internal static class Marker { } }
+namespace FT.Web.UserSession { internal static class Marker { } }

@@ -20,6 +20,8 @@ namespace NetNetSL
         public byte[] ByteData { get; set; }
         public List<string> Messages { get; set; } = new List<string>();
         public List<string> ResponseList { get; set; }
+        public int SucessRecords { get; set; }
+        public int TotalRecords { get; set; }
     }
 
     [Serializable]

@@ -270,6 +270,13 @@ namespace FT.TradingBL
         {
             return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetUserPTNType"));
         }
+
+        /// <summary>True when the password is the user's, checked as the authentication constructor checks it; changes nothing.</summary>
+        public static bool AuthenticateUserPassword(string strUserId, string strBranchId, string strPassword, string strUserType, string strOCProfileDBConString,
+            string strOCToken, string strProduct, bool blIsChangePassword, string strReserved)
+        {
+            return new User(strUserId, strPassword, string.Empty, string.Empty, string.Empty, 0, string.Empty, false, false).IsLogonSuccess;
+        }
     }
 
     public static class NetNetSession
