@@ -45,7 +45,7 @@ namespace WEBBL.Tests
             Host.Sql("INSERT INTO tbl_RMSCreditForSale VALUES ('FP1', 'G1', 1, 'INE001', 'ABC', 20, 55, 80), ('FP1', 'G1', 1, 'INE002', 'XYZ', 5, 210, 100)");
             Host.Sql("INSERT INTO tbl_RMSMarginReport VALUES ('FP1', 'G1', 32767, 'Equity', 10000, 2000, 2100, 500, 300, -50, 7700),"
                 + " ('FP1', 'G1', 32767, 'Derivatives', 5000, 1000, 1100, 200, 0, 25, 4000), ('FP1', 'G1', 7, 'Derivatives', 4000, 800, 900, 100, 10, 5, 3100)");
-            Host.Sql("INSERT INTO tbl_NetPositions VALUES ('FP1', 'G1', 1, 22, 'ABC', 100, 40, 50, 52, 51), ('FP1', 'G1', 3, 500, 'ABC', 0, 30, 0, 53, 51),"
+            Host.Sql("INSERT INTO tbl_NetPositions (sAccount, sAccountNumber, nMarketSegmentId, nToken, sSymbol, nBuyQty, nSellQty, fBuyAvg, fSellAvg, fLTP) VALUES ('FP1', 'G1', 1, 22, 'ABC', 100, 40, 50, 52, 51), ('FP1', 'G1', 3, 500, 'ABC', 0, 30, 0, 53, 51),"
                 + " ('FP1', 'G1', 1, 45, 'XYZ', 10, 0, 200, 0, 210)");
             Host.Sql("REPLACE INTO tbl_Scrips (nMarketSegmentId, nToken, sSymbol, sSeries, sISIN) VALUES (1, 7722, 'FPS', 'EQ', 'INEFP1'), (3, 7750, 'FPS', 'A', 'INEFP1'), (3, 7751, 'FPS', 'T', 'INEFP1')");
             Host.Sql("INSERT INTO tbl_SORLogBook (nSORId, dLogTime, sEvent, sDetails) VALUES (7701, '2026-12-13 09:15:00', 'Placed', 'NSE 60'), (7701, '2026-12-13 09:15:01', 'Placed', 'BSE 40'),"

@@ -130,20 +130,5 @@ namespace WEBBL.Tests
                 return execute(cmd);
             }
         }
-
-        /// <summary>The first cell of a query's answer, as text.</summary>
-        internal static string Scalar(string strSql, params object[] values)
-        {
-            using (MySqlConnection con = new MySqlConnection("Server=127.0.0.1;Port=3306;Database=webbl;User ID=webbl;Password=webbl"))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, con))
-            {
-                con.Open();
-                for (int i = 0; i < values.Length; i++)
-                {
-                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                return System.Convert.ToString(cmd.ExecuteScalar());
-            }
-        }
     }
 }

@@ -15,8 +15,8 @@ namespace WEBBL.Tests
         {
             Host.AddUser("PW1", "G1", "pw", "Portfolio User");
             strToken = Host.Login("PW1", "G1", "pw")["4"];
-            Host.Sql("REPLACE INTO tbl_Holdings VALUES ('PW1', 'G1', 1, 9022, 'ACC', 10, 100, 120), ('PW1', 'G1', 1, 9007, 'BANK', 5, 200, 190)");
-            Host.Sql("REPLACE INTO tbl_NetPositions VALUES ('PW1', 'G1', 1, 9022, 'ACC', 4, 1, 121, 125, 120), ('PW1', 'G1', 2, 9035, 'NIFTYFUT', 50, 0, 18000, 0, 18100)");
+            Host.Sql("REPLACE INTO tbl_Holdings (sAccount, sAccountNumber, nMarketSegmentId, nToken, sSymbol, nQuantity, fAvgPrice, fLTP) VALUES ('PW1', 'G1', 1, 9022, 'ACC', 10, 100, 120), ('PW1', 'G1', 1, 9007, 'BANK', 5, 200, 190)");
+            Host.Sql("REPLACE INTO tbl_NetPositions (sAccount, sAccountNumber, nMarketSegmentId, nToken, sSymbol, nBuyQty, nSellQty, fBuyAvg, fSellAvg, fLTP) VALUES ('PW1', 'G1', 1, 9022, 'ACC', 4, 1, 121, 125, 120), ('PW1', 'G1', 2, 9035, 'NIFTYFUT', 50, 0, 18000, 0, 18100)");
             Host.Sql("REPLACE INTO tbl_Scrips (nMarketSegmentId, nToken, sSymbol, sSeries, sInstrumentName, sISIN, nForOneCode, sSector, sAssetClass) VALUES (1, 9022, 'ACC', 'EQ', 'EQUITIES', 'INE900A01011', 5001, 'Cement', 'Equity'), " +
                 "(3, 9022, 'ACC', 'A', 'EQUITIES', 'INE900A01011', 5001, 'Cement', 'Equity'), (1, 9007, 'BANK', 'EQ', 'EQUITIES', 'INE900B01011', 5002, 'Banking', 'Equity')");
         }
