@@ -48,7 +48,7 @@ CREATE TABLE tbl_SITemplates (
 
 CREATE PROCEDURE stp_GetSITemplates()
 BEGIN
-  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath FROM tbl_SITemplates;
+  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath, sDPAutoHold FROM tbl_SITemplates;
 END//
 
 -- Sessions opened by a login; bLive is 0 once logged out.

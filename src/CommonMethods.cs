@@ -1763,6 +1763,20 @@ namespace WEBBL
         {
             return FT.TradingBL.CommonMethods.Decryption(strEncrypted, iKeySize);
         }
+
+        public static DataTable GetNetNetColumns()
+        {
+            return FT.TradingBL.CommonMethods.GetNetNetColumns();
+        }
+
+        /// <summary>
+        /// The user id as a back-office link carries it: encrypted in the client protocol's scheme (base64 of IV and
+        /// AES-CBC ciphertext under AES_KEY), the same for every back-office menu.
+        /// </summary>
+        public static object ProcessUserIdForBackOffice(string strUserId, int iMenuLink)
+        {
+            return FT.TradingBL.CommonMethods.Encryption2FA(strUserId, 512);
+        }
     }
 
 }

@@ -582,7 +582,7 @@ namespace WEBBL
                         values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.ColumFreezeTill) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sColumnFreezeTill"]) + "|");
                         string columnDefaultPreference1 = "1003$40$Remove$TrendIndicator$1001$2$3$5$6$8$9$73$74$75$77$78$76$79$88$99$80$81$82$380$393";
 
-                        if (dsTemplateDetails.Tables[0].Rows[0]["sDefaultColumnPreference"] != null)
+                        if (dsTemplateDetails.Tables[0].Rows[0]["sDefaultColumnPreference"] != DBNull.Value)
                         {
                             columnDefaultPreference1 = Convert.ToString(dsTemplateDetails.Tables[0].Rows[0]["sDefaultColumnPreference"]);
                         }

@@ -245,7 +245,7 @@ namespace WEBBL
                 SITemplate objSITemplate = GenericMethods.GetSITemplateObject(arrReqData[2]);
                 if (objSITemplate != null)
                 {
-                    if (Scrip.GetBannedScripStatus(objSITemplate.OMConString, iSIN, iExCode) == 0)
+                    if (Scrip.GetBannedScripStatus(objSITemplate.OMConString, iExCode, iSIN) == 0)
                     {
                         bRetVal = false;
                     }
@@ -330,7 +330,7 @@ namespace WEBBL
                 SITemplate objSITemplate = GenericMethods.GetSITemplateObject(strSITemplate);
                 if (objSITemplate != null)
                 {
-                    objWebGenericResponse.ResponseDictionary = Scrip.GetGSMInfo(strSITemplate, iSIN, iExCode);
+                    objWebGenericResponse.ResponseDictionary = Scrip.GetGSMInfo(strSITemplate, iExCode, iSIN);
                     objWebGenericResponse.ResponseStatus = true;
                 }
             }

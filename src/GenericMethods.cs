@@ -211,6 +211,14 @@ namespace WEBBL
                 return reader.ReadToEnd();
             }
         }
+
+        /// <summary>
+        /// A password or PTN in the form it is stored in (its UTF-8 bytes as hex).
+        /// </summary>
+        public static string EncryptPassword(string strPassword)
+        {
+            return FT.TradingBL.CommonMethods.ConvertToHexStr(strPassword);
+        }
     }
 
 

@@ -2,7 +2,7 @@
 // Values follow what src writes as literals for the same fields.
 namespace FT.Constant
 {
-    public static class Constants
+    public class Constants
     {
         public const string DELIMITER_EQUAL = "=";
         public const string DELIMITER_VERTICAL_BAR = "|";

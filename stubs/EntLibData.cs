@@ -14,6 +14,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         {
             return new Database(strConnection);
         }
+
+        /// <summary>The one-argument form: here every connection is given as a connection string.</summary>
+        public static Database CreateDatabase(string strConnection)
+        {
+            return new Database(strConnection);
+        }
     }
 
     public class Database

@@ -71,12 +71,14 @@ namespace FT.GenericBL
         public static string SINGLEINTERFACE_ACTIVE_STATUS { get { return Settings.Get("SINGLEINTERFACE_ACTIVE_STATUS"); } }
         public static string DPGATEWAY_CONN_STRING { get { return Settings.Get("DPGATEWAY_CONN_STRING"); } }
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
+        public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
     }
 
     public static class PGConfigManager
     {
         public static string PG_RALLETIX_SIBHOLD { get { return Settings.Get("PG_RALLETIX_SIBHOLD"); } }
         public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
+        public static string PG_DPReportView { get { return Settings.Get("PG_DPReportView"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -144,12 +146,16 @@ namespace FT.GenericBL
                     OCTransactionDBConString = Settings.Get("OCTRANSACTIONDB_CONN_STRING"),
                     OCMsmqpath = Convert.ToString(dr["sOCMsmqPath"]),
                     RMSMsmqpath = Convert.ToString(dr["sRMSMsmqPath"]),
-                    OFConString = Settings.Get("OF_CONN_STRING")
+                    OFConString = Settings.Get("OF_CONN_STRING"),
+                    DPHoldStatus = Convert.ToString(dr["sDPAutoHold"]) == "ON"
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
             return dcTemplates;
         }
+
+        /// <summary>Whether the template holds DP stock for sales (the template's sDPAutoHold is ON).</summary>
+        public bool DPHoldStatus { get; set; }
     }
 
     public static class GenericMethods

@@ -39,6 +39,38 @@ namespace FT.TradingBL
             object objRemoved = DatabaseFactory.CreateDatabase(strOCProfileDBConString, true).ExecuteScalar("stp_RemoveProfile", UserCode, Convert.ToInt32(ProfileId));
             return Convert.ToInt32(objRemoved) > 0 ? 0 : 1;
         }
+
+        /// <summary>Request fields of the profile jobs: the user's product (tag 5006, as the login answers it).</summary>
+        public enum ProfileParams
+        {
+            pProductId = 5006
+        }
+
+        /// <summary>Fields of a profile answer, numbered as DataFetcher.2.cs writes them (305 record count, 5043 ... 5081).</summary>
+        public enum ReturnType
+        {
+            TotalRecords = 305,
+            TemplateName = 5043,
+            ColumnPreference = 5044,
+            IsDefault = 5045,
+            SortByColumn = 5046,
+            ColumFreezeTill = 5052,
+            DefaultColumPreference = 5081
+        }
+
+        /// <summary>The predefined index profiles (sIndexCode, pPortfolioName).</summary>
+        public static DataSet GetPredefinedIndexProfileList(string strOMConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetPredefinedIndexProfileList");
+        }
+
+        /// <summary>One page of an index profile's scrips, each row's ScripDetail a "|segment$token" field; iTotalRecords counts all its scrips.</summary>
+        public static DataSet GetPredefinedIndexProfileDetails(string strIndexCode, int iPageNo, int iRecordsPerPage, string strOMConString, out int iTotalRecords)
+        {
+            DataSet ds = DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetPredefinedIndexProfileDetails", strIndexCode, iPageNo, iRecordsPerPage);
+            iTotalRecords = Convert.ToInt32(ds.Tables[1].Rows[0][0]);
+            return ds;
+        }
     }
 
     public class Template

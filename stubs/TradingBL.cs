@@ -264,6 +264,20 @@ namespace FT.TradingBL
             return Col(strName).Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(x => x.Split(':')).ToDictionary(x => x[0], x => x.Length > 1 ? x[1] : string.Empty);
         }
+
+        /// <summary>
+        /// Changes the user's PTN when the old one matches (both in their stored form): ResponseStatus tells whether
+        /// it did, Messages the text of stp_ChangeUserPTN.
+        /// </summary>
+        public static NetNetSL.WebGenericResponse ChangeUserPTN(string strUserId, string strOldPTN, string strNewPTN, string strGroupId, string strClientIP,
+            int iEntryId, string strReserved)
+        {
+            DataRow drResult = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_ChangeUserPTN", strUserId, strGroupId, strOldPTN, strNewPTN, strClientIP));
+            NetNetSL.WebGenericResponse response = new NetNetSL.WebGenericResponse();
+            response.ResponseStatus = Convert.ToInt32(drResult["nResult"]) == 0;
+            response.Messages.Add(Convert.ToString(drResult["sMessage"]));
+            return response;
+        }
     }
 
     public static class NetNetSession

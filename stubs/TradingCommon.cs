@@ -246,6 +246,117 @@ namespace FT.TradingBL
             }
             return dcInfo;
         }
+
+        /// <summary>Fields of a scrip look-up request: the symbol, its exchange and instrument, the expiry ("eToken", as the
+        /// contract list names it; an option is pinned by expiry, call/put and strike), call/put and strike. Numbers as src
+        /// writes them in ValidateOrderScript (1 exchange, 29 scrip, 32 instrument, 33 expiry, 34 strike, 35 option type).</summary>
+        public enum ScripParams
+        {
+            Exchange = 1,
+            sScripCode = 29,
+            Instrument = 32,
+            eToken = 33,
+            StrikePrice = 34,
+            CallOption = 35
+        }
+
+        /// <summary>The expiries of a symbol's contracts, then their option types: "expiry$expiry|CE$PE".</summary>
+        public static string GetScripExpDateAndOptionType(string strTemplateId, string strSymbol, string strReserved, string strInstrument, string strExchange)
+        {
+            DataSet ds = Db.Admin.ExecuteDataSet("stp_GetScripExpDateAndOptionType", strSymbol, strInstrument, strExchange);
+            return JoinColumn(ds.Tables[0]) + "|" + JoinColumn(ds.Tables[1]);
+        }
+
+        /// <summary>The strike prices of a symbol's contracts of one expiry, joined by '$'.</summary>
+        public static string GetScripStrikePrice(string strTemplateId, string strSymbol, string strReserved, string strInstrument, string strExchange, string strExpiry)
+        {
+            return JoinColumn(Db.Admin.ExecuteDataSet("stp_GetScripStrikePrice", strSymbol, strInstrument, strExchange, strExpiry).Tables[0]);
+        }
+
+        public static string GetScripDetailsforFutures(string strTemplateId, string strSymbol, string strReserved, string strInstrument, string strExchange, string strExpiry)
+        {
+            return ContractDetails(strSymbol, strInstrument, strExchange, strExpiry, string.Empty, string.Empty);
+        }
+
+        public static string GetScripDetailsforOptions(string strTemplateId, string strSymbol, string strReserved, string strInstrument, string strExchange, string strExpiry,
+            string strOptionType, string strStrikePrice)
+        {
+            return ContractDetails(strSymbol, strInstrument, strExchange, strExpiry, strOptionType, strStrikePrice);
+        }
+
+        public static string GetScripDetailsforSPOT(string strTemplateId, string strSymbol, string strReserved, string strInstrument, string strExchange)
+        {
+            return ContractDetails(strSymbol, strInstrument, strExchange, string.Empty, string.Empty, string.Empty);
+        }
+
+        /// <summary>The exchange's contract code of a symbol's contract of one expiry; empty when there is none.</summary>
+        public static string GetScripContractCode(string strTemplateId, string strSymbol, string strExchange, string strInstrument, string strExpiry)
+        {
+            return Convert.ToString(Db.Admin.ExecuteScalar("stp_GetScripContractCode", strSymbol, strExchange, strInstrument, strExpiry));
+        }
+
+        /// <summary>The spread symbols of an instrument, joined by '$'.</summary>
+        public static string GetSpreadSymbols(string strTemplateId, string strInstrument)
+        {
+            return JoinColumn(Db.Admin.ExecuteDataSet("stp_GetSpreadSymbols", strInstrument).Tables[0]);
+        }
+
+        /// <summary>The contract a spread symbol trades, in the form of ContractDetails.</summary>
+        public static string GetScripFromSpreadSymbol(string strTemplateId, string strSpreadSymbol, string strExchange, string strInstrument)
+        {
+            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripFromSpreadSymbol", strSpreadSymbol, strExchange, strInstrument).Tables[0]);
+        }
+
+        /// <summary>The decimal locator of the scrip of a request (tag 1 market segment, tag 7 token, as GetIndexTickInforForSL reads 7).</summary>
+        public static string GetScripDecimalLocator(string strOMConString, string strRequest)
+        {
+            string strSegment = string.Empty;
+            string strToken = string.Empty;
+            foreach (string strField in strRequest.Split('|'))
+            {
+                if (strField.StartsWith("1="))
+                {
+                    strSegment = strField.Substring(2);
+                }
+                else if (strField.StartsWith("7="))
+                {
+                    strToken = strField.Substring(2);
+                }
+            }
+            return Convert.ToString(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteScalar("stp_GetScripDecimalLocator", strSegment, strToken));
+        }
+
+        /// <summary>The cut-off parameters (CapPrice, FloorPrice, SetPrice, IsLastClosingPrice, IsCutOffAllowed, IsSetPrice) of a symbol.</summary>
+        public static DataTable GetOTSCutOffParams(string strTemplateId, string strExchange, string strSymbol)
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetOTSCutOffParams", strExchange, strSymbol));
+        }
+
+        /// <summary>"segment|token|symbol|series|instrument|expiry|strike|option type|decimal locator" of each matching contract, joined by '$'; an empty filter matches all.</summary>
+        private static string ContractDetails(string strSymbol, string strInstrument, string strExchange, string strExpiry, string strOptionType, string strStrikePrice)
+        {
+            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripContractDetails", strSymbol, strInstrument, strExchange, strExpiry, strOptionType, strStrikePrice).Tables[0]);
+        }
+
+        private static string JoinColumn(DataTable dt)
+        {
+            List<string> lstValues = new List<string>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                lstValues.Add(Convert.ToString(dr[0]));
+            }
+            return string.Join("$", lstValues);
+        }
+
+        private static string JoinRows(DataTable dt)
+        {
+            List<string> lstRows = new List<string>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                lstRows.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstRows);
+        }
     }
 
     public static class Reports
@@ -296,6 +407,25 @@ namespace FT.TradingBL
         {
             return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetTradeBook", strClientCode, iSegmentId,
                 iDataGroup, strScripName, strDealerCode, strInstrumentType, iBackOffice, blTradesOnly, blExecutedOnly);
+        }
+
+        /// <summary>
+        /// The GTD orders of a user code: the page's rows (columns named by their column ids), the number of
+        /// orders, and the user's assigned columns (AssignedColumns). Only closing, or only conditional, orders when asked.
+        /// </summary>
+        public static DataSet GetGTDOrderBook(string strProfileConString, string strTransactionConString, string strUserCode, int iExchange, int iSegmentId,
+            string strSymbol, string strSeries, string strProductType, bool blUserType, string strManagerVersion, string strNoOfDays,
+            string strDaysFilterStatus, int iPageNo, string strDaysFilterOperator, bool blIsWeb, bool blOnlyClosing, bool blOnlyConditional,
+            FT.Constant.Constants.RequestProduct ReqProduct)
+        {
+            return DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetGTDOrderBook", strUserCode, iExchange, iSegmentId,
+                strSymbol, strSeries, strProductType, iPageNo, blOnlyClosing, blOnlyConditional);
+        }
+
+        /// <summary>The GTD orders of a user, rows iFrom to iTo (counted from 1); each row carries the number of orders (column 17).</summary>
+        public static DataSet GetGTDOrderSummaryBook(string strOMConString, string strUserId, int iFrom, int iTo)
+        {
+            return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetGTDOrderSummaryBook", strUserId, iFrom, iTo);
         }
     }
 

@@ -1,0 +1,1 @@
+<%@ Application Inherits="WEBBL.Global" Language="C#" %>
