@@ -79,12 +79,14 @@ namespace FT.GenericBL
         public static string DPGATEWAY_CONN_STRING { get { return Settings.Get("DPGATEWAY_CONN_STRING"); } }
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
         public static string PG_CONN_STRING { get { return Settings.Get("PG_CONN_STRING"); } }
+        public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
     }
 
     public static class PGConfigManager
     {
         public static string PG_RALLETIX_SIBHOLD { get { return Settings.Get("PG_RALLETIX_SIBHOLD"); } }
         public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
+        public static string PG_DPReportView { get { return Settings.Get("PG_DPReportView"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -155,7 +157,8 @@ namespace FT.GenericBL
                     OFConString = Settings.Get("OF_CONN_STRING"),
                     PGConnString = GenericConfigManager.PG_CONN_STRING,
                     PGMsmqpath = Convert.ToString(dr["sPGMsmqPath"]),
-                    OCType = Convert.ToInt32(dr["nOCType"])
+                    OCType = Convert.ToInt32(dr["nOCType"]),
+                    DPHoldStatus = Convert.ToString(dr["sDPAutoHold"]) == "ON"
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
@@ -170,6 +173,9 @@ namespace FT.GenericBL
 
         /// <summary>The kind of OC server; 1 answers risk requests at once, the others need a moment.</summary>
         public int OCType { get; set; }
+
+        /// <summary>Whether the template holds DP stock for sales (the template's sDPAutoHold is ON).</summary>
+        public bool DPHoldStatus { get; set; }
     }
 
     public static class GenericMethods

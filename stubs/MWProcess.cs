@@ -1,13 +1,15 @@
 // Stand-in for the maker's FT.TradingBL.MWProcess: market-watch requests turned into the scrip XML
 // that the feed's procedures read, and the daily price ranges and lifetime highs and lows of
-// tbl_ScripPriceRanges (stp_GetDPRLifeTimeHighLow).
+// tbl_ScripPriceRanges (stp_GetDPRLifeTimeHighLow), and the reference rates of tbl_ReferenceRates.
+using System;
 using System.Data;
+using System.Linq;
 using System.Xml;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace FT.TradingBL
 {
-    public static partial class MWProcess
+    public static class MWProcess
     {
         /// <summary>
         /// The scrips of a request, each a segment (tag 1) followed by its token (tag 7), as
@@ -42,6 +44,35 @@ namespace FT.TradingBL
         public static DataSet GetDPRLifeTimeHighLow(string strScripXml, string strOFConString)
         {
             return DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetDPRLifeTimeHighLow", strScripXml);
+        }
+
+        /// <summary>Tag of the scrip list "segment$token#segment$token" (as in a save-profile request).</summary>
+        private const int ScripListTag = 306;
+
+        /// <summary>The scrips of a request, "segment$token" entries joined by '#'.</summary>
+        public static string ProcessRequestString(string strRequest)
+        {
+            return strRequest.Split('|').Where(x => x.StartsWith(ScripListTag + "=")).Select(x => x.Substring(x.IndexOf('=') + 1)).LastOrDefault() ?? string.Empty;
+        }
+
+        /// <summary>The reference rate (sSymbol, nReferenceRate) of each scrip of the list.</summary>
+        public static DataSet GetReferenceRateDataSet(string strScrips, string strOMConString)
+        {
+            DataSet ds = new DataSet();
+            DataTable dt = null;
+            Database database = DatabaseFactory.CreateDatabase(strOMConString, true);
+            foreach (string strScrip in strScrips.Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] arrScrip = strScrip.Split('$');
+                DataTable dtRate = database.ExecuteDataSet("stp_GetReferenceRate", Convert.ToInt32(arrScrip[0]), Convert.ToInt32(arrScrip[1])).Tables[0];
+                if (dt == null)
+                {
+                    dt = dtRate.Clone();
+                }
+                dt.Merge(dtRate);
+            }
+            ds.Tables.Add(dt ?? Db.FirstTable(database.ExecuteDataSet("stp_GetReferenceRate", -1, -1)));
+            return ds;
         }
     }
 }
