@@ -13,10 +13,10 @@ namespace WEBBL.Tests
         {
             Host.AddUser("SG1", "G1", "pw", "Scrip User");
             Host.AddUser("SG2", "G1", "pw", "Dealer User");
-            Host.Sql("REPLACE INTO tbl_Scrips (nMarketSegmentId, nToken, sSymbol, sSeries, sInstrumentName) VALUES (1, 77022, 'TACC', 'EQ', 'EQUITIES'), " +
+            Host.Sql("REPLACE INTO tbl_Scrips (nMarketSegmentId, nToken, sSymbol, sSeries, sInstrumentName) VALUES (1, 77022, 'GTAC', 'EQ', 'EQUITIES'), " +
                 "(2, 77101, 'TNIFTY', '', 'FUTIDX'), (2, 77102, 'TNIFTY', '', 'FUTIDX'), (2, 77201, 'TNIFTY', '', 'OPTIDX'), (2, 77202, 'TNIFTY', '', 'OPTIDX'), " +
                 "(2, 77203, 'TNIFTY', '', 'OPTIDX'), (5, 77301, 'TGOLD', '', 'SPOT')");
-            Host.Sql("REPLACE INTO tbl_ScripContracts VALUES (1, 77022, 'NSE', '', 0, '', 'TACC-EQ', 100), " +
+            Host.Sql("REPLACE INTO tbl_ScripContracts VALUES (1, 77022, 'NSE', '', 0, '', 'GTAC-EQ', 100), " +
                 "(2, 77101, 'NSE', '29JAN2026', 0, '', 'TNIFTY26JANFUT', 100), (2, 77102, 'NSE', '26FEB2026', 0, '', 'TNIFTY26FEBFUT', 100), " +
                 "(2, 77201, 'NSE', '29JAN2026', 18000, 'CE', 'TNIFTY26JAN18000CE', 100), (2, 77202, 'NSE', '29JAN2026', 18000, 'PE', 'TNIFTY26JAN18000PE', 100), " +
                 "(2, 77203, 'NSE', '29JAN2026', 18500, 'CE', 'TNIFTY26JAN18500CE', 100), (5, 77301, 'MCX', '', 0, '', 'TGOLDSPOT', 10000)");
@@ -175,8 +175,8 @@ namespace WEBBL.Tests
         [Fact]
         public void OTSCutOffParamsOfASymbol()
         {
-            Host.Sql("REPLACE INTO tbl_OTSCutOffParams VALUES ('NSE', 'TACC', 2500, 2000, 2250, 1, 1, 0)");
-            Assert.Equal("2500.00|2000.00|2250.00|1|1|0", Text(Post("DataFetcher.GetOTSCutOffParams", "5015=T1|1=NSE|7=TACC")));
+            Host.Sql("REPLACE INTO tbl_OTSCutOffParams VALUES ('NSE', 'GTAC', 2500, 2000, 2250, 1, 1, 0)");
+            Assert.Equal("2500.00|2000.00|2250.00|1|1|0", Text(Post("DataFetcher.GetOTSCutOffParams", "5015=T1|1=NSE|7=GTAC")));
         }
 
         [Fact]
@@ -249,7 +249,7 @@ namespace WEBBL.Tests
             Host.Sql("DELETE FROM tbl_GTDOrders WHERE sClientId = 'SG1'");
             Host.Sql("INSERT INTO tbl_GTDOrders (sUserCode, sClientId, nMarketSegmentId, nExchange, sExchange, sSymbol, sSeries, cBuySell, nTotalQty, nPrice, " +
                 "sGTDStatus, sStatus, nQtyOpen, nQtyExecuted, nPrevTradedQty, sProductType, dOrderDate, dValidTill, bClosing, bConditional) VALUES " +
-                "('SG1', 'SG1', 1, 1, 'NSE', 'TACC', 'EQ', 'B', 10, 2200, 'Pending', 'Open', 10, 0, 0, 'DELIVERY', '2026-01-05', '2026-02-05', 0, 0), " +
+                "('SG1', 'SG1', 1, 1, 'NSE', 'GTAC', 'EQ', 'B', 10, 2200, 'Pending', 'Open', 10, 0, 0, 'DELIVERY', '2026-01-05', '2026-02-05', 0, 0), " +
                 "('SG1', 'SG1', 1, 1, 'NSE', 'TSBIN', 'EQ', 'S', 5, 640, 'Pending', 'Open', 5, 0, 0, 'MARGIN', '2026-01-06', '2026-02-06', 1, 0), " +
                 "('SG1', 'SG1', 2, 1, 'NSE', 'TNIFTY', '', 'B', 50, 18000, 'Triggered', 'Traded', 0, 50, 0, 'MARGIN', '2026-01-07', '2026-01-29', 0, 1)");
         }
@@ -261,7 +261,7 @@ namespace WEBBL.Tests
             JObject tables = Host.Tables(Host.Post("DataFetcher.GetGTDOrderBook", "397=SG1|1=1|7=1|28=|31=|18=|465=0|5016=12.0|72=1|5028=1|5015=T1", strToken, "false", "NET", "NET", ""));
             JObject closing = Host.Tables(Host.Post("DataFetcher.GetGTDOrderBook", "397=SG1|1=1|7=1|465=5|5016=12.0|72=1|5028=1|5015=T1", strToken, "false", "NET", "NET", ""));
 
-            Assert.Equal(new[] { "TACC", "TSBIN" }, tables["dtData"].Select(row => (string)row["28"]).ToArray());
+            Assert.Equal(new[] { "GTAC", "TSBIN" }, tables["dtData"].Select(row => (string)row["28"]).ToArray());
             Assert.Contains(tables["dtAllColumns"], row => (string)row["sColumnId"] == "7000" && (string)row["sColumnName"] == "GTD Order Status");
             Assert.Equal("383|1|28|31|11|250|12|7009|14|7000|7001", (string)tables["dtAssignedColumns"][0]["AssignedColumns"]);
             Assert.Equal(new[] { "TSBIN" }, closing["dtData"].Select(row => (string)row["28"]).ToArray());
