@@ -263,12 +263,13 @@ CREATE TABLE tbl_GSMScrips (
   nToken INT NOT NULL,
   sGSMStage VARCHAR(20) NOT NULL,
   sGSMDescription VARCHAR(200) NOT NULL DEFAULT '',
+  nIssueRate INT NOT NULL DEFAULT 0,
   PRIMARY KEY (nMarketSegmentId, nToken)
 )//
 
 CREATE PROCEDURE stp_GetGSMInfo(IN p_nSegmentId INT, IN p_nToken INT)
 BEGIN
-  SELECT sGSMStage, sGSMDescription FROM tbl_GSMScrips WHERE nMarketSegmentId = p_nSegmentId AND nToken = p_nToken;
+  SELECT sGSMStage, sGSMDescription, nIssueRate FROM tbl_GSMScrips WHERE nMarketSegmentId = p_nSegmentId AND nToken = p_nToken;
 END//
 
 -- Market segments by id and name; the segments a user may trade (tbl_UserSegments.sExchangeAllowed ON).

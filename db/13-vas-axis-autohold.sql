@@ -1,5 +1,6 @@
--- The VAS server's users, registrations and baskets; Axis single sign-on ids; the auto-hold
--- answers of the depository gateway; a user's banks; interoperability settings of a template.
+-- The VAS server's users, registrations and baskets, and the scrip details of a basket's orders;
+-- Axis single sign-on ids; GTD order details; settlement types; the auto-hold answers of the
+-- depository gateway; a user's banks; interoperability settings of a template.
 DELIMITER //
 
 -- A user reference of a VAS application and the trading user behind it.
@@ -58,6 +59,47 @@ CREATE PROCEDURE stp_VASGetBasket(IN p_sAuthorization VARCHAR(100))
 BEGIN
   SELECT sRecoId, mktSegId, scripTkn, orderSide, ordType, prodType, validity, days, ordPrice, trigPrice, sLOrderPrice, sLTriggerPrice, discQty, orgQty
   FROM tbl_VASBaskets WHERE sAuthorization = p_sAuthorization ORDER BY nSequence;
+END//
+
+-- A basket order's scrip: token, symbol, option type, strike, expiry, series, instrument, decimal locator, lot, tick.
+CREATE PROCEDURE stp_GetScripDetailsForBasket(IN p_nSegmentId INT, IN p_nToken INT)
+BEGIN
+  SELECT s.nToken, s.sSymbol, IF(s.sOptionType = '', 'XX', s.sOptionType), s.nStrikePrice, IFNULL(DATE_FORMAT(s.dExpiryDate, '%d%b%Y'), ''),
+         s.sSeries, s.sInstrumentName, IFNULL(c.nDecimalLocator, 100), s.nRegularLot, s.nPriceTick
+  FROM tbl_Scrips s LEFT JOIN tbl_ScripContracts c ON c.nMarketSegmentId = s.nMarketSegmentId AND c.nToken = s.nToken
+  WHERE s.nMarketSegmentId = p_nSegmentId AND s.nToken = p_nToken;
+END//
+
+-- GTD orders of a dealer (user code) alive on a date (placed by then, valid till then), a page of p_nPageSize
+-- from page 1; 31 columns, the order time at 23 and the valid-till date at 28, then the number of all such orders.
+CREATE PROCEDURE stp_GetGTDOrderDetailBook(IN p_sDealerCode VARCHAR(50), IN p_sDate VARCHAR(20), IN p_nPageNo INT, IN p_nPageSize INT)
+BEGIN
+  DECLARE v_dDate DATE DEFAULT CAST(p_sDate AS DATE);
+  DECLARE v_nOffset INT DEFAULT (GREATEST(p_nPageNo, 1) - 1) * p_nPageSize;
+  SELECT nGTDOrderId AS `GTD Order ID`, sUserCode AS `User Code`, sClientId AS `Client ID`, nMarketSegmentId AS `Segment`, nExchange AS `Exchange Code`,
+         sExchange AS `Exchange`, sSymbol AS `Symbol`, sSeries AS `Series`, cBuySell AS `Buy/Sell`, nTotalQty AS `Total Quantity`, nPrice AS `Price`,
+         sGTDStatus AS `GTD Order Status`, sStatus AS `Status`, nQtyOpen AS `Quantity Open`, nQtyExecuted AS `Quantity Executed`,
+         nPrevTradedQty AS `Prev Traded Quantity`, sProductType AS `Product Type`, bClosing AS `Closing`, bConditional AS `Conditional`,
+         nTotalQty * nPrice AS `Order Value`, nQtyExecuted * nPrice AS `Executed Value`, nQtyOpen * nPrice AS `Open Value`,
+         IF(nTotalQty = 0, 0, nQtyExecuted * 100 / nTotalQty) AS `Executed %`, CAST(dOrderDate AS DATETIME) AS `Order Time`,
+         DATEDIFF(dValidTill, dOrderDate) AS `Days Valid`, DATEDIFF(dValidTill, v_dDate) AS `Days Left`, DATEDIFF(v_dDate, dOrderDate) AS `Days Open`,
+         DATE_FORMAT(v_dDate, '%d-%m-%Y') AS `Trading Date`, dValidTill AS `Valid Till`, nQtyOpen + nQtyExecuted AS `Quantity Placed`,
+         ROW_NUMBER() OVER (ORDER BY nGTDOrderId) AS `Row No`, COUNT(*) OVER () AS `Total Records`
+  FROM tbl_GTDOrders WHERE sUserCode = p_sDealerCode AND v_dDate BETWEEN dOrderDate AND dValidTill
+  ORDER BY nGTDOrderId LIMIT v_nOffset, p_nPageSize;
+END//
+
+-- Derivatives settled by physical delivery ('P'); '' for the others.
+CREATE TABLE tbl_SettlementTypes (
+  nMarketSegmentId INT NOT NULL,
+  nToken INT NOT NULL,
+  sSettlementType VARCHAR(5) NOT NULL,
+  PRIMARY KEY (nMarketSegmentId, nToken)
+)//
+
+CREATE PROCEDURE stp_GetSettlementType(IN p_nSegmentId INT, IN p_nToken INT)
+BEGIN
+  SELECT IFNULL((SELECT sSettlementType FROM tbl_SettlementTypes WHERE nMarketSegmentId = p_nSegmentId AND nToken = p_nToken), '') AS sSettlementType;
 END//
 
 -- Axis single sign-on: the six-digit id issued to a dealer, valid for ten minutes.

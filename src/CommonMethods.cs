@@ -1764,6 +1764,26 @@ namespace WEBBL
             return FT.TradingBL.CommonMethods.Decryption(strEncrypted, iKeySize);
         }
 
+        public static string GetExchangeName(int iSegmentId)
+        {
+            return FT.TradingBL.CommonMethods.GetExchangeName(iSegmentId);
+        }
+
+        public static string GetOrderType(string strOrderType, int iSegmentId)
+        {
+            return FT.TradingBL.CommonMethods.GetOrderType(strOrderType, iSegmentId);
+        }
+
+        public static string GetValdDesc(int iSegmentId, int iValidity)
+        {
+            return FT.TradingBL.CommonMethods.GetValdDesc(iSegmentId, iValidity);
+        }
+
+        public static string GetProductType(string strProductType, int iSegmentId, string strManagerVersion)
+        {
+            return FT.TradingBL.CommonMethods.GetProductType(strProductType, iSegmentId, strManagerVersion);
+        }
+
         /// <summary>
         /// The catalogue of report columns (id and display name) that reports send with their data.
         /// </summary>

@@ -460,6 +460,7 @@ namespace WEBBL
                                             #region changes for displaying custom messages
                                             objResponse.ResponseStatus = false;
                                             objResponse.ResponseString = dsAutoHoldData.Tables[0].Rows[0]["ErrorString"].ToString();
+                                            break;
                                             #endregion
                                         }
                                     }

@@ -388,6 +388,21 @@ namespace FT.Constant
         {
             RMSPosition = 4
         }
+
+        /// <summary>The product types a basket's orders take: delivery on cash segments, carry-forward on the others.</summary>
+        public const string C_S_PRODUCTTYPE_DELIVERY_TEXT = "DELIVERY";
+        public const string C_S_PRODUCTTYPE_CARRYFORWARD_TEXT = "CARRYFORWARD";
+    }
+
+    /// <summary>Cash segments: NSE 1, BSE 3 and MSE 6 as in Constants.MarketSegmentId; their second segments are numbered here.</summary>
+    public enum MktSegId
+    {
+        NSECM = 1,
+        BSECM = 3,
+        MSECM = 6,
+        NSECM2 = 21,
+        BSECM2 = 23,
+        MSECM2 = 26
     }
 
     /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>

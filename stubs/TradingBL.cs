@@ -26,6 +26,17 @@ namespace FT.TradingBL
             return dt;
         }
 
+        /// <summary>The rows' values joined by '|', the rows by '$'.</summary>
+        internal static string JoinRows(DataTable dt)
+        {
+            List<string> lstRows = new List<string>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                lstRows.Add(string.Join("|", dr.ItemArray));
+            }
+            return string.Join("$", lstRows);
+        }
+
         /// <summary>A column of the row as text; empty when there is no row, no such column or a null.</summary>
         internal static string Text(DataRow dr, string strName)
         {

@@ -205,24 +205,15 @@ namespace FT.TradingBL
         /// <summary>The broker's membership on each segment: "segment|exchange|member code|member type", joined by '$'.</summary>
         public static string GetMemberDetailsForSL()
         {
-            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetMemberDetails").Tables[0]);
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetMemberDetails").Tables[0]);
         }
 
         /// <summary>Each segment's market hours: "segment|exchange|open|close", joined by '$'.</summary>
         public static string GetMktTimingsForSL()
         {
-            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetMarketTimings").Tables[0]);
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetMarketTimings").Tables[0]);
         }
 
-        private static string JoinRows(DataTable dt)
-        {
-            List<string> lstRows = new List<string>();
-            foreach (DataRow dr in dt.Rows)
-            {
-                lstRows.Add(string.Join("|", dr.ItemArray));
-            }
-            return string.Join("$", lstRows);
-        }
 
         /// <summary>The cash segment whose scrips underlie a derivative segment (lookups of kind UNDERLYINGSEGMENT); a segment without one is its own.</summary>
         public static int FindUnderlyingSegmentID(int iSegmentId)
@@ -245,6 +236,12 @@ namespace FT.TradingBL
         public static string DecryptionOCToken(string strEncrypted, int iKeySize)
         {
             return Decryption(strEncrypted, iKeySize);
+        }
+
+        /// <summary>The manager's (mapped) id of a segment, as text.</summary>
+        public static string ConvertToMappedSegmentId(string strSegmentId)
+        {
+            return GetMappedMarketSegmentId(Convert.ToInt32(strSegmentId)).ToString();
         }
     }
 
@@ -460,7 +457,7 @@ namespace FT.TradingBL
         /// <summary>The contract a spread symbol trades, in the form of ContractDetails.</summary>
         public static string GetScripFromSpreadSymbol(string strTemplateId, string strSpreadSymbol, string strExchange, string strInstrument)
         {
-            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripFromSpreadSymbol", strSpreadSymbol, strExchange, strInstrument).Tables[0]);
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripFromSpreadSymbol", strSpreadSymbol, strExchange, strInstrument).Tables[0]);
         }
 
         /// <summary>The decimal locator of the scrip of a request (tag 1 market segment, tag 7 token, as GetIndexTickInforForSL reads 7).</summary>
@@ -491,7 +488,7 @@ namespace FT.TradingBL
         /// <summary>"segment|token|symbol|series|instrument|expiry|strike|option type|decimal locator" of each matching contract, joined by '$'; an empty filter matches all.</summary>
         private static string ContractDetails(string strSymbol, string strInstrument, string strExchange, string strExpiry, string strOptionType, string strStrikePrice)
         {
-            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripContractDetails", strSymbol, strInstrument, strExchange, strExpiry, strOptionType, strStrikePrice).Tables[0]);
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripContractDetails", strSymbol, strInstrument, strExchange, strExpiry, strOptionType, strStrikePrice).Tables[0]);
         }
 
         private static string JoinColumn(DataTable dt)
@@ -504,14 +501,10 @@ namespace FT.TradingBL
             return string.Join("$", lstValues);
         }
 
-        private static string JoinRows(DataTable dt)
+        /// <summary>"token|symbol|option type|strike|expiry|series|instrument|decimal locator|lot|tick" of a scrip; empty when there is none.</summary>
+        public static string GetScripDetailsForBasket(string strTemplateId, string strSegmentId, string strToken)
         {
-            List<string> lstRows = new List<string>();
-            foreach (DataRow dr in dt.Rows)
-            {
-                lstRows.Add(string.Join("|", dr.ItemArray));
-            }
-            return string.Join("$", lstRows);
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripDetailsForBasket", Convert.ToInt32(strSegmentId), Convert.ToInt32(strToken)).Tables[0]);
         }
     }
 

@@ -215,7 +215,7 @@ namespace WEBBL.Tests
         public void BannedAndGSMScripsAreReported()
         {
             Host.Sql("REPLACE INTO tbl_BannedScrips VALUES (1, 77022)");
-            Host.Sql("REPLACE INTO tbl_GSMScrips VALUES (1, 77022, 'Stage I', 'Graded surveillance')");
+            Host.Sql("REPLACE INTO tbl_GSMScrips (nMarketSegmentId, nToken, sGSMStage, sGSMDescription) VALUES (1, 77022, 'Stage I', 'Graded surveillance')");
 
             Assert.True((bool)Post("DataFetcher.CheckBanSecurity", "77022|1|T1")["ResponseStatus"]);
             Assert.False((bool)Post("DataFetcher.CheckBanSecurity", "77101|2|T1")["ResponseStatus"]);
