@@ -15,6 +15,7 @@ using FT.UtilityBL;
 using FT.DataContracts.Trading;
 using FT.Constant;
 using FT.TradingBL;
+using TradingBL = FT.TradingBL;
 using System.Drawing.Printing;
 using System.Data.SqlClient;
 using FT.EbuzzBL;
@@ -1298,13 +1299,13 @@ namespace WEBBL
                 {
                     if (strQuantityOrValue != "")
                     {
-                        if (Convert.ToInt32(strQuantityOrValue) < 1 || (Convert.ToInt32(strQuantityOrValue) > 99999))
-                        {
-                            return "Quantity must be between 1 and  99999";
-                        }
-                        else if (!Int32.TryParse(strQuantityOrValue, out _))
+                        if (!Int32.TryParse(strQuantityOrValue, out _))
                         {
                             return "Quantity should not contain decimal";
+                        }
+                        else if (Convert.ToInt32(strQuantityOrValue) < 1 || (Convert.ToInt32(strQuantityOrValue) > 99999))
+                        {
+                            return "Quantity must be between 1 and  99999";
                         }
                     }
                     else

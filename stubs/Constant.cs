@@ -341,7 +341,52 @@ namespace FT.Constant
             ColumnFreezeTill = 5052,
             DefaultFeatureOrder = 5081,
             AlphabeticOrder = 5082,
-            LoginUserSegExch = 5420
+            LoginUserSegExch = 5420,
+            // The equity SIP's tags (EQSIPDataFetcher.cs). Where src writes the same field as a literal,
+            // that number is used: 1 segment, 4 session, 7 token, 31 symbol, 32 series, 67 user id,
+            // 396 group, 5015 template (also the node id GetScripSymbols takes as its template); the
+            // others are numbered here from 5601.
+            USER_ID = 67,
+            GROUP_ID = 396,
+            TEMPLATE_ID = 5015,
+            SESSION_ID = 4,
+            MARKET_SEGMENT_ID = 1,
+            EQSIP_SCRIP_TOKEN = 7,
+            SYMBOL = 31,
+            EQSIP_SYMBOL = 31,
+            SERIES = 32,
+            NNET_NODE_ID = 5015,
+            OTHER_PROD_USER_ID = 5601,
+            OTHER_PROD_GROUP_ID = 5602,
+            EQSIP_FREQUENCY_ID = 5603,
+            EQSIP_TRANSACTION_TYPE = 5604,
+            EQSIP_LTP = 5605,
+            EQSIP_INVESTED_BY = 5606,
+            EQSIP_QUANTITY = 5607,
+            EQSIP_CAP_PRICE = 5608,
+            EQSIP_FREQUENCY_DAYS = 5609,
+            EQSIP_FREQUENCY_WEEKS = 5610,
+            EQSIP_FREQUENCY_START_DATE = 5611,
+            EQSIP_INSTALLMENTS = 5612,
+            EQSIP_STATUS_TYPE = 5613,
+            EQSIP_BASKET_NAME = 5614,
+            EQSIP_FREQUENCY_DAY = 5615,
+            EQSIP_FREQUENCY_WEEK = 5616,
+            EQSIP_SPECIFIC_DATE = 5617,
+            EQSIP_FREQUENCY_MONTH = 5618,
+            EQSIP_SIP_ID = 5619,
+            IP = 5620,
+            EQSIP_TRANSACTION_TYPE_NAME = 5621,
+            TRANSACTION_TYPE = 5622,
+            EQSIP_ASSET_TYPE = 5623,
+            EQSIP_FROM_DT = 5624,
+            EQSIP_TO_DT = 5625,
+            EQSIP_DATE_TYPE = 5626,
+            MANAGER_IP = 5627,
+            EQSIP_SIP_ORDER_DETAILS_ID = 5628,
+            EQSIP_ORDER_BOOK_STATUS = 5629,
+            EQSIP_ORDER_BOOK_TRANSACTION_TYPE = 5630,
+            SCRIP_TYPE = 5631
         }
 
         /// <summary>
@@ -387,6 +432,23 @@ namespace FT.Constant
         public enum RMSReqType
         {
             RMSPosition = 4
+        }
+
+        /// <summary>How a SIP instalment is sized: 1 quantity, 2 value, as ValidateOrderEntry checks them; 3 weightage.</summary>
+        public enum EQSIPInvestedBy
+        {
+            Quantity = 1,
+            Value = 2,
+            Weightage = 3
+        }
+
+        /// <summary>SIP frequencies, as SaveEQSIPOrderDetails names them: 1 daily, 2 weekly, 3 fortnightly, else monthly (4).</summary>
+        public enum EQSIPFrequency
+        {
+            Daily = 1,
+            Weekly = 2,
+            Fortnightly = 3,
+            Monthly = 4
         }
     }
 

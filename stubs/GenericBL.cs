@@ -57,6 +57,8 @@ namespace FT.GenericBL
         public static string NESPER_ALERT_MSMQ_PATH { get { return Settings.Get("NESPER_ALERT_MSMQ_PATH"); } }
         public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
+        /// <summary>The SIP frequency ids offered, comma-separated; OFF offers none.</summary>
+        public static string EQSIP_FREQUENCY_LIST { get { return Settings.Get("EQSIP_FREQUENCY_LIST"); } }
     }
 
     public static class GenericConfigManager

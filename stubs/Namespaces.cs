@@ -12,3 +12,11 @@ namespace FT.GenericDBManipulation { internal static class Marker { } }
 namespace FT.DataAccessBL { internal static class Marker { } }
 namespace eBuzzBL { internal static class Marker { } }
 namespace FT.Web.UserSession { internal static class Marker { } }
+namespace FT.UtilityBL { internal static class Marker { } }
+namespace FT.DataContracts.Trading { internal static class Marker { } }
+namespace FT.EbuzzBL { internal static class Marker { } }
+namespace FT.BL { internal static class Marker { } }
+namespace NetNetSL.eCommunique { internal static class Marker { } }
+namespace NetNetSL.eCommunique.Strategy { internal static class Marker { } }
+// The generic library's enums, imported with using static (EQSIPDataFetcher.cs); none of them is used yet.
+namespace FT.GenericBL { public static class Enums { } }

@@ -291,6 +291,15 @@ namespace FT.TradingBL
             response.Messages.Add(Convert.ToString(drResult["sMessage"]));
             return response;
         }
+
+        /// <summary>
+        /// The session check of the other products (ePlatform, eDiet, eApps ...): true when the user of the
+        /// group has a live session with this transaction id (stp_CheckDietUserSession); it is then kept alive.
+        /// </summary>
+        public static bool CheckDietUserSession(string strOCTransactionId, string strProduct, string strUserId, string strGroupId)
+        {
+            return Convert.ToInt32(Db.Admin.ExecuteScalar("stp_CheckDietUserSession", strOCTransactionId, strProduct, strUserId, strGroupId)) > 0;
+        }
     }
 
     public static class NetNetSession

@@ -246,6 +246,13 @@ namespace FT.TradingBL
         {
             return Decryption(strEncrypted, iKeySize);
         }
+
+        /// <summary>A price as the feed keeps it (in units of 1/decimal locator) in rupees, with as many decimals as the locator has zeros.</summary>
+        public static string ConvertToRe(string strPrice, int iSegmentId, string strDecimalLocator)
+        {
+            double dblLocator = Convert.ToDouble(strDecimalLocator);
+            return (Convert.ToDouble(strPrice) / dblLocator).ToString("F" + Math.Max(0, strDecimalLocator.Trim().Length - 1), System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 
     public class Scrip
@@ -512,6 +519,16 @@ namespace FT.TradingBL
                 lstRows.Add(string.Join("|", dr.ItemArray));
             }
             return string.Join("$", lstRows);
+        }
+
+        /// <summary>
+        /// The scrips a SIP may be placed in: "segment|token|symbol|series|instrument" of each scrip of the
+        /// exchange segment (NSEEQ, BSEEQ, MSEEQ) whose symbol starts with strSymbol, of the scrip type
+        /// (instrument) and series unless empty, joined by '$' (stp_GetScripSymbolsForEQSIP).
+        /// </summary>
+        public static string GetScripSymbolsForEQSIP(string strTemplateId, string strReserved, string strScripType, string strSymbol, string strMktSegId, string strSeries)
+        {
+            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripSymbolsForEQSIP", strMktSegId, strScripType, strSymbol, strSeries).Tables[0]);
         }
     }
 
