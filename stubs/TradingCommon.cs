@@ -243,6 +243,13 @@ namespace FT.TradingBL
         {
             return GetMappedMarketSegmentId(Convert.ToInt32(strSegmentId)).ToString();
         }
+
+        /// <summary>A price as the feed keeps it (in units of 1/decimal locator) in rupees, with as many decimals as the locator has zeros.</summary>
+        public static string ConvertToRe(string strPrice, int iSegmentId, string strDecimalLocator)
+        {
+            double dblLocator = Convert.ToDouble(strDecimalLocator);
+            return (Convert.ToDouble(strPrice) / dblLocator).ToString("F" + Math.Max(0, strDecimalLocator.Trim().Length - 1), System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 
     public class Scrip
@@ -505,6 +512,16 @@ namespace FT.TradingBL
         public static string GetScripDetailsForBasket(string strTemplateId, string strSegmentId, string strToken)
         {
             return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripDetailsForBasket", Convert.ToInt32(strSegmentId), Convert.ToInt32(strToken)).Tables[0]);
+        }
+
+        /// <summary>
+        /// The scrips a SIP may be placed in: "segment|token|symbol|series|instrument" of each scrip of the
+        /// exchange segment (NSEEQ, BSEEQ, MSEEQ) whose symbol starts with strSymbol, of the scrip type
+        /// (instrument) and series unless empty, joined by '$' (stp_GetScripSymbolsForEQSIP).
+        /// </summary>
+        public static string GetScripSymbolsForEQSIP(string strTemplateId, string strReserved, string strScripType, string strSymbol, string strMktSegId, string strSeries)
+        {
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripSymbolsForEQSIP", strMktSegId, strScripType, strSymbol, strSeries).Tables[0]);
         }
     }
 
