@@ -14,6 +14,9 @@ using FT.UserBL;
 using FT.Constant;
 using Newtonsoft.Json;
 using TradingBL = FT.TradingBL;
+using User = FT.TradingBL.User;
+using UserInfo = FT.TradingBL.UserInfo;
+using System.Data.Common;
 
 namespace WEBBL 
 {
@@ -344,7 +347,7 @@ namespace WEBBL
                                 }
 
                             }
-                            else if (CommonMethods.AuthenticateUserPassword(strPassword, strOldPassword, objSITemplate.OCProfileDBConString) == true)
+                            else if (CommonMethods.AuthenticateUserPassword(strOldPassword, strAccountNumber, objSITemplate.OCProfileDBConString) == true)
                             {
                                 //Update password settings
                                 Database WAEDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
@@ -651,7 +654,7 @@ namespace WEBBL
             try
             {
                 Database db = DatabaseFactory.CreateDatabase(odinFeedConStr, true);
-                SqlDataReader objDr = (SqlDataReader)db.ExecuteReader("stp_GetHistoricTickInfoForChart", new object[] { strMktSegId, strToken, strLUT, strChartType, strRecords });
+                DbDataReader objDr = (DbDataReader)db.ExecuteReader("stp_GetHistoricTickInfoForChart", new object[] { strMktSegId, strToken, strLUT, strChartType, strRecords });
                 StringBuilder strChartInfo = new StringBuilder();
 
                 while (objDr.Read())
@@ -695,7 +698,7 @@ namespace WEBBL
                 Database db = DatabaseFactory.CreateDatabase(odinFeedConStr, true);
                 using (db as IDisposable)
                 {
-                    using (SqlDataReader objDr = (SqlDataReader)db.ExecuteReader("stp_GetMarketTickInfoForChart", new object[] { strMktSegId, strToken, strLUT, strDays }))
+                    using (DbDataReader objDr = (DbDataReader)db.ExecuteReader("stp_GetMarketTickInfoForChart", new object[] { strMktSegId, strToken, strLUT, strDays }))
                     {
                         while (objDr.Read())
                         {
@@ -738,7 +741,7 @@ namespace WEBBL
             try
             {
                 Database db = DatabaseFactory.CreateDatabase(odinFeedConStr, true);
-                SqlDataReader objDr = (SqlDataReader)db.ExecuteReader("stp_GetHistoricDataCD",
+                DbDataReader objDr = (DbDataReader)db.ExecuteReader("stp_GetHistoricDataCD",
                                                                       new object[] { strMktSegId, strToken, strLUT, sSymbol, sContinuousChartArgs, strChartType, strRecords });
                 StringBuilder strChartInfo = new StringBuilder();
 

@@ -102,7 +102,7 @@ namespace WEBBL
         /// <summary>
         /// To Find Value from Dictionary
         /// </summary>
-        public static string FindDictionaryVal(Dictionary<string,string>objDictionary, string strValue)
+        public static string FindDictionaryVal(this Dictionary<string,string>objDictionary, string strValue)
         {
             try
             {

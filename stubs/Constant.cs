@@ -388,6 +388,60 @@ namespace FT.Constant
         {
             RMSPosition = 4
         }
+
+        // Tags of the limits, reports and funds requests (DataFetcher.8.cs). Where src writes the same field as a
+        // literal, that number is used: 67 terminal (login id), 396 TM code (group), 5015 template, 5016 manager
+        // version (service index), 1 segment, 7 scrip code; the others are numbered here from 5601.
+        public const int UIO_MSG_SHARED_TERMINAL_ID = 67;
+        public const int UIO_MSG_SHARED_TMCODE = 396;
+        public const int UIO_MSG_ORDER_OTHER_SITEMPLATE_NAME = 5015;
+        public const int UIO_MSG_SERVICE_SITEMPLATE_NAME = 5015;
+        public const int UIO_MSG_SERVICE_INDEX = 5016;
+        public const int UIO_MSG_REPORTS_SEGMNET = 1;
+        public const int UIO_MSG_REPORTSBCAST_SCRIP_CODE = 7;
+        public const int UIO_MSG_SHARED_ACCOUNT_TYPE = 5601;
+        public const int UIO_MSG_ACCOUNT_NUMBER = 5602;
+        public const int UIO_MSG_SHARED_SEGMENT = 5603;
+        public const int UIO_MSG_REPORTS_EXCHANGE = 5604;
+        public const int UIO_MSG_SHARED_EXCHANGE_DISCLOSED_VOLUME = 5605;
+        public const int UIO_MSG_REPORTS_FROM_DATE = 5606;
+        public const int UIO_MSG_REPORTS_TO_DATE = 5607;
+        public const int UIO_MSG_SERVICE_EXCHANGE_CODE = 5608;
+        public const int UIO_MSG_SHARED_ORDER_STATUS = 5609;
+        public const int UIO_MSG_REPORTS_BUY_ORDER_NUMBER = 5610;
+        public const int UIO_MSG_ORDER_MSG_BUY_LMT = 5611;
+        public const int UIO_MSG_ORDER_MSG_SELL_LMT = 5612;
+
+        /// <summary>Risk-server requests besides the literals src writes (2 positions, 4 holdings, 7 margin report); numbered here.</summary>
+        public enum MSGID
+        {
+            VIEW_LIMIT_SET = 10,
+            ACCOUNT_FUNDS = 11
+        }
+
+        /// <summary>The risk server's services a margin-report request names; the advanced funds summary is numbered here.</summary>
+        public enum RMSIndexName
+        {
+            eFundsSummaryAdvanced = 1
+        }
+
+        /// <summary>What a request to the risk server answers once it is queued (src compares it with "Y" elsewhere).</summary>
+        public const string YES = "Y";
+
+        /// <summary>The OC type that answers risk requests at once (SITemplate.OCType 1).</summary>
+        public const int ONCALL = 1;
+
+        public const char CHAR_PIPELINE = '|';
+        public const char CHAR_EQUALS = '=';
+        public const string STATUS_ON = "ON";
+        public const string STATUS_OFF = "OFF";
+
+        /// <summary>The token type of the ECipher numeric grid.</summary>
+        public const string TOKEN_TYPE_99 = "99";
+
+        /// <summary>The product names the single-sign-on server knows the clients by.</summary>
+        public const string PRODUCT_NAME_NETHT = "NET.NET HT";
+        public const string PRODUCT_NAME_NETPLUS = "NET.NET PLUS";
     }
 
     /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>

@@ -83,7 +83,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             {
                 con.Open();
                 cmd.CommandType = CommandType.StoredProcedure;
-                if (values != null && values.Length > 0)
+                // Parameters a call leaves out are NULL, where SQL Server would take their defaults.
+                if (values != null)
                 {
                     MySqlCommandBuilder.DeriveParameters(cmd);
                     int i = 0;
@@ -104,6 +105,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         {
             Match m = Regex.Match(strCommandText.Trim(), @"^EXEC(?:UTE)?\s+(\w+)\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             return m.Success ? "CALL " + m.Groups[1].Value + "(" + m.Groups[2].Value + ")" : strCommandText;
+        }
+
+        /// <summary>Calls the stored procedure; a reader over its first result set.</summary>
+        public System.Data.Common.DbDataReader ExecuteReader(string strProcedure, params object[] values)
+        {
+            return ExecuteDataSet(strProcedure, values).Tables[0].CreateDataReader();
         }
     }
 }

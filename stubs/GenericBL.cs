@@ -57,6 +57,8 @@ namespace FT.GenericBL
         public static string NESPER_ALERT_MSMQ_PATH { get { return Settings.Get("NESPER_ALERT_MSMQ_PATH"); } }
         public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
+        /// <summary>ON: a forgotten-password reset asks for the secret question and answer.</summary>
+        public static string SECRET_QUEANS_STATUS { get { return Settings.Get("SECRET_QUEANS_STATUS"); } }
     }
 
     public static class GenericConfigManager
@@ -80,6 +82,8 @@ namespace FT.GenericBL
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
         public static string PG_CONN_STRING { get { return Settings.Get("PG_CONN_STRING"); } }
         public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
+        /// <summary>The single-sign-on server, "host:port".</summary>
+        public static string SSO_HOST_IP_ADDRESS { get { return Settings.Get("SSO_HOST_IP_ADDRESS"); } }
     }
 
     public static class PGConfigManager
@@ -176,6 +180,10 @@ namespace FT.GenericBL
 
         /// <summary>Whether the template holds DP stock for sales (the template's sDPAutoHold is ON).</summary>
         public bool DPHoldStatus { get; set; }
+
+        /// <summary>The chart feed's intraday and historic databases (the ODIN feed database).</summary>
+        public string ChartIntraConString { get { return GenericConfigManager.ODINFEED_CONN_STRING; } }
+        public string ChartHistConString { get { return GenericConfigManager.ODINFEED_CONN_STRING; } }
     }
 
     public static class GenericMethods

@@ -79,6 +79,7 @@ namespace FT.TradingBL
         public bool bMDaaSStatus { get { return Col("bMDaaSStatus") == "1"; } }
         public string sDPAutoHold { get { return Col("sDPAutoHold"); } }
         public string OCProfileDBConString { get { return GenericConfigManager.OCPROFILEDB_CONN_STRING; } }
+        public string WEBADMINConString { get { return GenericConfigManager.WEBADMIN_CONN_STRING; } }
     }
 
     /// <summary>
@@ -291,6 +292,76 @@ namespace FT.TradingBL
             response.Messages.Add(Convert.ToString(drResult["sMessage"]));
             return response;
         }
+
+        private DataRow drToken;
+
+        /// <summary>The user's second-level-authentication token (stp_GetUserToken), read once.</summary>
+        private string TokenCol(string strName)
+        {
+            if (drToken == null)
+            {
+                drToken = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_GetUserToken", UserId, GroupId));
+            }
+            return Db.Text(drToken, strName);
+        }
+
+        /// <summary>The user's status (tbl_Users.nStatus; 1 active).</summary>
+        public int Status { get { return IntCol("nStatus"); } }
+        public string TokenId { get { return TokenCol("sTokenId"); } }
+        public string AuthStatus { get { return TokenCol("nAuthStatus"); } }
+
+        /// <summary>The group of a user id (stp_GetGroupId); empty when there is no such user.</summary>
+        public static string GetGroupId(string strUserId, string strConString)
+        {
+            return Convert.ToString(DatabaseFactory.CreateDatabase(strConString, true).ExecuteScalar("stp_GetGroupId", strUserId));
+        }
+
+        /// <summary>The user's token details (nVendorId, nTokenStatus, nAuthStatus); no rows when the user has no token.</summary>
+        public static DataTable GetUserDetails(string strUserId, string strGroupId, string strReserved, string strWAConString)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strWAConString, true).ExecuteDataSet("stp_GetUserToken", strUserId, strGroupId));
+        }
+
+        /// <summary>
+        /// Forgotten password: with iCheckSecret 1 the secret question and answer must be the user's; the new
+        /// password must not be the current or a recent one. Answers the text of stp_ResetPassword.
+        /// </summary>
+        public static string CheckAndUpdatePwd(string strUserId, string strGroupId, int iSecretQuestionId, string strSecretAnswer, string strPassword,
+            int iCheckSecret, UserInfo objUserInfo, int iVendorId, string strClientIP, string strReserved1, string strReserved2)
+        {
+            bool blSecretValid = true;
+            if (iCheckSecret == 1)
+            {
+                DataRow dr = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_GetPasswordSettings", strUserId, strGroupId));
+                blSecretValid = dr != null && Db.Text(dr, "nSecretQuestionId") == iSecretQuestionId.ToString()
+                    && Db.Text(dr, "sSecretAnswer") != string.Empty && CommonMethods.Decrypting(Db.Text(dr, "sSecretAnswer")) == strSecretAnswer;
+            }
+            return Convert.ToString(Db.Admin.ExecuteScalar("stp_ResetPassword", strUserId, strGroupId, CommonMethods.ConvertToHexStr(strPassword),
+                blSecretValid, strClientIP));
+        }
+
+        /// <summary>Sets the user's token state, vendor and authentication status; succeeds when the user has a token.</summary>
+        public static FT.GenericBL.GenericResponse UpdateUserTokenDetails(string strWAConString, string strUserId, string strGroupId, string strTokenId,
+            string strVendorId, string strAuthStatus, int iTokenState)
+        {
+            int iUpdated = Convert.ToInt32(DatabaseFactory.CreateDatabase(strWAConString, true).ExecuteScalar("stp_UpdateUserTokenDetails",
+                strUserId, strGroupId, strTokenId, Convert.ToInt32(strVendorId), string.IsNullOrEmpty(strAuthStatus) ? 0 : Convert.ToInt32(strAuthStatus), iTokenState));
+            return new FT.GenericBL.GenericResponse { ResponseStatus = iUpdated > 0 };
+        }
+
+        /// <summary>Sets the state of a token; succeeds when there is such a token.</summary>
+        public static FT.GenericBL.GenericResponse UpdateTokenState(string strWAConString, string strTokenId, string strState)
+        {
+            int iUpdated = Convert.ToInt32(DatabaseFactory.CreateDatabase(strWAConString, true).ExecuteScalar("stp_UpdateTokenState", strTokenId, Convert.ToInt32(strState)));
+            return new FT.GenericBL.GenericResponse { ResponseStatus = iUpdated > 0 };
+        }
+
+        /// <summary>True when the user has saved the password settings (password and secret question) after the first login.</summary>
+        public static bool CheckPasswordSettings(string strUserId, string strGroupId, string strWAConString)
+        {
+            DataRow dr = Db.FirstRow(DatabaseFactory.CreateDatabase(strWAConString, true).ExecuteDataSet("stp_GetPasswordSettings", strUserId, strGroupId));
+            return Db.Text(dr, "cFirstLogin") == "N";
+        }
     }
 
     public static class NetNetSession
@@ -313,6 +384,14 @@ namespace FT.TradingBL
             DataRow dr = Db.FirstRow(Db.Admin.ExecuteDataSet("stp_CheckAndUpdateSession", strSessionId, ReqProduct.ToString()));
             iResponseCode = Convert.ToInt32(dr["nResponseCode"]);
             strProduct = Convert.ToString(dr["sProduct"]);
+            return iResponseCode == 0;
+        }
+
+        /// <summary>The same check, without keeping the session alive (stp_CheckSession).</summary>
+        public static bool CheckWCFSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, out int iResponseCode)
+        {
+            iResponseCode = Convert.ToInt32(Db.Admin.ExecuteScalar("stp_CheckSession", strSessionId));
             return iResponseCode == 0;
         }
     }

@@ -246,6 +246,18 @@ namespace FT.TradingBL
         {
             return Decryption(strEncrypted, iKeySize);
         }
+
+        /// <summary>Text stored encrypted (a secret answer), in the scheme Decrypting reads.</summary>
+        public static string Encrypting(string strPlain)
+        {
+            return Encryption2FA(strPlain, 0);
+        }
+
+        /// <summary>The group of a user id (stp_GetGroupId); empty when there is no such user.</summary>
+        public static string GetGroupId(string strUserId, string strWAConString)
+        {
+            return User.GetGroupId(strUserId, strWAConString);
+        }
     }
 
     public class Scrip
@@ -755,6 +767,81 @@ namespace FT.TradingBL
         public static DataSet GetGTDOrderSummaryBook(string strOMConString, string strUserId, int iFrom, int iTo)
         {
             return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetGTDOrderSummaryBook", strUserId, iFrom, iTo);
+        }
+
+        /// <summary>
+        /// The order messages after message sLastUpdated (all when empty), interactive or not: at most the buy and the
+        /// sell limit (all when empty) of the latest buy and sell messages (stp_GetOrderMessages).
+        /// </summary>
+        public static DataTable GetOrderMessages(string strOMConString, string strBuyLimit, string strSellLimit, string strManagerVersion, bool blDfmAdxAllowed,
+            string strLastUpdated, bool blInteractive, string strOCTransactionDBConString, string strReserved)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetOrderMessages", strBuyLimit, strSellLimit,
+                strLastUpdated, blInteractive));
+        }
+
+        /// <summary>The broker's details on each exchange (stp_GetBrokerInfo).</summary>
+        public static DataTable GetBrokerInfo()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetBrokerInfo"));
+        }
+
+        /// <summary>The limits set on an account on the exchanges of the dictionary (all when empty): by exchange, then by segment and limit.</summary>
+        public static DataSet GetLimitsSet(string strOMConString, string strAccount, string strTMCode, Dictionary<string, string> dcExchanges, string strAccountType,
+            string strManagerVersion)
+        {
+            return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetLimitsSet", strAccount, strTMCode, string.Join(",", dcExchanges.Keys));
+        }
+
+        /// <summary>The scrips of a segment (and exchange, unless 0) traded at least the disclosed volume, by change (stp_GetMarketMovement).</summary>
+        public static DataTable GetMarketMovement(string strOMConString, string strOFConString, int iExchange, int iSegment, int iDisclosedVolume)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMarketMovement", iExchange, iSegment, iDisclosedVolume));
+        }
+
+        /// <summary>The most traded scrips by volume (stp_GetMostActiveSecurities).</summary>
+        public static DataTable GetMostActiveSecurities()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetMostActiveSecurities"));
+        }
+
+        /// <summary>The scrips that gained and lost most against their previous close (stp_GetTopGainersLosers).</summary>
+        public static DataTable GetTopGainersLosers()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetTopGainersLosers"));
+        }
+
+        /// <summary>The live sessions of a user (terminal) and group (TM code): product, login and last access, address (stp_GetMyConnectionInfo).</summary>
+        public static DataTable GetMyConnectionInfo(string strOMConString, string strTerminalId, string strTMCode)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetMyConnectionInfo", strTerminalId, strTMCode));
+        }
+
+        /// <summary>The account's trades of days dtFrom to dtTo, of a segment (all when 0) and exchange (all when empty) (stp_GetTradeHistory).</summary>
+        public static DataTable GetTradeHistory(string strOMConString, int iSegment, DateTime dtFrom, DateTime dtTo, string strTerminalId, string strTMCode, string strExchange)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetTradeHistory", strTerminalId, strTMCode, iSegment,
+                dtFrom.Date, dtTo.Date, strExchange));
+        }
+
+        /// <summary>The account's orders of days iFrom to iTo (yyyyMMdd), of an exchange, status, order number and scrip (all when empty) (stp_GetOrderBookHistory).</summary>
+        public static DataTable GetOrderBookHistory(string strOMConString, int iFrom, int iTo, string strTerminalId, string strTMCode, string strAccountType,
+            string strExchange, string strStatus, string strOrderNo, string strScripCode)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetOrderBookHistory", strTerminalId, strTMCode, iFrom, iTo,
+                strExchange, strStatus, strOrderNo, strScripCode));
+        }
+
+        /// <summary>The account's funds of a periodicity as the risk server's advanced view names them (sDescription, nTotal).</summary>
+        public static DataTable GetAdvancedFundsView(string strOMConString, string strTerminalId, string strTMCode, long lPeriodicity, string strReserved)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetAdvancedFundsView", strTerminalId, strTMCode, lPeriodicity));
+        }
+
+        /// <summary>The account's funds of a periodicity in the plain view (Description, Total).</summary>
+        public static DataTable GetFundsView(string strOMConString, string strTerminalId, string strTMCode, long lPeriodicity)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetFundsView", strTerminalId, strTMCode, lPeriodicity));
         }
     }
 
