@@ -59,6 +59,8 @@ namespace FT.GenericBL
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
         /// <summary>The SIP frequency ids offered, comma-separated; OFF offers none.</summary>
         public static string EQSIP_FREQUENCY_LIST { get { return Settings.Get("EQSIP_FREQUENCY_LIST"); } }
+        /// <summary>ON: a forgotten-password reset asks for the secret question and answer.</summary>
+        public static string SECRET_QUEANS_STATUS { get { return Settings.Get("SECRET_QUEANS_STATUS"); } }
     }
 
     public static class GenericConfigManager
@@ -82,6 +84,8 @@ namespace FT.GenericBL
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
         public static string PG_CONN_STRING { get { return Settings.Get("PG_CONN_STRING"); } }
         public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
+        /// <summary>The single-sign-on server, "host:port".</summary>
+        public static string SSO_HOST_IP_ADDRESS { get { return Settings.Get("SSO_HOST_IP_ADDRESS"); } }
     }
 
     public static class PGConfigManager
@@ -178,6 +182,10 @@ namespace FT.GenericBL
 
         /// <summary>Whether the template holds DP stock for sales (the template's sDPAutoHold is ON).</summary>
         public bool DPHoldStatus { get; set; }
+
+        /// <summary>The chart feed's intraday and historic databases (the ODIN feed database).</summary>
+        public string ChartIntraConString { get { return GenericConfigManager.ODINFEED_CONN_STRING; } }
+        public string ChartHistConString { get { return GenericConfigManager.ODINFEED_CONN_STRING; } }
     }
 
     public static class GenericMethods

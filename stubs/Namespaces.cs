@@ -22,3 +22,4 @@ namespace NetNetSL.eCommunique { internal static class Marker { } }
 namespace NetNetSL.eCommunique.Strategy { internal static class Marker { } }
 // The generic library's enums, imported with using static (EQSIPDataFetcher.cs); none of them is used yet.
 namespace FT.GenericBL { public static class Enums { } }
+namespace GenericDBManipulation { internal static class Marker { } }
