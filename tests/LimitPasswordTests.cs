@@ -197,14 +197,8 @@ namespace WEBBL.Tests
         [Fact]
         public void IndicesAreSavedAndReadByType()
         {
-            // Other tests clear tbl_Indices; the save and the read are tried again when that happens in between.
-            string strIndices = null;
-            for (int i = 0; i < 3 && strIndices != "I9T IDX A|1000.5000|2.5000$I9T IDX B|2000.0000|-3.0000"; i++)
-            {
-                Assert.Equal("2", (string)Host.Post("DataFetcher.InsertIndicesData", "I9T1", "x", "I9TMORE,I9T IDX A,1000.5,2.5|I9TMORE,I9T IDX B,2000,-3")["ResponseString"]);
-                strIndices = (string)Host.Post("DataFetcher.GetIndicesData", "I9TMORE", "x")["ResponseString"];
-            }
-            Assert.Equal("I9T IDX A|1000.5000|2.5000$I9T IDX B|2000.0000|-3.0000", strIndices);
+            Assert.Equal("2", (string)Host.Post("DataFetcher.InsertIndicesData", "I9T1", "x", "I9TMORE,I9T IDX A,1000.5,2.5|I9TMORE,I9T IDX B,2000,-3")["ResponseString"]);
+            Assert.Equal("I9T IDX A|1000.5000|2.5000$I9T IDX B|2000.0000|-3.0000", (string)Host.Post("DataFetcher.GetIndicesData", "I9TMORE", "x")["ResponseString"]);
             Assert.False((bool)Host.Post("DataFetcher.InsertIndicesData", "I9T1", "x", "I9TMORE,bad")["ResponseStatus"]);
         }
 

@@ -42,7 +42,7 @@ namespace WEBBL.Tests
             Host.Sql("INSERT INTO tbl_BrokerMessages (sAccount, sAccountNumber, sMessage) VALUES ('OPA', 'OPN', 'Margin call'), ('', '', 'Holiday on Friday'), ('OPB', 'OPN', 'Other')");
             Host.Sql("DELETE FROM tbl_ExchangeMessages");
             Host.Sql("INSERT INTO tbl_ExchangeMessages (nMarketSegmentId, sMessage) VALUES (1, 'NSE open'), (1, 'NSE circular'), (3, 'BSE open')");
-            Host.Sql("DELETE FROM tbl_Indices");
+            Host.Sql("DELETE FROM tbl_Indices WHERE sIndexType IN ('MAIN', 'GLOBAL')");
             Host.Sql("INSERT INTO tbl_Indices (sIndexType, sIndexName, nMarketSegmentId, nToken, fValue, fChange) VALUES ('MAIN', 'NIFTY 50', 1, 26000, 22000.5, 110.25), ('GLOBAL', 'NIKKEI', 0, 0, 39000, -12)");
             Host.Sql("DELETE q FROM tbl_EventScannerQueries q WHERE sUserId = '8101'");
             Host.Sql("DELETE FROM tbl_EventScanners WHERE sUserId = '8101'");
@@ -298,7 +298,8 @@ namespace WEBBL.Tests
         {
             JObject response = Host.Post("DataFetcher.GetIndexInfoDetails", "5015=T1", strToken, "NET", "");
 
-            Assert.Matches(@"^\d+\|NIFTY 50\|MAIN\|1\|26000\$\d+\|NIKKEI\|GLOBAL\|0\|0$", (string)response["ResponseString"]);
+            Assert.Equal(new[] { "NIFTY 50|MAIN|1|26000", "NIKKEI|GLOBAL|0|0" }, ((string)response["ResponseString"]).Split('$')
+                .Select(x => x.Substring(x.IndexOf('|') + 1)).Where(x => x.Contains("|MAIN|") || x.Contains("|GLOBAL|")));
         }
 
         [Fact]
@@ -319,7 +320,8 @@ namespace WEBBL.Tests
         {
             JObject response = Host.Post("DataFetcher.GetIndexDetails", "T1", strToken, "NET", "");
 
-            Assert.Equal(new[] { "NIFTY 50|22000.5", "NIKKEI|39000" }, Rows(response, "dtIndexDetails").Select(r => r["sIndexName"] + "|" + (double)r["fValue"]));
+            Assert.Equal(new[] { "NIFTY 50|22000.5", "NIKKEI|39000" }, Rows(response, "dtIndexDetails")
+                .Where(r => (string)r["sIndexType"] == "MAIN" || (string)r["sIndexType"] == "GLOBAL").Select(r => r["sIndexName"] + "|" + (double)r["fValue"]));
         }
 
         [Fact]
