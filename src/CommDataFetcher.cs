@@ -280,6 +280,11 @@ namespace WEBBL
                         objResponse.ResponseString = "64=121|5022=" + strOrderStatus;
                         objResponse.ResponseStatus = true;
                     }
+                    else
+                    {
+                        objResponse.ResponseString = "64=121|5022=Order Failed";
+                        objResponse.ResponseStatus = false;
+                    }
                 }
 
             }
@@ -515,7 +520,7 @@ namespace WEBBL
             string strSessionId = GenericMethods.FindDictionaryVal(objDicRequest, "4");
 
             bool b_recentOrders = false;
-            WebGenericResponse resp = DataFetcher.GetOrderMessages(strRequest, strSessionId, b_recentOrders, ReqProduct, strOCTransactionId);
+            WebGenericResponse resp = CommonMethods.ProcessResponseForSL(DataFetcher.GetOrderMessages(strRequest, strSessionId, b_recentOrders, ReqProduct, strOCTransactionId));
 
          
 
@@ -919,6 +924,11 @@ namespace WEBBL
                         {
                             objResponse.ResponseString = "64=121|5022=" + strOrderStatus;
                             objResponse.ResponseStatus = true;
+                        }
+                        else
+                        {
+                            objResponse.ResponseString = "64=121|5022=Order Failed";
+                            objResponse.ResponseStatus = false;
                         }
                     }
                 }

@@ -1780,6 +1780,36 @@ namespace WEBBL
         {
             return FT.TradingBL.CommonMethods.Encryption2FA(strUserId, 512);
         }
+
+        /// <summary>
+        /// True when the template's order path is the order gateway's REST API (an http or https address)
+        /// rather than a message queue.
+        /// </summary>
+        public static bool IsRestCall(string strPath)
+        {
+            return strPath != null && (strPath.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || strPath.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The order gateway's answer, "tag=value|tag=value" (the client's tag format), by tag; the first value of a tag counts.</summary>
+        public static Dictionary<string, string> FormatOCRestResponse(string strResponse)
+        {
+            Dictionary<string, string> objDictionary = new Dictionary<string, string>();
+            foreach (string strField in (strResponse ?? string.Empty).Split(chrFldDeLmt))
+            {
+                int iEquals = strField.IndexOf(chrNameValDeLmt[0]);
+                if (iEquals > 0 && !objDictionary.ContainsKey(strField.Substring(0, iEquals)))
+                {
+                    objDictionary.Add(strField.Substring(0, iEquals), strField.Substring(iEquals + 1));
+                }
+            }
+            return objDictionary;
+        }
+
+        /// <summary>To Find Value from Dictionary (GenericMethods.FindDictionaryVal)</summary>
+        public static string FindDictionaryVal(Dictionary<string, string> objDictionary, string strValue)
+        {
+            return GenericMethods.FindDictionaryVal(objDictionary, strValue);
+        }
     }
 
 }

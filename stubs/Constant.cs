@@ -388,6 +388,49 @@ namespace FT.Constant
         {
             RMSPosition = 4
         }
+
+        // Request tags of the order-message and report jobs (DataFetcher.8.cs). Where src writes the
+        // same field as a literal, that number is used: 5015 template (CommDataFetcher.cs sends its
+        // 198 request to GetOrderMessages with the template in 5015), 1 segment, 7 scrip token, 25
+        // order number, 67 account, 396 account number; the others are numbered here from 5601.
+        public const int UIO_MSG_ORDER_OTHER_SITEMPLATE_NAME = 5015;
+        public const int UIO_MSG_SERVICE_SITEMPLATE_NAME = 5015;
+        public const int UIO_MSG_SHARED_SEGMENT = 1;
+        public const int UIO_MSG_REPORTS_SEGMNET = 1;
+        public const int UIO_MSG_REPORTSBCAST_SCRIP_CODE = 7;
+        public const int UIO_MSG_REPORTS_BUY_ORDER_NUMBER = 25;
+        public const int UIO_MSG_SHARED_TERMINAL_ID = 67;
+        public const int UIO_MSG_SHARED_TMCODE = 396;
+        public const int UIO_MSG_ORDER_MSG_BUY_LMT = 5601;
+        public const int UIO_MSG_ORDER_MSG_SELL_LMT = 5602;
+        public const int UIO_MSG_SERVICE_INDEX = 5603;
+        public const int UIO_MSG_ACCOUNT_NUMBER = 5604;
+        public const int UIO_MSG_SHARED_ACCOUNT_TYPE = 5605;
+        public const int UIO_MSG_REPORTS_EXCHANGE = 5606;
+        public const int UIO_MSG_SHARED_EXCHANGE_DISCLOSED_VOLUME = 5607;
+        public const int UIO_MSG_REPORTS_FROM_DATE = 5608;
+        public const int UIO_MSG_REPORTS_TO_DATE = 5609;
+        public const int UIO_MSG_SERVICE_EXCHANGE_CODE = 5610;
+        public const int UIO_MSG_SHARED_ORDER_STATUS = 5611;
+
+        /// <summary>The risk server's answer once a request is written (Reports.GenerateRMSQSRequest answers "Y").</summary>
+        public const string YES = "Y";
+
+        /// <summary>The OC type of an on-call template (SITemplate.OCType).</summary>
+        public const int ONCALL = 1;
+
+        /// <summary>Risk-server request types (tag 64 of the RMS queue message).</summary>
+        public enum MSGID
+        {
+            VIEW_LIMIT_SET = 5621,
+            ACCOUNT_FUNDS = 5622
+        }
+
+        /// <summary>Risk-server report index of a margin report request.</summary>
+        public enum RMSIndexName
+        {
+            eFundsSummaryAdvanced = 1
+        }
     }
 
     /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>
@@ -451,5 +494,15 @@ namespace FT.TradingBL.Constants
             ProfileId = FT.Constant.TagValues.Profile.ProfileId,
             TemplateId = FT.Constant.TagValues.Profile.TemplateId
         }
+    }
+}
+
+namespace FT.Constant
+{
+    /// <summary>The delimiters of a request: fields by '|', tag and value by '='.</summary>
+    public static class Consts
+    {
+        public const char PIPE = '|';
+        public const char EQUALS = '=';
     }
 }

@@ -57,6 +57,8 @@ namespace FT.GenericBL
         public static string NESPER_ALERT_MSMQ_PATH { get { return Settings.Get("NESPER_ALERT_MSMQ_PATH"); } }
         public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
+        /// <summary>ON: a message written to an order queue is deflated first (NetNetSL.Common.CompressionObject).</summary>
+        public static string MSMQ_COMPRESSION_ENABLED { get { return Settings.Get("MSMQ_COMPRESSION_ENABLED"); } }
     }
 
     public static class GenericConfigManager

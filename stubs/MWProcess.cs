@@ -1,6 +1,7 @@
 // Stand-in for the maker's FT.TradingBL.MWProcess: market-watch requests turned into the scrip XML
 // that the feed's procedures read, and the daily price ranges and lifetime highs and lows of
-// tbl_ScripPriceRanges (stp_GetDPRLifeTimeHighLow), and the reference rates of tbl_ReferenceRates.
+// tbl_ScripPriceRanges (stp_GetDPRLifeTimeHighLow), the reference rates of tbl_ReferenceRates and
+// the quotes of tbl_MarketQuotes.
 using System;
 using System.Data;
 using System.Linq;
@@ -73,6 +74,12 @@ namespace FT.TradingBL
             }
             ds.Tables.Add(dt ?? Db.FirstTable(database.ExecuteDataSet("stp_GetReferenceRate", -1, -1)));
             return ds;
+        }
+
+        /// <summary>The quotes of the scrips of the XML (ProcessReuqestString's), columns named by tag (stp_GetMWDataForSL).</summary>
+        public static DataSet GetMWDataSetForSL(string strScripXml, string strOFConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMWDataForSL", strScripXml);
         }
     }
 }

@@ -12,3 +12,5 @@ namespace FT.GenericDBManipulation { internal static class Marker { } }
 namespace FT.DataAccessBL { internal static class Marker { } }
 namespace eBuzzBL { internal static class Marker { } }
 namespace FT.Web.UserSession { internal static class Marker { } }
+namespace GenericDBManipulation { internal static class Marker { } }
+namespace SLDataContracts.GenericBL { internal static class Marker { } }

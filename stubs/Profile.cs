@@ -1,6 +1,8 @@
 // Stand-in for the maker's FT.TradingBL market-watch profiles: a user's profiles and their scrips,
 // kept in tbl_Profiles and tbl_ProfileScrips; column templates in tbl_ColumnTemplates, a user's own
 // column templates in tbl_UserTemplates over the columns of tbl_TemplateColumns.
+// GatewayManager also stands in for the trading manager's market data (quotes, depth, indices of
+// 18-comm.sql), the smart-order log and the order gateway's REST API client.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -172,6 +174,137 @@ namespace FT.TradingBL
                 database.ExecuteNonQuery("stp_AddProfileScrip", iProfileId, Convert.ToInt32(arrScrip[0]), Convert.ToInt32(arrScrip[1]), ++iSequence);
             }
             return iProfileId + "|" + strProfileName;
+        }
+
+        /// <summary>
+        /// The rows of a table as messages of a type: "64=type|column=value|..." a row, joined by '$'.
+        /// The procedures name their columns by tag (1 segment, 7 token, 8 last traded price).
+        /// </summary>
+        private static string TagRows(DataTable dt, string strMessageType)
+        {
+            List<string> lstRows = new List<string>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                List<string> lstFields = new List<string>();
+                if (strMessageType != null)
+                {
+                    lstFields.Add("64=" + strMessageType);
+                }
+                foreach (DataColumn dc in dt.Columns)
+                {
+                    lstFields.Add(dc.ColumnName + "=" + Convert.ToString(dr[dc], System.Globalization.CultureInfo.InvariantCulture));
+                }
+                lstRows.Add(string.Join("|", lstFields));
+            }
+            return string.Join("$", lstRows);
+        }
+
+        /// <summary>
+        /// A smart order: written to the order queue (the path's last part names it), and its submission logged
+        /// in the SOR log book with the scrip's best bid and offer at that time (stp_InsertSORLog).
+        /// </summary>
+        public static void SubmitSORLogDepth(string strRequest, string strMsmqPath)
+        {
+            new MSMQHandler.OrdrEQueuewriter(strMsmqPath, MSMQHandler.MessageFormat.Byte, 0).WriteMessage(System.Text.Encoding.ASCII.GetBytes(strRequest));
+            Dictionary<string, string> dcFields = strRequest.Split('|').Where(x => x.Contains("="))
+                .Select(x => x.Split(new[] { '=' }, 2)).GroupBy(x => x[0]).ToDictionary(x => x.Key, x => x.First()[1]);
+            string strSegment, strToken;
+            dcFields.TryGetValue("1", out strSegment);
+            dcFields.TryGetValue("7", out strToken);
+            Db.Admin.ExecuteNonQuery("stp_InsertSORLog", strSegment, strToken, strRequest);
+        }
+
+        /// <summary>The market watch of the scrips: a "64=206|..." message a scrip.</summary>
+        public static string ProcessMktWatchResponse(DataSet dsMarketWatch, string strReserved)
+        {
+            return TagRows(dsMarketWatch.Tables[0], "206");
+        }
+
+        /// <summary>The depth of a scrip: a "64=127|..." message a level.</summary>
+        public static string ProcessBestFiveResponse(DataSet dsBestFive)
+        {
+            return TagRows(dsBestFive.Tables[0], "127");
+        }
+
+        /// <summary>
+        /// The price a market order would get: the best offer for a buy, the best bid for a sell, the last traded
+        /// price when that side is empty (stp_GetMarketPrice). arrMktProtectionPert, when given, gets the side
+        /// ([0]) and that price ([1]) for GetPriceWithMktProtectionPert.
+        /// </summary>
+        public static string GetPriceforMktOrder(string strBuyOrSell, string strToken, string strSegmentId, string strOFConString, string strOMConString,
+            string[] arrMktProtectionPert = null, string strInstrument = "")
+        {
+            DataRow dr = Db.FirstRow(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMarketPrice", Convert.ToInt32(strSegmentId), Convert.ToInt32(strToken)));
+            string strPrice = Db.Text(dr, strBuyOrSell == "SELL" ? "nBestBuy" : "nBestSell");
+            if (strPrice == string.Empty || strPrice == "0")
+            {
+                strPrice = dr == null ? "0" : Db.Text(dr, "nLTP");
+            }
+            if (arrMktProtectionPert != null && arrMktProtectionPert.Length > 1)
+            {
+                arrMktProtectionPert[0] = strBuyOrSell;
+                arrMktProtectionPert[1] = strPrice;
+            }
+            return strPrice;
+        }
+
+        /// <summary>
+        /// The price moved by the market protection percentage against the order's side (up for a buy, down
+        /// for a sell), rounded to a whole price unit; unchanged when no side is known.
+        /// </summary>
+        public static string GetPriceWithMktProtectionPert(string strPrice, double dblMktProtectionPert, string[] arrMktProtectionPert, string strReserved, bool blReserved)
+        {
+            string strSide = arrMktProtectionPert != null && arrMktProtectionPert.Length > 0 ? arrMktProtectionPert[0] : null;
+            if (strSide != "BUY" && strSide != "SELL")
+            {
+                return strPrice;
+            }
+            double dblPrice = Convert.ToDouble(strPrice, System.Globalization.CultureInfo.InvariantCulture);
+            dblPrice = strSide == "BUY" ? dblPrice * (1 + dblMktProtectionPert / 100) : dblPrice * (1 - dblMktProtectionPert / 100);
+            return Math.Round(dblPrice).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The two leg tokens of a spread contract, in columns nFIILimit and nNRILimit (stp_GetSpreadTokens).</summary>
+        public static DataSet GetSpreadTokens(string strScripCode, string strSegmentId, string strOMConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetSpreadTokens", Convert.ToInt32(strSegmentId), Convert.ToInt32(strScripCode));
+        }
+
+        /// <summary>The indices of the '$'-separated tokens: "7=token|IndexName=..|8=value|Change=.." an index, joined by '$' (stp_GetIndexSubscription).</summary>
+        public static string GetIndexSubscriptionResponse(string strTokens, string strOFConString)
+        {
+            return TagRows(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetIndexSubscription", strTokens).Tables[0], null);
+        }
+
+        /// <summary>
+        /// Posts a request to the order gateway's REST API (strUrl); strResponse is its answer. False when the
+        /// gateway cannot be reached or answers with an HTTP error.
+        /// </summary>
+        public static bool SendRequesToOCRestAPI(string strUrl, string strRequest, out string strResponse)
+        {
+            strResponse = string.Empty;
+            try
+            {
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(strUrl);
+                request.Method = "POST";
+                request.ContentType = "text/plain";
+                byte[] arrBody = System.Text.Encoding.ASCII.GetBytes(strRequest);
+                using (System.IO.Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(arrBody, 0, arrBody.Length);
+                }
+                using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
+                {
+                    strResponse = reader.ReadToEnd();
+                    return response.StatusCode == System.Net.HttpStatusCode.OK;
+                }
+            }
+            catch (System.Net.WebException ex)
+            {
+                strResponse = ex.Message;
+                return false;
+            }
         }
     }
 }

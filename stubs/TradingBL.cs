@@ -315,5 +315,12 @@ namespace FT.TradingBL
             strProduct = Convert.ToString(dr["sProduct"]);
             return iResponseCode == 0;
         }
+
+        /// <summary>The same check, under the name DataFetcher.8.cs calls it.</summary>
+        public static bool CheckWCFSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, out int iResponseCode)
+        {
+            return CheckAndUpdateWCFSession(strSessionId, objSITemplate, blEncrypted, ReqProduct, strOCTransactionId, out iResponseCode);
+        }
     }
 }

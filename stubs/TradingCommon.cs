@@ -246,6 +246,24 @@ namespace FT.TradingBL
         {
             return Decryption(strEncrypted, iKeySize);
         }
+
+        /// <summary>The five best bids and offers of a scrip, one row a level (stp_GetBestFive).</summary>
+        public static DataSet GetBestFiveData(string strExchangeId, string strScripCode, string strOFConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetBestFive", Convert.ToInt32(strExchangeId), Convert.ToInt32(strScripCode));
+        }
+
+        /// <summary>Each segment's market status: "segment|market type|status", joined by '$' (stp_GetMarketStatus).</summary>
+        public static string GetMarketStatusResponse(string strOFConString)
+        {
+            return JoinRows(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMarketStatus").Tables[0]);
+        }
+
+        /// <summary>Each segment's auctions: "segment|auction number|status", joined by '$' (stp_GetAllAuctionStatus).</summary>
+        public static string GetAllAuctionStatus(string strOFConString)
+        {
+            return JoinRows(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetAllAuctionStatus").Tables[0]);
+        }
     }
 
     public class Scrip
@@ -755,6 +773,70 @@ namespace FT.TradingBL
         public static DataSet GetGTDOrderSummaryBook(string strOMConString, string strUserId, int iFrom, int iTo)
         {
             return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetGTDOrderSummaryBook", strUserId, iFrom, iTo);
+        }
+
+        /// <summary>
+        /// The order messages after nLastUpdated (only the interactive ones when asked), in the columns
+        /// "Message Details", "Transaction Date Time" and nTransactionTime (stp_GetOrderMessages).
+        /// </summary>
+        public static DataTable GetOrderMessages(string strOMConString, string strBuyLMT, string strSellLMT, string strIndex, bool blDfmAdxAllowed,
+            string strLastUpdated, bool blForInteractiveMsg, string strOCTransactionDBConString, string strReserved)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetOrderMessages", strLastUpdated, blForInteractiveMsg));
+        }
+
+        // The report jobs of DataFetcher.8.cs (another issue's): each reads the procedure of its name.
+        public static DataTable GetBrokerInfo()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetBrokerInfo"));
+        }
+
+        public static DataSet GetLimitsSet(string strOMConString, string strTerminalId, string strTMCode, Dictionary<string, string> dcExchanges, string strAccountType,
+            string strManagerVersion)
+        {
+            return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetLimitsSet", strTerminalId, strTMCode, string.Join(",", dcExchanges.Keys), strAccountType);
+        }
+
+        public static DataTable GetMarketMovement(string strOMConString, string strOFConString, int iExchange, int iSegment, int iDisclosedVolume)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMarketMovement", iExchange, iSegment, iDisclosedVolume));
+        }
+
+        public static DataTable GetMostActiveSecurities()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetMostActiveSecurities"));
+        }
+
+        public static DataTable GetTopGainersLosers()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetTopGainersLosers"));
+        }
+
+        public static DataTable GetMyConnectionInfo(string strOMConString, string strTerminalId, string strTMCode)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetMyConnectionInfo", strTerminalId, strTMCode));
+        }
+
+        public static DataTable GetTradeHistory(string strOMConString, int iSegment, DateTime dtFrom, DateTime dtTo, string strTerminalId, string strTMCode, string strExchangeCode)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetTradeHistory", iSegment, dtFrom, dtTo, strTerminalId, strTMCode, strExchangeCode));
+        }
+
+        public static DataTable GetOrderBookHistory(string strOMConString, int iFrom, int iTo, string strTerminalId, string strTMCode, string strAccountType,
+            string strExchangeCode, string strOrderStatus, string strOrderNumber, string strScripCode)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetOrderBookHistory", iFrom, iTo, strTerminalId, strTMCode,
+                strAccountType, strExchangeCode, strOrderStatus, strOrderNumber, strScripCode));
+        }
+
+        public static DataTable GetAdvancedFundsView(string strOMConString, string strTerminalId, string strTMCode, long lSegment, string strReserved)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetAdvancedFundsView", strTerminalId, strTMCode, lSegment));
+        }
+
+        public static DataTable GetFundsView(string strOMConString, string strTerminalId, string strTMCode, long lSegment)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetFundsView", strTerminalId, strTMCode, lSegment));
         }
     }
 
