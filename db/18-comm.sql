@@ -116,8 +116,13 @@ BEGIN
   ORDER BY nTransactionTime, nMessageId;
 END//
 
+-- The order gateway's order numbers, from 19000001, never given twice.
+CREATE TABLE tbl_OGOrderNumbers (
+  nOrderNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY
+) AUTO_INCREMENT = 19000001//
+
 -- The order gateway: a new order of a known scrip with a quantity above 0 and a price not below 0 gets
--- the next order number (from 19000001); each answers nOrderNo and sError (empty when done).
+-- the next order number; each answers nOrderNo and sError (empty when done).
 CREATE PROCEDURE stp_OGPlaceOrder(IN p_nUserId INT, IN p_nMarketSegmentId INT, IN p_nToken INT, IN p_nBuySell INT, IN p_nQuantity INT, IN p_nPrice INT)
 BEGIN
   DECLARE v_sSymbol VARCHAR(50);
@@ -128,7 +133,8 @@ BEGIN
   ELSEIF p_nQuantity <= 0 OR p_nBuySell NOT IN (1, 2) OR p_nPrice < 0 THEN
     SELECT 0 AS nOrderNo, 'Invalid quantity, side or price' AS sError;
   ELSE
-    SELECT GREATEST(IFNULL(MAX(nOrderNo), 0), 19000000) + 1 INTO v_nOrderNo FROM tbl_Orders WHERE nOrderNo > 19000000;
+    INSERT INTO tbl_OGOrderNumbers (nOrderNo) VALUES (NULL);
+    SET v_nOrderNo = LAST_INSERT_ID();
     INSERT INTO tbl_Orders (nOrderNo, nUserId, nMarketSegmentId, nToken, sSymbol, nBuySell, nQuantity, nPrice)
     VALUES (v_nOrderNo, p_nUserId, p_nMarketSegmentId, p_nToken, v_sSymbol, p_nBuySell, p_nQuantity, p_nPrice);
     INSERT INTO tbl_OrderMessages (sMessage, dTransaction, nTransactionTime)
