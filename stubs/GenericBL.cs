@@ -61,6 +61,8 @@ namespace FT.GenericBL
         public static string EQSIP_FREQUENCY_LIST { get { return Settings.Get("EQSIP_FREQUENCY_LIST"); } }
         /// <summary>ON: a forgotten-password reset asks for the secret question and answer.</summary>
         public static string SECRET_QUEANS_STATUS { get { return Settings.Get("SECRET_QUEANS_STATUS"); } }
+        /// <summary>ON: a message written to an order queue is deflated first (NetNetSL.Common.CompressionObject).</summary>
+        public static string MSMQ_COMPRESSION_ENABLED { get { return Settings.Get("MSMQ_COMPRESSION_ENABLED"); } }
     }
 
     public static class GenericConfigManager

@@ -1,7 +1,7 @@
 // Stand-in for the maker's FT.TradingBL.MWProcess: market-watch requests turned into the scrip XML
 // that the feed's procedures read, and the daily price ranges and lifetime highs and lows of
-// tbl_ScripPriceRanges (stp_GetDPRLifeTimeHighLow), the reference rates of tbl_ReferenceRates, and
-// the market watch of the feed (tbl_MarketWatch, stp_GetMWData).
+// tbl_ScripPriceRanges (stp_GetDPRLifeTimeHighLow), the reference rates of tbl_ReferenceRates, the
+// market watch of the feed (tbl_MarketWatch, stp_GetMWData) and the quotes of tbl_MarketQuotes.
 using System;
 using System.Data;
 using System.Linq;
@@ -83,6 +83,12 @@ namespace FT.TradingBL
         public static DataSet GetMWDataSet(string strScripXml, string strOFConString)
         {
             return DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMWData", strScripXml);
+        }
+
+        /// <summary>The quotes of the scrips of the XML (ProcessReuqestString's), columns named by tag (stp_GetMWDataForSL).</summary>
+        public static DataSet GetMWDataSetForSL(string strScripXml, string strOFConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMWDataForSL", strScripXml);
         }
     }
 }

@@ -262,6 +262,24 @@ namespace FT.TradingBL
         {
             return User.GetGroupId(strUserId, strWAConString);
         }
+
+        /// <summary>The five best bids and offers of a scrip, one row a level (stp_GetBestFive).</summary>
+        public static DataSet GetBestFiveData(string strExchangeId, string strScripCode, string strOFConString)
+        {
+            return DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetBestFive", Convert.ToInt32(strExchangeId), Convert.ToInt32(strScripCode));
+        }
+
+        /// <summary>Each segment's market status: "segment|market type|status", joined by '$' (stp_GetMarketStatus).</summary>
+        public static string GetMarketStatusResponse(string strOFConString)
+        {
+            return Db.JoinRows(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetMarketStatus").Tables[0]);
+        }
+
+        /// <summary>Each segment's auctions: "segment|auction number|status", joined by '$' (stp_GetAllAuctionStatus).</summary>
+        public static string GetAllAuctionStatus(string strOFConString)
+        {
+            return Db.JoinRows(DatabaseFactory.CreateDatabase(strOFConString, true).ExecuteDataSet("stp_GetAllAuctionStatus").Tables[0]);
+        }
     }
 
     public class Scrip
