@@ -217,13 +217,15 @@ CREATE TABLE tbl_OrderMessages (
   dCreated DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 )//
 
--- The latest buy and sell messages after p_sLastUpdated ('' all), at most the limits ('' no limit), oldest first.
+-- The latest buy and sell messages after p_sLastUpdated ('' all), at most the limits ('' no limit), oldest first;
+-- nTransactionTime (the message id) is what the client sends back as the last seen.
 CREATE PROCEDURE stp_GetOrderMessages(IN p_sBuyLimit VARCHAR(10), IN p_sSellLimit VARCHAR(10), IN p_sLastUpdated VARCHAR(20), IN p_bInteractive TINYINT)
 BEGIN
   DECLARE v_nBuy INT DEFAULT CAST(IFNULL(NULLIF(p_sBuyLimit, ''), '100000') AS INT);
   DECLARE v_nSell INT DEFAULT CAST(IFNULL(NULLIF(p_sSellLimit, ''), '100000') AS INT);
   DECLARE v_nAfter INT DEFAULT CAST(IFNULL(NULLIF(p_sLastUpdated, ''), '0') AS INT);
-  SELECT nMessageId, nBuySell, sMessage, dCreated FROM (
+  SELECT nMessageId, nBuySell, sMessage AS `Message Details`, DATE_FORMAT(dCreated, '%d/%m/%Y %H:%i:%s') AS `Transaction Date Time`,
+         nMessageId AS nTransactionTime FROM (
     (SELECT nMessageId, nBuySell, sMessage, dCreated FROM tbl_OrderMessages
      WHERE nBuySell = 1 AND nMessageId > v_nAfter AND bInteractive = p_bInteractive ORDER BY nMessageId DESC LIMIT v_nBuy)
     UNION ALL

@@ -1,5 +1,5 @@
 -- Comm requests (CommDataFetcher.cs, QueueHandler.cs): the trading manager's market data (quotes, depth,
--- market status), the order gateway's orders and order messages, margin plus parameters, spread legs and
+-- market status), the order gateway's orders and their messages (tbl_OrderMessages of db/08), margin plus parameters, spread legs and
 -- the smart-order log. Prices are in paise, as in tbl_Orders.
 DELIMITER //
 
@@ -8,18 +8,9 @@ DELIMITER //
 INSERT IGNORE INTO tbl_SITemplates (sTemplateId, sOMIP, sOCMsmqPath) VALUES ('CMQ', '127.0.0.1', 'commqueue'),
   ('CMR', '127.0.0.1', 'http://127.0.0.1:8080/stubs/OrderGateway.ashx')//
 
--- The feed's latest quote of a scrip.
-CREATE TABLE tbl_MarketQuotes (
-  nMarketSegmentId INT NOT NULL,
-  nToken INT NOT NULL,
-  nLTP INT NOT NULL DEFAULT 0,
-  nOpen INT NOT NULL DEFAULT 0,
-  nHigh INT NOT NULL DEFAULT 0,
-  nLow INT NOT NULL DEFAULT 0,
-  nClose INT NOT NULL DEFAULT 0,
-  nVolume BIGINT NOT NULL DEFAULT 0,
-  PRIMARY KEY (nMarketSegmentId, nToken)
-)//
+-- The feed's latest quote of a scrip (tbl_MarketQuotes of db/08), also in paise as the comm requests read it.
+ALTER TABLE tbl_MarketQuotes MODIFY fLTP DECIMAL(18,4) NOT NULL DEFAULT 0, ADD COLUMN nLTP INT NOT NULL DEFAULT 0, ADD COLUMN nOpen INT NOT NULL DEFAULT 0, ADD COLUMN nHigh INT NOT NULL DEFAULT 0,
+  ADD COLUMN nLow INT NOT NULL DEFAULT 0, ADD COLUMN nClose INT NOT NULL DEFAULT 0//
 
 -- The five best bids and offers of a scrip, level 1 the best.
 CREATE TABLE tbl_BestFive (
@@ -98,24 +89,6 @@ BEGIN
   SELECT nLeg1Token AS nFIILimit, nLeg2Token AS nNRILimit FROM tbl_SpreadLegs WHERE nMarketSegmentId = p_nMarketSegmentId AND nToken = p_nToken;
 END//
 
--- Messages of the order gateway (order accepted, modified, cancelled); nTransactionTime in seconds since 1970.
-CREATE TABLE tbl_OrderMessages (
-  nMessageId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  sMessage VARCHAR(500) NOT NULL,
-  dTransaction DATETIME NOT NULL,
-  nTransactionTime BIGINT NOT NULL,
-  bInteractive TINYINT NOT NULL DEFAULT 1
-)//
-
--- The messages after p_sLastUpdated (a transaction time; empty for all), only interactive ones when asked.
-CREATE PROCEDURE stp_GetOrderMessages(IN p_sLastUpdated VARCHAR(20), IN p_bInteractive TINYINT)
-BEGIN
-  SELECT sMessage AS `Message Details`, DATE_FORMAT(dTransaction, '%d/%m/%Y %H:%i:%s') AS `Transaction Date Time`, nTransactionTime
-  FROM tbl_OrderMessages
-  WHERE nTransactionTime > CAST(IF(IFNULL(p_sLastUpdated, '') = '', '0', p_sLastUpdated) AS SIGNED) AND (p_bInteractive = 0 OR bInteractive = 1)
-  ORDER BY nTransactionTime, nMessageId;
-END//
-
 -- The order gateway's order numbers, from 19000001, never given twice.
 CREATE TABLE tbl_OGOrderNumbers (
   nOrderNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY
@@ -137,8 +110,8 @@ BEGIN
     SET v_nOrderNo = LAST_INSERT_ID();
     INSERT INTO tbl_Orders (nOrderNo, nUserId, nMarketSegmentId, nToken, sSymbol, nBuySell, nQuantity, nPrice)
     VALUES (v_nOrderNo, p_nUserId, p_nMarketSegmentId, p_nToken, v_sSymbol, p_nBuySell, p_nQuantity, p_nPrice);
-    INSERT INTO tbl_OrderMessages (sMessage, dTransaction, nTransactionTime)
-    VALUES (CONCAT('Order ', v_nOrderNo, ' accepted: ', IF(p_nBuySell = 1, 'Buy ', 'Sell '), p_nQuantity, ' ', v_sSymbol, ' at ', p_nPrice), NOW(), UNIX_TIMESTAMP());
+    INSERT INTO tbl_OrderMessages (nBuySell, sMessage, bInteractive)
+    VALUES (p_nBuySell, CONCAT('Order ', v_nOrderNo, ' accepted: ', IF(p_nBuySell = 1, 'Buy ', 'Sell '), p_nQuantity, ' ', v_sSymbol, ' at ', p_nPrice), 1);
     SELECT v_nOrderNo AS nOrderNo, '' AS sError;
   END IF;
 END//
@@ -151,8 +124,8 @@ BEGIN
     SELECT p_nOrderNo AS nOrderNo, 'Invalid quantity or price' AS sError;
   ELSE
     UPDATE tbl_Orders SET nQuantity = p_nQuantity, nPrice = p_nPrice WHERE nOrderNo = p_nOrderNo;
-    INSERT INTO tbl_OrderMessages (sMessage, dTransaction, nTransactionTime)
-    VALUES (CONCAT('Order ', p_nOrderNo, ' modified: ', p_nQuantity, ' at ', p_nPrice), NOW(), UNIX_TIMESTAMP());
+    INSERT INTO tbl_OrderMessages (nBuySell, sMessage, bInteractive)
+    SELECT nBuySell, CONCAT('Order ', p_nOrderNo, ' modified: ', p_nQuantity, ' at ', p_nPrice), 1 FROM tbl_Orders WHERE nOrderNo = p_nOrderNo;
     SELECT p_nOrderNo AS nOrderNo, '' AS sError;
   END IF;
 END//
@@ -163,9 +136,9 @@ BEGIN
   IF NOT EXISTS (SELECT 1 FROM tbl_Orders WHERE nOrderNo = p_nOrderNo) THEN
     SELECT p_nOrderNo AS nOrderNo, 'No such order' AS sError;
   ELSE
+    INSERT INTO tbl_OrderMessages (nBuySell, sMessage, bInteractive)
+    SELECT nBuySell, CONCAT('Order ', p_nOrderNo, ' cancelled'), 1 FROM tbl_Orders WHERE nOrderNo = p_nOrderNo;
     DELETE FROM tbl_Orders WHERE nOrderNo = p_nOrderNo;
-    INSERT INTO tbl_OrderMessages (sMessage, dTransaction, nTransactionTime)
-    VALUES (CONCAT('Order ', p_nOrderNo, ' cancelled'), NOW(), UNIX_TIMESTAMP());
     SELECT p_nOrderNo AS nOrderNo, '' AS sError;
   END IF;
 END//

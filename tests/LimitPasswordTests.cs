@@ -70,9 +70,9 @@ namespace WEBBL.Tests
             string strLast = Host.Scalar("SELECT IFNULL(MAX(nMessageId), 0) FROM tbl_OrderMessages");
             Host.Sql("INSERT INTO tbl_OrderMessages (nBuySell, sMessage, bInteractive) VALUES (1, 'I9T buy A', 0), (1, 'I9T buy B', 0), (2, 'I9T sell A', 0), (1, 'I9T buy I', 1)");
             JArray rows = Rows(Post("DataFetcher.GetOrderMessages", "5611=1|5612=5|5016=1|5015=T1|nLastUpdated=" + strLast), "dtOrderMessages");
-            Assert.Equal(new[] { "I9T buy B", "I9T sell A" }, rows.Select(x => (string)x["sMessage"]));
+            Assert.Equal(new[] { "I9T buy B", "I9T sell A" }, rows.Select(x => (string)x["Message Details"]));
             rows = Rows(Post("DataFetcher.GetOrderMessages", "5015=T1|ForInteractiveMsg=true|nLastUpdated=" + strLast), "dtOrderMessages");
-            Assert.Equal("I9T buy I", (string)rows.Single()["sMessage"]);
+            Assert.Equal("I9T buy I", (string)rows.Single()["Message Details"]);
         }
 
         [Fact]
