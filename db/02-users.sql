@@ -57,6 +57,7 @@ CREATE TABLE tbl_Users (
   sMarginPlusAllowed VARCHAR(200) NOT NULL DEFAULT '',
   sMarketProtection VARCHAR(200) NOT NULL DEFAULT '',
   sDefaultWorkspace VARCHAR(100) NOT NULL DEFAULT '',
+  sUserUniqueId VARCHAR(50) NOT NULL DEFAULT '',
   PRIMARY KEY (sUserId, sGroupId)
 )//
 

@@ -98,7 +98,14 @@ CREATE TABLE tbl_DPBanks (
   sDPBankId VARCHAR(20) NOT NULL PRIMARY KEY,
   sDPId VARCHAR(20) NOT NULL,
   sBankName VARCHAR(100) NOT NULL DEFAULT '',
-  bActive TINYINT NOT NULL DEFAULT 1
+  bActive TINYINT NOT NULL DEFAULT 1,
+  -- the bank's gateway addresses (holding view, hold, release, return page) and the broker's ids there
+  sDPBankURL VARCHAR(300) NOT NULL DEFAULT '',
+  sDPHoldURL VARCHAR(300) NOT NULL DEFAULT '',
+  sDPReleaseURL VARCHAR(300) NOT NULL DEFAULT '',
+  sDPReturnURL VARCHAR(300) NOT NULL DEFAULT '',
+  sBrokerId VARCHAR(20) NOT NULL DEFAULT '',
+  sRelationId VARCHAR(20) NOT NULL DEFAULT ''
 )//
 
 CREATE TABLE tbl_DPBeneficiaries (
@@ -107,12 +114,18 @@ CREATE TABLE tbl_DPBeneficiaries (
   sDPId VARCHAR(20) NOT NULL,
   nBeneficiaryAccountNumber BIGINT NOT NULL,
   sDPBankId VARCHAR(20) NOT NULL,
+  nPriority INT NOT NULL DEFAULT 1,
+  sDepository VARCHAR(10) NOT NULL DEFAULT 'NSDL',
   PRIMARY KEY (sUserId, sGroupId, sDPId, nBeneficiaryAccountNumber)
 )//
 
+-- A user's beneficiary accounts; or, with no user given, the user and group of a DP client id (the
+-- account number, alone or with the DP id before or after it).
 CREATE PROCEDURE stp_GetODINDPGatewayDetails(IN p_sDealerId VARCHAR(50), IN p_sUserId VARCHAR(50), IN p_sGroupId VARCHAR(20))
 BEGIN
-  SELECT sDPId, nBeneficiaryAccountNumber, sDPBankId FROM tbl_DPBeneficiaries WHERE sUserId = p_sUserId AND sGroupId = p_sGroupId;
+  SELECT sDPId, nBeneficiaryAccountNumber, sDPBankId, nPriority, sDepository, sUserId AS sClientId, sGroupId FROM tbl_DPBeneficiaries
+  WHERE (IFNULL(p_sUserId, '') <> '' AND sUserId = p_sUserId AND sGroupId = p_sGroupId)
+     OR (IFNULL(p_sUserId, '') = '' AND p_sDealerId IN (CAST(nBeneficiaryAccountNumber AS CHAR), CONCAT(sDPId, nBeneficiaryAccountNumber), CONCAT(nBeneficiaryAccountNumber, sDPId)));
 END//
 
 CREATE PROCEDURE stp_GetActiveDPDetails()

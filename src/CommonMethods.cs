@@ -1780,6 +1780,38 @@ namespace WEBBL
         {
             return FT.TradingBL.CommonMethods.Encryption2FA(strUserId, 512);
         }
+
+        /// <summary>
+        /// Text encrypted in the client protocol's scheme, decrypted (FT.TradingBL's Decrypting).
+        /// </summary>
+        public static string Decrypting(string strEncrypted)
+        {
+            return FT.TradingBL.CommonMethods.Decrypting(strEncrypted);
+        }
+
+        /// <summary>
+        /// An attribute of the document with its value (FT.TradingBL's CreateXmlAttribute).
+        /// </summary>
+        public static XmlAttribute CreateXmlAttribute(XmlDocument xmlDoc, string strName, string strValue)
+        {
+            return FT.TradingBL.CommonMethods.CreateXmlAttribute(xmlDoc, strName, strValue);
+        }
+
+        /// <summary>
+        /// The request product of a front-end product code (FT.TradingBL's GetRequestProduct).
+        /// </summary>
+        public static Constants.RequestProduct GetRequestProduct(string strFEProductCode)
+        {
+            return FT.TradingBL.CommonMethods.GetRequestProduct(strFEProductCode);
+        }
+
+        /// <summary>
+        /// The exchange name of a market segment (FT.TradingBL's GetExchangeName).
+        /// </summary>
+        public static string GetExchangeName(int iSegmentId)
+        {
+            return FT.TradingBL.CommonMethods.GetExchangeName(iSegmentId);
+        }
     }
 
 }

@@ -636,7 +636,7 @@ namespace WEBBL
                                         {
                                             CLNT_NM = CLNT_NM.Substring(0, 40);
                                         }
-                                        CLNT_NM.PadRight(40, ' ');
+                                        CLNT_NM = CLNT_NM.PadRight(40, ' ');
                                         objDPRequest.ClientName = CLNT_NM;
                                         objDPRequest.BalanceType = "02";
                                         objDPRequest.Description = string.Empty;
@@ -1013,7 +1013,7 @@ namespace WEBBL
 
                 _strResponseStatus = CheckHoldingViewResponse(BankResponse, "BOM");
 
-                if (_strResponseStatus != "")
+                if (_strResponseStatus == "")
                 {
                     DP.AllDPResponse objProcessDPResponse = new DP.AllDPResponse();
                     objProcessDPResponse.SITemplateID = SITemplateID;
@@ -3087,7 +3087,7 @@ namespace WEBBL
                     DataView dvMktAvailable = dtbMktSegAvailable.Tables[0].DefaultView;
                     //Checking for exchange access
                     Dictionary<string, string> dctMktSegmentAllowedResp = new Dictionary<string, string>();
-                    dctMktSegmentAllowedResp = DataFetcher.GetMarketSegmentAllowed(strUserId, strIsFODealer, strUserManagerSITemplate);
+                    dctMktSegmentAllowedResp = DataFetcher.GetMarketSegmentAllowed(strUserId, strGroupId, strUserManagerSITemplate);
                     string strMktAvailable = string.Empty;
                     if (dctMktSegmentAllowedResp != null && dctMktSegmentAllowedResp.Keys.Count > 0)
                     {

@@ -388,6 +388,12 @@ namespace FT.Constant
         {
             RMSPosition = 4
         }
+
+        /// <summary>The UCO hold-sync bank id; AllDPResponse compares the same bank id with the literal "UCOHOLDSYNC".</summary>
+        public const string C_S_BANK_ID_UCOHOLDSYNC = "UCOHOLDSYNC";
+
+        /// <summary>The message code of App_Data/Messages.xml for a sell above the EDIS-approved quantity ({1} the exchange).</summary>
+        public const string C_S_MSGCODE_INVALID_QTY_FOR_EDIS = "EDIS_INVALID_QTY";
     }
 
     /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>

@@ -57,6 +57,11 @@ namespace FT.GenericBL
         public static string NESPER_ALERT_MSMQ_PATH { get { return Settings.Get("NESPER_ALERT_MSMQ_PATH"); } }
         public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
+        public static string DP_ALLOCATION_MSGCODE { get { return Settings.Get("DP_ALLOCATION_MSGCODE"); } }
+        public static string DP_DEALLOCATION_MSGCODE { get { return Settings.Get("DP_DEALLOCATION_MSGCODE"); } }
+        public static string DP_BOB_REQUEST_METHOD { get { return Settings.Get("DP_BOB_REQUEST_METHOD"); } }
+        public static string PGDP_RALLETIX_SIBHOLD { get { return Settings.Get("PGDP_RALLETIX_SIBHOLD"); } }
+        public static string EDIS_NEWNETNET_EDIS_URL { get { return Settings.Get("EDIS_NEWNETNET_EDIS_URL"); } }
     }
 
     public static class GenericConfigManager
@@ -80,6 +85,9 @@ namespace FT.GenericBL
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
         public static string PG_CONN_STRING { get { return Settings.Get("PG_CONN_STRING"); } }
         public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
+        public static bool DP_ALLOW_COLLATERAL_BENEFITS { get { return Settings.GetBool("DP_ALLOW_COLLATERAL_BENEFITS"); } }
+        public static string DEFAULT_COLLATERAL_PRODUCT { get { return Settings.Get("DEFAULT_COLLATERAL_PRODUCT"); } }
+        public static string NewNetNetLink { get { return Settings.Get("NewNetNetLink"); } }
     }
 
     public static class PGConfigManager
@@ -87,6 +95,11 @@ namespace FT.GenericBL
         public static string PG_RALLETIX_SIBHOLD { get { return Settings.Get("PG_RALLETIX_SIBHOLD"); } }
         public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
         public static string PG_DPReportView { get { return Settings.Get("PG_DPReportView"); } }
+        public static string DP_MULTIDP_URL_OPTION { get { return Settings.Get("DP_MULTIDP_URL_OPTION"); } }
+        public static string PG_PROXY_IP { get { return Settings.Get("PG_PROXY_IP"); } }
+        public static string PG_PROXY_PORT { get { return Settings.Get("PG_PROXY_PORT"); } }
+        public static string PG_PROXY_USERNAME { get { return Settings.Get("PG_PROXY_USERNAME"); } }
+        public static string PG_PROXY_PWD { get { return Settings.Get("PG_PROXY_PWD"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -184,6 +197,12 @@ namespace FT.GenericBL
         public static string FormatStringinInQueryFormat(string strValues)
         {
             return string.Join(",", Array.ConvertAll(strValues.Split(','), x => "'" + x.Trim().Replace("'", "''") + "'"));
+        }
+
+        /// <summary>A batch id for the requests of one call: the user id and the time to the millisecond.</summary>
+        public static string GenerateBatchId(string strUserId)
+        {
+            return strUserId + DateTime.Now.ToString("yyyyMMddHHmmssfff");
         }
     }
 

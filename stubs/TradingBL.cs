@@ -79,6 +79,9 @@ namespace FT.TradingBL
         public bool bMDaaSStatus { get { return Col("bMDaaSStatus") == "1"; } }
         public string sDPAutoHold { get { return Col("sDPAutoHold"); } }
         public string OCProfileDBConString { get { return GenericConfigManager.OCPROFILEDB_CONN_STRING; } }
+
+        /// <summary>The order manager's database of the user's template (one database here).</summary>
+        public string OMConString { get { return Settings.Get("OM_CONN_STRING"); } }
     }
 
     /// <summary>
@@ -291,6 +294,15 @@ namespace FT.TradingBL
             response.Messages.Add(Convert.ToString(drResult["sMessage"]));
             return response;
         }
+
+        /// <summary>The user by id, as the six-argument form.</summary>
+        public User(string strUserId, string strGroupId, bool blIsUser, bool blIsBranch)
+            : this(strUserId, strGroupId)
+        {
+        }
+
+        /// <summary>The id that the user's REST session was opened with (the users' sUserUniqueId).</summary>
+        public string UserUniqueId { get { return Col("sUserUniqueId"); } }
     }
 
     public static class NetNetSession
@@ -314,6 +326,14 @@ namespace FT.TradingBL
             iResponseCode = Convert.ToInt32(dr["nResponseCode"]);
             strProduct = Convert.ToString(dr["sProduct"]);
             return iResponseCode == 0;
+        }
+
+        /// <summary>The REST form of the session check: the same live-session test, the user's ids and unique id not checked again.</summary>
+        public static bool CheckAndUpdatRestSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, bool blReserved, string strReserved, out int iResponseCode,
+            string strUserId, string strGroupId, string strUniqueId, bool blIsReadOnly)
+        {
+            return CheckAndUpdateWCFSession(strSessionId, objSITemplate, blEncrypted, ReqProduct, strOCTransactionId, out iResponseCode);
         }
     }
 }

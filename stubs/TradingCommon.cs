@@ -246,6 +246,13 @@ namespace FT.TradingBL
         {
             return Decryption(strEncrypted, iKeySize);
         }
+
+        /// <summary>The product of a front-end product code: the RequestProduct of that name (NET when none matches).</summary>
+        public static FT.Constant.Constants.RequestProduct GetRequestProduct(string strFEProductCode)
+        {
+            FT.Constant.Constants.RequestProduct product;
+            return Enum.TryParse(strFEProductCode, true, out product) ? product : FT.Constant.Constants.RequestProduct.NET;
+        }
     }
 
     public class Scrip

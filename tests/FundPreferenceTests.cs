@@ -54,7 +54,7 @@ namespace WEBBL.Tests
             Host.Sql("INSERT INTO tbl_PGPrioritySettings VALUES ('FP1', 'G1', 'HDFC', 1, 'Y'), ('FP1', 'G1', 'ICICI', 2, 'Y'), ('FP1', 'G1', 'SBI', 3, 'N')");
             Host.Sql("INSERT INTO tbl_CollateralBlockLogic VALUES (2)");
             Host.Sql("REPLACE INTO tbl_PGDealers VALUES ('M1', 'PGD1')");
-            Host.Sql("REPLACE INTO tbl_DPBeneficiaries VALUES ('FP1', 'G1', 'DP1', 1201000000000001, 'DPB1')");
+            Host.Sql("REPLACE INTO tbl_DPBeneficiaries (sUserId, sGroupId, sDPId, nBeneficiaryAccountNumber, sDPBankId) VALUES ('FP1', 'G1', 'DP1', 1201000000000001, 'DPB1')");
             strToken = Host.Login("FP1", "G1", "pw")["4"];
         }
 

@@ -99,8 +99,8 @@ namespace WEBBL.Tests
         [Fact]
         public void DPMappingNeedsAnAllowedActiveBank()
         {
-            Host.Sql("REPLACE INTO tbl_DPBanks VALUES ('DPB1', 'IN300', 'First Bank', 1), ('DPB3', 'IN302', 'Third Bank', 1)");
-            Host.Sql("REPLACE INTO tbl_DPBeneficiaries VALUES ('SA4', 'G1', 'IN300', 1201, 'DPB1'), ('SA5', 'G1', 'IN302', 1202, 'DPB3')");
+            Host.Sql("REPLACE INTO tbl_DPBanks (sDPBankId, sDPId, sBankName, bActive) VALUES ('DPB1', 'IN300', 'First Bank', 1), ('DPB3', 'IN302', 'Third Bank', 1)");
+            Host.Sql("REPLACE INTO tbl_DPBeneficiaries (sUserId, sGroupId, sDPId, nBeneficiaryAccountNumber, sDPBankId) VALUES ('SA4', 'G1', 'IN300', 1201, 'DPB1'), ('SA5', 'G1', 'IN302', 1202, 'DPB3')");
 
             Assert.True((bool)Host.PostRaw("DataFetcher.checkUserHasDPMapping", "SA4", "G1", "T1"));
             Assert.False((bool)Host.PostRaw("DataFetcher.checkUserHasDPMapping", "SA5", "G1", "T1"));

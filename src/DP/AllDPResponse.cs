@@ -12,6 +12,7 @@ using FT.TradingBL;
 using FT.Constant;
 namespace WEBBL.DP
 {
+    using DataFetcher = GenericDBManipulation.DataFetcher;
     /// <summary>
     /// Turns a depository bank's reply into rows, stores the holdings or the hold and release
     /// outcome, and passes allocations on to the manager. The DataFetcher and the User are kept on

@@ -10,6 +10,7 @@ using System.Data;
 
 namespace WEBBL.DP
 {
+    using DataFetcher = GenericDBManipulation.DataFetcher;
     /// <summary>
     /// Summary description for DPResponseClass
     /// </summary>

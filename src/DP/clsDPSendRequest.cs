@@ -13,6 +13,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace WEBBL.DP
 {
+    using DataFetcher = GenericDBManipulation.DataFetcher;
     /// <summary>
     /// Builds outbound hold, release and balance requests for depository banks and records them in
     /// the gateway database. The strGroupCode passed to FormQueryString picks the wire format: a

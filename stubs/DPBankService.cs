@@ -1,0 +1,137 @@
+// Stand-in for the depository banks' gateways (BOM, CBI, SIB ... BOB, FED): each answers a request
+// in that bank's format from the bank's own books (tbl_DPBankHoldings). Served by the host as
+// /stubs/DPBank.ashx/<bank>[/HoldingDetails]; the bank rows of stp_GetDPDetails point here.
+// - DPIFTXN banks: sRequestParm (query or form) carries <DPIFTXN>; a holding request (HDRQ) is
+//   answered HDRP with the client key's holdings (HDRPDTL), RESPCD 0000, or RESPCD 0001 when the
+//   bank holds nothing for the key; the answer is a web-service <string> with the XML escaped.
+// - BOB's direct form: XMLDATA carries the same XML; the answer is the bare <DPIFTXN>.
+// - FED: sRequestParm carries a fixed-width record; a balance request (BITB106A, 155 characters (trailing
+//   blanks may be lost on the way), balance type 02 at 124) is answered BITB206A with one 80-character block per ISIN and result code
+//   000, 001 (not a well-formed record) or 114 (no such account).
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Web;
+using System.Xml;
+using FT.GenericBL;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+
+namespace Stubs
+{
+    public class DPBankService : IHttpHandler
+    {
+        public bool IsReusable
+        {
+            get { return true; }
+        }
+
+        private static Database Db
+        {
+            get { return DatabaseFactory.CreateDatabase(GenericConfigManager.DPGATEWAY_CONN_STRING, true); }
+        }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            string[] arrPath = context.Request.PathInfo.Trim('/').Split('/');
+            string strBankId = arrPath[0];
+            string strRequest = context.Request.Unvalidated.QueryString["sRequestParm"] ?? context.Request.Unvalidated.Form["sRequestParm"];
+            string strBobRequest = context.Request.Unvalidated.QueryString["XMLDATA"];
+            string strAnswer;
+            if (strBobRequest != null)
+            {
+                strAnswer = AnswerDPIFTXN(strBankId, strBobRequest);
+            }
+            else if (strRequest != null && strRequest.TrimStart().StartsWith("<"))
+            {
+                strAnswer = "<?xml version=\"1.0\" encoding=\"utf-8\"?><string xmlns=\"http://tempuri.org/\">"
+                    + SecurityElement.Escape(AnswerDPIFTXN(strBankId, strRequest)) + "</string>";
+            }
+            else
+            {
+                strAnswer = AnswerFED(strBankId, strRequest ?? string.Empty);
+            }
+            context.Response.ContentType = "text/xml";
+            context.Response.Write(strAnswer);
+        }
+
+        private static string Text(XmlDocument doc, string strTag)
+        {
+            XmlNodeList nodes = doc.GetElementsByTagName(strTag);
+            return nodes.Count > 0 ? nodes[0].InnerText : string.Empty;
+        }
+
+        private static string Element(string strTag, object objValue)
+        {
+            return "<" + strTag + ">" + SecurityElement.Escape(Convert.ToString(objValue)) + "</" + strTag + ">";
+        }
+
+        /// <summary>The answer to a DPIFTXN request, by its message type.</summary>
+        private static string AnswerDPIFTXN(string strBankId, string strRequest)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(strRequest);
+            string strType = Text(doc, "MSGTP");
+            string strHeader = Element("MSGVER", Text(doc, "MSGVER")) + Element("MSGTP", strType.Substring(0, 2) + "RP") + Element("RELID", Text(doc, "RELID"))
+                + Element("SYSID", Text(doc, "SYSID")) + Element("EXGCD", Text(doc, "EXGCD") == string.Empty ? "NSE" : Text(doc, "EXGCD"))
+                + Element("SENDTM", DateTime.Now.ToString("yyyyMMddHH:mm:ss")) + Element("TXNREFNO", Text(doc, "TXNREFNO"))
+                + Element("CREFNO", strBankId + DateTime.Now.ToString("HHmmssfff"));
+            StringBuilder sbDetail = new StringBuilder();
+            if (strType == "HDRQ")
+            {
+                string strClientKey = Text(doc, "CLIKEY");
+                DataTable dt = Db.ExecuteDataSet("stp_DPBankGetHoldings", strBankId, strClientKey).Tables[0];
+                if (dt.Rows.Count == 0)
+                {
+                    sbDetail.Append(Element("CLIKEY", strClientKey)).Append(Element("RESPCD", "0001"))
+                        .Append(Element("RESPDESC", "No holdings with the bank for client key " + strClientKey)).Append(Element("RECCNT", 0));
+                }
+                else
+                {
+                    sbDetail.Append(Element("CLIKEY", strClientKey)).Append(Element("RESPCD", "0000")).Append(Element("RESPDESC", "SUCCESS"))
+                        .Append(Element("RECCNT", dt.Rows.Count));
+                    foreach (DataRow dr in dt.Rows)
+                    {
+                        sbDetail.Append("<HDRPDTL>").Append(Element("CLIKEY", strClientKey)).Append(Element("ISIN_CODE", dr["sISIN"]))
+                            .Append(Element("ISIN_NAME", dr["sISINName"])).Append(Element("QUANTITY", dr["nFreeQty"]))
+                            .Append(Element("TOT_BLOCK_QTY", dr["nBlockedQty"])).Append("</HDRPDTL>");
+                    }
+                }
+            }
+            else
+            {
+                sbDetail.Append(Element("RESPCD", "0002")).Append(Element("RESPDESC", "Message type " + strType + " not supported"));
+            }
+            return "<DPIFTXN><TXNHDR>" + strHeader + "</TXNHDR><TXNDTL>" + sbDetail + "</TXNDTL></DPIFTXN>";
+        }
+
+        /// <summary>FED's answer to a fixed-width record.</summary>
+        private static string AnswerFED(string strBankId, string strRecord)
+        {
+            string strHead = strRecord.PadRight(68).Substring(0, 56);
+            string strType = strHead.Substring(18, 8);
+            string strReplyType = "BITB2" + strType.Substring(5);
+            string strReply = strHead.Substring(0, 18) + strReplyType + DateTime.Now.ToString("yyyyMMddHHmmss") + strHead.Substring(40, 16)
+                + DateTime.Now.ToString("HHmmssfff").PadRight(12);
+            if (strType != "BITB106A" || strRecord.Length > 155 || strRecord.PadRight(155).Substring(124, 2) != "02")
+            {
+                return strReply + "001";
+            }
+            string strClientKey = strRecord.Substring(40, 8) + strRecord.Substring(48, 8);
+            DataTable dt = Db.ExecuteDataSet("stp_DPBankGetHoldings", strBankId, strClientKey).Tables[0];
+            if (dt.Rows.Count == 0)
+            {
+                return strReply + "114";
+            }
+            StringBuilder sb = new StringBuilder(strReply);
+            foreach (DataRow dr in dt.Rows)
+            {
+                sb.Append((Convert.ToString(dr["sISIN"]).PadRight(12) + "|11" + Convert.ToInt64(dr["nFreeQty"]).ToString("D14")
+                    + "|BO" + Convert.ToInt64(dr["nBlockedQty"]).ToString("D14") + "|").PadRight(80));
+            }
+            return sb + "000";
+        }
+    }
+}
