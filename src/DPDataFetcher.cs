@@ -1240,7 +1240,7 @@ namespace WEBBL
 
                 _strResponseStatus = CheckINGHoldingViewResponse(response, objDPRequest.MessageType);
 
-                if (_strResponseStatus != "")
+                if (_strResponseStatus == "")
                 {
                     DP.AllDPResponse objProcessDPResponse = new DP.AllDPResponse();
                     objProcessDPResponse.SITemplateID = SITemplateID;
@@ -3473,7 +3473,7 @@ namespace WEBBL
                 strGroupCode = objUser.GroupCode;
 
                 strRequest = dctRequest["UserId"].ToString() + "|" + dctRequest["GroupId"].ToString() + "|" + strUserCode + "|" + strGroupCode + "|true|" + "true" + "|" + strUserManagerSITemplate + "|" + strManagerVer + "|" + strUserName +
-                "|" + dctRequest["sDPBankId"].ToString() + "|" + dctRequest["ClientBeneficiaryIdVal"].ToString() + "|" + dctRequest["ClientBeneficiaryIdSel"].ToString() + "|" + " " + "|" + dctRequest["ScripName"].ToString() + "$" + " " +
+                "|" + dctRequest["sDPBankId"].ToString() + "|" + dctRequest["ClientBeneficiaryIdVal"].ToString() + "|" + dctRequest["ClientBeneficiaryIdSel"].ToString() + "|" + " " + "|" + dctRequest["ScripName"].ToString() + "$" +
                 dctRequest["ISIN"].ToString() + "$" + dctRequest["Quantity"].ToString() + "$" + dctRequest["MarketSegmentId"].ToString() + "|" + strMode + "|" + userUniqueId;
 
                 ErrorLogInfo.WriteInfoLog("DPdataFetcher.cs ** GetDPAutoHoldStatus ** DPAutoHoldStatus Request: " + strRequest);

@@ -5,9 +5,12 @@
 //   answered HDRP with the client key's holdings (HDRPDTL), RESPCD 0000, or RESPCD 0001 when the
 //   bank holds nothing for the key; the answer is a web-service <string> with the XML escaped.
 // - BOB's direct form: XMLDATA carries the same XML; the answer is the bare <DPIFTXN>.
-// - FED: sRequestParm carries a fixed-width record; a balance request (BITB106A, 155 characters (trailing
-//   blanks may be lost on the way), balance type 02 at 124) is answered BITB206A with one 80-character block per ISIN and result code
-//   000, 001 (not a well-formed record) or 114 (no such account).
+// - FED: sRequestParm carries a fixed-width record; a balance request (BITB106A, 155 characters,
+//   trailing blanks may be lost on the way, balance type 02 at 124) is answered BITB206A with one
+//   80-character block per ISIN and result code 000, 001 (not a well-formed record) or 114 (no
+//   such account); a hold (BITB203A) or release (BITB204A) of an ISIN with that ISIN's block and
+//   000, 114 or 116 (quantity short).
+// - Holds and releases (HARQ/HRRQ) move quantities between free and blocked in the bank's books.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -100,11 +103,59 @@ namespace Stubs
                     }
                 }
             }
+            else if (strType == "HARQ" || strType == "HRRQ")
+            {
+                HoldOrRelease(strBankId, doc, strType == "HARQ", sbDetail);
+            }
             else
             {
                 sbDetail.Append(Element("RESPCD", "0002")).Append(Element("RESPDESC", "Message type " + strType + " not supported"));
             }
             return "<DPIFTXN><TXNHDR>" + strHeader + "</TXNHDR><TXNDTL>" + sbDetail + "</TXNDTL></DPIFTXN>";
+        }
+
+        /// <summary>
+        /// A hold (HARQ) moves each row's quantity from free to blocked, a release (HRRQ) back; all rows
+        /// or none (0003 not enough free, 0004 not enough blocked quantity, 0005 not processed).
+        /// </summary>
+        private static void HoldOrRelease(string strBankId, XmlDocument doc, bool blHold, StringBuilder sbDetail)
+        {
+            List<XmlElement> lstRows = doc.GetElementsByTagName(blHold ? "HARQDTL" : "HRRQDTL").Cast<XmlElement>().ToList();
+            List<string> lstCodes = new List<string>();
+            foreach (XmlElement row in lstRows)
+            {
+                string strClientKey = row["CLIKEY"].InnerText;
+                int iQty = Convert.ToInt32(row["REQQTY"].InnerText);
+                DataRow drHolding = Db.ExecuteDataSet("stp_DPBankGetHoldings", strBankId, strClientKey).Tables[0].AsEnumerable()
+                    .FirstOrDefault(x => Convert.ToString(x["sISIN"]) == row["ISIN"].InnerText);
+                int iHave = drHolding == null ? 0 : Convert.ToInt32(drHolding[blHold ? "nFreeQty" : "nBlockedQty"]);
+                lstCodes.Add(iHave >= iQty ? "0000" : blHold ? "0003" : "0004");
+            }
+            bool blAll = lstCodes.All(x => x == "0000");
+            string strFailed = lstCodes.FirstOrDefault(x => x != "0000");
+            sbDetail.Append(Element("RECCNT", lstRows.Count)).Append(Element("RESPCD", blAll ? "0000" : strFailed))
+                .Append(Element("RESPDESC", blAll ? "SUCCESS" : Describe(strFailed)));
+            for (int i = 0; i < lstRows.Count; i++)
+            {
+                XmlElement row = lstRows[i];
+                int iQty = Convert.ToInt32(row["REQQTY"].InnerText);
+                if (blAll)
+                {
+                    Db.ExecuteNonQuery("stp_DPBankMoveQty", strBankId, row["CLIKEY"].InnerText, row["ISIN"].InnerText, blHold ? iQty : -iQty);
+                }
+                string strCode = blAll ? "0000" : lstCodes[i] == "0000" ? "0005" : lstCodes[i];
+                string strTag = blHold ? "HARPDTL" : "HRRPDTL";
+                sbDetail.Append("<" + strTag + ">").Append(Element("SRNO", row["SRNO"].InnerText)).Append(Element("CLIKEY", row["CLIKEY"].InnerText))
+                    .Append(Element("ISIN", row["ISIN"].InnerText)).Append(Element("REQQTY", iQty)).Append(Element("RESPQTY", blAll ? iQty : 0))
+                    .Append(Element("RESPCD", strCode)).Append(Element("RESPDESC", blAll ? "SUCCESS" : Describe(strCode)))
+                    .Append(Element("BOS_REF_NO", row["BOS_REF_NO"].InnerText)).Append(Element("DP_REF_NO", strBankId + row["BOS_REF_NO"].InnerText + "-" + (i + 1)))
+                    .Append("</" + strTag + ">");
+            }
+        }
+
+        private static string Describe(string strCode)
+        {
+            return strCode == "0003" ? "Not enough free quantity to hold" : strCode == "0004" ? "Not enough blocked quantity to release" : "Not processed";
         }
 
         /// <summary>FED's answer to a fixed-width record.</summary>
@@ -115,6 +166,10 @@ namespace Stubs
             string strReplyType = "BITB2" + strType.Substring(5);
             string strReply = strHead.Substring(0, 18) + strReplyType + DateTime.Now.ToString("yyyyMMddHHmmss") + strHead.Substring(40, 16)
                 + DateTime.Now.ToString("HHmmssfff").PadRight(12);
+            if (strType == "BITB203A" || strType == "BITB204A")
+            {
+                return strReply + HoldOrReleaseFED(strBankId, strRecord.PadRight(162), strType == "BITB203A");
+            }
             if (strType != "BITB106A" || strRecord.Length > 155 || strRecord.PadRight(155).Substring(124, 2) != "02")
             {
                 return strReply + "001";
@@ -128,10 +183,41 @@ namespace Stubs
             StringBuilder sb = new StringBuilder(strReply);
             foreach (DataRow dr in dt.Rows)
             {
-                sb.Append((Convert.ToString(dr["sISIN"]).PadRight(12) + "|11" + Convert.ToInt64(dr["nFreeQty"]).ToString("D14")
-                    + "|BO" + Convert.ToInt64(dr["nBlockedQty"]).ToString("D14") + "|").PadRight(80));
+                sb.Append(Balance(dr));
             }
             return sb + "000";
+        }
+
+        /// <summary>An ISIN's 80-character balance block: free ("11") and blocked ("BO") quantities.</summary>
+        private static string Balance(DataRow dr)
+        {
+            return (Convert.ToString(dr["sISIN"]).PadRight(12) + "|11" + Convert.ToInt64(dr["nFreeQty"]).ToString("D14")
+                + "|BO" + Convert.ToInt64(dr["nBlockedQty"]).ToString("D14") + "|").PadRight(80);
+        }
+
+        /// <summary>
+        /// FED's hold (BITB203A) or release (BITB204A) of one ISIN (at 112) and quantity (at 145): the
+        /// ISIN's balance block after it and 000, or 116 when the free (blocked) quantity is short, 114
+        /// when the account holds no such ISIN.
+        /// </summary>
+        private static string HoldOrReleaseFED(string strBankId, string strRecord, bool blHold)
+        {
+            string strClientKey = strRecord.Substring(40, 8) + strRecord.Substring(48, 8);
+            string strISIN = strRecord.Substring(112, 12).Trim();
+            int iQty = Convert.ToInt32(strRecord.Substring(145, 17).Trim());
+            Func<DataRow> holding = () => Db.ExecuteDataSet("stp_DPBankGetHoldings", strBankId, strClientKey).Tables[0].AsEnumerable()
+                .FirstOrDefault(x => Convert.ToString(x["sISIN"]) == strISIN);
+            DataRow dr = holding();
+            if (dr == null)
+            {
+                return strISIN.PadRight(80) + "114";
+            }
+            if (Convert.ToInt32(dr[blHold ? "nFreeQty" : "nBlockedQty"]) < iQty)
+            {
+                return Balance(dr) + "116";
+            }
+            Db.ExecuteNonQuery("stp_DPBankMoveQty", strBankId, strClientKey, strISIN, blHold ? iQty : -iQty);
+            return Balance(holding()) + "000";
         }
     }
 }
