@@ -1830,6 +1830,30 @@ namespace WEBBL
         {
             return GenericMethods.FindDictionaryVal(objDictionary, strValue);
         }
+
+        /// <summary>
+        /// Text encrypted in the client protocol's scheme, decrypted (FT.TradingBL's Decrypting).
+        /// </summary>
+        public static string Decrypting(string strEncrypted)
+        {
+            return FT.TradingBL.CommonMethods.Decrypting(strEncrypted);
+        }
+
+        /// <summary>
+        /// An attribute of the document with its value (FT.TradingBL's CreateXmlAttribute).
+        /// </summary>
+        public static XmlAttribute CreateXmlAttribute(XmlDocument xmlDoc, string strName, string strValue)
+        {
+            return FT.TradingBL.CommonMethods.CreateXmlAttribute(xmlDoc, strName, strValue);
+        }
+
+        /// <summary>
+        /// The request product of a front-end product code (FT.TradingBL's GetRequestProduct).
+        /// </summary>
+        public static Constants.RequestProduct GetRequestProduct(string strFEProductCode)
+        {
+            return FT.TradingBL.CommonMethods.GetRequestProduct(strFEProductCode);
+        }
     }
 
 }

@@ -434,6 +434,12 @@ namespace FT.Constant
             RMSPosition = 4
         }
 
+        /// <summary>The UCO hold-sync bank id; AllDPResponse compares the same bank id with the literal "UCOHOLDSYNC".</summary>
+        public const string C_S_BANK_ID_UCOHOLDSYNC = "UCOHOLDSYNC";
+
+        /// <summary>The message code of App_Data/Messages.xml for a sell above the EDIS-approved quantity ({1} the exchange).</summary>
+        public const string C_S_MSGCODE_INVALID_QTY_FOR_EDIS = "EDIS_INVALID_QTY";
+
         // Tags of the limits, reports and funds requests (DataFetcher.8.cs). Where src writes the same field as a
         // literal, that number is used: 67 terminal (login id), 396 TM code (group), 5015 template, 5016 manager
         // version (service index), 1 segment, 7 scrip code; the others are numbered here from 5601.

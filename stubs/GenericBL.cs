@@ -63,6 +63,11 @@ namespace FT.GenericBL
         public static string SECRET_QUEANS_STATUS { get { return Settings.Get("SECRET_QUEANS_STATUS"); } }
         /// <summary>ON: a message written to an order queue is deflated first (NetNetSL.Common.CompressionObject).</summary>
         public static string MSMQ_COMPRESSION_ENABLED { get { return Settings.Get("MSMQ_COMPRESSION_ENABLED"); } }
+        public static string DP_ALLOCATION_MSGCODE { get { return Settings.Get("DP_ALLOCATION_MSGCODE"); } }
+        public static string DP_DEALLOCATION_MSGCODE { get { return Settings.Get("DP_DEALLOCATION_MSGCODE"); } }
+        public static string DP_BOB_REQUEST_METHOD { get { return Settings.Get("DP_BOB_REQUEST_METHOD"); } }
+        public static string PGDP_RALLETIX_SIBHOLD { get { return Settings.Get("PGDP_RALLETIX_SIBHOLD"); } }
+        public static string EDIS_NEWNETNET_EDIS_URL { get { return Settings.Get("EDIS_NEWNETNET_EDIS_URL"); } }
     }
 
     public static class GenericConfigManager
@@ -88,6 +93,9 @@ namespace FT.GenericBL
         public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
         /// <summary>The single-sign-on server, "host:port".</summary>
         public static string SSO_HOST_IP_ADDRESS { get { return Settings.Get("SSO_HOST_IP_ADDRESS"); } }
+        public static bool DP_ALLOW_COLLATERAL_BENEFITS { get { return Settings.GetBool("DP_ALLOW_COLLATERAL_BENEFITS"); } }
+        public static string DEFAULT_COLLATERAL_PRODUCT { get { return Settings.Get("DEFAULT_COLLATERAL_PRODUCT"); } }
+        public static string NewNetNetLink { get { return Settings.Get("NewNetNetLink"); } }
     }
 
     public static class PGConfigManager
@@ -95,6 +103,11 @@ namespace FT.GenericBL
         public static string PG_RALLETIX_SIBHOLD { get { return Settings.Get("PG_RALLETIX_SIBHOLD"); } }
         public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
         public static string PG_DPReportView { get { return Settings.Get("PG_DPReportView"); } }
+        public static string DP_MULTIDP_URL_OPTION { get { return Settings.Get("DP_MULTIDP_URL_OPTION"); } }
+        public static string PG_PROXY_IP { get { return Settings.Get("PG_PROXY_IP"); } }
+        public static string PG_PROXY_PORT { get { return Settings.Get("PG_PROXY_PORT"); } }
+        public static string PG_PROXY_USERNAME { get { return Settings.Get("PG_PROXY_USERNAME"); } }
+        public static string PG_PROXY_PWD { get { return Settings.Get("PG_PROXY_PWD"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -196,6 +209,12 @@ namespace FT.GenericBL
         public static string FormatStringinInQueryFormat(string strValues)
         {
             return string.Join(",", Array.ConvertAll(strValues.Split(','), x => "'" + x.Trim().Replace("'", "''") + "'"));
+        }
+
+        /// <summary>A batch id for the requests of one call: the user id and the time to the millisecond.</summary>
+        public static string GenerateBatchId(string strUserId)
+        {
+            return strUserId + DateTime.Now.ToString("yyyyMMddHHmmssfff");
         }
     }
 

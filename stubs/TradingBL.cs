@@ -91,6 +91,9 @@ namespace FT.TradingBL
         public string sDPAutoHold { get { return Col("sDPAutoHold"); } }
         public string OCProfileDBConString { get { return GenericConfigManager.OCPROFILEDB_CONN_STRING; } }
         public string WEBADMINConString { get { return GenericConfigManager.WEBADMIN_CONN_STRING; } }
+
+        /// <summary>The order manager's database of the user's template (one database here).</summary>
+        public string OMConString { get { return Settings.Get("OM_CONN_STRING"); } }
     }
 
     /// <summary>
@@ -382,6 +385,15 @@ namespace FT.TradingBL
             DataRow dr = Db.FirstRow(DatabaseFactory.CreateDatabase(strWAConString, true).ExecuteDataSet("stp_GetPasswordSettings", strUserId, strGroupId));
             return Db.Text(dr, "cFirstLogin") == "N";
         }
+
+        /// <summary>The user by id, as the six-argument form.</summary>
+        public User(string strUserId, string strGroupId, bool blIsUser, bool blIsBranch)
+            : this(strUserId, strGroupId)
+        {
+        }
+
+        /// <summary>The id that the user's REST session was opened with (the users' sUserUniqueId).</summary>
+        public string UserUniqueId { get { return Col("sUserUniqueId"); } }
     }
 
     public static class NetNetSession
@@ -413,6 +425,14 @@ namespace FT.TradingBL
         {
             iResponseCode = Convert.ToInt32(Db.Admin.ExecuteScalar("stp_CheckSession", strSessionId));
             return iResponseCode == 0;
+        }
+
+        /// <summary>The REST form of the session check: the same live-session test, the user's ids and unique id not checked again.</summary>
+        public static bool CheckAndUpdatRestSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, bool blReserved, string strReserved, out int iResponseCode,
+            string strUserId, string strGroupId, string strUniqueId, bool blIsReadOnly)
+        {
+            return CheckAndUpdateWCFSession(strSessionId, objSITemplate, blEncrypted, ReqProduct, strOCTransactionId, out iResponseCode);
         }
     }
 }
