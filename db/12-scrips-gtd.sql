@@ -334,9 +334,9 @@ CREATE TABLE tbl_GTDColumnLayouts (
   sAssignedColumns VARCHAR(200) NOT NULL
 )//
 
-INSERT INTO tbl_GTDColumnLayouts (sUserCode, sAssignedColumns) VALUES ('', '383|1|28|31|11|12|14|7000|7001')//
+INSERT INTO tbl_GTDColumnLayouts (sUserCode, sAssignedColumns) VALUES ('', '383|1|31|32|11|12|14|7000|7001')//
 
-INSERT IGNORE INTO tbl_NetNetColumns (sColumnId, sColumnName) VALUES ('383', 'GTD Order ID'), ('1', 'Exchange'), ('28', 'Symbol'), ('31', 'Series'),
+INSERT IGNORE INTO tbl_NetNetColumns (sColumnId, sColumnName) VALUES ('383', 'GTD Order ID'), ('1', 'Exchange'), ('31', 'Symbol'), ('32', 'Series'),
   ('11', 'Buy/Sell'), ('12', 'Total Quantity'), ('14', 'Price'), ('7000', 'GTD Order Status'), ('7001', 'Status'), ('7002', 'Valid Till'), ('18', 'Product Type')//
 
 -- A page (10 rows, from 1; 0 all) of a user code's GTD orders, columns named by column id; then their number; then the assigned columns.
@@ -346,7 +346,7 @@ CREATE PROCEDURE stp_GetGTDOrderBook(IN p_sUserCode VARCHAR(50), IN p_nExchange 
 BEGIN
   DECLARE v_nOffset INT DEFAULT (GREATEST(p_nPageNo, 1) - 1) * 10;
   DECLARE v_nCount INT DEFAULT IF(p_nPageNo > 0, 10, 2147483647);
-  SELECT nGTDOrderId AS `383`, sExchange AS `1`, sSymbol AS `28`, sSeries AS `31`, cBuySell AS `11`, nTotalQty AS `12`, nPrice AS `14`,
+  SELECT nGTDOrderId AS `383`, sExchange AS `1`, sSymbol AS `31`, sSeries AS `32`, cBuySell AS `11`, nTotalQty AS `12`, nPrice AS `14`,
          sGTDStatus AS `7000`, sStatus AS `7001`, DATE_FORMAT(dValidTill, '%d-%b-%Y') AS `7002`, sProductType AS `18`
   FROM tbl_GTDOrders
   WHERE sUserCode = p_sUserCode AND (p_nExchange <= 0 OR nExchange = p_nExchange) AND (p_nSegmentId <= 0 OR nMarketSegmentId = p_nSegmentId)

@@ -261,10 +261,10 @@ namespace WEBBL.Tests
             JObject tables = Host.Tables(Host.Post("DataFetcher.GetGTDOrderBook", "397=SG1|1=1|7=1|28=|31=|18=|465=0|5016=12.0|72=1|5028=1|5015=T1", strToken, "false", "NET", "NET", ""));
             JObject closing = Host.Tables(Host.Post("DataFetcher.GetGTDOrderBook", "397=SG1|1=1|7=1|465=5|5016=12.0|72=1|5028=1|5015=T1", strToken, "false", "NET", "NET", ""));
 
-            Assert.Equal(new[] { "GTAC", "TSBIN" }, tables["dtData"].Select(row => (string)row["28"]).ToArray());
+            Assert.Equal(new[] { "GTAC", "TSBIN" }, tables["dtData"].Select(row => (string)row["31"]).ToArray());
             Assert.Contains(tables["dtAllColumns"], row => (string)row["sColumnId"] == "7000" && (string)row["sColumnName"] == "GTD Order Status");
-            Assert.Equal("383|1|28|31|11|250|12|7009|14|7000|7001", (string)tables["dtAssignedColumns"][0]["AssignedColumns"]);
-            Assert.Equal(new[] { "TSBIN" }, closing["dtData"].Select(row => (string)row["28"]).ToArray());
+            Assert.Equal("383|1|31|32|11|250|12|7009|14|7000|7001", (string)tables["dtAssignedColumns"][0]["AssignedColumns"]);
+            Assert.Equal(new[] { "TSBIN" }, closing["dtData"].Select(row => (string)row["31"]).ToArray());
             Assert.Equal("383|1|31|11|14|7000|7002|7009", (string)closing["dtAssignedColumns"][0]["AssignedColumns"]);
         }
 
