@@ -425,7 +425,7 @@ namespace WEBBL
                             dataRow["MarketSegmentID"] = dr["nMarketSegmentId"];
                             dataRow["TokenNo"] = dr["nToken"];
                             dataRow["Exchange"] = FT.TradingBL.CommonMethods.GetExchangeNameFromMappedSegmentId(dr.Field<int>("nMarketSegmentId"));
-                            if (dataRow["Exchange"] == "DFM")
+                            if ((string)dataRow["Exchange"] == "DFM")
                             {
                                 strformat = "F3";
                             }

@@ -388,6 +388,70 @@ namespace FT.Constant
         {
             RMSPosition = 4
         }
+
+        /// <summary>
+        /// Tags of the payout, margin and payment-gateway requests of DataFetcher.14.cs. Where src writes
+        /// the same field as a literal, that number is used: 4 session, 7 scrip token, 67 user id, 396
+        /// group, 397 client code, 5015 template (GetSITemplateObject reads Tag_OCToken), -106 the
+        /// exchange and 6018 the amount (SubmitPayoutRequest reads those literals). The others are
+        /// numbered here from 5601.
+        /// </summary>
+        public const int Tag_LoggedUserId = 67;
+        public const int Tag_LoggedGroupCode = 396;
+        public const int Tag_OCToken = 5015;
+        public const int TAG_CLIENTCODE = 397;
+        public const int Tag_Exchange = -106;
+        public const int TAG_SCRIPID = 7;
+        public const int TAG_AMOUNT = 6018;
+        public const int TAG_BS = 5601;
+        public const int TAG_PRODUCTTYPE = 5602;
+        public const int TAG_INSTRUMENTTYPE = 5603;
+        public const int Tag_productid = 5604;
+        public const int TAG_PRODUCT = 5605;
+        public const int TAG_FROMDATE = 5606;
+        public const int TAG_TODATE = 5607;
+        public const int TAG_RECORDSCOUNT = 5608;
+        public const int TAG_ISDISPLAY = 5609;
+        public const int TAG_ISTRANSFER = 5610;
+        public const int TAG_FROMEXCHANGE = 5611;
+        public const int TAG_TOEXCHANGE = 5612;
+
+        /// <summary>The product types a margin request names (TAG_PRODUCTTYPE).</summary>
+        public const string C_S_PRODUCTTYPE_MARGIN_TEXT = "MARGIN";
+        public const string C_S_PRODUCTTYPE_INTRADAY_TEXT = "INTRADAY";
+        public const string C_S_PRODUCTTYPE_DELIVERY_TEXT = "DELIVERY";
+        public const string C_S_PRODUCTTYPE_MP_TEXT = "MP";
+        public const string C_S_PRODUCTTYPE_MTF_TEXT = "MTF";
+        public const string C_S_PRODUCTTYPE_PTST_TEXT = "PTST";
+
+        /// <summary>
+        /// Tags of the hold/release, report, purchase-power, holdings and scrip-list requests of
+        /// DataFetcher.15.cs. Literals src writes for the same fields: 1 market segment, 4 session,
+        /// 31 symbol (prefix), 33 expiry, 67 account, 396 account segments, 397 client code, 5015
+        /// template, -106 exchange, 6018 amount (price). The others are numbered here from 5621.
+        /// </summary>
+        public enum FIXKeyTags
+        {
+            MarketSegmentID = 1,
+            SessionToken = 4,
+            Prefix = 31,
+            ExpirationDate = 33,
+            AccountID = 67,
+            Segments = 396,
+            ClientCode = 397,
+            OCClientCode = 397,
+            SITemplateForLogon = 5015,
+            Exchange = -106,
+            Price = 6018,
+            PGID = 5621,
+            PGTransactionID = 5622,
+            OCTransactionID = 5623,
+            BankID = 5624,
+            ProductID = 5625,
+            HoldOrRelease = 5626,
+            Interface = 5627,
+            Series = 5628
+        }
     }
 
     /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>

@@ -57,6 +57,7 @@ namespace FT.GenericBL
         public static string NESPER_ALERT_MSMQ_PATH { get { return Settings.Get("NESPER_ALERT_MSMQ_PATH"); } }
         public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
+        public static string ODIN_MANAGER_IP { get { return Settings.Get("ODIN_MANAGER_IP"); } }
     }
 
     public static class GenericConfigManager
@@ -87,6 +88,7 @@ namespace FT.GenericBL
         public static string PG_RALLETIX_SIBHOLD { get { return Settings.Get("PG_RALLETIX_SIBHOLD"); } }
         public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
         public static string PG_DPReportView { get { return Settings.Get("PG_DPReportView"); } }
+        public static string PG_DisplayProductsMappingAccToBrokerAcc { get { return Settings.Get("PG_DisplayProductsMappingAccToBrokerAcc"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -184,6 +186,15 @@ namespace FT.GenericBL
         public static string FormatStringinInQueryFormat(string strValues)
         {
             return string.Join(",", Array.ConvertAll(strValues.Split(','), x => "'" + x.Trim().Replace("'", "''") + "'"));
+        }
+
+        /// <summary>The disclaimers of an id (sDisclaimerId, sContent, sLanguage), from the disclaimers table.</summary>
+        public static DataTable GetDisclaimerDetails(string strDisclaimerId)
+        {
+            DataSet ds = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetDisclaimerDetails", strDisclaimerId);
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
         }
     }
 

@@ -246,6 +246,18 @@ namespace FT.TradingBL
         {
             return Decryption(strEncrypted, iKeySize);
         }
+
+        /// <summary>The trading manager's clock for a client (stp_GetOCDateTime), its first cell "yyyy|MM|dd|HH|mm|ss".</summary>
+        public static DataSet GetCurrentOCDateTime(string strOCProfileDBConString, string strClientCode)
+        {
+            return GetOCDateTime(strOCProfileDBConString, strClientCode);
+        }
+
+        /// <summary>The exchange of a mapped market segment, as the lookups table names it.</summary>
+        public static string GetExchangeNameFromMappedSegmentId(int iMappedSegmentId)
+        {
+            return GetExchangeName(ConvertFromMappedSegmentIdToNormal(iMappedSegmentId));
+        }
     }
 
     public class Scrip
@@ -513,6 +525,24 @@ namespace FT.TradingBL
             }
             return string.Join("$", lstRows);
         }
+
+        /// <summary>The symbols of a segment that start with the prefix (of the series unless empty), joined by '$'.</summary>
+        public static string GetScripSymbols(string strTemplateId, string strSegmentId, string strReserved, string strClientCode, string strPrefix, string strSeries)
+        {
+            return JoinColumn(Db.Admin.ExecuteDataSet("stp_GetScripSymbols", strSegmentId, strPrefix, strSeries).Tables[0]);
+        }
+
+        /// <summary>The series of a segment's symbols that start with the prefix, joined by '$'.</summary>
+        public static string GetScripSeries(string strTemplateId, string strSegmentId, string strReserved, string strClientCode, string strPrefix)
+        {
+            return JoinColumn(Db.Admin.ExecuteDataSet("stp_GetScripSeries", strSegmentId, strPrefix).Tables[0]);
+        }
+
+        /// <summary>"segment|token|symbol|series|instrument|ISIN" of the contracts of a segment whose symbol starts with the prefix, of the expiry unless empty, joined by '$'.</summary>
+        public static string GetScripDetailsForEquities(string strTemplateId, string strSegmentId, string strReserved, string strClientCode, string strPrefix, string strExpiry)
+        {
+            return JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripDetailsForEquities", strSegmentId, strPrefix, strExpiry).Tables[0]);
+        }
     }
 
     public static class Reports
@@ -755,6 +785,28 @@ namespace FT.TradingBL
         public static DataSet GetGTDOrderSummaryBook(string strOMConString, string strUserId, int iFrom, int iTo)
         {
             return DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetGTDOrderSummaryBook", strUserId, iFrom, iTo);
+        }
+
+        /// <summary>The exchanges with their brokerage (cExchange, cExchDesc, nBrokeragePercent, nFlatValue, nMinFlatValue, in ten-thousandths).</summary>
+        public static DataTable GetExchangeMaster(string strOMConString)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetExchangeMaster"));
+        }
+
+        /// <summary>A client's multi-leg orders: the legs, the orders, and the columns assigned to the book (AssignedColumns), each table named.</summary>
+        public static DataSet GetMultiLegOrderBook(string strProfileConString, string strTransactionConString, string strClientCode, bool blIsHTML)
+        {
+            DataSet ds = DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetMultiLegOrderBook", strClientCode);
+            ds.Tables[0].TableName = "dtMultiLegOrderBook";
+            ds.Tables[1].TableName = "dtMultiLegOrders";
+            ds.Tables[2].TableName = "dtAssignedColumns";
+            return ds;
+        }
+
+        /// <summary>The latest trades of the ticker.</summary>
+        public static DataTable GetTradeTickerDetails()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetTradeTickerDetails"));
         }
     }
 
