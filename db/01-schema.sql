@@ -45,12 +45,13 @@ CREATE TABLE tbl_SITemplates (
   sOCMsmqPath VARCHAR(100) NOT NULL DEFAULT '',
   sRMSMsmqPath VARCHAR(100) NOT NULL DEFAULT 'rmsqueue',
   sPGMsmqPath VARCHAR(100) NOT NULL DEFAULT 'pgqueue',
-  nOCType INT NOT NULL DEFAULT 0
+  nOCType INT NOT NULL DEFAULT 0,
+  sManagerVersion VARCHAR(20) NOT NULL DEFAULT ''
 )//
 
 CREATE PROCEDURE stp_GetSITemplates()
 BEGIN
-  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath, sPGMsmqPath, nOCType, sDPAutoHold FROM tbl_SITemplates;
+  SELECT sTemplateId, sOMIP, sOCMsmqPath, sRMSMsmqPath, sPGMsmqPath, nOCType, sDPAutoHold, sManagerVersion FROM tbl_SITemplates;
 END//
 
 -- Sessions opened by a login; bLive is 0 once logged out.

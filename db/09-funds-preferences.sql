@@ -22,16 +22,41 @@ CREATE TABLE tbl_PGFundsTransfers (
 
 -- A page of the client's transfers between two yyyyMMdd dates ('0' or empty: no bound), of a type and
 -- company (empty: all). The page is p_sPageNo when given, else p_nPageIndex counted from 0.
-CREATE PROCEDURE stp_GetFundsTransferReport(IN p_sDealerId VARCHAR(50), IN p_sFrom VARCHAR(8), IN p_sTo VARCHAR(8), IN p_nPageIndex INT,
-  IN p_sGroupId VARCHAR(20), IN p_sReportType VARCHAR(20), IN p_sCompanyId VARCHAR(20), IN p_sPageNo VARCHAR(10), IN p_nRows INT)
+-- The payment gateway's own form (PGDataFetcher.cs) passes seven values: client, from, to, transaction
+-- id (0: all), mobile, status (the transfer type; empty or 0: all) and mail (empty: any), and no rows
+-- count; it also reads the bank's reference (tbl_PGBankRefs).
+CREATE TABLE tbl_PGBankRefs (
+  nTxnRefNo BIGINT NOT NULL PRIMARY KEY,
+  sBankRefNo VARCHAR(50) NOT NULL
+)//
+
+CREATE PROCEDURE stp_GetFundsTransferReport(IN p_sDealerId VARCHAR(50), IN p_sFrom VARCHAR(8), IN p_sTo VARCHAR(8), IN p_nPageIndex BIGINT,
+  IN p_sGroupId VARCHAR(20), IN p_sReportType VARCHAR(20), IN p_sCompanyId VARCHAR(50), IN p_sPageNo VARCHAR(10), IN p_nRows INT)
 BEGIN
   DECLARE v_nPage INT DEFAULT IFNULL(p_nPageIndex, 0) + 1;
   DECLARE v_nRows INT DEFAULT IF(IFNULL(p_nRows, 0) > 0, p_nRows, 1000000);
   DECLARE v_nOffset INT;
+  IF p_nRows IS NULL THEN
+    SELECT t.sProductName, t.nAmount, t.nTxnRefNo, t.sBankId, t.sDescription, t.nResponseCode,
+           DATE_FORMAT(t.dTxnDate, '%Y-%m-%d %H:%i:%s') AS sDateTime, DATE_FORMAT(t.dHoldExpiry, '%d/%m/%Y') AS sHoldExpiryDate,
+           IFNULL(r.sBankRefNo, '') AS sBankRefNo
+    FROM tbl_PGFundsTransfers t
+    LEFT JOIN tbl_PGBankRefs r ON r.nTxnRefNo = t.nTxnRefNo
+    LEFT JOIN tbl_Users u ON u.sUserId = t.sDealerId AND u.sGroupId = t.sGroupId
+    WHERE t.sDealerId = p_sDealerId
+      AND (IFNULL(p_sFrom, '') IN ('', '0') OR DATE_FORMAT(t.dTxnDate, '%Y%m%d') >= p_sFrom)
+      AND (IFNULL(p_sTo, '') IN ('', '0') OR DATE_FORMAT(t.dTxnDate, '%Y%m%d') <= p_sTo)
+      AND (IFNULL(p_nPageIndex, 0) = 0 OR t.nTxnRefNo = p_nPageIndex)
+      AND (IFNULL(p_sGroupId, '') = '' OR u.sMobileNo = p_sGroupId)
+      AND (IFNULL(p_sReportType, '') IN ('', '0') OR t.sTransType = p_sReportType)
+      AND (IFNULL(p_sCompanyId, '') = '' OR u.sEMailId = p_sCompanyId)
+    ORDER BY t.dTxnDate DESC, t.nTxnRefNo DESC;
+  END IF;
   IF IFNULL(p_sPageNo, '') REGEXP '^[0-9]+$' THEN
     SET v_nPage = CAST(p_sPageNo AS UNSIGNED);
   END IF;
   SET v_nOffset = GREATEST(v_nPage - 1, 0) * v_nRows;
+  IF p_nRows IS NOT NULL THEN
   SELECT sProductName, sBankId, sDescription, nAmount, nTxnRefNo, nResponseCode,
          DATE_FORMAT(dTxnDate, '%d/%m/%Y %H:%i:%s') AS sDateTime, DATE_FORMAT(dHoldExpiry, '%d/%m/%Y') AS sHoldExpiryDate
   FROM tbl_PGFundsTransfers
@@ -42,6 +67,7 @@ BEGIN
     AND (IFNULL(p_sCompanyId, '') = '' OR sCompanyId = p_sCompanyId)
   ORDER BY dTxnDate DESC, nTxnRefNo DESC
   LIMIT v_nOffset, v_nRows;
+  END IF;
 END//
 
 -- Funds the client moved from one product to another; nAmount in paise; sInitiatedBy W when from the web.
@@ -91,21 +117,34 @@ CREATE TABLE tbl_PGFundWithdrawals (
   dTransactionDate DATETIME NOT NULL
 )//
 
+-- The bank, account and cancellation of a withdrawal request (the payment gateway's side).
+CREATE TABLE tbl_PGWithdrawalDetails (
+  sTxnRefNo VARCHAR(30) NOT NULL PRIMARY KEY,
+  sBankId VARCHAR(20) NOT NULL DEFAULT '',
+  sBankAccountNo VARCHAR(30) NOT NULL DEFAULT '',
+  sCancelledBy VARCHAR(50) NULL,
+  dtCancelled DATETIME NULL
+)//
+
 -- A page (from 1; 0 is the first too) of the client's withdrawal requests between two yyyyMMdd dates
--- (0: no bound), of a status (empty: all); 0 rows a page means all.
+-- (0: no bound), of a status (empty: all); 0 rows a page means all. Expired is 1 while a request may
+-- still be cancelled: pending (P) and of today, its cancellation window.
 CREATE PROCEDURE stp_PGGetFundWithdrawalRequests(IN p_sDealerId VARCHAR(50), IN p_sGroupId VARCHAR(20), IN p_nFrom BIGINT, IN p_nTo BIGINT,
   IN p_sStatus VARCHAR(20), IN p_nPageNo INT, IN p_nRows INT)
 BEGIN
   DECLARE v_nRows INT DEFAULT IF(IFNULL(p_nRows, 0) > 0, p_nRows, 1000000);
   DECLARE v_nOffset INT DEFAULT GREATEST(IFNULL(p_nPageNo, 0) - 1, 0) * IF(IFNULL(p_nRows, 0) > 0, p_nRows, 1000000);
-  SELECT sTxnRefNo, sProductCode AS ProductCode, sProduct AS Product, nAmount, sStatus AS Status,
-         DATE_FORMAT(dTransactionDate, '%d/%m/%Y %H:%i:%s') AS TransactionDate
-  FROM tbl_PGFundWithdrawals
-  WHERE sDealerId = p_sDealerId AND sGroupId = p_sGroupId
-    AND (IFNULL(p_nFrom, 0) = 0 OR DATE_FORMAT(dTransactionDate, '%Y%m%d') + 0 >= p_nFrom)
-    AND (IFNULL(p_nTo, 0) = 0 OR DATE_FORMAT(dTransactionDate, '%Y%m%d') + 0 <= p_nTo)
-    AND (IFNULL(p_sStatus, '') = '' OR sStatus = p_sStatus)
-  ORDER BY dTransactionDate DESC, sTxnRefNo DESC
+  SELECT w.sTxnRefNo, w.sProductCode AS ProductCode, w.sProduct AS Product, w.nAmount, w.sStatus AS Status,
+         DATE_FORMAT(w.dTransactionDate, '%Y-%m-%d %H:%i:%s') AS TransactionDate,
+         IFNULL(d.sCancelledBy, '') AS sCancelledBy, IFNULL(DATE_FORMAT(d.dtCancelled, '%Y-%m-%d %H:%i:%s'), '') AS `Cancelled Date Time`,
+         IF(w.sStatus = 'P' AND DATE(w.dTransactionDate) = CURDATE(), 1, 0) AS Expired, IFNULL(d.sBankId, '') AS sBankId, IFNULL(d.sBankAccountNo, '') AS sBankAccountNo
+  FROM tbl_PGFundWithdrawals w
+  LEFT JOIN tbl_PGWithdrawalDetails d ON d.sTxnRefNo = w.sTxnRefNo
+  WHERE w.sDealerId = p_sDealerId AND w.sGroupId = p_sGroupId
+    AND (IFNULL(p_nFrom, 0) = 0 OR DATE_FORMAT(w.dTransactionDate, '%Y%m%d') + 0 >= p_nFrom)
+    AND (IFNULL(p_nTo, 0) = 0 OR DATE_FORMAT(w.dTransactionDate, '%Y%m%d') + 0 <= p_nTo)
+    AND (IFNULL(p_sStatus, '') = '' OR w.sStatus = p_sStatus)
+  ORDER BY w.dTransactionDate DESC, w.sTxnRefNo DESC
   LIMIT v_nOffset, v_nRows;
 END//
 
@@ -360,7 +399,8 @@ BEGIN
   WHERE sClientId = p_sClientId AND (p_nGridRowId IS NULL OR nGridRowId = p_nGridRowId) ORDER BY nGridRowId;
 END//
 
--- The order in which the payment gateway offers the client's banks; sActive Y or N.
+-- The order in which the payment gateway offers the client's banks, or takes a withdrawal from the
+-- client's products (sBankId then holds the product code); sActive Y or N (an empty filter: both).
 CREATE TABLE tbl_PGPrioritySettings (
   sUserId VARCHAR(50) NOT NULL,
   sGroupId VARCHAR(20) NOT NULL,
@@ -372,8 +412,9 @@ CREATE TABLE tbl_PGPrioritySettings (
 
 CREATE PROCEDURE stp_GetPGPrioritySettings(IN p_sUserId VARCHAR(50), IN p_sActive CHAR(1), IN p_sGroupId VARCHAR(20))
 BEGIN
-  SELECT sBankId, nPriority FROM tbl_PGPrioritySettings
-  WHERE sUserId = p_sUserId AND sGroupId = p_sGroupId AND sActive = p_sActive ORDER BY nPriority;
+  SELECT s.sBankId, s.nPriority, s.sBankId AS nProductCode, IFNULL(p.sProductName, s.sBankId) AS sProductName
+  FROM tbl_PGPrioritySettings s LEFT JOIN tbl_PGProducts p ON CAST(p.nProductId AS CHAR) = s.sBankId
+  WHERE s.sUserId = p_sUserId AND s.sGroupId = p_sGroupId AND (IFNULL(p_sActive, '') = '' OR s.sActive = p_sActive) ORDER BY s.nPriority;
 END//
 
 DELIMITER ;

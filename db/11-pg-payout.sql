@@ -7,18 +7,20 @@ DELIMITER //
 -- Disclaimers by id (FundAlloca, FundWithdr, PG-BA ...) and language.
 CREATE TABLE tbl_Disclaimers (
   sDisclaimerId VARCHAR(20) NOT NULL,
-  sContent TEXT NOT NULL,
+  sDisclaimerContent TEXT NOT NULL,
   sLanguage VARCHAR(10) NOT NULL DEFAULT 'en',
   PRIMARY KEY (sDisclaimerId, sLanguage)
 )//
 
 CREATE PROCEDURE stp_GetDisclaimerDetails(IN p_sDisclaimerId VARCHAR(20))
 BEGIN
-  SELECT sDisclaimerId, sContent, sLanguage FROM tbl_Disclaimers WHERE sDisclaimerId = p_sDisclaimerId ORDER BY sLanguage;
+  SELECT sDisclaimerId, sDisclaimerContent, sLanguage FROM tbl_Disclaimers WHERE sDisclaimerId = p_sDisclaimerId ORDER BY sLanguage;
 END//
 
--- The payment gateway's products (funds of a trading product, the module wallet ...): which the client
--- may see, transfer to, allocate to or withdraw from; nBankMapping 1 when only mapped banks serve it.
+-- The payment gateway's products (funds of a trading product, the module wallets 7 and 8 ...): which
+-- the client may see, transfer to, allocate to or withdraw from; nBankMapping 1 when only mapped banks
+-- serve it; nOMMktSegId the manager's market segment it funds; bSystemProduct 0 for a premium product;
+-- bCashSegment 1 when only cash-segment clients have it; tCutOffTime the day's last withdrawal time.
 CREATE TABLE tbl_PGProducts (
   nProductId INT NOT NULL PRIMARY KEY,
   sProductName VARCHAR(50) NOT NULL,
@@ -28,15 +30,27 @@ CREATE TABLE tbl_PGProducts (
   bAllocation TINYINT NOT NULL DEFAULT 1,
   bWithdrawal TINYINT NOT NULL DEFAULT 1,
   nBankMapping INT NOT NULL DEFAULT 0,
-  sStatus CHAR(1) NOT NULL DEFAULT 'A'
+  sStatus CHAR(1) NOT NULL DEFAULT 'A',
+  nOMMktSegId INT NULL,
+  bSystemProduct TINYINT(1) NOT NULL DEFAULT 1,
+  nSequenceId INT NOT NULL DEFAULT 0,
+  bCashSegment TINYINT(1) NOT NULL DEFAULT 0,
+  tCutOffTime TIME NULL,
+  sManagerVersion VARCHAR(20) NOT NULL DEFAULT ''
 )//
 
--- The banks of the payment gateway; sBankURL where an HTTP bank answers.
+-- The banks of the payment gateway; sBankURL where an HTTP bank answers; sMasterBankId the bank (or
+-- aggregator) it belongs to (empty: itself); bLinkUp and bAnswers tell whether the bank's link is up
+-- and whether the bank answers on it; sBrokerCode the broker's code at the bank.
 CREATE TABLE tbl_PGBanks (
   sBankId VARCHAR(20) NOT NULL PRIMARY KEY,
   sBankName VARCHAR(100) NOT NULL,
   sBankURL VARCHAR(200) NOT NULL DEFAULT '',
-  bActive TINYINT NOT NULL DEFAULT 1
+  bActive TINYINT NOT NULL DEFAULT 1,
+  sMasterBankId VARCHAR(20) NOT NULL DEFAULT '',
+  bLinkUp TINYINT NOT NULL DEFAULT 1,
+  bAnswers TINYINT NOT NULL DEFAULT 1,
+  sBrokerCode VARCHAR(20) NOT NULL DEFAULT ''
 )//
 
 CREATE TABLE tbl_PGProductBanks (
@@ -208,10 +222,28 @@ BEGIN
   END IF;
 END//
 
+-- Sets the status of the client's withdrawal request; a cancellation (C) is of a request that may still be
+-- cancelled (pending and of today): it gives the amount back to the product's balance kept here and records
+-- who cancelled it and when. The rows changed.
 CREATE PROCEDURE stp_PGUpdateWithdrawalStatus(IN p_sDealerId VARCHAR(50), IN p_sTxnRefNo VARCHAR(30), IN p_sStatus VARCHAR(20))
 BEGIN
-  UPDATE tbl_PGFundWithdrawals SET sStatus = p_sStatus WHERE sDealerId = p_sDealerId AND sTxnRefNo = p_sTxnRefNo;
-  SELECT ROW_COUNT() AS nRows;
+  DECLARE v_nRows INT DEFAULT 0;
+  IF p_sStatus = 'C' THEN
+    UPDATE tbl_PGBalances b JOIN tbl_PGFundWithdrawals w
+      ON w.sDealerId = b.sUserId AND w.sGroupId = b.sGroupId AND w.sProductCode = b.sAccount
+    SET b.nBalance = b.nBalance + w.nAmount
+    WHERE w.sDealerId = p_sDealerId AND w.sTxnRefNo = p_sTxnRefNo AND w.sStatus IN ('R', 'P') AND DATE(w.dTransactionDate) = CURDATE();
+    INSERT INTO tbl_PGWithdrawalDetails (sTxnRefNo, sCancelledBy, dtCancelled)
+    SELECT sTxnRefNo, p_sDealerId, NOW() FROM tbl_PGFundWithdrawals
+    WHERE sDealerId = p_sDealerId AND sTxnRefNo = p_sTxnRefNo AND sStatus IN ('R', 'P') AND DATE(dTransactionDate) = CURDATE()
+    ON DUPLICATE KEY UPDATE sCancelledBy = p_sDealerId, dtCancelled = NOW();
+    UPDATE tbl_PGFundWithdrawals SET sStatus = 'C'
+    WHERE sDealerId = p_sDealerId AND sTxnRefNo = p_sTxnRefNo AND sStatus IN ('R', 'P') AND DATE(dTransactionDate) = CURDATE();
+  ELSE
+    UPDATE tbl_PGFundWithdrawals SET sStatus = p_sStatus WHERE sDealerId = p_sDealerId AND sTxnRefNo = p_sTxnRefNo AND sStatus <> p_sStatus;
+  END IF;
+  SET v_nRows = ROW_COUNT();
+  SELECT v_nRows AS nRows;
 END//
 
 -- Cancels a withdrawal request still pending (R or P) and gives its amount back to the product; the rows cancelled.

@@ -219,6 +219,14 @@ namespace WEBBL
         {
             return FT.TradingBL.CommonMethods.ConvertToHexStr(strPassword);
         }
+
+        /// <summary>
+        /// The disclaimers of an id (the payment gateway's), as the generic library reads them.
+        /// </summary>
+        public static System.Data.DataTable GetDisclaimerDetails(string strDisclaimerId)
+        {
+            return FT.GenericBL.GenericMethods.GetDisclaimerDetails(strDisclaimerId);
+        }
     }
 
 

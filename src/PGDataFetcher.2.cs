@@ -212,7 +212,7 @@ namespace WEBBL
 
                 if (dt != null)
                 {
-                    DataTable dtTemp = dt.Copy();
+                    DataTable dtTemp = (dtFilteredProducts ?? dt).Copy();
                     dtTemp.TableName = "ProductBalanceTable";
                     dsBalOut.Tables.Add(dtTemp);
 

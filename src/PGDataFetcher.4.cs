@@ -52,7 +52,7 @@ namespace WEBBL
 
                 string sOrganisationId = "";
 
-                DataTable dt = DataFetcher.GetAllowedProducts(sUserId, sGroupId, isDelDirect, bGWMode);
+                var dt = DataFetcher.GetAllowedProducts(sUserId, sGroupId, isDelDirect, bGWMode);
                 SITemplate siTemplate = GenericMethods.GetSITemplateObject(sTemplateID);
 
                 int intReturnCode;
@@ -441,7 +441,7 @@ namespace WEBBL
                     DataTable dtblPriority = new DataTable();
                     string IsClickBtn = "Y";
 
-                    if (!objUser.OdinUser)
+                    if (string.IsNullOrEmpty(objUser.OdinUser))
                     {
                         IsClickBtn = "N";
                     }
@@ -529,10 +529,10 @@ namespace WEBBL
                                 }
                                 else // Available balance amount is not sufficient. Check amount in the available products and balance left and divide the requested amount among both the products
                                 {
-                                    if (iWithdrawFromID.ToString() == dtblPriority.Rows[i + 1]["nProductCode"].ToString()) //For deducting funds from two ENT products
+                                    if (i + 1 < dtblPriority.Rows.Count && iWithdrawFromID.ToString() == dtblPriority.Rows[i + 1]["nProductCode"].ToString()) //For deducting funds from two ENT products
                                         i++;
 
-                                    int iPrioritywiseUserType2 = Convert.ToInt32(dtblPriority.Rows[i + 1]["nProductCode"].ToString());
+                                    int iPrioritywiseUserType2 = i + 1 < dtblPriority.Rows.Count ? Convert.ToInt32(dtblPriority.Rows[i + 1]["nProductCode"].ToString()) : 0;
                                     double dBalanceAmount2 = clsPGFundAlloc.ProductBalance(sDBConnMgr, sClientId, iPrioritywiseUserType2, sGroupId_);
                                     dBalanceAmount2 = dBalanceAmount2 / 100; //RMS server stores all values in Paisa. so dividing it by 100 to convert from paisa to rupees
 
@@ -681,7 +681,7 @@ namespace WEBBL
                 }
 
                 //Verify User
-                DataTable dt = DataFetcher.GetAllowedProducts(sUserId, sGroupId, isDelDirect, bGWMode);
+                var dt = DataFetcher.GetAllowedProducts(sUserId, sGroupId, isDelDirect, bGWMode);
                 SITemplate siTemplate = GenericMethods.GetSITemplateObject(sTemplateID);
 
                 int intReturnCode;
@@ -789,7 +789,7 @@ namespace WEBBL
                 string sManagerIP = slTemp[5];
 
                 //Verify User
-                DataTable dt = DataFetcher.GetAllowedProducts(sUserId, sGroupId, isDelDirect, bGWMode);
+                var dt = DataFetcher.GetAllowedProducts(sUserId, sGroupId, isDelDirect, bGWMode);
                 SITemplate siTemplate = GenericMethods.GetSITemplateObject(sTemplateID);
 
                 int intReturnCode;

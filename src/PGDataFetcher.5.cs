@@ -72,7 +72,7 @@ namespace WEBBL
                                 // The amount is negated so the manager receives it as a release of
                                 // collateral. The cast to long truncates toward zero: an nAmount
                                 // of 1500.75 becomes -1500.
-                                tDeposit.CashCollateral = (long)(Decimal.Parse(strAmount) * (Decimal)-1);
+                                tDeposit.CashCollateral = (long)(Decimal.Parse(strAmount) * (Decimal)(-1));
                                 tDeposit.GroupId = dtDetails.Tables[0].Rows[0]["sGroupId"].ToString().Trim();
                                 tDeposit.ManagerId = strOMIP;
                                 tDeposit.TransactionId = strTransRefNo;

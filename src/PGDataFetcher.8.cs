@@ -61,7 +61,7 @@ namespace WEBBL
                         double dRemAmt = dAmount;
                         int intTransIDLen = 12;
 
-                        DataFetcher objRms = new DataFetcher(objTemplate.PGConnString);
+                        var objRms = new GenericDBManipulation.DataFetcher(objTemplate.PGConnString);
                         Database objDB = DatabaseFactory.CreateDatabase(objTemplate.OMConString, true);
                         Database dbWebadmin = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
                         Database dbPG = DatabaseFactory.CreateDatabase(objTemplate.PGConnString, true);

@@ -15,7 +15,7 @@ using FT.GenericBL;
 
 namespace WEBBL
 {
-    public class PGDataFetcher
+    public partial class PGDataFetcher
     {
         // Generic method For caching
         public static void AddCacheObject(string strCacheName, object objCacheItem)
@@ -206,7 +206,7 @@ namespace WEBBL
 
                 dsFundsReport = pgDatabase.ExecuteDataSet("stp_GetFundsTransferReport", uid, fromdate, todate, nTransactionID, mobileno, Status, emailid);
 
-                if (objGenericResponse.ResponseStatus)
+                if (dsFundsReport.Tables[0].Rows.Count > 0)
                 {
                     for (int i = 0; i < dsFundsReport.Tables[0].Columns.Count; i++)
                     {

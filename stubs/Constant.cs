@@ -452,6 +452,12 @@ namespace FT.Constant
             Interface = 5627,
             Series = 5628
         }
+
+        /// <summary>Messages to the risk server; 7 is the fund allocation (as PGDataFetcher.3.cs notes).</summary>
+        public enum MessageType
+        {
+            MSG_TYPE_FUND_ALLOCATIONS = 7
+        }
     }
 
     /// <summary>The delimiters of a "tag=value|tag=value" request.</summary>

@@ -26,6 +26,17 @@ namespace FT.GenericBL
         {
             return Get(strKey).Equals("true", StringComparison.OrdinalIgnoreCase) || Get(strKey) == "ON";
         }
+
+        /// <summary>A setting "a,b,c" as keys a, b and c.</summary>
+        internal static Dictionary<string, string> GetList(string strKey)
+        {
+            Dictionary<string, string> dc = new Dictionary<string, string>();
+            foreach (string strItem in Get(strKey).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                dc[strItem.Trim()] = strItem.Trim();
+            }
+            return dc;
+        }
     }
 
     public static class ConfigManager
@@ -58,6 +69,12 @@ namespace FT.GenericBL
         public static string WEBADMIN_CONN_STRING { get { return Settings.Get("WEBADMIN_CONN_STRING"); } }
         public static string MARGINREPORT_DEFAULT_TEMPLATE_FLAG { get { return Settings.Get("MARGINREPORT_DEFAULT_TEMPLATE_FLAG"); } }
         public static string ODIN_MANAGER_IP { get { return Settings.Get("ODIN_MANAGER_IP"); } }
+        public static string DISALLOW_WITHDRAWAL_FROM_ODIN { get { return Settings.Get("DISALLOW_WITHDRAWAL_FROM_ODIN"); } }
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE { get { return Settings.Get("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE"); } }
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return Settings.Get("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE"); } }
+        public static string INTEGRATED_MANAGER_B2 { get { return Settings.Get("INTEGRATED_MANAGER_B2"); } }
+        public static int PG_FUNDTRANSFER_LOOPS { get { return Settings.GetInt("PG_FUNDTRANSFER_LOOPS"); } }
+        public static int PG_FUNDTRANSFER_RESPONSE_SLEEP_INTERVAL { get { return Settings.GetInt("PG_FUNDTRANSFER_RESPONSE_SLEEP_INTERVAL"); } }
     }
 
     public static class GenericConfigManager
@@ -81,6 +98,10 @@ namespace FT.GenericBL
         public static string ODIN_CONN_STRING { get { return Settings.Get("ODIN_CONN_STRING"); } }
         public static string PG_CONN_STRING { get { return Settings.Get("PG_CONN_STRING"); } }
         public static string ODINFEED_CONN_STRING { get { return Settings.Get("ODINFEED_CONN_STRING"); } }
+        public static string NewNetNetLink { get { return Settings.Get("NewNetNetLink"); } }
+        /// <summary>Manager versions listed in a setting "a,b,c", as keys.</summary>
+        public static Dictionary<string, string> MANAGER_VERSION_INTEGRATED_10X_LIST { get { return Settings.GetList("MANAGER_VERSION_INTEGRATED_10X_LIST"); } }
+        public static Dictionary<string, string> MANAGER_VERSION_10XPLUS_SSO_LIST { get { return Settings.GetList("MANAGER_VERSION_10XPLUS_SSO_LIST"); } }
     }
 
     public static class PGConfigManager
@@ -89,6 +110,38 @@ namespace FT.GenericBL
         public static string PG_ALLOWEDBANKS { get { return Settings.Get("PG_ALLOWEDBANKS"); } }
         public static string PG_DPReportView { get { return Settings.Get("PG_DPReportView"); } }
         public static string PG_DisplayProductsMappingAccToBrokerAcc { get { return Settings.Get("PG_DisplayProductsMappingAccToBrokerAcc"); } }
+        public static string PG_SEPERATOR_AMOUNT { get { return Settings.Get("PG_SEPERATOR_AMOUNT"); } }
+        public static string PG_DynamicBankSelectionKeyForFundWithdrawal { get { return Settings.Get("PG_DynamicBankSelectionKeyForFundWithdrawal"); } }
+        public static string PG_FVLOOPS_COUNTER { get { return Settings.Get("PG_FVLOOPS_COUNTER"); } }
+        public static string FUNDS_WITHDRAWAL_CANCELLATION_EXPIRYTIME { get { return Settings.Get("FUNDS_WITHDRAWAL_CANCELLATION_EXPIRYTIME"); } }
+        public static string PRODUCTWISE_FUND_WITHDRAWAL_CUTOFF { get { return Settings.Get("PRODUCTWISE_FUND_WITHDRAWAL_CUTOFF"); } }
+        public static string PG_ALLOW_NON_SYSTEM_PRODUCT { get { return Settings.Get("PG_ALLOW_NON_SYSTEM_PRODUCT"); } }
+        public static string PG_EXCHANGES_ALLOWED { get { return Settings.Get("PG_EXCHANGES_ALLOWED"); } }
+        public static string PG_FUNDTRANSFER_PRODUCT_DEFAULT_SEQUENCE_CONFIGURATION { get { return Settings.Get("PG_FUNDTRANSFER_PRODUCT_DEFAULT_SEQUENCE_CONFIGURATION"); } }
+        public static string PG_MSG_CODE { get { return Settings.Get("PG_MSG_CODE"); } }
+        public static string PG_TransactionCharge_Display { get { return Settings.Get("PG_TransactionCharge_Display"); } }
+        public static string PG_HOLD_EXPIRY_DAYS { get { return Settings.Get("PG_HOLD_EXPIRY_DAYS"); } }
+        public static string ATOM_MINIMUM_AMOUNT { get { return Settings.Get("ATOM_MINIMUM_AMOUNT"); } }
+        public static string PG_TransactionCharge { get { return Settings.Get("PG_TransactionCharge"); } }
+        public static string PG_TransactionCharge_Included { get { return Settings.Get("PG_TransactionCharge_Included"); } }
+        public static string PG_BOB_DISPLAY_RELEASABLE_AMOUNT { get { return Settings.Get("PG_BOB_DISPLAY_RELEASABLE_AMOUNT"); } }
+        public static string PG_SIB_CHECKBALANCE { get { return Settings.Get("PG_SIB_CHECKBALANCE"); } }
+        public static string PG_CHECK_BALANCE_LINK_TEXT { get { return Settings.Get("PG_CHECK_BALANCE_LINK_TEXT"); } }
+        public static string PG_LEDGER_BALANCE_TEXT { get { return Settings.Get("PG_LEDGER_BALANCE_TEXT"); } }
+        public static string PG_AVAILABLE_BALANCE_TEXT { get { return Settings.Get("PG_AVAILABLE_BALANCE_TEXT"); } }
+        public static string PG_RELEASABLE_AMOUNT_TEXT { get { return Settings.Get("PG_RELEASABLE_AMOUNT_TEXT"); } }
+        public static string PG_BLOCKED_AMOUNT_TEXT { get { return Settings.Get("PG_BLOCKED_AMOUNT_TEXT"); } }
+        public static string SIB_BLKREASON_CODE { get { return Settings.Get("SIB_BLKREASON_CODE"); } }
+        public static string SIB_SERVER_NAME { get { return Settings.Get("SIB_SERVER_NAME"); } }
+        public static string PG_PROXY_IP { get { return Settings.Get("PG_PROXY_IP"); } }
+        public static string PG_PROXY_USERNAME { get { return Settings.Get("PG_PROXY_USERNAME"); } }
+        public static string PG_PROXY_PWD { get { return Settings.Get("PG_PROXY_PWD"); } }
+        public static string PG_PROXY_PORT { get { return Settings.Get("PG_PROXY_PORT"); } }
+        public static string PG_ING_OTAC_EXPIRY_TIME { get { return Settings.Get("PG_ING_OTAC_EXPIRY_TIME"); } }
+        public static string OTAC_FAILUREATTEMPTS { get { return Settings.Get("OTAC_FAILUREATTEMPTS"); } }
+        public static string PG_LIMITUPDATE_RESPONSECHECK_FROM_ODIN { get { return Settings.Get("PG_LIMITUPDATE_RESPONSECHECK_FROM_ODIN"); } }
+        public static int PG_BOB_REQUEST_DBPOLL_COUNT { get { return Settings.GetInt("PG_BOB_REQUEST_DBPOLL_COUNT"); } }
+        public static int PG_BOB_REQUEST_SLEEP_INTERVAL { get { return Settings.GetInt("PG_BOB_REQUEST_SLEEP_INTERVAL"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -160,7 +213,8 @@ namespace FT.GenericBL
                     PGConnString = GenericConfigManager.PG_CONN_STRING,
                     PGMsmqpath = Convert.ToString(dr["sPGMsmqPath"]),
                     OCType = Convert.ToInt32(dr["nOCType"]),
-                    DPHoldStatus = Convert.ToString(dr["sDPAutoHold"]) == "ON"
+                    DPHoldStatus = Convert.ToString(dr["sDPAutoHold"]) == "ON",
+                    ManagerVersion = Convert.ToString(dr["sManagerVersion"])
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
@@ -178,6 +232,8 @@ namespace FT.GenericBL
 
         /// <summary>Whether the template holds DP stock for sales (the template's sDPAutoHold is ON).</summary>
         public bool DPHoldStatus { get; set; }
+        /// <summary>The manager version of the template's trading manager.</summary>
+        public string ManagerVersion { get; set; }
     }
 
     public static class GenericMethods
@@ -195,6 +251,20 @@ namespace FT.GenericBL
             DataTable dt = ds.Tables[0];
             ds.Tables.Remove(dt);
             return dt;
+        }
+
+        /// <summary>The name of a payment-gateway product (tbl_PGProducts); the code itself when there is none.</summary>
+        public static string GetProductName(string strProductCode, string strReserved)
+        {
+            object objName = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true).ExecuteScalar("stp_PGGetProductName", strProductCode);
+            return objName == null ? strProductCode : Convert.ToString(objName);
+        }
+
+        /// <summary>The template of an id, from the templates table; null when there is none.</summary>
+        public static SITemplate GetSITemplateObject(string strTemplateId)
+        {
+            object objTemplate;
+            return SITemplate.GetTemplate().TryGetValue(strTemplateId ?? string.Empty, out objTemplate) ? (SITemplate)objTemplate : null;
         }
     }
 
@@ -253,6 +323,7 @@ namespace FT.GenericBL
         public bool ResponseStatus { get; set; }
         public string ResponseString { get; set; }
         public System.Data.DataSet ResponseDataset { get; set; }
+        public object ResponseObject { get; set; }
     }
 }
 
@@ -262,5 +333,42 @@ namespace FT.GenericBL.Template
     public enum TemplateType
     {
         OPEN_POSITIONS = 4
+    }
+}
+
+namespace FT.GenericBL
+{
+    /// <summary>Mutual-fund settings.</summary>
+    public static class MFConfigManager
+    {
+        public static bool IS_ONLY_RTA_DIRECT_TRANSFER_MODE { get { return Settings.GetBool("IS_ONLY_RTA_DIRECT_TRANSFER_MODE"); } }
+    }
+
+    /// <summary>The library's log: lines in the web application's Logs/ErrorLog/GenericBLLog&lt;date&gt;.csv.</summary>
+    public static class ErrorLogInfo
+    {
+        internal static void Write(string strLog, string strLine)
+        {
+            try
+            {
+                string strFolder = HostingEnvironment.MapPath("~/Logs/ErrorLog");
+                System.IO.Directory.CreateDirectory(strFolder);
+                System.IO.File.AppendAllText(System.IO.Path.Combine(strFolder, strLog + "Log" + DateTime.Now.ToString("yyyyMMdd") + ".csv"),
+                    DateTime.Now + "," + strLine + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static void WriteInfoLog(string strMessage)
+        {
+            Write("GenericBL", strMessage);
+        }
+
+        public static void WriteWCFErrorLog(string strPageName, string strFunctionName, Exception ex)
+        {
+            Write("GenericBL", strPageName + "," + strFunctionName + "," + ex.ToString().Replace(',', '#'));
+        }
     }
 }

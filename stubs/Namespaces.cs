@@ -12,3 +12,11 @@ namespace FT.GenericDBManipulation { internal static class Marker { } }
 namespace FT.DataAccessBL { internal static class Marker { } }
 namespace eBuzzBL { internal static class Marker { } }
 namespace FT.Web.UserSession { internal static class Marker { } }
+namespace FT.DataContracts.SL.RMS { internal static class Marker { } }
+namespace Microsoft.Practices.EnterpriseLibrary.Common { internal static class Marker { } }
+namespace NetNetSL.MSMQ { internal static class Marker { } }
+namespace NetNetSL.model { internal static class Marker { } }
+namespace NetNetSL.Common { internal static class Marker { } }
+namespace FT.SIDataContracts { internal static class Marker { } }
+namespace SLDataContracts.PGModule.Reports { internal static class Marker { } }
+namespace SLDataContracts.PGModule.Bank { internal static class Marker { } }

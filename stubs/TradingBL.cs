@@ -79,6 +79,20 @@ namespace FT.TradingBL
         public bool bMDaaSStatus { get { return Col("bMDaaSStatus") == "1"; } }
         public string sDPAutoHold { get { return Col("sDPAutoHold"); } }
         public string OCProfileDBConString { get { return GenericConfigManager.OCPROFILEDB_CONN_STRING; } }
+
+        /// <summary>The risk server's queue of the user's template.</summary>
+        public string RMSMsmqpath
+        {
+            get
+            {
+                object objTemplate;
+                return SITemplate.GetTemplate().TryGetValue(TemplateId, out objTemplate) ? ((SITemplate)objTemplate).RMSMsmqpath : string.Empty;
+            }
+        }
+
+        public string PGWDBConString { get { return GenericConfigManager.PG_CONN_STRING; } }
+        public string OMConString { get { return System.Configuration.ConfigurationManager.AppSettings["OM_CONN_STRING"]; } }
+        public string WEBADMINConString { get { return GenericConfigManager.WEBADMIN_CONN_STRING; } }
     }
 
     /// <summary>
@@ -291,6 +305,15 @@ namespace FT.TradingBL
             response.Messages.Add(Convert.ToString(drResult["sMessage"]));
             return response;
         }
+
+        /// <summary>The user by id (the flags tell user and branch); an empty group id finds the user's group.</summary>
+        public User(string strUserId, string strGroupId, bool blIsUser, bool blIsBranch)
+            : this(strUserId, strGroupId)
+        {
+        }
+
+        /// <summary>The id that tells the user apart across groups: the user code.</summary>
+        public string UserUniqueId { get { return Col("sUserCode"); } }
     }
 
     public static class NetNetSession
@@ -314,6 +337,38 @@ namespace FT.TradingBL
             iResponseCode = Convert.ToInt32(dr["nResponseCode"]);
             strProduct = Convert.ToString(dr["sProduct"]);
             return iResponseCode == 0;
+        }
+
+        /// <summary>
+        /// The session check of the REST entry points: true when the session is live (it is then kept
+        /// alive); otherwise iResponseCode tells why, as CheckAndUpdateWCFSession does.
+        /// </summary>
+        public static bool CheckAndUpdatRestSession(string strSessionId, SITemplate objSITemplate, bool blEncrypted,
+            FT.Constant.Constants.RequestProduct ReqProduct, string strOCTransactionId, bool blIsRest, string strReserved, out int iResponseCode,
+            string strUserId, string strGroupId, string strRequestSource, bool blLoggedInViaOdin)
+        {
+            return CheckAndUpdateWCFSession(strSessionId, objSITemplate, blEncrypted, ReqProduct, strOCTransactionId, out iResponseCode);
+        }
+    }
+}
+
+namespace FT.TradingBL
+{
+    /// <summary>The library's log: lines in the web application's Logs/ErrorLog/TradingBLLog&lt;date&gt;.csv.</summary>
+    public static class ErrorLogInfo
+    {
+        public static void WriteWCFErrorLog(string strPageName, string strFunctionName, Exception ex)
+        {
+            try
+            {
+                string strFolder = System.Web.Hosting.HostingEnvironment.MapPath("~/Logs/ErrorLog");
+                System.IO.Directory.CreateDirectory(strFolder);
+                System.IO.File.AppendAllText(System.IO.Path.Combine(strFolder, "TradingBLLog" + DateTime.Now.ToString("yyyyMMdd") + ".csv"),
+                    DateTime.Now + "," + strPageName + "," + strFunctionName + "," + ex.ToString().Replace(',', '#') + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 }

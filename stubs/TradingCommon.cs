@@ -258,6 +258,19 @@ namespace FT.TradingBL
         {
             return GetExchangeName(ConvertFromMappedSegmentIdToNormal(iMappedSegmentId));
         }
+
+        /// <summary>The client product of a front-end product code (a RequestProduct name); OtherProducts when it names none.</summary>
+        public static FT.Constant.Constants.RequestProduct GetRequestProduct(string strProductCode)
+        {
+            FT.Constant.Constants.RequestProduct product;
+            return Enum.TryParse(strProductCode, true, out product) ? product : FT.Constant.Constants.RequestProduct.OtherProducts;
+        }
+
+        /// <summary>The client's periodicity that combines all exchanges (0 when there is none), from the risk server's periodicities.</summary>
+        public static long GetAllExchangeCombinedPeriodicity(string strPGConString, string strUserId, string strReserved)
+        {
+            return Convert.ToInt64(DatabaseFactory.CreateDatabase(strPGConString, true).ExecuteScalar("stp_GetAllExchangeCombinedPeriodicity", strUserId));
+        }
     }
 
     public class Scrip
@@ -807,6 +820,18 @@ namespace FT.TradingBL
         public static DataTable GetTradeTickerDetails()
         {
             return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetTradeTickerDetails"));
+        }
+
+        /// <summary>The client's periodicities at the risk server (PeriodicityName, nPeriodicity).</summary>
+        public static DataTable GetPeriodicites(string strOMConString, string strUserId, string strGroupId)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetPeriodicities", strUserId, strGroupId));
+        }
+
+        /// <summary>The funds view of a periodicity: line number, description, amount.</summary>
+        public static DataTable GetAdvancedFundsView(string strOMConString, string strUserId, string strGroupId, long lngPeriodicity, string strReserved)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetAdvancedFundsView", strUserId, strGroupId, lngPeriodicity));
         }
     }
 

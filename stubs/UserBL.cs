@@ -43,3 +43,23 @@ namespace FT.UserBL
         }
     }
 }
+
+namespace FT.UserBL
+{
+    /// <summary>The payment gateway's ledger of a client.</summary>
+    public static class User
+    {
+        /// <summary>
+        /// The client's ledger between two yyyyMMdd dates ("0" or empty: no bound) of a bank (empty: all), searched by
+        /// text in the description or the reference (search type REF): an opening-balance row, then the entries.
+        /// ResponseStatus tells whether there are entries; ResponseObject is the data set.
+        /// </summary>
+        public static GenericResponse GetLedgerReport(string strUserId, string strFromDate, string strToDate, string strBankId, double dblBalance,
+            string strSearchText, string strSearchType, int iClientBalance, string strPGConString)
+        {
+            System.Data.DataSet ds = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(strPGConString, true)
+                .ExecuteDataSet("stp_PGGetLedgerReport", strUserId, strFromDate, strToDate, strBankId, strSearchText, strSearchType);
+            return new GenericResponse { ResponseStatus = ds.Tables[0].Rows.Count > 1, ResponseObject = ds };
+        }
+    }
+}

@@ -28,7 +28,7 @@ namespace WEBBL.Tests
             Host.Sql("REPLACE INTO tbl_UserBanks (sUserId, sGroupId, sBankId, sBankName) VALUES ('PO1', 'G1', 'POB1', 'PO Bank One'), ('PO1', 'G1', 'POB2', 'PO Bank Two')");
             Host.Sql("REPLACE INTO tbl_PGBalances (sUserId, sGroupId, sAccount, nBalance) VALUES ('PO1', 'G1', '1201', 5000), ('PO1', 'G1', '1202', 800), ('PO1', 'G1', 'PONSE', 3000), ('PO1', 'G1', 'POBSE', 0)");
             Host.Sql("REPLACE INTO tbl_PGBankAccounts (sClientId, sBankId, sAccountNo, nBalance, nHeld) VALUES ('PO1', 'POB1', 'POA1', 1000, 200)");
-            Host.Sql("REPLACE INTO tbl_Disclaimers (sDisclaimerId, sContent) VALUES ('PODISC', 'Funds move at your own risk')");
+            Host.Sql("REPLACE INTO tbl_Disclaimers (sDisclaimerId, sDisclaimerContent) VALUES ('PODISC', 'Funds move at your own risk')");
             Host.Sql("REPLACE INTO tbl_MarginInfo (sClientCode, sExchange, sScripId, nBuySell, nProductType, nMarketType, nThreshold, nDefaultMargin, nMaxExposure)"
                 + " VALUES ('PO1', 'NSE', '1222', 1, 2, 1, 10, 20, 300), ('PO1', 'NSE', '1222', 2, 1, 2, 11, 21, 310)");
             Host.Sql("REPLACE INTO tbl_MCXSXStatus (sClientCode, sExchange, sSPOSStatus, sPreOpenStatus) VALUES ('PO1', 'MCXSX', 'Y', 'N')");
