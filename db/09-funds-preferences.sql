@@ -400,7 +400,8 @@ BEGIN
 END//
 
 -- The order in which the payment gateway offers the client's banks, or takes a withdrawal from the
--- client's products (sBankId then holds the product code); sActive Y or N (an empty filter: both).
+-- client's products (sBankId then holds the product code); sActive Y or N (an empty filter: both). A
+-- client's product order set through the payment gateway (tbl_PGPriorityOrders) takes their place.
 CREATE TABLE tbl_PGPrioritySettings (
   sUserId VARCHAR(50) NOT NULL,
   sGroupId VARCHAR(20) NOT NULL,
@@ -412,9 +413,18 @@ CREATE TABLE tbl_PGPrioritySettings (
 
 CREATE PROCEDURE stp_GetPGPrioritySettings(IN p_sUserId VARCHAR(50), IN p_sActive CHAR(1), IN p_sGroupId VARCHAR(20))
 BEGIN
-  SELECT s.sBankId, s.nPriority, s.sBankId AS nProductCode, IFNULL(p.sProductName, s.sBankId) AS sProductName
-  FROM tbl_PGPrioritySettings s LEFT JOIN tbl_PGProducts p ON CAST(p.nProductId AS CHAR) = s.sBankId
-  WHERE s.sUserId = p_sUserId AND s.sGroupId = p_sGroupId AND (IFNULL(p_sActive, '') = '' OR s.sActive = p_sActive) ORDER BY s.nPriority;
+  SELECT x.sBankId, x.nPriority, x.sBankId AS nProductCode, IFNULL(p.sProductName, x.sBankId) AS sProductName
+  FROM (SELECT s.sBankId, s.nPriority FROM tbl_PGPrioritySettings s
+        WHERE s.sUserId = p_sUserId AND s.sGroupId = p_sGroupId AND (IFNULL(p_sActive, '') = '' OR s.sActive = p_sActive)
+          AND NOT EXISTS (SELECT 1 FROM tbl_PGPriorityOrders o WHERE o.sUserId = p_sUserId AND o.sGroupId = p_sGroupId)
+        UNION ALL
+        SELECT SUBSTRING_INDEX(SUBSTRING_INDEX(o.sProductCodes, ',', n.nPos), ',', -1), n.nPos
+        FROM tbl_PGPriorityOrders o
+        JOIN (WITH RECURSIVE seq (nPos) AS (SELECT 1 UNION ALL SELECT nPos + 1 FROM seq WHERE nPos < 50) SELECT nPos FROM seq) n
+          ON n.nPos <= 1 + LENGTH(o.sProductCodes) - LENGTH(REPLACE(o.sProductCodes, ',', ''))
+        WHERE o.sUserId = p_sUserId AND o.sGroupId = p_sGroupId) x
+  LEFT JOIN tbl_PGProducts p ON CAST(p.nProductId AS CHAR) = x.sBankId
+  ORDER BY x.nPriority;
 END//
 
 DELIMITER ;

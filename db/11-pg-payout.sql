@@ -41,7 +41,8 @@ CREATE TABLE tbl_PGProducts (
 
 -- The banks of the payment gateway; sBankURL where an HTTP bank answers; sMasterBankId the bank (or
 -- aggregator) it belongs to (empty: itself); bLinkUp and bAnswers tell whether the bank's link is up
--- and whether the bank answers on it; sBrokerCode the broker's code at the bank.
+-- and whether the bank answers on it; sBrokerCode the broker's code at the bank; sS2S its server-to-server
+-- integration (empty: none).
 CREATE TABLE tbl_PGBanks (
   sBankId VARCHAR(20) NOT NULL PRIMARY KEY,
   sBankName VARCHAR(100) NOT NULL,
@@ -50,12 +51,23 @@ CREATE TABLE tbl_PGBanks (
   sMasterBankId VARCHAR(20) NOT NULL DEFAULT '',
   bLinkUp TINYINT NOT NULL DEFAULT 1,
   bAnswers TINYINT NOT NULL DEFAULT 1,
-  sBrokerCode VARCHAR(20) NOT NULL DEFAULT ''
+  sBrokerCode VARCHAR(20) NOT NULL DEFAULT '',
+  sS2S VARCHAR(10) NOT NULL DEFAULT ''
 )//
 
+-- The banks (and gateways) that serve a product: sGatewayType NB net banking, DC debit card, UPI; an
+-- aggregator's bank id, merchant id, third-party block and group, and the name shown for the mapping;
+-- sMemberId the client the mapping is for (empty: all).
 CREATE TABLE tbl_PGProductBanks (
   nProductId INT NOT NULL,
   sBankId VARCHAR(20) NOT NULL,
+  sAggregatorBankId VARCHAR(20) NOT NULL DEFAULT '',
+  sMerchantId VARCHAR(50) NOT NULL DEFAULT '',
+  nBlockThirdParty INT NOT NULL DEFAULT 0,
+  nGroupId INT NOT NULL DEFAULT 0,
+  sMappedBankName VARCHAR(100) NOT NULL DEFAULT '',
+  sGatewayType VARCHAR(5) NOT NULL DEFAULT 'NB',
+  sMemberId VARCHAR(50) NOT NULL DEFAULT '',
   PRIMARY KEY (nProductId, sBankId)
 )//
 

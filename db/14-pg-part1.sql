@@ -90,18 +90,15 @@ CREATE TABLE tbl_PGFundPeriodicityMapping (
   PRIMARY KEY (sTransactionId, nPeriodicity)
 )//
 
--- Funds allocated (blocked) for a client per periodicity by a payment-gateway transaction (paise).
+-- Funds allocated (blocked) for a client by a payment-gateway transaction (paise).
 CREATE TABLE tbl_PGFundAllocationRequests (
-  sTxnRefNo VARCHAR(50) NOT NULL,
-  nPeriodicity BIGINT NOT NULL DEFAULT 0,
+  sTxnRefNo VARCHAR(50) NOT NULL PRIMARY KEY,
   nProductCode INT NOT NULL,
   sClientId VARCHAR(50) NOT NULL,
   sGroupId VARCHAR(20) NOT NULL DEFAULT '',
   nAmount DECIMAL(18,2) NOT NULL,
   sType VARCHAR(10) NOT NULL,
-  nIsOdinUser INT NOT NULL DEFAULT 0,
-  dtCreated DATETIME NOT NULL,
-  PRIMARY KEY (sTxnRefNo, nPeriodicity)
+  dtCreated DATETIME NOT NULL
 )//
 
 -- Whether a trading manager runs (sStatus 0) and the payment-gateway dealer id its messages carry (tbl_PGDealers).
@@ -122,11 +119,13 @@ BEGIN
   SELECT sPGDealerId FROM tbl_PGDealers WHERE sManagerId = p_sManagerId;
 END//
 
--- The banks mapped to products: the mappings to allowed banks (sProductId, sMasterBankId, sBankId), the
--- product to master bank mapping with the master bank's name, and the master banks.
+-- The banks mapped to products: the mappings (sProductId, sMasterBankId, sBankId, the aggregator's details),
+-- the product to master bank mapping with the master bank's name, and the master banks.
 CREATE PROCEDURE stp_PGGetBankListMappedToProduct()
 BEGIN
-  SELECT CAST(pb.nProductId AS CHAR) AS sProductId, IF(b.sMasterBankId = '', b.sBankId, b.sMasterBankId) AS sMasterBankId, b.sBankId, b.sBankName
+  SELECT CAST(pb.nProductId AS CHAR) AS sProductId, IF(b.sMasterBankId = '', b.sBankId, b.sMasterBankId) AS sMasterBankId, b.sBankId, b.sBankName,
+         pb.sAggregatorBankId, pb.sMerchantId, pb.nBlockThirdParty, pb.nGroupId, IF(pb.sMappedBankName = '', b.sBankName, pb.sMappedBankName) AS sMappedBankName,
+         pb.sMemberId
   FROM tbl_PGProductBanks pb JOIN tbl_PGBanks b ON b.sBankId = pb.sBankId AND b.bActive = 1
   ORDER BY pb.nProductId, b.sBankId;
   SELECT DISTINCT CAST(pb.nProductId AS CHAR) AS sProductId, IF(b.sMasterBankId = '', b.sBankId, b.sMasterBankId) AS sMasterBankId, m.sBankName
@@ -194,10 +193,13 @@ BEGIN
   SELECT nPeriodicity AS nPGPeriodicityId FROM tbl_PGProductPeriodicities WHERE nProductId = p_nProductId ORDER BY nPeriodicity;
 END//
 
--- The same for a payout or deposit: account (or client), kind and product.
+-- The same for a payout (account, kind, product) or a deposit (product, kind, manager version): the third
+-- value when it names a product, else the first.
 CREATE PROCEDURE stp_GetMappedPGPeriodicity(IN p_sAccount VARCHAR(50), IN p_sKind VARCHAR(5), IN p_sProductId VARCHAR(20))
 BEGIN
-  SELECT nPeriodicity AS nPGPeriodicityId FROM tbl_PGProductPeriodicities WHERE CAST(nProductId AS CHAR) = p_sProductId ORDER BY nPeriodicity;
+  SELECT nPeriodicity AS nPGPeriodicityId FROM tbl_PGProductPeriodicities
+  WHERE CAST(nProductId AS CHAR) = IF(EXISTS (SELECT 1 FROM tbl_PGProducts WHERE CAST(nProductId AS CHAR) = p_sProductId), p_sProductId, p_sAccount)
+  ORDER BY nPeriodicity;
 END//
 
 CREATE PROCEDURE stp_GetUniqueTransferRequestID()
@@ -389,12 +391,13 @@ BEGIN
   END IF;
 END//
 
--- Funds allocated (blocked) by a payment-gateway transaction for a periodicity; the raw form passes no periodicity.
+-- Funds allocated (blocked) by a payment-gateway transaction (paise). Seven values: the raw EXEC of
+-- PGDataFetcher.8.cs passes seven; the callers that add the periodicity and the Odin flag have them dropped.
 CREATE PROCEDURE stp_PGInsertFundAllocationRequest(IN p_nProductCode INT, IN p_sClientId VARCHAR(50), IN p_nAmount DECIMAL(18,2), IN p_sTxnRefNo VARCHAR(50),
-  IN p_sType VARCHAR(10), IN p_sCreatedBy VARCHAR(50), IN p_sGroupId VARCHAR(20), IN p_nPeriodicity BIGINT, IN p_nIsOdinUser INT)
+  IN p_sType VARCHAR(10), IN p_sCreatedBy VARCHAR(50), IN p_sGroupId VARCHAR(20))
 BEGIN
-  INSERT INTO tbl_PGFundAllocationRequests (sTxnRefNo, nPeriodicity, nProductCode, sClientId, sGroupId, nAmount, sType, nIsOdinUser, dtCreated)
-  VALUES (p_sTxnRefNo, IFNULL(p_nPeriodicity, 0), p_nProductCode, p_sClientId, IFNULL(p_sGroupId, ''), p_nAmount, p_sType, IFNULL(p_nIsOdinUser, 0), NOW())
+  INSERT INTO tbl_PGFundAllocationRequests (sTxnRefNo, nProductCode, sClientId, sGroupId, nAmount, sType, dtCreated)
+  VALUES (p_sTxnRefNo, p_nProductCode, p_sClientId, IFNULL(p_sGroupId, ''), p_nAmount, p_sType, NOW())
   ON DUPLICATE KEY UPDATE nAmount = p_nAmount, sType = p_sType;
 END//
 

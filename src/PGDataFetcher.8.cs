@@ -83,7 +83,7 @@ namespace WEBBL
                                     productMasterTransactionIdFrom = dbPG.ExecuteScalar("stp_GetUniqueID", intTransIDLen).ToString();
                                 }
 
-                                if ((strProductIDFrom != "7" && strProductIDFrom != "8") || (strProductIDFrom != "7" && strProductIDFrom != "8"))
+                                if ((strProductIDFrom != "7" && strProductIDFrom != "8") || (strProductIDTo != "7" && strProductIDTo != "8"))
                                 {
                                     clsPGFundAllocation objDL = new clsPGFundAllocation();
                                     string strManagerStatusCheck = objDL.GetManagerStatus(GenericConfigManager.WEBADMIN_CONN_STRING, objTemplate.OMIP.Trim());

@@ -95,6 +95,11 @@ namespace WEBBL
             {
                 return JsonConvert.DeserializeObject(strValue, type);
             }
+            if (type == typeof(object) && (strValue.StartsWith("[") || strValue.StartsWith("{")))
+            {
+                // An object parameter (UpdateUserLimit's request) takes JSON as a JArray or JObject.
+                return Newtonsoft.Json.Linq.JToken.Parse(strValue);
+            }
             return type.IsEnum ? Enum.Parse(type, strValue) : Convert.ChangeType(strValue, type, CultureInfo.InvariantCulture);
         }
     }

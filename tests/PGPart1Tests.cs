@@ -18,6 +18,7 @@ namespace WEBBL.Tests
         public PGPart1Tests()
         {
             Host.AddUser("PA1", "G1", "pw", "Gateway User");
+            Host.Sql("INSERT IGNORE INTO tbl_Products (nProductId, sProductName) VALUES (2, 'Mobile')");
             Host.Sql("REPLACE INTO tbl_UserProducts (sUserId, sGroupId, nProductId) VALUES ('PA1', 'G1', 2)");
             Host.Sql("REPLACE INTO tbl_PGDealers (sManagerId, sPGDealerId) VALUES ('127.0.0.1', 'PGD1')");
             Host.Sql("REPLACE INTO tbl_PGProducts (nProductId, sProductName, nOMMktSegId, tCutOffTime) VALUES (1501, 'PA Equity', 1, NULL), (1502, 'PA Derivatives', 2, '00:00'),"

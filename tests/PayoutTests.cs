@@ -23,7 +23,7 @@ namespace WEBBL.Tests
             Host.Sql("DELETE FROM tbl_PGFundWithdrawals WHERE sDealerId = 'PO1'");
             Host.Sql("DELETE FROM tbl_PGFundAllocations WHERE sDealerId = 'PO1'");
             Host.Sql("REPLACE INTO tbl_PGProducts (nProductId, sProductName, bAllocation) VALUES (1201, 'PO Equity', 1), (1202, 'PO Derivatives', 0)");
-            Host.Sql("REPLACE INTO tbl_PGBanks (sBankId, sBankName) VALUES ('POB1', 'PO Bank One'), ('POB2', 'PO Bank Two'), ('SIBHOLD', 'South Indian Bank')");
+            Host.Sql("REPLACE INTO tbl_PGBanks (sBankId, sBankName) VALUES ('POB1', 'PO Bank One'), ('POB2', 'PO Bank Two'), ('SIBHOLD', 'South Indian Bank Hold')");
             Host.Sql("REPLACE INTO tbl_PGProductBanks (nProductId, sBankId) VALUES (1201, 'POB1'), (1202, 'POB2')");
             Host.Sql("REPLACE INTO tbl_UserBanks (sUserId, sGroupId, sBankId, sBankName) VALUES ('PO1', 'G1', 'POB1', 'PO Bank One'), ('PO1', 'G1', 'POB2', 'PO Bank Two')");
             Host.Sql("REPLACE INTO tbl_PGBalances (sUserId, sGroupId, sAccount, nBalance) VALUES ('PO1', 'G1', '1201', 5000), ('PO1', 'G1', '1202', 800), ('PO1', 'G1', 'PONSE', 3000), ('PO1', 'G1', 'POBSE', 0)");
