@@ -378,10 +378,22 @@ CREATE TABLE tbl_RMSFunds (
   PRIMARY KEY (sAccount, sTMCode, nPeriodicity, sDescription)
 )//
 
+-- The advanced view: the account's lines of tbl_RMSFunds, then the payment gateway's lines of the
+-- periodicity: cash deposit (opening balance, tbl_RMSMargins), funds transferred today (deposits by the
+-- payment gateway) and withdrawals/allocations (negative, tbl_PGManagerTxns).
 CREATE PROCEDURE stp_GetAdvancedFundsView(IN p_sAccount VARCHAR(50), IN p_sTMCode VARCHAR(20), IN p_nPeriodicity BIGINT)
 BEGIN
-  SELECT sDescription, fTotal AS nTotal FROM tbl_RMSFunds
-  WHERE sAccount = p_sAccount AND sTMCode = p_sTMCode AND nPeriodicity = p_nPeriodicity ORDER BY nSequence;
+  SELECT nSequence AS nLine, sDescription, fTotal AS nTotal FROM tbl_RMSFunds
+  WHERE sAccount = p_sAccount AND sTMCode = p_sTMCode AND nPeriodicity = p_nPeriodicity
+  UNION ALL
+  SELECT 1001, 'Cash Deposit', fOpeningBalance FROM tbl_RMSMargins WHERE sUserId = p_sAccount AND nPeriodicity = p_nPeriodicity
+  UNION ALL
+  SELECT 1002, 'Funds Transferred Today', IFNULL(SUM(IF(nAmount > 0, nAmount, 0)), 0) FROM tbl_PGManagerTxns
+  WHERE sDealerId = p_sAccount AND nPeriodicity = p_nPeriodicity AND nStatus = 1
+  UNION ALL
+  SELECT 1003, 'Funds Withdrawal/Allocation', IFNULL(SUM(IF(nAmount < 0, nAmount, 0)), 0) FROM tbl_PGManagerTxns
+  WHERE sDealerId = p_sAccount AND nPeriodicity = p_nPeriodicity AND nStatus = 1
+  ORDER BY nLine;
 END//
 
 CREATE PROCEDURE stp_GetFundsView(IN p_sAccount VARCHAR(50), IN p_sTMCode VARCHAR(20), IN p_nPeriodicity BIGINT)

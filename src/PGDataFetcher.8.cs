@@ -61,7 +61,7 @@ namespace WEBBL
                         double dRemAmt = dAmount;
                         int intTransIDLen = 12;
 
-                        DataFetcher objRms = new DataFetcher(objTemplate.PGConnString);
+                        var objRms = new GenericDBManipulation.DataFetcher(objTemplate.PGConnString);
                         Database objDB = DatabaseFactory.CreateDatabase(objTemplate.OMConString, true);
                         Database dbWebadmin = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
                         Database dbPG = DatabaseFactory.CreateDatabase(objTemplate.PGConnString, true);
@@ -83,7 +83,7 @@ namespace WEBBL
                                     productMasterTransactionIdFrom = dbPG.ExecuteScalar("stp_GetUniqueID", intTransIDLen).ToString();
                                 }
 
-                                if ((strProductIDFrom != "7" && strProductIDFrom != "8") || (strProductIDFrom != "7" && strProductIDFrom != "8"))
+                                if ((strProductIDFrom != "7" && strProductIDFrom != "8") || (strProductIDTo != "7" && strProductIDTo != "8"))
                                 {
                                     clsPGFundAllocation objDL = new clsPGFundAllocation();
                                     string strManagerStatusCheck = objDL.GetManagerStatus(GenericConfigManager.WEBADMIN_CONN_STRING, objTemplate.OMIP.Trim());

@@ -1,6 +1,6 @@
 // Stand-in for the maker's eBuzzBL library (the eBuzz notice service): a SIP notice is written as a
 // message into the queue that tbl_EbuzzQueues names for its kind (stp_GetEbuzzQueuePath), that is
-// a file in web/run/queues/<queue>.
+// a file in web/run/queues/<queue>; a fund-withdrawal notice is a file in the queue "ebuzz".
 using System;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
@@ -22,6 +22,13 @@ namespace eBuzzBL
             }
             new MSMQHandler.OrdrEQueuewriter(strQueuePath, MSMQHandler.MessageFormat.Byte, 0).WriteMessage(Encoding.ASCII.GetBytes(strMessage));
             return 0;
+        }
+
+        /// <summary>A fund-withdrawal notice to the client: a file in the queue folder "ebuzz".</summary>
+        public static void SendFundWithdraw(string strClientId, string strField2, string strField3, string strField4, string strTime, string strStatus, string strTxnRefNo)
+        {
+            new MSMQHandler.OrdrEQueuewriter("ebuzz", MSMQHandler.MessageFormat.Byte, 0).WriteMessage(Encoding.UTF8.GetBytes(
+                "FUNDWITHDRAW|" + strClientId + "|" + strField2 + "|" + strField3 + "|" + strField4 + "|" + strTime + "|" + strStatus + "|" + strTxnRefNo));
         }
     }
 }

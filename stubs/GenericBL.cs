@@ -26,6 +26,17 @@ namespace FT.GenericBL
         {
             return Get(strKey).Equals("true", StringComparison.OrdinalIgnoreCase) || Get(strKey) == "ON";
         }
+
+        /// <summary>A setting "a,b,c" as keys a, b and c.</summary>
+        internal static Dictionary<string, string> GetList(string strKey)
+        {
+            Dictionary<string, string> dc = new Dictionary<string, string>();
+            foreach (string strItem in Get(strKey).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                dc[strItem.Trim()] = strItem.Trim();
+            }
+            return dc;
+        }
     }
 
     public static class ConfigManager
@@ -68,6 +79,13 @@ namespace FT.GenericBL
         public static string DP_BOB_REQUEST_METHOD { get { return Settings.Get("DP_BOB_REQUEST_METHOD"); } }
         public static string PGDP_RALLETIX_SIBHOLD { get { return Settings.Get("PGDP_RALLETIX_SIBHOLD"); } }
         public static string EDIS_NEWNETNET_EDIS_URL { get { return Settings.Get("EDIS_NEWNETNET_EDIS_URL"); } }
+        public static string ODIN_MANAGER_IP { get { return Settings.Get("ODIN_MANAGER_IP"); } }
+        public static string DISALLOW_WITHDRAWAL_FROM_ODIN { get { return Settings.Get("DISALLOW_WITHDRAWAL_FROM_ODIN"); } }
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE { get { return Settings.Get("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE"); } }
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return Settings.Get("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE"); } }
+        public static string INTEGRATED_MANAGER_B2 { get { return Settings.Get("INTEGRATED_MANAGER_B2"); } }
+        public static int PG_FUNDTRANSFER_LOOPS { get { return Settings.GetInt("PG_FUNDTRANSFER_LOOPS"); } }
+        public static int PG_FUNDTRANSFER_RESPONSE_SLEEP_INTERVAL { get { return Settings.GetInt("PG_FUNDTRANSFER_RESPONSE_SLEEP_INTERVAL"); } }
     }
 
     public static class GenericConfigManager
@@ -96,6 +114,9 @@ namespace FT.GenericBL
         public static bool DP_ALLOW_COLLATERAL_BENEFITS { get { return Settings.GetBool("DP_ALLOW_COLLATERAL_BENEFITS"); } }
         public static string DEFAULT_COLLATERAL_PRODUCT { get { return Settings.Get("DEFAULT_COLLATERAL_PRODUCT"); } }
         public static string NewNetNetLink { get { return Settings.Get("NewNetNetLink"); } }
+        /// <summary>Manager versions listed in a setting "a,b,c", as keys.</summary>
+        public static Dictionary<string, string> MANAGER_VERSION_INTEGRATED_10X_LIST { get { return Settings.GetList("MANAGER_VERSION_INTEGRATED_10X_LIST"); } }
+        public static Dictionary<string, string> MANAGER_VERSION_10XPLUS_SSO_LIST { get { return Settings.GetList("MANAGER_VERSION_10XPLUS_SSO_LIST"); } }
     }
 
     public static class PGConfigManager
@@ -108,6 +129,35 @@ namespace FT.GenericBL
         public static string PG_PROXY_PORT { get { return Settings.Get("PG_PROXY_PORT"); } }
         public static string PG_PROXY_USERNAME { get { return Settings.Get("PG_PROXY_USERNAME"); } }
         public static string PG_PROXY_PWD { get { return Settings.Get("PG_PROXY_PWD"); } }
+        public static string PG_DisplayProductsMappingAccToBrokerAcc { get { return Settings.Get("PG_DisplayProductsMappingAccToBrokerAcc"); } }
+        public static string PG_SEPERATOR_AMOUNT { get { return Settings.Get("PG_SEPERATOR_AMOUNT"); } }
+        public static string PG_DynamicBankSelectionKeyForFundWithdrawal { get { return Settings.Get("PG_DynamicBankSelectionKeyForFundWithdrawal"); } }
+        public static string PG_FVLOOPS_COUNTER { get { return Settings.Get("PG_FVLOOPS_COUNTER"); } }
+        public static string FUNDS_WITHDRAWAL_CANCELLATION_EXPIRYTIME { get { return Settings.Get("FUNDS_WITHDRAWAL_CANCELLATION_EXPIRYTIME"); } }
+        public static string PRODUCTWISE_FUND_WITHDRAWAL_CUTOFF { get { return Settings.Get("PRODUCTWISE_FUND_WITHDRAWAL_CUTOFF"); } }
+        public static string PG_ALLOW_NON_SYSTEM_PRODUCT { get { return Settings.Get("PG_ALLOW_NON_SYSTEM_PRODUCT"); } }
+        public static string PG_EXCHANGES_ALLOWED { get { return Settings.Get("PG_EXCHANGES_ALLOWED"); } }
+        public static string PG_FUNDTRANSFER_PRODUCT_DEFAULT_SEQUENCE_CONFIGURATION { get { return Settings.Get("PG_FUNDTRANSFER_PRODUCT_DEFAULT_SEQUENCE_CONFIGURATION"); } }
+        public static string PG_MSG_CODE { get { return Settings.Get("PG_MSG_CODE"); } }
+        public static string PG_TransactionCharge_Display { get { return Settings.Get("PG_TransactionCharge_Display"); } }
+        public static string PG_HOLD_EXPIRY_DAYS { get { return Settings.Get("PG_HOLD_EXPIRY_DAYS"); } }
+        public static string ATOM_MINIMUM_AMOUNT { get { return Settings.Get("ATOM_MINIMUM_AMOUNT"); } }
+        public static string PG_TransactionCharge { get { return Settings.Get("PG_TransactionCharge"); } }
+        public static string PG_TransactionCharge_Included { get { return Settings.Get("PG_TransactionCharge_Included"); } }
+        public static string PG_BOB_DISPLAY_RELEASABLE_AMOUNT { get { return Settings.Get("PG_BOB_DISPLAY_RELEASABLE_AMOUNT"); } }
+        public static string PG_SIB_CHECKBALANCE { get { return Settings.Get("PG_SIB_CHECKBALANCE"); } }
+        public static string PG_CHECK_BALANCE_LINK_TEXT { get { return Settings.Get("PG_CHECK_BALANCE_LINK_TEXT"); } }
+        public static string PG_LEDGER_BALANCE_TEXT { get { return Settings.Get("PG_LEDGER_BALANCE_TEXT"); } }
+        public static string PG_AVAILABLE_BALANCE_TEXT { get { return Settings.Get("PG_AVAILABLE_BALANCE_TEXT"); } }
+        public static string PG_RELEASABLE_AMOUNT_TEXT { get { return Settings.Get("PG_RELEASABLE_AMOUNT_TEXT"); } }
+        public static string PG_BLOCKED_AMOUNT_TEXT { get { return Settings.Get("PG_BLOCKED_AMOUNT_TEXT"); } }
+        public static string SIB_BLKREASON_CODE { get { return Settings.Get("SIB_BLKREASON_CODE"); } }
+        public static string SIB_SERVER_NAME { get { return Settings.Get("SIB_SERVER_NAME"); } }
+        public static string PG_ING_OTAC_EXPIRY_TIME { get { return Settings.Get("PG_ING_OTAC_EXPIRY_TIME"); } }
+        public static string OTAC_FAILUREATTEMPTS { get { return Settings.Get("OTAC_FAILUREATTEMPTS"); } }
+        public static string PG_LIMITUPDATE_RESPONSECHECK_FROM_ODIN { get { return Settings.Get("PG_LIMITUPDATE_RESPONSECHECK_FROM_ODIN"); } }
+        public static int PG_BOB_REQUEST_DBPOLL_COUNT { get { return Settings.GetInt("PG_BOB_REQUEST_DBPOLL_COUNT"); } }
+        public static int PG_BOB_REQUEST_SLEEP_INTERVAL { get { return Settings.GetInt("PG_BOB_REQUEST_SLEEP_INTERVAL"); } }
     }
 
     /// <summary>Message texts by code, from App_Data/Messages.xml of the web application.</summary>
@@ -179,7 +229,8 @@ namespace FT.GenericBL
                     PGConnString = GenericConfigManager.PG_CONN_STRING,
                     PGMsmqpath = Convert.ToString(dr["sPGMsmqPath"]),
                     OCType = Convert.ToInt32(dr["nOCType"]),
-                    DPHoldStatus = Convert.ToString(dr["sDPAutoHold"]) == "ON"
+                    DPHoldStatus = Convert.ToString(dr["sDPAutoHold"]) == "ON",
+                    ManagerVersion = Convert.ToString(dr["sManagerVersion"])
                 };
                 dcTemplates[objTemplate.TemplateId] = objTemplate;
             }
@@ -201,6 +252,8 @@ namespace FT.GenericBL
         /// <summary>The chart feed's intraday and historic databases (the ODIN feed database).</summary>
         public string ChartIntraConString { get { return GenericConfigManager.ODINFEED_CONN_STRING; } }
         public string ChartHistConString { get { return GenericConfigManager.ODINFEED_CONN_STRING; } }
+        /// <summary>The manager version of the template's trading manager.</summary>
+        public string ManagerVersion { get; set; }
     }
 
     public static class GenericMethods
@@ -215,6 +268,29 @@ namespace FT.GenericBL
         public static string GenerateBatchId(string strUserId)
         {
             return strUserId + DateTime.Now.ToString("yyyyMMddHHmmssfff");
+        }
+
+        /// <summary>The disclaimers of an id (sDisclaimerId, sContent, sLanguage), from the disclaimers table.</summary>
+        public static DataTable GetDisclaimerDetails(string strDisclaimerId)
+        {
+            DataSet ds = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetDisclaimerDetails", strDisclaimerId);
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
+        }
+
+        /// <summary>The name of a payment-gateway product (tbl_PGProducts); the code itself when there is none.</summary>
+        public static string GetProductName(string strProductCode, string strReserved)
+        {
+            object objName = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true).ExecuteScalar("stp_PGGetProductName", strProductCode);
+            return objName == null ? strProductCode : Convert.ToString(objName);
+        }
+
+        /// <summary>The template of an id, from the templates table; null when there is none.</summary>
+        public static SITemplate GetSITemplateObject(string strTemplateId)
+        {
+            object objTemplate;
+            return SITemplate.GetTemplate().TryGetValue(strTemplateId ?? string.Empty, out objTemplate) ? (SITemplate)objTemplate : null;
         }
     }
 
@@ -273,6 +349,7 @@ namespace FT.GenericBL
         public bool ResponseStatus { get; set; }
         public string ResponseString { get; set; }
         public System.Data.DataSet ResponseDataset { get; set; }
+        public object ResponseObject { get; set; }
     }
 }
 
@@ -282,5 +359,42 @@ namespace FT.GenericBL.Template
     public enum TemplateType
     {
         OPEN_POSITIONS = 4
+    }
+}
+
+namespace FT.GenericBL
+{
+    /// <summary>Mutual-fund settings.</summary>
+    public static class MFConfigManager
+    {
+        public static bool IS_ONLY_RTA_DIRECT_TRANSFER_MODE { get { return Settings.GetBool("IS_ONLY_RTA_DIRECT_TRANSFER_MODE"); } }
+    }
+
+    /// <summary>The library's log: lines in the web application's Logs/ErrorLog/GenericBLLog&lt;date&gt;.csv.</summary>
+    public static class ErrorLogInfo
+    {
+        internal static void Write(string strLog, string strLine)
+        {
+            try
+            {
+                string strFolder = HostingEnvironment.MapPath("~/Logs/ErrorLog");
+                System.IO.Directory.CreateDirectory(strFolder);
+                System.IO.File.AppendAllText(System.IO.Path.Combine(strFolder, strLog + "Log" + DateTime.Now.ToString("yyyyMMdd") + ".csv"),
+                    DateTime.Now + "," + strLine + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static void WriteInfoLog(string strMessage)
+        {
+            Write("GenericBL", strMessage);
+        }
+
+        public static void WriteWCFErrorLog(string strPageName, string strFunctionName, Exception ex)
+        {
+            Write("GenericBL", strPageName + "," + strFunctionName + "," + ex.ToString().Replace(',', '#'));
+        }
     }
 }

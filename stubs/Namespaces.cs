@@ -24,3 +24,11 @@ namespace NetNetSL.eCommunique.Strategy { internal static class Marker { } }
 namespace FT.GenericBL { public static class Enums { } }
 namespace GenericDBManipulation { internal static class Marker { } }
 namespace SLDataContracts.GenericBL { internal static class Marker { } }
+namespace FT.DataContracts.SL.RMS { internal static class Marker { } }
+namespace Microsoft.Practices.EnterpriseLibrary.Common { internal static class Marker { } }
+namespace NetNetSL.MSMQ { internal static class Marker { } }
+namespace NetNetSL.model { internal static class Marker { } }
+namespace NetNetSL.Common { internal static class Marker { } }
+namespace FT.SIDataContracts { internal static class Marker { } }
+namespace SLDataContracts.PGModule.Reports { internal static class Marker { } }
+namespace SLDataContracts.PGModule.Bank { internal static class Marker { } }

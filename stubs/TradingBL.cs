@@ -94,6 +94,18 @@ namespace FT.TradingBL
 
         /// <summary>The order manager's database of the user's template (one database here).</summary>
         public string OMConString { get { return Settings.Get("OM_CONN_STRING"); } }
+
+        /// <summary>The risk server's queue of the user's template.</summary>
+        public string RMSMsmqpath
+        {
+            get
+            {
+                object objTemplate;
+                return SITemplate.GetTemplate().TryGetValue(TemplateId, out objTemplate) ? ((SITemplate)objTemplate).RMSMsmqpath : string.Empty;
+            }
+        }
+
+        public string PGWDBConString { get { return GenericConfigManager.PG_CONN_STRING; } }
     }
 
     /// <summary>
@@ -433,6 +445,27 @@ namespace FT.TradingBL
             string strUserId, string strGroupId, string strUniqueId, bool blIsReadOnly)
         {
             return CheckAndUpdateWCFSession(strSessionId, objSITemplate, blEncrypted, ReqProduct, strOCTransactionId, out iResponseCode);
+        }
+    }
+}
+
+namespace FT.TradingBL
+{
+    /// <summary>The library's log: lines in the web application's Logs/ErrorLog/TradingBLLog&lt;date&gt;.csv.</summary>
+    public static class ErrorLogInfo
+    {
+        public static void WriteWCFErrorLog(string strPageName, string strFunctionName, Exception ex)
+        {
+            try
+            {
+                string strFolder = System.Web.Hosting.HostingEnvironment.MapPath("~/Logs/ErrorLog");
+                System.IO.Directory.CreateDirectory(strFolder);
+                System.IO.File.AppendAllText(System.IO.Path.Combine(strFolder, "TradingBLLog" + DateTime.Now.ToString("yyyyMMdd") + ".csv"),
+                    DateTime.Now + "," + strPageName + "," + strFunctionName + "," + ex.ToString().Replace(',', '#') + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 }

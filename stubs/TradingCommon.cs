@@ -287,6 +287,24 @@ namespace FT.TradingBL
             FT.Constant.Constants.RequestProduct product;
             return Enum.TryParse(strFEProductCode, true, out product) ? product : FT.Constant.Constants.RequestProduct.NET;
         }
+
+        /// <summary>The trading manager's clock for a client (stp_GetOCDateTime), its first cell "yyyy|MM|dd|HH|mm|ss".</summary>
+        public static DataSet GetCurrentOCDateTime(string strOCProfileDBConString, string strClientCode)
+        {
+            return GetOCDateTime(strOCProfileDBConString, strClientCode);
+        }
+
+        /// <summary>The exchange of a mapped market segment, as the lookups table names it.</summary>
+        public static string GetExchangeNameFromMappedSegmentId(int iMappedSegmentId)
+        {
+            return GetExchangeName(ConvertFromMappedSegmentIdToNormal(iMappedSegmentId));
+        }
+
+        /// <summary>The client's periodicity that combines all exchanges (0 when there is none), from the risk server's periodicities.</summary>
+        public static long GetAllExchangeCombinedPeriodicity(string strPGConString, string strUserId, string strReserved)
+        {
+            return Convert.ToInt64(DatabaseFactory.CreateDatabase(strPGConString, true).ExecuteScalar("stp_GetAllExchangeCombinedPeriodicity", strUserId));
+        }
     }
 
     public class Scrip
@@ -559,6 +577,24 @@ namespace FT.TradingBL
         public static string GetScripSymbolsForEQSIP(string strTemplateId, string strReserved, string strScripType, string strSymbol, string strMktSegId, string strSeries)
         {
             return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripSymbolsForEQSIP", strMktSegId, strScripType, strSymbol, strSeries).Tables[0]);
+        }
+
+        /// <summary>The symbols of a segment that start with the prefix (of the series unless empty), joined by '$'.</summary>
+        public static string GetScripSymbols(string strTemplateId, string strSegmentId, string strReserved, string strClientCode, string strPrefix, string strSeries)
+        {
+            return JoinColumn(Db.Admin.ExecuteDataSet("stp_GetScripSymbols", strSegmentId, strPrefix, strSeries).Tables[0]);
+        }
+
+        /// <summary>The series of a segment's symbols that start with the prefix, joined by '$'.</summary>
+        public static string GetScripSeries(string strTemplateId, string strSegmentId, string strReserved, string strClientCode, string strPrefix)
+        {
+            return JoinColumn(Db.Admin.ExecuteDataSet("stp_GetScripSeries", strSegmentId, strPrefix).Tables[0]);
+        }
+
+        /// <summary>"segment|token|symbol|series|instrument|ISIN" of the contracts of a segment whose symbol starts with the prefix, of the expiry unless empty, joined by '$'.</summary>
+        public static string GetScripDetailsForEquities(string strTemplateId, string strSegmentId, string strReserved, string strClientCode, string strPrefix, string strExpiry)
+        {
+            return Db.JoinRows(Db.Admin.ExecuteDataSet("stp_GetScripDetailsForEquities", strSegmentId, strPrefix, strExpiry).Tables[0]);
         }
     }
 
@@ -867,7 +903,7 @@ namespace FT.TradingBL
                 strExchange, strStatus, strOrderNo, strScripCode));
         }
 
-        /// <summary>The account's funds of a periodicity as the risk server's advanced view names them (sDescription, nTotal).</summary>
+        /// <summary>The account's funds of a periodicity as the risk server's advanced view names them (nLine, sDescription, nTotal).</summary>
         public static DataTable GetAdvancedFundsView(string strOMConString, string strTerminalId, string strTMCode, long lPeriodicity, string strReserved)
         {
             return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetAdvancedFundsView", strTerminalId, strTMCode, lPeriodicity));
@@ -877,6 +913,34 @@ namespace FT.TradingBL
         public static DataTable GetFundsView(string strOMConString, string strTerminalId, string strTMCode, long lPeriodicity)
         {
             return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetFundsView", strTerminalId, strTMCode, lPeriodicity));
+        }
+
+        /// <summary>The exchanges with their brokerage (cExchange, cExchDesc, nBrokeragePercent, nFlatValue, nMinFlatValue, in ten-thousandths).</summary>
+        public static DataTable GetExchangeMaster(string strOMConString)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetExchangeMaster"));
+        }
+
+        /// <summary>A client's multi-leg orders: the legs, the orders, and the columns assigned to the book (AssignedColumns), each table named.</summary>
+        public static DataSet GetMultiLegOrderBook(string strProfileConString, string strTransactionConString, string strClientCode, bool blIsHTML)
+        {
+            DataSet ds = DatabaseFactory.CreateDatabase(strTransactionConString, true).ExecuteDataSet("stp_GetMultiLegOrderBook", strClientCode);
+            ds.Tables[0].TableName = "dtMultiLegOrderBook";
+            ds.Tables[1].TableName = "dtMultiLegOrders";
+            ds.Tables[2].TableName = "dtAssignedColumns";
+            return ds;
+        }
+
+        /// <summary>The latest trades of the ticker.</summary>
+        public static DataTable GetTradeTickerDetails()
+        {
+            return Db.FirstTable(Db.Admin.ExecuteDataSet("stp_GetTradeTickerDetails"));
+        }
+
+        /// <summary>The client's periodicities at the risk server (PeriodicityName, nPeriodicity).</summary>
+        public static DataTable GetPeriodicites(string strOMConString, string strUserId, string strGroupId)
+        {
+            return Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetPeriodicities", strUserId, strGroupId));
         }
     }
 
