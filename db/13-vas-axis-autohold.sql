@@ -144,7 +144,6 @@ CREATE TABLE tbl_UserBanks (
   sGroupId VARCHAR(20) NOT NULL,
   sBankId VARCHAR(20) NOT NULL,
   sBankName VARCHAR(100) NOT NULL,
-  sAccountNo VARCHAR(30) NOT NULL DEFAULT '',
   PRIMARY KEY (sUserId, sGroupId, sBankId)
 )//
 

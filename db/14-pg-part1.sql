@@ -155,10 +155,14 @@ BEGIN
 END//
 
 -- The same products with their market segment, kind and order, and the products denied to a segment.
+-- Callers pass a manager version or a group: a group with rows in tbl_PGGroupSegments sees the
+-- products of those segments only.
 CREATE PROCEDURE stp_PGGetProducts(IN p_sManagerVersion VARCHAR(20))
 BEGIN
   SELECT CAST(nProductId AS CHAR) AS sProductId, sProductName, nOMMktSegId, bSystemProduct, nSequenceId, nBankMapping FROM tbl_PGProducts
   WHERE sStatus = 'A' AND bIsDisplay = 1 AND (sManagerVersion = '' OR sManagerVersion = IFNULL(p_sManagerVersion, ''))
+    AND (NOT EXISTS (SELECT 1 FROM tbl_PGGroupSegments WHERE sGroupCode = p_sManagerVersion)
+         OR nOMMktSegId IN (SELECT nOMMktSegId FROM tbl_PGGroupSegments WHERE sGroupCode = p_sManagerVersion))
   ORDER BY nSequenceId, nProductId;
   SELECT CAST(s.nProductId AS CHAR) AS sProductId, s.nMarketSegmentId FROM tbl_PGProductSegments s ORDER BY s.nProductId, s.nMarketSegmentId;
 END//

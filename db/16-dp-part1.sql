@@ -210,24 +210,12 @@ BEGIN
   ORDER BY r.dtDateTime DESC, r.nId DESC;
 END//
 
--- A user's bank accounts for the payment gateway (the account number with the bank).
-CREATE PROCEDURE IF NOT EXISTS stp_GetUserBankDetailsForPG(IN p_sUserId VARCHAR(50), IN p_sBankId VARCHAR(20), IN p_sGroupId VARCHAR(20))
-BEGIN
-  SELECT sBankId, sBankName, sAccountNo FROM tbl_UserBanks WHERE sUserId = p_sUserId AND sBankId = p_sBankId AND sGroupId = p_sGroupId;
-END//
-
--- The products (market segments) of the payment gateway that a group may use.
-CREATE TABLE IF NOT EXISTS tbl_PGProducts (
+-- The market segments whose payment-gateway products a group may use (stp_PGGetProducts of db/14 reads them).
+CREATE TABLE tbl_PGGroupSegments (
   sGroupCode VARCHAR(20) NOT NULL,
   nOMMktSegId INT NOT NULL,
-  sProductName VARCHAR(50) NOT NULL,
   PRIMARY KEY (sGroupCode, nOMMktSegId)
 )//
-
-CREATE PROCEDURE IF NOT EXISTS stp_PGGetProducts(IN p_sGroupCode VARCHAR(20))
-BEGIN
-  SELECT nOMMktSegId, sProductName FROM tbl_PGProducts WHERE sGroupCode = p_sGroupCode ORDER BY nOMMktSegId;
-END//
 
 -- Auto-hold data of an order entry: the scrip's ISIN and the user's DP account and quantity to hold.
 CREATE TABLE tbl_DPAutoHoldDetails (

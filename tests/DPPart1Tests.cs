@@ -93,7 +93,8 @@ namespace WEBBL.Tests
         [Fact]
         public void HoldReleaseSegmentsAreTheUsersCollateralSegments()
         {
-            Host.Sql("REPLACE INTO tbl_PGProducts (sGroupCode, nOMMktSegId, sProductName) VALUES ('DAGC', 1, 'Equity'), ('DAGC', 16, 'NSE Collateral'), ('DAGC', 64, 'BSE Collateral')");
+            Host.Sql("REPLACE INTO tbl_PGProducts (nProductId, sProductName, nOMMktSegId) VALUES (9701, 'DA Equity', 1), (9716, 'DA NSE Collateral', 16), (9764, 'DA BSE Collateral', 64)");
+            Host.Sql("REPLACE INTO tbl_PGGroupSegments (sGroupCode, nOMMktSegId) VALUES ('DAGC', 1), ('DAGC', 16), ('DAGC', 64)");
 
             JObject tables = Host.Tables(Job("GetDPSegmentsForHoldRelease", "DAT1|GDA|false|DAGC|0|0|T1"));
 
@@ -183,7 +184,7 @@ namespace WEBBL.Tests
         [Fact]
         public void PNBAndUCOAnswerARedirect()
         {
-            Host.Sql("REPLACE INTO tbl_UserBanks (sUserId, sGroupId, sBankId, sBankName, sAccountNo) VALUES ('DAT1', 'GDA', 'UCOHOLDSYNC', 'UCO Bank', 'DA0190001')");
+            Host.Sql("REPLACE INTO tbl_UserBankAccounts (sUserId, sGroupId, sBankId, sAccountNo) VALUES ('DAT1', 'GDA', 'UCOHOLDSYNC', 'DA0190001')");
 
             JObject pnb = HoldingView("PNB", "IN301005#21000005", "21000005");
             JObject uco = HoldingView("UCOHOLDSYNC", "IN301006#21000006", "21000006");
