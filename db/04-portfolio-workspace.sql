@@ -2,7 +2,8 @@
 -- column templates of a kind, and the client's workspace layouts.
 DELIMITER //
 
--- Holdings of an account (sAccount) and account number (sAccountNumber), valued at fLTP.
+-- Holdings of an account (sAccount) and account number (sAccountNumber), valued at fLTP; n*BlockQty:
+-- the blocked part of the pool, receivable and today's quantity (nQuantity less DP, receivable, pool).
 CREATE TABLE tbl_Holdings (
   sAccount VARCHAR(50) NOT NULL,
   sAccountNumber VARCHAR(20) NOT NULL,
@@ -16,6 +17,9 @@ CREATE TABLE tbl_Holdings (
   nDPQty INT NOT NULL DEFAULT 0,
   nRecvQty INT NOT NULL DEFAULT 0,
   nPoolQty INT NOT NULL DEFAULT 0,
+  nPoolBlockQty INT NOT NULL DEFAULT 0,
+  nRecvBlockQty INT NOT NULL DEFAULT 0,
+  nTodayBlockQty INT NOT NULL DEFAULT 0,
   PRIMARY KEY (sAccount, sAccountNumber, nMarketSegmentId, nToken)
 )//
 

@@ -5,7 +5,9 @@
 -- books), 7 token, 11 buy (1) or sell, 12 quantity, 14 price in paise, 25 order or trade number,
 -- 31 symbol, 32 series, 43 instrument, 67 account, 396 account number, 5002 ISIN, 5306 segment,
 -- 5308 quantity held; numbered here: 8 last price, 991 buy average, 998 mark to market, 999 net
--- quantity, 5001 average price, 5010 depository, 5011 receivable, 5012 pool quantity, 5013 value.
+-- quantity, 5001 average price, 5010 depository, 5011 receivable, 5012 pool quantity, 5013 value,
+-- 5501 scrip name, 5502-5504 pool, 5505-5507 receivable, 5508-5510 today's quantity: available,
+-- blocked, free.
 DELIMITER //
 
 -- Event scanners a user started; bActive 0 once stopped.
@@ -166,12 +168,20 @@ END//
 CREATE PROCEDURE stp_GetStockViewDetails(IN p_sAccount VARCHAR(50), IN p_sAccountNumber VARCHAR(20), IN p_sSymbol VARCHAR(50), IN p_sISIN VARCHAR(20), IN p_sExchangeAllowed VARCHAR(200))
 BEGIN
   SELECT h.sExchange AS `1`, h.sSymbol AS `31`, IFNULL(s.sSeries, '') AS `32`, IFNULL(s.sISIN, '') AS `5002`, h.sAccount AS `67`, h.nMarketSegmentId AS `5306`,
-         h.nQuantity AS `5308`, h.fLTP AS `8`, h.fAvgPrice AS `5001`, h.nDPQty AS `5010`, h.nRecvQty AS `5011`, h.nPoolQty AS `5012`, h.nQuantity * h.fLTP AS `5013`
+         h.nQuantity AS `5308`, h.fLTP AS `8`, h.fAvgPrice AS `5001`, h.nDPQty AS `5010`, h.nRecvQty AS `5011`, h.nPoolQty AS `5012`, h.nQuantity * h.fLTP AS `5013`,
+         h.sSymbol AS `5501`, h.nPoolQty AS `5502`, h.nPoolBlockQty AS `5503`, h.nPoolQty - h.nPoolBlockQty AS `5504`, h.nRecvQty AS `5505`,
+         h.nRecvBlockQty AS `5506`, h.nRecvQty - h.nRecvBlockQty AS `5507`, h.nQuantity - h.nDPQty - h.nRecvQty - h.nPoolQty AS `5508`,
+         h.nTodayBlockQty AS `5509`, h.nQuantity - h.nDPQty - h.nRecvQty - h.nPoolQty - h.nTodayBlockQty AS `5510`
   FROM tbl_Holdings h LEFT JOIN tbl_Scrips s ON s.nMarketSegmentId = h.nMarketSegmentId AND s.nToken = h.nToken
   WHERE h.sAccount = p_sAccount AND h.sAccountNumber = p_sAccountNumber AND (IFNULL(p_sSymbol, '') = '' OR h.sSymbol = p_sSymbol)
     AND (IFNULL(p_sISIN, '') = '' OR s.sISIN = p_sISIN) AND (IFNULL(p_sExchangeAllowed, '') = '' OR FIND_IN_SET(h.sExchange, p_sExchangeAllowed) > 0)
   ORDER BY h.sSymbol, h.sExchange;
 END//
+
+-- The catalogue's names of the stock view's columns that the SIB holding view reads.
+INSERT IGNORE INTO tbl_NetNetColumns (sColumnId, sColumnName) VALUES ('5002', 'ISIN'), ('8', 'LTP'), ('5001', 'Buy Avg Price'), ('5501', 'Scrip Name'),
+  ('5502', 'Available With Pool'), ('5503', 'Blocked With Pool'), ('5504', 'Free With Pool'), ('5505', 'Recv Avail'), ('5506', 'Recv Block'),
+  ('5507', 'Recv Free'), ('5508', 'Today Avail'), ('5509', 'Today Block'), ('5510', 'Today Free')//
 
 CREATE PROCEDURE stp_GetMyHolding(IN p_sAccount VARCHAR(50), IN p_sAccountNumber VARCHAR(20), IN p_sSymbol VARCHAR(50), IN p_sISIN VARCHAR(20))
 BEGIN

@@ -297,7 +297,7 @@ namespace WEBBL
 
 
                                 DataView custview = dtdata.DefaultView;
-                                // This filter needs a numeric ScripOrderNo column. Setting
+                                // This filter compares ScripOrderNo as numbers. Setting
                                 // RowFilter on a table without it throws and ends in NNSL147.
                                 string Filter = "[ScripOrderNo] >(" + PageNumber + ") AND [ScripOrderNo]<=(" + PageMax + ")";
                                 custview.RowFilter = Filter;

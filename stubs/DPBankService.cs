@@ -8,8 +8,9 @@
 // - FED: sRequestParm carries a fixed-width record; a balance request (BITB106A, 155 characters,
 //   trailing blanks may be lost on the way, balance type 02 at 124) is answered BITB206A with one
 //   80-character block per ISIN and result code 000, 001 (not a well-formed record) or 114 (no
-//   such account); a hold (BITB203A) or release (BITB204A) of an ISIN with that ISIN's block and
-//   000, 114 or 116 (quantity short).
+//   such account); a hold (BITB203A) or release (BITB204A) of an ISIN with the ISIN, block reference
+//   and flag as sent, the quantity held or released (17 characters, 0 when refused), that ISIN's
+//   block and 000, 114 or 116 (quantity short).
 // - Holds and releases (HARQ/HRRQ) move quantities between free and blocked in the bank's books.
 using System;
 using System.Collections.Generic;
@@ -197,27 +198,29 @@ namespace Stubs
 
         /// <summary>
         /// FED's hold (BITB203A) or release (BITB204A) of one ISIN (at 112) and quantity (at 145): the
-        /// ISIN's balance block after it and 000, or 116 when the free (blocked) quantity is short, 114
-        /// when the account holds no such ISIN.
+        /// ISIN, block reference and flag as sent (33 characters), the quantity held or released, the
+        /// ISIN's balance block and 000, or 116 when the free (blocked) quantity is short, 114 when the
+        /// account holds no such ISIN (quantity 0).
         /// </summary>
         private static string HoldOrReleaseFED(string strBankId, string strRecord, bool blHold)
         {
             string strClientKey = strRecord.Substring(40, 8) + strRecord.Substring(48, 8);
             string strISIN = strRecord.Substring(112, 12).Trim();
+            string strSent = strRecord.Substring(112, 33);
             int iQty = Convert.ToInt32(strRecord.Substring(145, 17).Trim());
             Func<DataRow> holding = () => Db.ExecuteDataSet("stp_DPBankGetHoldings", strBankId, strClientKey).Tables[0].AsEnumerable()
                 .FirstOrDefault(x => Convert.ToString(x["sISIN"]) == strISIN);
             DataRow dr = holding();
             if (dr == null)
             {
-                return strISIN.PadRight(80) + "114";
+                return strSent + "0".PadRight(17) + "".PadRight(80) + "114";
             }
             if (Convert.ToInt32(dr[blHold ? "nFreeQty" : "nBlockedQty"]) < iQty)
             {
-                return Balance(dr) + "116";
+                return strSent + "0".PadRight(17) + Balance(dr) + "116";
             }
             Db.ExecuteNonQuery("stp_DPBankMoveQty", strBankId, strClientKey, strISIN, blHold ? iQty : -iQty);
-            return Balance(holding()) + "000";
+            return strSent + iQty.ToString().PadRight(17) + Balance(holding()) + "000";
         }
     }
 }

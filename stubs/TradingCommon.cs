@@ -713,7 +713,8 @@ namespace FT.TradingBL
 
         /// <summary>
         /// The account's holdings (of a symbol and ISIN when given, on the allowed exchanges when
-        /// given) in the columns of the template, numbered by ScripOrderNo (stp_GetStockViewDetails).
+        /// given) in the columns of the template, numbered by ScripOrderNo, all as text like the
+        /// manager's (stp_GetStockViewDetails).
         /// </summary>
         public static DataTable GetStockView(string strOMConString, string strAccount, string strAccountNumber, int iScripOrderNo, string strSymbol,
             string strISIN, DataTable dtTemplate, string strCompanyUserNo, string strExchangeAllowed, string strOFConString, int iView,
@@ -722,7 +723,7 @@ namespace FT.TradingBL
             DataTable dtRows = Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetStockViewDetails",
                 strAccount, strAccountNumber, strSymbol, strISIN, strExchangeAllowed));
             DataTable dtStocks = FillTemplate(dtTemplate, dtRows);
-            dtStocks.Columns.Add("ScripOrderNo", typeof(int));
+            dtStocks.Columns.Add("ScripOrderNo");
             for (int i = 0; i < dtStocks.Rows.Count; i++)
             {
                 dtStocks.Rows[i]["ScripOrderNo"] = i + 1;

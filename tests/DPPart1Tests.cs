@@ -155,6 +155,27 @@ namespace WEBBL.Tests
         }
 
         [Fact]
+        public void SIBHoldingViewAddsTheStockViewsQuantities()
+        {
+            Host.Sql("REPLACE INTO tbl_UserTemplates (sUserCode, nTemplateType, sTemplateName, cIsDefault, sAssignedColumns) VALUES"
+                + " ('DAT1', 5, 'DASIB', 'Y', '5501|5002|8|5502|5503|5504|5505|5506|5507|5508|5509|5510')");
+            Host.Sql("DELETE FROM tbl_Holdings WHERE sAccount = 'DAT1'");
+            Host.Sql("INSERT INTO tbl_Holdings (sAccount, sAccountNumber, nMarketSegmentId, nToken, sSymbol, nQuantity, fAvgPrice, fLTP, nDPQty, nRecvQty, nPoolQty,"
+                + " nPoolBlockQty, nRecvBlockQty, nTodayBlockQty) VALUES ('DAT1', 'DAN', 1, 97311, 'DAALPHA', 60, 9, 10, 30, 20, 5, 2, 5, 1),"
+                + " ('DAT1', 'DAN', 1, 97322, 'DABETA', 15, 4, 5, 0, 10, 0, 0, 0, 0)");
+            Host.Sql("DELETE FROM tbl_DPHoldingView WHERE sUserId = 'DAT1' AND sDPBankId = 'SIB'");
+            Host.Sql("INSERT INTO tbl_DPHoldingView (sUserId, sGroupId, sDPBankId, sScripName, sISINNo, nFreeDPBalanceQty, nBlockedQty, nAvailDPBalanceQty)"
+                + " VALUES ('DAT1', 'GDA', 'SIB', 'DA ALPHA', 'INEDA0000011', 40, 10, 30)");
+
+            string[] arrRows = ((string)Job("GetUsersDPDetailsFromDBSIB", "DAT1|GDA|x|1|false|false|T1|1|Asha|SIB|x|1|1"
+                + "$67=DAT1|396=DAN|397=DAT1|5004=x|31=|5016=DAC|EA=NSE|465=0|5015=T1|ISIN=")["ResponseString"]).Split('$');
+
+            Assert.Equal("INEDA0000011|DAALPHA|52|10.0000|9.0000|40|10|30|5|2|3|20|5|15|5|1|4",
+                string.Join("|", arrRows[0].Split('|').Take(5).Concat(arrRows[0].Split('|').Skip(9).Take(12))));
+            Assert.StartsWith("INEDA0000022|DABETA|15|5.0000|4.0000|", arrRows[1]);
+        }
+
+        [Fact]
         public void BOBHoldingViewIsPricedFromTheScripMaster()
         {
             Host.Sql("REPLACE INTO tbl_BhavCopy (nMarketSegmentId, nToken, dTradeDate, fOpen, fHigh, fLow, fClose) VALUES (1, 97322, '2026-12-01', 10, 11, 9, 10.5)");

@@ -169,6 +169,15 @@ namespace WEBBL.Tests
         }
 
         [Fact]
+        public void FEDHoldStoresTheHeldQuantity()
+        {
+            Hold("FED", "IN301004#22000004", "22000004", "DB ALPHA$" + Alpha + "$10");
+
+            Assert.Equal("10", Manager(Alpha));
+            Assert.Equal("10", Host.Scalar("SELECT nQuantity FROM tbl_DPBankResponses WHERE sUserId = 'DBT1' AND sDPBankId = 'FED'"));
+        }
+
+        [Fact]
         public void INGHoldingViewHoldAndReleaseGoThroughItsService()
         {
             JObject unknown = Job("GetDPDetails", Fields("ING", "IN301007#22000099", "IN30100722000099") + "NET");

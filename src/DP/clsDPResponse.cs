@@ -315,7 +315,7 @@ namespace WEBBL.DP
                     }
                     // Same header layout as BITB106A. Here the first 12 characters of the block
                     // area are also taken as the ISIN, and the DP id is not appended to the client
-                    // id.
+                    // id. The quantity sits at 101, as in BITB103A less the 2 SMID characters.
                     if (strRequestType == "BITB203A")
                     {
                         this.SMID = Result.Substring(0, 8).Trim();
@@ -327,6 +327,7 @@ namespace WEBBL.DP
                         this.strHostMsgId = Result.Substring(56, 12).Trim();
                         string strTemp = Result.Substring(68);
                         this.ISIN = Result.Substring(68, 12);
+                        this.QuantityAffected = Convert.ToInt32(Result.Substring(101, 17).Trim());
                         int icount = (strTemp.Length) / 80;
                         MulScripsBal = strTemp.Substring(0, 80 * icount);
                         this.strResultCode = Result.Substring(Result.Length - 3);
