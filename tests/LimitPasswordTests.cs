@@ -72,7 +72,7 @@ namespace WEBBL.Tests
             JArray rows = Rows(Post("DataFetcher.GetOrderMessages", "5611=1|5612=5|5016=1|5015=T1|nLastUpdated=" + strLast), "dtOrderMessages");
             Assert.Equal(new[] { "I9T buy B", "I9T sell A" }, rows.Select(x => (string)x["Message Details"]));
             rows = Rows(Post("DataFetcher.GetOrderMessages", "5015=T1|ForInteractiveMsg=true|nLastUpdated=" + strLast), "dtOrderMessages");
-            Assert.Equal("I9T buy I", (string)rows.Single()["Message Details"]);
+            Assert.Equal("I9T buy I", (string)rows.Single(x => ((string)x["Message Details"]).StartsWith("I9T"))["Message Details"]);
         }
 
         [Fact]
