@@ -26,7 +26,7 @@ namespace Stubs
         public void ProcessRequest(HttpContext context)
         {
             string strAccount = context.Request.Form["blockAcid"] ?? string.Empty;
-            DataRow dr = FirstRow(DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true).ExecuteDataSet("stp_PGSIBBalance", strAccount));
+            DataRow dr = FT.TradingBL.Db.FirstRow(DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true).ExecuteDataSet("stp_PGSIBBalance", strAccount));
             context.Response.ContentType = "text/plain";
             if (dr == null || dr["nBalance"] == DBNull.Value)
             {
@@ -37,11 +37,6 @@ namespace Stubs
             decimal decHeld = Convert.ToDecimal(dr["nHeld"]);
             context.Response.Write("000|" + strAccount + "|" + decHeld.ToString("0.00", CultureInfo.InvariantCulture) + "|"
                 + (decBalance - decHeld).ToString("0.00", CultureInfo.InvariantCulture));
-        }
-
-        internal static DataRow FirstRow(DataSet ds)
-        {
-            return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0] : null;
         }
     }
 
@@ -62,7 +57,7 @@ namespace Stubs
             }
             decimal decAmount;
             decimal.TryParse(query["Amount"], NumberStyles.Number, CultureInfo.InvariantCulture, out decAmount);
-            DataRow dr = SIBBankService.FirstRow(DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true).ExecuteDataSet("stp_PGProcessHoldRelease",
+            DataRow dr = FT.TradingBL.Db.FirstRow(DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true).ExecuteDataSet("stp_PGProcessHoldRelease",
                 query["UserID"], query["UserGroupID"], query["BankID"], query["BankAcctNo"], query["ProductId"], query["ProductName"], decAmount, query["HoldRelease"]));
             Response.ContentType = "text/plain";
             Response.Write(dr["nResult"] + "|" + dr["sTxnRefNo"] + "|" + dr["sMessage"]);

@@ -273,10 +273,7 @@ namespace FT.GenericBL
         /// <summary>The disclaimers of an id (sDisclaimerId, sContent, sLanguage), from the disclaimers table.</summary>
         public static DataTable GetDisclaimerDetails(string strDisclaimerId)
         {
-            DataSet ds = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetDisclaimerDetails", strDisclaimerId);
-            DataTable dt = ds.Tables[0];
-            ds.Tables.Remove(dt);
-            return dt;
+            return FT.TradingBL.Db.FirstTable(DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetDisclaimerDetails", strDisclaimerId));
         }
 
         /// <summary>The name of a payment-gateway product (tbl_PGProducts); the code itself when there is none.</summary>

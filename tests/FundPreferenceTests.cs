@@ -70,15 +70,10 @@ namespace WEBBL.Tests
             return Host.Post("DataFetcher." + strOp, Account + "|4=" + (strToken ?? this.strToken) + (strRequest.Length > 0 ? "|" + strRequest : ""), "NET", "");
         }
 
-        private static JArray Rows(JObject response, string strTable)
-        {
-            return (JArray)Host.Tables(response)[strTable];
-        }
-
         [Fact]
         public void FundsReportListsTheTransfersOfThePeriod()
         {
-            JArray rows = Rows(Post("GetFundsReportData", "5403=20261201|5404=20261231"), "dtData");
+            JArray rows = Host.Rows(Post("GetFundsReportData", "5403=20261201|5404=20261231"), "dtData");
 
             Assert.Equal(new[] { "7102|250.75|Failure|20/12/2026", "7101|1000.00|Success|-" },
                 rows.Select(r => r["Trans Ref. No"] + "|" + r["Amount"] + "|" + r["Status"] + "|" + r["Hold Exp Date"]));
@@ -87,8 +82,8 @@ namespace WEBBL.Tests
         [Fact]
         public void FundAllocationReportShowsRupeesAndCancelsWebTransfers()
         {
-            JArray web = Rows(Post("GetFundAllocationReportData", "5413=W"), "dtData");
-            JArray all = Rows(Post("GetFundAllocationReportData", "5413="), "dtData");
+            JArray web = Host.Rows(Post("GetFundAllocationReportData", "5413=W"), "dtData");
+            JArray all = Host.Rows(Post("GetFundAllocationReportData", "5413="), "dtData");
 
             Assert.Equal("FA1|Equity|Derivatives|1500.00", web.Single()["Cancel"] + "|" + web[0]["Moved From Product"] + "|" + web[0]["Moved To Product"] + "|" + web[0]["Amount"]);
             Assert.Equal(new[] { "FA2|25.50", "FA1|1500.00" }, all.Select(r => r["Transaction Ref. No"] + "|" + r["Amount"]));
@@ -101,14 +96,14 @@ namespace WEBBL.Tests
             JObject first = Host.Post("DataFetcher.GetFundWithdrawalReportData", Account + "|5407=1|5402=1", strToken, "NET", "");
             JObject second = Host.Post("DataFetcher.GetFundWithdrawalReportData", Account + "|5407=1|5402=2", strToken, "NET", "");
 
-            Assert.Equal(new[] { "FW2#FO|Derivatives|2500.50" }, Rows(first, "Table1").Select(r => r["Cancel"] + "|" + r["Product Name"] + "|" + r["Amount"]));
-            Assert.Equal(new[] { "FW1#EQ|Equity|1500.00" }, Rows(second, "Table1").Select(r => r["Cancel"] + "|" + r["Product Name"] + "|" + r["Amount"]));
+            Assert.Equal(new[] { "FW2#FO|Derivatives|2500.50" }, Host.Rows(first, "Table1").Select(r => r["Cancel"] + "|" + r["Product Name"] + "|" + r["Amount"]));
+            Assert.Equal(new[] { "FW1#EQ|Equity|1500.00" }, Host.Rows(second, "Table1").Select(r => r["Cancel"] + "|" + r["Product Name"] + "|" + r["Amount"]));
         }
 
         [Fact]
         public void CollateralBenefitIsValuedAfterHaircut()
         {
-            JArray rows = Rows(Post("GetCollateralBenefitData", "5415=X|5416=1"), "dtData");
+            JArray rows = Host.Rows(Post("GetCollateralBenefitData", "5415=X|5416=1"), "dtData");
 
             Assert.Equal(new[] { "ABC|4000", "XYZ|1800" }, rows.Select(r => r["Scrip Name"] + "|" + (double)r["Collateral Value"]));
         }
@@ -116,7 +111,7 @@ namespace WEBBL.Tests
         [Fact]
         public void CreditForSaleCreditsTheSoldValue()
         {
-            JArray rows = Rows(Post("GetCreditForSaleData", "5415=X|5416=1"), "dtData");
+            JArray rows = Host.Rows(Post("GetCreditForSaleData", "5415=X|5416=1"), "dtData");
 
             Assert.Equal(new[] { "ABC|880", "XYZ|1050" }, rows.Select(r => r["Scrip Name"] + "|" + (double)r["Credit Benefit"]));
         }
@@ -146,8 +141,8 @@ namespace WEBBL.Tests
         [Fact]
         public void MarginReportOfTheDayAndOfAPeriodicity()
         {
-            JArray day = Rows(Post("GetMarginReportData", "5301=1|5303=0"), "dtData");
-            JArray periodicity = Rows(Post("GetMarginReportData", "5301=2|5303=7|5302=BPL"), "dtData");
+            JArray day = Host.Rows(Post("GetMarginReportData", "5301=1|5303=0"), "dtData");
+            JArray periodicity = Host.Rows(Post("GetMarginReportData", "5301=2|5303=7|5302=BPL"), "dtData");
 
             Assert.Equal(new[] { "Derivatives|1000", "Equity|2000" }, day.Select(r => r["Segment"] + "|" + (double)r["Margin Utilized"]));
             Assert.Null(day[0]["Utilized Margin"]);
@@ -174,13 +169,13 @@ namespace WEBBL.Tests
         {
             JObject response = Host.Post("DataFetcher.GetSORLogs", "5015=T1|5309=7701|5307=" + strToken, "NET", "");
 
-            Assert.Equal(new[] { "NSE 60", "BSE 40" }, Rows(response, "Table").Select(r => (string)r["sDetails"]));
+            Assert.Equal(new[] { "NSE 60", "BSE 40" }, Host.Rows(response, "Table").Select(r => (string)r["sDetails"]));
         }
 
         [Fact]
         public void ConsolidatedNetPositionSumsTheSegments()
         {
-            JArray rows = Rows(Post("GetConsolidatedNetPosition", "5306=1|5304=1|5305=1"), "ConslidatedNetPos");
+            JArray rows = Host.Rows(Post("GetConsolidatedNetPosition", "5306=1|5304=1|5305=1"), "ConslidatedNetPos");
 
             Assert.Equal(new[] { "ABC|30|200", "XYZ|10|100" }, rows.Select(r => r["Symbol"] + "|" + r["NetQty"] + "|" + (double)r["MTM"]));
         }
@@ -200,7 +195,7 @@ namespace WEBBL.Tests
             Assert.True((bool)rejected["ResponseStatus"]);
             Assert.False((bool)unknown["ResponseStatus"]);
             Assert.True((bool)after["ResponseStatus"]);
-            Assert.Equal("2", (string)Rows(after, "Table")[0]["Notice ID List"]);
+            Assert.Equal("2", (string)Host.Rows(after, "Table")[0]["Notice ID List"]);
             Assert.Equal(108, (int)noTemplate["ResponseCode"]);
         }
 
@@ -210,7 +205,7 @@ namespace WEBBL.Tests
             Post("SaveUserGeneralPreferences", "5311=Dark|5312=NSE|5313=true|5314=false|5316=true|5317=25|5318=5|5319=110|5320=90|5321=Y|5322=Quick"
                 + "|5323=2|5324=MW|5325=true|5326=1.5|5327=0.8|5099=3");
 
-            JObject restored = (JObject)Rows(PostInRequest("RestoreUserGenPreferences", ""), "Table").Single();
+            JObject restored = (JObject)Host.Rows(PostInRequest("RestoreUserGenPreferences", ""), "Table").Single();
 
             Assert.Equal("Dark|NSE|1|25|Quick|MW|1.5|11px|3", string.Join("|", new[] { "sThemeId", "sExchangeId", "bIsMDController", "nRecordCount", "sEntryMode",
                 "sStartupView", "fMaxLimit", "sGridFontSize", "sSearchCriteriaIndex" }.Select(x => (string)restored[x])));

@@ -68,6 +68,12 @@ namespace WEBBL.Tests
             return JObject.Parse((string)response["ResponseString"]);
         }
 
+        /// <summary>The rows of one of the response's tables.</summary>
+        internal static JArray Rows(JObject response, string strTable)
+        {
+            return (JArray)Tables(response)[strTable];
+        }
+
         /// <summary>A setting of the host's web.config.</summary>
         internal static string Setting(string strKey)
         {

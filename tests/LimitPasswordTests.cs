@@ -37,27 +37,22 @@ namespace WEBBL.Tests
             return Host.Post(strOp, strRequest, strSession ?? strToken, "false", "NET", "");
         }
 
-        private static JArray Rows(JObject response, string strTable)
-        {
-            return (JArray)Host.Tables(response)[strTable];
-        }
-
         [Fact]
         public void LimitsSetAsksTheRiskServerAndAnswersTheExchangesTotalsOrTheirLimits()
         {
             string strAccountNumber = "I9Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            JArray rows = Rows(Post("DataFetcher.GetLimitsSet", Account + "5602=" + strAccountNumber + "|5016=10.0.0.1|EA=NSE,BSE"), "dtLimitSet");
+            JArray rows = Host.Rows(Post("DataFetcher.GetLimitsSet", Account + "5602=" + strAccountNumber + "|5016=10.0.0.1|EA=NSE,BSE"), "dtLimitSet");
             Assert.Equal(new[] { "BSE:300.00", "NSE:1200.00" }, rows.Select(x => x["sExchange"] + ":" + ((decimal)x["fAvailable"]).ToString("0.00")));
             string strQueue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/run/queues/rmsqueue");
             Assert.Contains(Directory.GetFiles(strQueue), x => File.ReadAllText(x).StartsWith("64=10|67=I9T1|396=I9TG|397=C|4=" + strAccountNumber + "|"));
-            rows = Rows(Post("DataFetcher.GetLimitsSet", Account + "5602=A1|5016=10.0.0.1|EA=NSE|LT=2"), "dtLimitSet");
+            rows = Host.Rows(Post("DataFetcher.GetLimitsSet", Account + "5602=A1|5016=10.0.0.1|EA=NSE|LT=2"), "dtLimitSet");
             Assert.Equal(new[] { "Cash", "Margin" }, rows.Select(x => (string)x["sLimitName"]));
         }
 
         [Fact]
         public void LimitsSetDetailsAnswerTheLimitsOfTheExchangesOrADeadSession()
         {
-            JArray rows = Rows(Post("DataFetcher.GetLimitsSetDetails", Account + "5602=A1|5016=10.0.0.1|EA=BSE"), "dtLimitSet");
+            JArray rows = Host.Rows(Post("DataFetcher.GetLimitsSetDetails", Account + "5602=A1|5016=10.0.0.1|EA=BSE"), "dtLimitSet");
             Assert.Equal("3:300.00", rows.Single()["nMarketSegmentId"] + ":" + ((decimal)rows.Single()["fLimit"]).ToString("0.00"));
             JObject dead = Post("DataFetcher.GetLimitsSetDetails", Account + "5602=A1|5016=10.0.0.1|EA=BSE", "I9DEAD");
             Assert.False((bool)dead["ResponseStatus"]);
@@ -69,9 +64,9 @@ namespace WEBBL.Tests
         {
             string strLast = Host.Scalar("SELECT IFNULL(MAX(nMessageId), 0) FROM tbl_OrderMessages");
             Host.Sql("INSERT INTO tbl_OrderMessages (nBuySell, sMessage, bInteractive) VALUES (1, 'I9T buy A', 0), (1, 'I9T buy B', 0), (2, 'I9T sell A', 0), (1, 'I9T buy I', 1)");
-            JArray rows = Rows(Post("DataFetcher.GetOrderMessages", "5611=1|5612=5|5016=1|5015=T1|nLastUpdated=" + strLast), "dtOrderMessages");
+            JArray rows = Host.Rows(Post("DataFetcher.GetOrderMessages", "5611=1|5612=5|5016=1|5015=T1|nLastUpdated=" + strLast), "dtOrderMessages");
             Assert.Equal(new[] { "I9T buy B", "I9T sell A" }, rows.Select(x => (string)x["Message Details"]));
-            rows = Rows(Post("DataFetcher.GetOrderMessages", "5015=T1|ForInteractiveMsg=true|nLastUpdated=" + strLast), "dtOrderMessages");
+            rows = Host.Rows(Post("DataFetcher.GetOrderMessages", "5015=T1|ForInteractiveMsg=true|nLastUpdated=" + strLast), "dtOrderMessages");
             Assert.Equal("I9T buy I", (string)rows.Single(x => ((string)x["Message Details"]).StartsWith("I9T"))["Message Details"]);
         }
 
@@ -79,7 +74,7 @@ namespace WEBBL.Tests
         public void BrokerInfoAnswersTheBrokersRowsOrADeadSession()
         {
             Host.Sql("REPLACE INTO tbl_BrokerInfo (sExchange, sBrokerName, sMemberCode) VALUES ('I9TX1', 'I9T Broker', 'M1'), ('I9TX2', 'I9T Broker', 'M2')");
-            JArray rows = Rows(Host.Post("DataFetcher.GetBrokerInfo", strToken, "T1", "NET", ""), "dtBrokerInfo");
+            JArray rows = Host.Rows(Host.Post("DataFetcher.GetBrokerInfo", strToken, "T1", "NET", ""), "dtBrokerInfo");
             Assert.Equal(new[] { "M1", "M2" }, rows.Where(x => ((string)x["sExchange"]).StartsWith("I9TX")).Select(x => (string)x["sMemberCode"]));
             Assert.Equal(1, (int)Host.Post("DataFetcher.GetBrokerInfo", "I9DEAD", "T1", "NET", "")["ResponseCode"]);
         }
@@ -87,11 +82,11 @@ namespace WEBBL.Tests
         [Fact]
         public void MarketReportsAnswerTheMovementTheMostActiveAndTheTopGainersAndLosers()
         {
-            JArray rows = Rows(Post("DataFetcher.GetMarketMovement", "5604=1|1=1|5605=1000|5015=T1"), "dtMarketMovement");
+            JArray rows = Host.Rows(Post("DataFetcher.GetMarketMovement", "5604=1|1=1|5605=1000|5015=T1"), "dtMarketMovement");
             Assert.Equal("I9TAAA", (string)rows.Single(x => ((string)x["sSymbol"]).StartsWith("I9T"))["sSymbol"]);
-            rows = Rows(Host.Post("DataFetcher.GetMostActiveSecurities"), "dtMostActiveSecurities");
+            rows = Host.Rows(Host.Post("DataFetcher.GetMostActiveSecurities"), "dtMostActiveSecurities");
             Assert.Equal(new[] { "I9TAAA", "I9TBBB" }, rows.Select(x => (string)x["sSymbol"]).Where(x => x.StartsWith("I9T")));
-            rows = Rows(Host.Post("DataFetcher.GetTopGainersLosers"), "dtTopGainersLosers");
+            rows = Host.Rows(Host.Post("DataFetcher.GetTopGainersLosers"), "dtTopGainersLosers");
             Assert.Contains(rows, x => (string)x["sType"] == "G" && (string)x["sSymbol"] == "I9TAAA");
             Assert.Contains(rows, x => (string)x["sType"] == "L" && (string)x["sSymbol"] == "I9TBBB");
         }
@@ -99,7 +94,7 @@ namespace WEBBL.Tests
         [Fact]
         public void ConnectionInfoAnswersTheUsersLiveSessions()
         {
-            JArray rows = Rows(Post("DataFetcher.GetMyConnectionInfo", "67=I9T1|396=I9TG|5015=T1"), "dtMyConnectionInfo");
+            JArray rows = Host.Rows(Post("DataFetcher.GetMyConnectionInfo", "67=I9T1|396=I9TG|5015=T1"), "dtMyConnectionInfo");
             Assert.NotEmpty(rows);
             Assert.All(rows, x => Assert.Equal("I9T1", (string)x["sUserId"]));
         }
@@ -116,9 +111,9 @@ namespace WEBBL.Tests
                 "(909301, 'I9T1', 'I9TG', 'NSE', 1, 90921, 'I9TAAA', 1, 10, 105, 'Traded', '2026-11-01 09:59:00'), " +
                 "(909302, 'I9T1', 'I9TG', 'NSE', 1, 90922, 'I9TBBB', 2, 5, 195, 'Traded', '2026-11-03 10:59:00'), " +
                 "(909305, 'I9T1', 'I9TG', 'NSE', 1, 90922, 'I9TBBB', 1, 5, 180, 'Cancelled', '2026-11-03 11:30:00')");
-            JArray rows = Rows(Post("DataFetcher.GetTradeHistory", Account + "1=0|5606=2026$11$01|5607=2026$11$03|5608=NSE|5016=10.0.0.1"), "dtData");
+            JArray rows = Host.Rows(Post("DataFetcher.GetTradeHistory", Account + "1=0|5606=2026$11$01|5607=2026$11$03|5608=NSE|5016=10.0.0.1"), "dtData");
             Assert.Equal(new[] { 909201L, 909202L }, rows.Select(x => (long)x["nTradeNo"]));
-            rows = Rows(Post("DataFetcher.GetOrderBookHistory", Account + "1=1|5606=20261101|5607=20261103|5609=Traded|5610=|7=|5608=NSE"), "dtOrderBookHistory");
+            rows = Host.Rows(Post("DataFetcher.GetOrderBookHistory", Account + "1=1|5606=20261101|5607=20261103|5609=Traded|5610=|7=|5608=NSE"), "dtOrderBookHistory");
             Assert.Equal(new[] { 909301L, 909302L }, rows.Select(x => (long)x["nOrderNo"]));
         }
 
@@ -186,11 +181,11 @@ namespace WEBBL.Tests
             Host.Sql("REPLACE INTO tbl_WALinks (nLinkId, sLinkType, sLinkName, sUrl, nSequence) VALUES (9291, 'D', 'I9T Research', 'http://r.example/', 1), " +
                 "(9292, 'M', 'I9T Mobile', 'http://m.example/', 1)");
             Host.Sql("REPLACE INTO tbl_WAMenus (nMenuId, sPlatform, sMenuName, sUrl, nSequence) VALUES (9293, 'LINKS', 'I9T Links', 'links.aspx', 1)");
-            Assert.Contains(Rows(Host.Post("DataFetcher.GetLinksDetail"), "Table"), x => (string)x["sLinkName"] == "I9T Research");
-            JArray rows = Rows(Host.Post("DataFetcher.GetLinksDetail", "5615=6"), "Table");
+            Assert.Contains(Host.Rows(Host.Post("DataFetcher.GetLinksDetail"), "Table"), x => (string)x["sLinkName"] == "I9T Research");
+            JArray rows = Host.Rows(Host.Post("DataFetcher.GetLinksDetail", "5615=6"), "Table");
             Assert.Contains(rows, x => (string)x["sLinkName"] == "I9T Mobile");
             Assert.DoesNotContain(rows, x => (string)x["sLinkName"] == "I9T Research");
-            Assert.Contains(Rows(Post("DataFetcher.GetLinksMenuDetails", "x=T1"), "Table"), x => (string)x["sMenuName"] == "I9T Links");
+            Assert.Contains(Host.Rows(Post("DataFetcher.GetLinksMenuDetails", "x=T1"), "Table"), x => (string)x["sMenuName"] == "I9T Links");
             Assert.Null((string)Post("DataFetcher.GetLinksMenuDetails", "T1", "I9DEAD")["ResponseString"]);
         }
 

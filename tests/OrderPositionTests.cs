@@ -59,7 +59,7 @@ namespace WEBBL.Tests
         private static JArray Rows(JObject response, string strTable)
         {
             Assert.True((bool)response["ResponseStatus"], (string)response["ResponseString"]);
-            return (JArray)Host.Tables(response)[strTable];
+            return Host.Rows(response, strTable);
         }
 
         [Fact]

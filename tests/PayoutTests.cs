@@ -51,11 +51,6 @@ namespace WEBBL.Tests
             return Host.Post("DataFetcher." + strOp, arrArgs);
         }
 
-        private static JArray Rows(JObject response, string strTable)
-        {
-            return (JArray)Host.Tables(response)[strTable];
-        }
-
         [Fact]
         public void CRPMarginsAndSPOSStatusOfTheClient()
         {
@@ -84,8 +79,8 @@ namespace WEBBL.Tests
             JObject first = Post("SubmitPayoutRequest", User + "|5604=1201|-106=NSE|6021=To bank|6018=1200", strToken);
             JObject second = Post("SubmitPayoutRequest", User + "|5604=1202", strToken, "BSE", "Second", "300");
             JObject tooMuch = Post("SubmitPayoutRequest", User + "|5604=1202", strToken, "BSE", "Too much", "900");
-            JArray all = Rows(Post("GetPayoutReportData", User, strToken, "NET", ""), "dtPayoutReport");
-            JArray one = Rows(Post("GetPayoutReportData", User + "|5604=1202", strToken, 1.ToString(), "NET", ""), "dtPayoutReport");
+            JArray all = Host.Rows(Post("GetPayoutReportData", User, strToken, "NET", ""), "dtPayoutReport");
+            JArray one = Host.Rows(Post("GetPayoutReportData", User + "|5604=1202", strToken, 1.ToString(), "NET", ""), "dtPayoutReport");
 
             Assert.True((bool)first["ResponseStatus"]);
             Assert.StartsWith("Payout request submitted", (string)second["ResponseString"]);
@@ -106,8 +101,8 @@ namespace WEBBL.Tests
         public void DisclaimerBanksAndProducts()
         {
             Assert.Equal("Funds move at your own risk", (string)Post("GetPGDiscalimer", "PODISC")["ResponseString"]);
-            Assert.Contains(Rows(Post("GetAllowedBankDetails"), "Table"), r => (string)r["sBankId"] == "SIBHOLD");
-            Assert.DoesNotContain(Rows(Post("GetAllowedBankDetails"), "Table"), r => (string)r["sBankId"] == "POB1");
+            Assert.Contains(Host.Rows(Post("GetAllowedBankDetails"), "Table"), r => (string)r["sBankId"] == "SIBHOLD");
+            Assert.DoesNotContain(Host.Rows(Post("GetAllowedBankDetails"), "Table"), r => (string)r["sBankId"] == "POB1");
             Assert.Equal("1201|PO Equity|POB1|PO Bank One$1202|PO Derivatives|POB2|PO Bank Two$", (string)Post("GetPGProductBankDetails", "PO1", "G1")["ResponseString"]);
             Assert.Equal("1201|PO Equity|POB1|PO Bank One$1202|PO Derivatives|POB2|PO Bank Two$", (string)Post("GetPGProductBankDetails", "67=PO1|396=G1")["ResponseString"]);
             Assert.Contains("POB1|PO Bank One$POB2|PO Bank Two$", (string)Post("GetBanksForTransReport")["ResponseString"]);
@@ -163,7 +158,7 @@ namespace WEBBL.Tests
         [Fact]
         public void ExchangeMasterMultiLegBookAndManagerTime()
         {
-            JObject exchange = (JObject)Rows(Post("GetExchangeMasterReportData", User, strToken, "NET", ""), "Table1").Single(r => (string)r["Exchange"] == "POX");
+            JObject exchange = (JObject)Host.Rows(Post("GetExchangeMasterReportData", User, strToken, "NET", ""), "Table1").Single(r => (string)r["Exchange"] == "POX");
             JObject book = Host.Tables(Post("GetMultiLegOrderBook", "397=PO1|5015=T1", strToken, "NET", ""));
 
             Assert.Equal("AED|0.2500|1.0000|5.0000", exchange["Exchange Currency"] + "|" + exchange["%Brokerage"] + "|" + exchange["Flat Value"] + "|" + exchange["Min. Flat Value"]);
@@ -175,10 +170,10 @@ namespace WEBBL.Tests
         [Fact]
         public void PurchasePowerAndHoldings()
         {
-            Assert.Equal(10500m, (decimal)Rows(Post("GetPurchasePowerForUser", User + "|4=" + strToken, "NET", ""), "Table").Single()["Balance"]);
+            Assert.Equal(10500m, (decimal)Host.Rows(Post("GetPurchasePowerForUser", User + "|4=" + strToken, "NET", ""), "Table").Single()["Balance"]);
             Assert.Equal("10500.00", (string)Post("GetPurchasePowerForOE", User + "|4=" + strToken, "NET", "")["ResponseString"]);
 
-            JArray holdings = Rows(Post("GetUserHoldingsByToken", User + "|4=" + strToken, "NET", ""), "Table1");
+            JArray holdings = Host.Rows(Post("GetUserHoldingsByToken", User + "|4=" + strToken, "NET", ""), "Table1");
             Assert.Equal(new[] { "1|POINFY|1500.00", "DFM|POEMAAR|5.123" }, holdings.Select(r => r["Exchange"] + "|" + r["Symbol"] + "|" + r["Hold Avg. Price"]));
             Assert.Equal("90", (string)holdings[1]["Free balance"]);
         }
@@ -187,7 +182,7 @@ namespace WEBBL.Tests
         public void TradeTickerAndScripLists()
         {
             string strRequest = "5015=T1|1=1|397=PO1|31=POSQ";
-            Assert.Contains(Rows(Post("GetTradeTickerDetails", "T1", strToken, "NET", ""), "dtTradeTicekrDetails"), r => (string)r["sSymbol"] == "POTICK");
+            Assert.Contains(Host.Rows(Post("GetTradeTickerDetails", "T1", strToken, "NET", ""), "dtTradeTicekrDetails"), r => (string)r["sSymbol"] == "POTICK");
             Assert.Equal("POSQA$POSQB", (string)Post("GetScripSymbols", strRequest, strToken, "false", "NET", "")["ResponseString"]);
             Assert.Equal("POSQA", (string)Post("GetScripSymbols", strRequest + "|5628=EQ", strToken, "false", "NET", "")["ResponseString"]);
             Assert.Equal("BE$EQ", (string)Post("GetScripSeries", strRequest, strToken, "false", "NET", "")["ResponseString"]);

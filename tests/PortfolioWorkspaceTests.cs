@@ -26,15 +26,10 @@ namespace WEBBL.Tests
             return Host.Post("DataFetcher." + strOp, strRequest, strToken, "false", "NET", "");
         }
 
-        private static JArray Rows(JObject response, string strTable)
-        {
-            return (JArray)Host.Tables(response)[strTable];
-        }
-
         [Fact]
         public void HoldingPortfolioAsksTheRiskServerAndValuesTheHoldings()
         {
-            JArray rows = Rows(Job("GetHoldingPortfolio", "67=PW1|396=G1|397=PW1|4=" + strToken + "|5015=T1"), "dtData");
+            JArray rows = Host.Rows(Job("GetHoldingPortfolio", "67=PW1|396=G1|397=PW1|4=" + strToken + "|5015=T1"), "dtData");
 
             string strQueue = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../web/run/queues/rmsqueue");
             Assert.Single(Directory.GetFiles(strQueue), x => File.ReadAllText(x).StartsWith("64=4|67=PW1|396=G1|397=PW1|4=" + strToken + "|"));
@@ -46,8 +41,8 @@ namespace WEBBL.Tests
         [Fact]
         public void TodaysAndCombinedPortfoliosAddTheDaysTrades()
         {
-            JArray today = Rows(Job("GetTodaysPortfolio", "67=PW1|396=G1|397=PW1|4=" + strToken + "|5015=T1"), "dtData");
-            JArray combined = Rows(Job("GetCombinedPortfolio", "67=PW1|396=G1|5015=T1"), "dtData");
+            JArray today = Host.Rows(Job("GetTodaysPortfolio", "67=PW1|396=G1|397=PW1|4=" + strToken + "|5015=T1"), "dtData");
+            JArray combined = Host.Rows(Job("GetCombinedPortfolio", "67=PW1|396=G1|5015=T1"), "dtData");
 
             Assert.Equal(new[] { 3, 50 }, today.Select(x => (int)x["NetQty"]));
             Assert.Equal(new[] { 13, 5, 50 }, combined.Select(x => (int)x["Quantity"]));
@@ -68,7 +63,7 @@ namespace WEBBL.Tests
         {
             Host.Sql("REPLACE INTO tbl_AuctionStatus VALUES (1, 'A1', 'OPEN'), (3, 'B7', 'CLOSED')");
 
-            JArray rows = Rows(Job("GetAuctionStatus", "5201=10.0.0.1|5015=T1"), "Table");
+            JArray rows = Host.Rows(Job("GetAuctionStatus", "5201=10.0.0.1|5015=T1"), "Table");
 
             Assert.Contains(rows, x => (string)x["sAuctionNumber"] == "A1" && (string)x["sStatus"] == "OPEN");
             Assert.Contains(rows, x => (string)x["sAuctionNumber"] == "B7" && (string)x["sStatus"] == "CLOSED");
@@ -82,10 +77,10 @@ namespace WEBBL.Tests
             Job("SaveWorkspace", "397=PW1|5015=T1|5207=W1|5208=400|5209=300|5210=10|5211=N|5212={'seg':1}|5213=MarketWatch");
             Job("SaveWorkspace", "397=PW1|5015=T1|5207=W2|5208=500|5209=200|5210=20|5211=Y|5212={}|5213=OrderBook");
 
-            JArray saved = Rows(Job("LoadWorkspace", "397=PW1|5015=T1"), "Table");
+            JArray saved = Host.Rows(Job("LoadWorkspace", "397=PW1|5015=T1"), "Table");
             Job("DeleteWorkspace", "397=PW1|5015=T1|5207=W1|5213=MarketWatch");
-            JArray left = Rows(Job("LoadWorkspace", "397=PW1|5015=T1"), "Table");
-            JArray layout = Rows(Job("GetDefaultLayout", "397=PW2|5015=T1|5214=undefined|5215=undefined"), "Table");
+            JArray left = Host.Rows(Job("LoadWorkspace", "397=PW1|5015=T1"), "Table");
+            JArray layout = Host.Rows(Job("GetDefaultLayout", "397=PW2|5015=T1|5214=undefined|5215=undefined"), "Table");
 
             Assert.Equal(new[] { "W1", "W2" }, saved.Select(x => (string)x["sWindowId"]));
             Assert.Equal("{\"seg\":1}", (string)saved[0]["sWindowReqFields"]);
@@ -107,9 +102,9 @@ namespace WEBBL.Tests
             Host.Sql("INSERT INTO tbl_Recommendations (nScripCode, nForOneCode, sISIN, sRecommendation, fTargetPrice) VALUES (9022, 5001, 'INE900A01011', 'BUY', 150), (9007, 5002, 'INE900B01011', 'SELL', 170)");
             Host.Sql("REPLACE INTO tbl_ScripProductTypes VALUES (9022, 'CNC'), (9022, 'MIS'), (9007, 'CNC')");
 
-            JArray one = Rows(Job("GetRecommendations", "5015=T1|7=9007|5202=5002|5203="), "Table");
-            JArray any = Rows(Job("GetRecommendations", "5015=T1|7=-1|5202=-1|5203=INE900A01011"), "Table");
-            JArray types = Rows(Job("GetScripProductTypeMaster", "5015=T1|7=9022|5204=Cement|5205=-1"), "dtData");
+            JArray one = Host.Rows(Job("GetRecommendations", "5015=T1|7=9007|5202=5002|5203="), "Table");
+            JArray any = Host.Rows(Job("GetRecommendations", "5015=T1|7=-1|5202=-1|5203=INE900A01011"), "Table");
+            JArray types = Host.Rows(Job("GetScripProductTypeMaster", "5015=T1|7=9022|5204=Cement|5205=-1"), "dtData");
 
             Assert.Equal(new[] { "SELL" }, one.Select(x => (string)x["sRecommendation"]));
             Assert.Equal(new[] { "BUY" }, any.Select(x => (string)x["sRecommendation"]));
@@ -126,7 +121,7 @@ namespace WEBBL.Tests
             Host.Sql("INSERT INTO tbl_Alerts (sUserId, nMarketSegmentId, nToken, pSymbol, pSeries, bParam1, bOperator, bParam2, fVal1, nGTC) VALUES " +
                 "('PW1', 1, 9022, 'ACC', 'EQ', 1, 1, 24, 130, 1), ('PW1', 1, 9007, 'BANK', 'EQ', 1, 2, 24, 180, 0), ('PW1', 3, 9022, 'ACC', 'A', 1, 1, 24, 131, 0)");
 
-            JArray rows = Rows(Job("GetAlertDataForSS", "5015=T1|67=PW1|5206=1$9022#1$9007"), "AlertData");
+            JArray rows = Host.Rows(Job("GetAlertDataForSS", "5015=T1|67=PW1|5206=1$9022#1$9007"), "AlertData");
 
             Assert.Equal(new[] { "ACC EQ", "BANK EQ" }, rows.Select(x => (string)x["Scrip Description"]));
             Assert.Equal(new[] { "LTP > 130.00", "LTP < 180.00" }, rows.Select(x => (string)x["Alert Condition"]));

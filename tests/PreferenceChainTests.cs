@@ -36,7 +36,7 @@ namespace WEBBL.Tests
 
         private static JArray Table(JObject response, string strTable = "Table")
         {
-            return (JArray)Host.Tables(response)[strTable];
+            return Host.Rows(response, strTable);
         }
 
         [Fact]
