@@ -46,10 +46,14 @@ BEGIN
 END//
 
 -- The user of a DP client id (the latest one that asked); an empty client id with a user id finds that user's.
+-- A FED view stores the client id with its 8-character DP id behind it; the bank's hold and release
+-- replies carry the client id alone, which finds that row too.
 CREATE PROCEDURE stp_GetDPUserDetails(IN p_sDPClientId VARCHAR(50), IN p_sDPBankId VARCHAR(20), IN p_sUserId VARCHAR(50))
 BEGIN
   SELECT sUserId, sGroupId, sDPClientId FROM tbl_DPUserDetails
-  WHERE (IFNULL(p_sDPClientId, '') <> '' AND sDPClientId = p_sDPClientId) OR (IFNULL(p_sDPClientId, '') = '' AND sUserId = p_sUserId)
+  WHERE (IFNULL(p_sDPClientId, '') <> '' AND (sDPClientId = p_sDPClientId
+      OR (CHAR_LENGTH(sDPClientId) = CHAR_LENGTH(p_sDPClientId) + 8 AND LEFT(sDPClientId, CHAR_LENGTH(p_sDPClientId)) = p_sDPClientId)))
+    OR (IFNULL(p_sDPClientId, '') = '' AND sUserId = p_sUserId)
   ORDER BY dtUpdated DESC LIMIT 1;
 END//
 

@@ -7,7 +7,8 @@
 // - BOB's direct form: XMLDATA carries the same XML; the answer is the bare <DPIFTXN>.
 // - FED: sRequestParm carries a fixed-width record; a balance request (BITB106A, 155 characters,
 //   trailing blanks may be lost on the way, balance type 02 at 124) is answered BITB206A with one
-//   80-character block per ISIN and result code 000, 001 (not a well-formed record) or 114 (no
+//   80-character block per ISIN (its balance with the blocked quantity under "11", the blocked
+//   quantity under "BO") and result code 000, 001 (not a well-formed record) or 114 (no
 //   such account); a hold (BITB203A) or release (BITB204A) of an ISIN with the ISIN, block reference
 //   and flag as sent, the quantity held or released (17 characters, 0 when refused), that ISIN's
 //   block and 000, 114 or 116 (quantity short).
@@ -189,10 +190,10 @@ namespace Stubs
             return sb + "000";
         }
 
-        /// <summary>An ISIN's 80-character balance block: free ("11") and blocked ("BO") quantities.</summary>
+        /// <summary>An ISIN's 80-character balance block: the balance, blocked included ("11"), and the blocked quantity ("BO").</summary>
         private static string Balance(DataRow dr)
         {
-            return (Convert.ToString(dr["sISIN"]).PadRight(12) + "|11" + Convert.ToInt64(dr["nFreeQty"]).ToString("D14")
+            return (Convert.ToString(dr["sISIN"]).PadRight(12) + "|11" + (Convert.ToInt64(dr["nFreeQty"]) + Convert.ToInt64(dr["nBlockedQty"])).ToString("D14")
                 + "|BO" + Convert.ToInt64(dr["nBlockedQty"]).ToString("D14") + "|").PadRight(80);
         }
 

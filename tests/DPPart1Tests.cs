@@ -151,7 +151,7 @@ namespace WEBBL.Tests
 
             string[] arrRows = ((string)view["ResponseString"]).Split('$');
             Assert.Equal(2, arrRows.Length);
-            Assert.Equal(new[] { "DAALPHA", "INEDA0000011", "30.00", "3.00", "27.00" }, arrRows[0].Split('|').Skip(6).Take(5));
+            Assert.Equal(new[] { "DAALPHA", "INEDA0000011", "33.00", "3.00", "30.00" }, arrRows[0].Split('|').Skip(6).Take(5));
             Assert.StartsWith("DABETA|INEDA0000022|20.00", string.Join("|", arrRows[1].Split('|').Skip(6)));
         }
 

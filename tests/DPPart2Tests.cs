@@ -29,7 +29,6 @@ namespace WEBBL.Tests
             Host.Sql("DELETE FROM tbl_DPBankRequests WHERE sUserId = 'DBT1'");
             Host.Sql("DELETE FROM tbl_DPBankResponses WHERE sUserId = 'DBT1'");
             Host.Sql("DELETE FROM tbl_DPUserDetails WHERE sUserId = 'DBT1'");
-            Host.Sql("INSERT INTO tbl_DPUserDetails (sUserId, sGroupId, sDPClientId) VALUES ('DBT1', 'GDB', '22000004')");
             Host.Sql("REPLACE INTO tbl_DPBankAuth (sDPBankId, sUserName, sPassword) VALUES ('ING', 'ingbroker', @p0)", Host.Encrypt("ingpass"));
             Host.Sql("REPLACE INTO tbl_Scrips (nMarketSegmentId, nToken, sSymbol, sISIN) VALUES (1, 97411, 'DBALPHA', '" + Alpha + "'), (1, 97422, 'DBBETA', '" + Beta + "')");
             strToken = Host.Login("DBT1", "GDB", "pw")["4"];
@@ -74,6 +73,12 @@ namespace WEBBL.Tests
         private void ViewCBI()
         {
             Assert.True((bool)Job("GetDPDetails", Fields("CBI", "IN301002#22000002", "22000002") + "NET")["ResponseStatus"]);
+        }
+
+        /// <summary>The FED holding view, whose client id (client and DP id) the bank's hold replies find the user by.</summary>
+        private void ViewFED()
+        {
+            Assert.True((bool)Job("GetDPDetails", Fields("FED", "IN301004#22000004", "22000004IN301004") + "NET")["ResponseStatus"]);
         }
 
         [Fact]
@@ -160,7 +165,8 @@ namespace WEBBL.Tests
         [Fact]
         public void FEDHoldSendsEachISINWithItsOwnQuantity()
         {
-            JObject hold = Hold("FED", "IN301004#22000004", "22000004", "DB ALPHA$" + Alpha + "$10^DB BETA$" + Beta + "$5");
+            ViewFED();
+            JObject hold = Hold("FED", "IN301004#22000004", "22000004IN301004", "DB ALPHA$" + Alpha + "$10^DB BETA$" + Beta + "$5");
 
             Assert.True((bool)hold["ResponseStatus"]);
             Assert.Equal("20/10", Bank("IN30100422000004", Alpha));
@@ -169,11 +175,15 @@ namespace WEBBL.Tests
         }
 
         [Fact]
-        public void FEDHoldStoresTheHeldQuantity()
+        public void FEDHoldAfterTheViewReachesTheManager()
         {
-            Hold("FED", "IN301004#22000004", "22000004", "DB ALPHA$" + Alpha + "$10");
+            ViewFED();
+            Hold("FED", "IN301004#22000004", "22000004IN301004", "DB ALPHA$" + Alpha + "$10");
+            Hold("FED", "IN301004#22000004", "22000004IN301004", "DB BETA$" + Beta + "$500");
 
             Assert.Equal("10", Manager(Alpha));
+            Assert.Equal("", Manager(Beta));
+            Assert.Contains(Queued("|UserId=DBT1|GroupId=GDB|Exchange=NSE|BankId=FED|ISIN=" + Alpha + "|BenId=IN301004|Qty=10|"), x => x.StartsWith("MsgCode=1601|"));
             Assert.Equal("10", Host.Scalar("SELECT nQuantity FROM tbl_DPBankResponses WHERE sUserId = 'DBT1' AND sDPBankId = 'FED'"));
         }
 
