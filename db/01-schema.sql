@@ -91,6 +91,15 @@ BEGIN
   SELECT sKind, sCode, sText FROM tbl_Lookups;
 END//
 
+-- The exchanges of the segments GetExchangeData lists, their validities, order types (2 and 4 the
+-- market ones CommDataFetcher prices) and product types (the numbers of DataFetcher.14's margin request).
+INSERT INTO tbl_Lookups (sKind, sCode, sText) VALUES
+  ('EXCHANGE', '1', 'NSE'), ('EXCHANGE', '2', 'NSE'), ('EXCHANGE', '3', 'BSE'), ('EXCHANGE', '4', 'BSE'), ('EXCHANGE', '5', 'MCX'), ('EXCHANGE', '7', 'NCDEX'),
+  ('VALIDITY', '1', 'DAY'), ('VALIDITY', '2', 'IOC'), ('VALIDITY', '3', 'GTD'), ('VALIDITY', '4', 'GTC'), ('VALIDITY', '5', 'EOS'),
+  ('VALIDITY', '6', 'EOSSES'), ('VALIDITY', '7', 'EOTODY'), ('VALIDITY', '8', 'EOSTLM'),
+  ('ORDERTYPE', '1', 'RL'), ('ORDERTYPE', '2', 'RL MKT'), ('ORDERTYPE', '3', 'SL'), ('ORDERTYPE', '4', 'SL MKT'),
+  ('PRODUCTTYPE', '1', 'MARGIN'), ('PRODUCTTYPE', '2', 'DELIVERY'), ('PRODUCTTYPE', '4', 'MP'), ('PRODUCTTYPE', '8', 'MTF'), ('PRODUCTTYPE', '64', 'PTST')//
+
 -- The catalogue of report columns: id (as the reports name their columns) and display name.
 CREATE TABLE tbl_NetNetColumns (
   sColumnId VARCHAR(50) NOT NULL PRIMARY KEY,

@@ -159,14 +159,25 @@ BEGIN
   SELECT sDefaultWorkspace FROM tbl_Users WHERE sUserCode = p_sUserCode LIMIT 1;
 END//
 
+-- The trading managers' clocks: seconds each manager (sOMIP of a template) is ahead of this server; 0 unless set.
+CREATE TABLE tbl_ManagerClocks (
+  sOMIP VARCHAR(50) NOT NULL PRIMARY KEY,
+  nOffsetSeconds INT NOT NULL DEFAULT 0
+)//
+
+-- The clock offset of the manager of a user code's template.
+CREATE FUNCTION fn_ManagerClockOffset(p_sUserCode VARCHAR(50)) RETURNS INT READS SQL DATA
+  RETURN IFNULL((SELECT c.nOffsetSeconds FROM tbl_Users u JOIN tbl_SITemplates t ON t.sTemplateId = u.sTemplateId
+    JOIN tbl_ManagerClocks c ON c.sOMIP = t.sOMIP WHERE u.sUserCode = p_sUserCode LIMIT 1), 0)//
+
 CREATE PROCEDURE stp_GetOCDateTime(IN p_sUserCode VARCHAR(50))
 BEGIN
-  SELECT DATE_FORMAT(NOW(), '%Y|%m|%d|%H|%i|%s') AS sDateTime;
+  SELECT DATE_FORMAT(NOW() + INTERVAL fn_ManagerClockOffset(p_sUserCode) SECOND, '%Y|%m|%d|%H|%i|%s') AS sDateTime;
 END//
 
 CREATE PROCEDURE stp_GetOCManagerDiff(IN p_sUserCode VARCHAR(50))
 BEGIN
-  SELECT CAST(TIMESTAMPDIFF(SECOND, NOW(), SYSDATE()) AS CHAR) AS sClo2;
+  SELECT CAST(fn_ManagerClockOffset(p_sUserCode) AS CHAR) AS sClo2;
 END//
 
 CREATE PROCEDURE stp_GetProductTypeNames()

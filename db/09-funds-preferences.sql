@@ -52,11 +52,11 @@ BEGIN
       AND (IFNULL(p_sCompanyId, '') = '' OR u.sEMailId = p_sCompanyId)
     ORDER BY t.dTxnDate DESC, t.nTxnRefNo DESC;
   END IF;
+  IF p_nRows IS NOT NULL THEN
   IF IFNULL(p_sPageNo, '') REGEXP '^[0-9]+$' THEN
     SET v_nPage = CAST(p_sPageNo AS UNSIGNED);
   END IF;
   SET v_nOffset = GREATEST(v_nPage - 1, 0) * v_nRows;
-  IF p_nRows IS NOT NULL THEN
   SELECT sProductName, sBankId, sDescription, nAmount, nTxnRefNo, nResponseCode,
          DATE_FORMAT(dTxnDate, '%d/%m/%Y %H:%i:%s') AS sDateTime, DATE_FORMAT(dHoldExpiry, '%d/%m/%Y') AS sHoldExpiryDate
   FROM tbl_PGFundsTransfers

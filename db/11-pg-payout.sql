@@ -12,6 +12,11 @@ CREATE TABLE tbl_Disclaimers (
   PRIMARY KEY (sDisclaimerId, sLanguage)
 )//
 
+-- The notice before a transfer (PG-NOTIFY) and the note under the bank list (PG-BA).
+INSERT INTO tbl_Disclaimers (sDisclaimerId, sDisclaimerContent) VALUES
+  ('PG-NOTIFY', 'Funds transfers are subject to your bank''s approval and may take up to one working day to show in your limits.'),
+  ('PG-BA', 'Only the banks listed here can transfer funds to your trading account.')//
+
 CREATE PROCEDURE stp_GetDisclaimerDetails(IN p_sDisclaimerId VARCHAR(20))
 BEGIN
   SELECT sDisclaimerId, sDisclaimerContent, sLanguage FROM tbl_Disclaimers WHERE sDisclaimerId = p_sDisclaimerId ORDER BY sLanguage;

@@ -185,9 +185,25 @@ namespace FT.GenericBL
 
     public static class ErrorLog
     {
+        /// <summary>A line "time,page,function,message" in the web application's Logs/ErrorLog/GenericBLLog&lt;date&gt;.csv.</summary>
         public static void WriteLog(string strPageName, string strFunctionName, string strMessage)
         {
-            System.Diagnostics.Trace.WriteLine(strPageName + "," + strFunctionName + "," + strMessage);
+            Append("GenericBLLog", strPageName + "," + strFunctionName + "," + (strMessage ?? string.Empty).Replace(',', '#'));
+        }
+
+        /// <summary>Appends the time and the line to the day's file of that name in Logs/ErrorLog; a failed write is ignored.</summary>
+        internal static void Append(string strFileName, string strLine)
+        {
+            try
+            {
+                string strFolder = HostingEnvironment.MapPath("~/Logs/ErrorLog");
+                System.IO.Directory.CreateDirectory(strFolder);
+                System.IO.File.AppendAllText(System.IO.Path.Combine(strFolder, strFileName + DateTime.Now.ToString("yyyyMMdd") + ".csv"),
+                    DateTime.Now + "," + strLine + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>Logs the exception; its stack trace too when strStackTraceStatus is ON.</summary>

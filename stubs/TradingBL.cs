@@ -456,16 +456,7 @@ namespace FT.TradingBL
     {
         public static void WriteWCFErrorLog(string strPageName, string strFunctionName, Exception ex)
         {
-            try
-            {
-                string strFolder = System.Web.Hosting.HostingEnvironment.MapPath("~/Logs/ErrorLog");
-                System.IO.Directory.CreateDirectory(strFolder);
-                System.IO.File.AppendAllText(System.IO.Path.Combine(strFolder, "TradingBLLog" + DateTime.Now.ToString("yyyyMMdd") + ".csv"),
-                    DateTime.Now + "," + strPageName + "," + strFunctionName + "," + ex.ToString().Replace(',', '#') + Environment.NewLine);
-            }
-            catch (Exception)
-            {
-            }
+            FT.GenericBL.ErrorLog.Append("TradingBLLog", strPageName + "," + strFunctionName + "," + ex.ToString().Replace(',', '#'));
         }
     }
 }

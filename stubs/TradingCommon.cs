@@ -750,7 +750,8 @@ namespace FT.TradingBL
         /// <summary>
         /// The account's holdings (of a symbol and ISIN when given, on the allowed exchanges when
         /// given) in the columns of the template, numbered by ScripOrderNo, all as text like the
-        /// manager's (stp_GetStockViewDetails).
+        /// manager's (stp_GetStockViewDetails); the exchange (1) and ISIN (5002) columns always, as the
+        /// one-ISIN view filters on them.
         /// </summary>
         public static DataTable GetStockView(string strOMConString, string strAccount, string strAccountNumber, int iScripOrderNo, string strSymbol,
             string strISIN, DataTable dtTemplate, string strCompanyUserNo, string strExchangeAllowed, string strOFConString, int iView,
@@ -758,7 +759,15 @@ namespace FT.TradingBL
         {
             DataTable dtRows = Db.FirstTable(DatabaseFactory.CreateDatabase(strOMConString, true).ExecuteDataSet("stp_GetStockViewDetails",
                 strAccount, strAccountNumber, strSymbol, strISIN, strExchangeAllowed));
-            DataTable dtStocks = FillTemplate(dtTemplate, dtRows);
+            DataTable dtColumns = dtTemplate.Clone();
+            foreach (string strColumn in new[] { "1", "5002" })
+            {
+                if (!dtColumns.Columns.Contains(strColumn))
+                {
+                    dtColumns.Columns.Add(strColumn);
+                }
+            }
+            DataTable dtStocks = FillTemplate(dtColumns, dtRows);
             dtStocks.Columns.Add("ScripOrderNo");
             for (int i = 0; i < dtStocks.Rows.Count; i++)
             {

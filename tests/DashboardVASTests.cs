@@ -154,7 +154,7 @@ namespace WEBBL.Tests
                 "(1, 62885, 'DVREL', 'EQ', '', NULL, 1, 5), (2, 635001, 'DVNIFTY', '', 'FUTIDX', '2026-12-31', 50, 5)");
             Host.Sql("DELETE FROM tbl_VASBaskets WHERE sAuthorization = 'DVBASKET'");
             Host.Sql("INSERT INTO tbl_VASBaskets (sAuthorization, sRecoId, nSequence, mktSegId, scripTkn, orderSide, validity, orgQty) VALUES " +
-                "('DVBASKET', 'R7', 1, 1, 62885, 'B', 1, 10), ('DVBASKET', 'R7', 2, 2, 635001, 'S', 1, 50), ('DVBASKET', 'R7', 3, 1, 699999, 'B', 1, 1)");
+                "('DVBASKET', 'R7', 1, 1, 62885, 'B', 1, 10), ('DVBASKET', 'R7', 2, 2, 635001, 'S', 2, 50), ('DVBASKET', 'R7', 3, 1, 699999, 'B', 1, 1)");
 
             JObject basket = Host.Post("DataFetcher.VASGetBasketDetails", "{\"SITemplateId\":\"T1\",\"authorization\":\"DVBASKET\"}");
             JArray orders = JArray.Parse((string)basket["ResponseString"]);
@@ -162,6 +162,7 @@ namespace WEBBL.Tests
 
             Assert.Equal(new[] { "DVREL", "DVNIFTY", null }, orders.Select(x => (string)x["Symbol"]));
             Assert.Equal(new[] { "DELIVERY", "CARRYFORWARD" }, orders.Take(2).Select(x => (string)x["ProductType"]));
+            Assert.Equal(new[] { "NSE|DAY", "NSE|IOC" }, orders.Take(2).Select(x => x["ExchangeName"] + "|" + x["Validity"]));
             Assert.Equal("31Dec2026", (string)orders[1]["ExpiryDate"]);
             Assert.Equal("50", (string)orders[1]["MarketLot"]);
             Assert.Equal("699999", (string)orders[2]["token"]);

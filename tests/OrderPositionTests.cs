@@ -155,6 +155,16 @@ namespace WEBBL.Tests
         }
 
         [Fact]
+        public void StockViewOfAnISINNeedsNoExchangeColumnInTheTemplate()
+        {
+            Host.Sql("REPLACE INTO tbl_UserTemplates (sUserCode, nTemplateType, sTemplateName, cIsDefault, sAssignedColumns) VALUES ('8102', 5, 'SV2', 'Y', '31|5308')");
+
+            JObject tables = Host.Tables(Post("DataFetcher.GetStockView", Stock.Replace("397=8101", "397=8102") + "ISIN=INE467B01029|100=0|110=0"));
+
+            Assert.Equal(new[] { "TCS|4", "TCS|10", "", "", "" }, tables.Properties().Select(t => string.Join(",", t.Value.Select(r => r["31"] + "|" + r["5308"]))));
+        }
+
+        [Fact]
         public void StockViewNewNamesTheColumns()
         {
             JObject response = Post("DataFetcher.GetStockViewNew", Stock + "ISIN=");

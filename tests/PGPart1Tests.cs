@@ -72,6 +72,8 @@ namespace WEBBL.Tests
                 (string)Post("GetFundsReport", "PA1|0|0|0||||T1")["ResponseObject"]);
             Assert.Equal("PA Derivatives|250.50|15102|PAB2|Held|Failure|02-12-2026 10:15:00 AM|31/12/2099|",
                 (string)Post("GetFundsReport", "PA1|12:02:2026|12:31:2026|0||INGHOLD||T1")["ResponseObject"]);
+            Assert.Equal("PA Derivatives|250.50|15102|PAB2|Held|Failure|02-12-2026 10:15:00 AM|",
+                (string)Post("GetFundsReport", "PA1|0|0|15102||||T1")["ResponseObject"]);
 
             JObject none = Post("GetFundsReport", "PA1|01:01:2020|01:31:2020|0||||T1");
             Assert.False((bool)none["ResponseStatus"]);

@@ -174,7 +174,7 @@ namespace WEBBL.Tests
             Assert.Equal("10500.00", (string)Post("GetPurchasePowerForOE", User + "|4=" + strToken, "NET", "")["ResponseString"]);
 
             JArray holdings = Host.Rows(Post("GetUserHoldingsByToken", User + "|4=" + strToken, "NET", ""), "Table1");
-            Assert.Equal(new[] { "1|POINFY|1500.00", "DFM|POEMAAR|5.123" }, holdings.Select(r => r["Exchange"] + "|" + r["Symbol"] + "|" + r["Hold Avg. Price"]));
+            Assert.Equal(new[] { "NSE|POINFY|1500.00", "DFM|POEMAAR|5.123" }, holdings.Select(r => r["Exchange"] + "|" + r["Symbol"] + "|" + r["Hold Avg. Price"]));
             Assert.Equal("90", (string)holdings[1]["Free balance"]);
         }
 

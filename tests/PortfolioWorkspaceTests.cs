@@ -89,10 +89,18 @@ namespace WEBBL.Tests
         }
 
         [Fact]
-        public void ManagerClockDifferenceIsInSeconds()
+        public void ManagerClockFollowsTheUsersManager()
         {
-            int iSeconds;
-            Assert.True(int.TryParse((string)Job("GetDynamicDateTime", "397=PW1|5015=T1")["ResponseString"], out iSeconds));
+            Host.Sql("REPLACE INTO tbl_SITemplates (sTemplateId, sOMIP, sOCMsmqPath) VALUES ('TPW', 'pwmanager', 'ocqueue')");
+            Host.Sql("REPLACE INTO tbl_ManagerClocks VALUES ('pwmanager', 90)");
+            Host.Sql("REPLACE INTO tbl_Users (sUserId, sGroupId, sPassword, sUserCode, sUserName, sTemplateId) VALUES ('PW2', 'G1', '', 'PW2', 'Ahead', 'TPW')");
+
+            DateTime dtManager = DateTime.ParseExact((string)Host.Post("DataFetcher.GetCurrentManagerDateTime", "397=PW2|5015=T1", strToken, "NET", "")["ResponseString"],
+                "yyyy|MM|dd|HH|mm|ss", null);
+
+            Assert.Equal("0", (string)Job("GetDynamicDateTime", "397=PW1|5015=T1")["ResponseString"]);
+            Assert.Equal("90", (string)Job("GetDynamicDateTime", "397=PW2|5015=T1")["ResponseString"]);
+            Assert.InRange((dtManager - DateTime.Now).TotalSeconds, 80, 91);
         }
 
         [Fact]
