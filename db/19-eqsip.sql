@@ -303,9 +303,13 @@ BEGIN
   ORDER BY o.nId DESC;
 END//
 
--- Changes the status of a SIP (2 cancel, 3 pause, 4 resume).
+-- Changes the status of a SIP (2 cancel, 3 pause, 4 resume) of the user given: its owner, or the login that
+-- placed it for another product's client; another user's SIP is refused and stays as it is.
 CREATE PROCEDURE stp_WAEQSIPInsertAndUpdateOrderStatus(IN p_sSIPId VARCHAR(20), IN p_nStatus INT, IN p_sUserId VARCHAR(50))
 BEGIN
+  IF NOT EXISTS (SELECT 1 FROM tbl_EQSIPOrders WHERE sSIPId = p_sSIPId AND (sUserId = p_sUserId OR sLoginUserId = p_sUserId)) THEN
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such SIP of this user';
+  END IF;
   UPDATE tbl_EQSIPOrders SET nStatus = p_nStatus, sModifiedBy = p_sUserId, dtModifiedDate = NOW() WHERE sSIPId = p_sSIPId;
 END//
 

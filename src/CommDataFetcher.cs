@@ -675,6 +675,14 @@ namespace WEBBL
                         {
                             objResponse.ResponseStatus = true;
                         }
+                        else
+                        {
+                            objResponse.ResponseStatus = false;
+                        }
+                    }
+                    else
+                    {
+                        objResponse.ResponseStatus = false;
                     }
                 }
             }

@@ -156,6 +156,8 @@ namespace WEBBL.Tests
         {
             Assert.True((bool)Comm("64=250|4=" + strToken + "|5015=CMQ|1=19|7=1901|12=5|59=CMPOSCONV")["ResponseStatus"]);
             Assert.NotNull(QueueMessage("commqueue", "59=CMPOSCONV"));
+            Assert.False((bool)Comm("64=250|4=" + strToken + "|5015=CMR|1=19|7=1901|12=5|59=CMPOSCONV")["ResponseStatus"]);
+            Assert.False((bool)Comm("64=250|4=" + strToken + "|5015=NOSUCH|1=19|7=1901|12=5|59=CMPOSCONV")["ResponseStatus"]);
 
             Comm("64=259|4=" + strToken + "|5015=CMQ|1=19|7=1901|12=5|14=0|59=CMSOR");
             Assert.NotNull(QueueMessage("commqueue", "59=CMSOR"));

@@ -125,6 +125,9 @@ namespace WEBBL.Tests
             JObject response;
             string strSIPId = Save("EQ20STS", Alpha, out response);
             string strChange = User + "|5619=" + strSIPId + "|5623=0|5629=0|5630=0|5626=1|5604=1|5606=1|5607=10|31=EQ20ALPHA|5613=";
+            Host.AddUser("EQ20U2", "EQ20G", "pw", "Other User");
+            Assert.False((bool)Post("ModifyOrderStatus", strChange.Replace("67=EQ20U1", "67=EQ20U2") + "3", "NET", Host.Login("EQ20U2", "EQ20G", "pw")["4"])["ResponseStatus"]);
+            Assert.Equal("1|EQ20U1", Host.Scalar("SELECT CONCAT(nStatus, '|', sModifiedBy) FROM tbl_EQSIPOrders WHERE sSIPId = @p0", strSIPId));
             Assert.Contains(strSIPId + "|EQ20STS|EQ20ALPHA|Stopped|", Text(Post("ModifyOrderStatus", strChange + "3")));
             Assert.StartsWith("5|EQ20U1|EQ20G|1|EQ20ALPHA|Quantity|10|", QueueMessage("|" + strSIPId + "|"));
             Assert.Contains(strSIPId + "|EQ20STS|EQ20ALPHA|Running|", Text(Post("ModifyOrderStatus", strChange + "4")));
