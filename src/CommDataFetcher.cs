@@ -668,6 +668,7 @@ namespace WEBBL
                     string strTemplateId = GenericMethods.FindDictionaryVal(objDicRequest, "5015");
                     SITemplate objTemplate = GenericMethods.GetSITemplateObject(strTemplateId);
 
+                    objResponse.ResponseStatus = false;
                     if (objTemplate != null)
                     {
                         int iResponseStatus = QueueHandler.WriteRequestToQueue(strReq, objTemplate.OCMsmqpath);
@@ -675,14 +676,6 @@ namespace WEBBL
                         {
                             objResponse.ResponseStatus = true;
                         }
-                        else
-                        {
-                            objResponse.ResponseStatus = false;
-                        }
-                    }
-                    else
-                    {
-                        objResponse.ResponseStatus = false;
                     }
                 }
             }
