@@ -59,7 +59,8 @@ namespace WEBBL
                         SendBestFiveRequest(strRequest, objResponse, ReqProduct, strOCTransactionId);
                         break;
                     case 250:  //Position Conversion request
-                        SendPosConvRequest(strRequest, objResponse);
+                        if (IsWCFSessionValid(strRequest, objResponse, ReqProduct, strOCTransactionId))
+                            SendPosConvRequest(strRequest, objResponse);
                         break;
 
                     case 262: //Fetch More Index Info
@@ -71,7 +72,8 @@ namespace WEBBL
                         SendSmartOrderRequest(strRequest, objResponse);
                         break;
                     case 321:
-                        SendMultiLegOrderRequest(strRequest, objResponse);
+                        if (IsWCFSessionValid(strRequest, objResponse, ReqProduct, strOCTransactionId))
+                            SendMultiLegOrderRequest(strRequest, objResponse);
                         break;
                     case 198:
                         SendInteractiveMessagesRequest(strRequest, objResponse, ReqProduct, strOCTransactionId);
@@ -90,6 +92,19 @@ namespace WEBBL
             return objResponse;
         }
 
+
+        private static bool IsWCFSessionValid(string strRequest, WebGenericResponse objResponse, Constants.RequestProduct ReqProduct, string strOCTransactionId)
+        {
+            int iErrorCode = 0;
+            SITemplate objTemplate = GenericMethods.GetSITemplateObject(CommonMethods.FindValue(strRequest, 5015));
+            if (objTemplate != null && NetNetSession.CheckAndUpdateWCFSession(CommonMethods.FindValue(strRequest, 4), objTemplate, false, ReqProduct, strOCTransactionId, out iErrorCode))
+            {
+                return true;
+            }
+            objResponse.ResponseStatus = false;
+            objResponse.ResponseCode = iErrorCode;
+            return false;
+        }
 
         private static WebGenericResponse SendSmartOrderRequest(string strRequest, WebGenericResponse objResponse)
         {
