@@ -694,6 +694,8 @@ namespace WEBBL.DP
                                         // by '|'. Each quantity field is a two-character code
                                         // followed by 14 digits.
                                         strvalues = strValue.Substring(irLen * 80, 80).Split('|');
+                                        intFreeQty = 0;
+                                        intBlockQty = 0;
 
                                         sbISINXML.Append("<ISIN><Value>" + strvalues[0].Trim() + "</Value></ISIN>");
                                         strQuantityAffected = strvalues[1];
@@ -775,10 +777,9 @@ namespace WEBBL.DP
                                             for (iIndex = 0; iIndex < dtHoldings.Rows.Count; iIndex++)
                                             {
                                                 drScripName = dtHoldings.Rows[iIndex];
-                                                // An ISIN with no returned name gives null here, and
-                                                // ToString then throws. Every holding ISIN therefore
-                                                // has to be found by the lookup.
-                                                dtHoldings.Rows[iIndex]["ScripName"] = htScripName[drScripName["ISIN"].ToString()].ToString();
+                                                // An ISIN with no returned name is stored with an
+                                                // empty scrip name.
+                                                dtHoldings.Rows[iIndex]["ScripName"] = Convert.ToString(htScripName[drScripName["ISIN"].ToString()]);
                                             }
                                         }
                                     }
