@@ -475,9 +475,10 @@ namespace WEBBL.DP
                     // The lookup is filtered by bank and user.
                     this.SetDPUserDetails(this.ClientId, this.DPBankId, this.UserId);
                     // The first 8 characters of the stored demat account become the DP id. This
-                    // throws when the lookup found nothing, or when the account is shorter than 8
-                    // characters.
-                    this.DPBenificiaryId = this.DematAccNo.Substring(0, 8);
+                    // is skipped when the lookup found nothing, and throws when the account is
+                    // shorter than 8 characters.
+                    if (this.DematAccNo != null)
+                        this.DPBenificiaryId = this.DematAccNo.Substring(0, 8);
                     // The message type is fixed to HDRP and is not read from the XML.
                     this.MessageType = "HDRP";
                     string strRes11 = GetValue(colpResponse, "XML");
