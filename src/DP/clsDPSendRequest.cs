@@ -225,7 +225,7 @@ namespace WEBBL.DP
                             // Fields in this record are placed side by side with no separators.
                             // Their widths come from the padding, and unpadded values such as
                             // ClientId must already be the right length.
-                            retVal = SMID + BrokerId + MessageType + DateTime + DPBenificiaryId + ClientId + UserId + ClientName + new string(_cFiller, 12) + BalanceType + Description.PadRight(20) + new string(_cFiller, 9);
+                            retVal = SMID.PadRight(8) + BrokerId.PadRight(10) + MessageType + DateTime.PadRight(14) + DPBenificiaryId.PadRight(8) + ClientId + UserId.PadRight(16) + ClientName.PadRight(40) + new string(_cFiller, 12) + BalanceType + Description.PadRight(20) + new string(_cFiller, 9);
                         }
                         else if (MessageType == "BITB103A")
                         {
@@ -239,11 +239,10 @@ namespace WEBBL.DP
                                 }
                             }
 
-                            // Here the raw _strDate is written, not the yyyyMMdd form from
-                            // strDate. It must already be 8 characters or shorter. The one-letter
-                            // flag after the block reference is "P" for this message and "T" for
-                            // the other two.
-                            retVal = SMID.PadRight(8) + BrokerId.PadRight(10) + MessageType + DateTime.PadRight(14) + DPBenificiaryId.PadRight(8) + ClientId + UserId.PadRight(16) + ClientName.PadRight(40) + ISIN.PadRight(12) + "BRKTESTBLOCK00001   ".PadRight(20) + "P" + System.Convert.ToString(Quantity).PadRight(17) + this._strDate.PadRight(8) + Description.PadRight(20) + strProcessCode.PadRight(9);
+                            // Here the date is written in the yyyyMMdd form from strDate, which
+                            // fills its 8 characters. The one-letter flag after the block
+                            // reference is "P" for this message and "T" for the other two.
+                            retVal = SMID.PadRight(8) + BrokerId.PadRight(10) + MessageType + DateTime.PadRight(14) + DPBenificiaryId.PadRight(8) + ClientId + UserId.PadRight(16) + ClientName.PadRight(40) + ISIN.PadRight(12) + "BRKTESTBLOCK00001   ".PadRight(20) + "P" + System.Convert.ToString(Quantity).PadRight(17) + this.strDate.PadRight(8) + Description.PadRight(20) + strProcessCode.PadRight(9);
                         }
                         else if (MessageType == "BITB104A")
                         {
@@ -866,26 +865,37 @@ namespace WEBBL.DP
             strSPName = "EXEC stp_GetDPTraceNo '" + EscapeSql(strBankId) + "'";
 
             DataFetcher objDF = new DataFetcher(GenericConfigManager.DPGATEWAY_CONN_STRING);
-            object objRetVal = objDF.ExecuteScalar(strSPName, ref iRetVal, ref strMessage);
-
-            objDF.CloseConnection();
-            // A failure status is only logged. The method still goes on to read objRetVal. If that
-            // value is null, ToString throws, and nothing in this method catches the exception.
-            if (iRetVal != 0)
+            try
             {
-                ErrorLogInfo.WriteInfoLog("clsDPSendRequest.cs ** GetDPSMID ** " + strMessage);
-                smid = string.Empty;
+                object objRetVal = objDF.ExecuteScalar(strSPName, ref iRetVal, ref strMessage);
+
+                objDF.CloseConnection();
+                // A failure status is logged and an empty trace ID is returned without reading
+                // objRetVal.
+                if (iRetVal != 0)
+                {
+                    ErrorLogInfo.WriteInfoLog("clsDPSendRequest.cs ** GetDPSMID ** " + strMessage);
+                    smid = string.Empty;
+                    return smid;
+                }
+
+                currentDPSMID = objRetVal.ToString();
+                smid = GetIncrementalDPSMID(currentDPSMID);
+
+                // The new trace ID is written back so that the next call increments from it. smid is
+                // not escaped, because GetIncrementalDPSMID only returns characters it built itself.
+                // The result status of this call is not checked.
+                strSPName = "EXEC stp_SetDPTraceNo '" + EscapeSql(strBankId) + "', '" + EscapeSql(TransactionReferenceNo) + "', '" + smid + "'";
+
+                objDF.ExecuteQuery(strSPName, ref iRetVal, ref strMessage);
             }
-
-            currentDPSMID = objRetVal.ToString();
-            smid = GetIncrementalDPSMID(currentDPSMID);
-
-            // The new trace ID is written back so that the next call increments from it. smid is
-            // not escaped, because GetIncrementalDPSMID only returns characters it built itself.
-            // The result status of this call is not checked.
-            strSPName = "EXEC stp_SetDPTraceNo '" + EscapeSql(strBankId) + "', '" + EscapeSql(TransactionReferenceNo) + "', '" + smid + "'";
-
-            objDF.ExecuteQuery(strSPName, ref iRetVal, ref strMessage);
+            finally
+            {
+                if (objDF.IsConnected == true)
+                {
+                    objDF.CloseConnection();
+                }
+            }
 
 
             return smid;
