@@ -431,7 +431,7 @@ namespace WEBBL
             {
                 string strDecryptResult = DecryptData(strRequest);
 
-                GBL.SITemplate objSITemplate = GenericMethods.GetSITemplateObject(CommonMethods.FindValue(strRequest, (int)VendorAdaptor.VendorColumn.pVersionId));
+                GBL.SITemplate objSITemplate = GenericMethods.GetSITemplateObject(CommonMethods.FindValue(strDecryptResult, (int)VendorAdaptor.VendorColumn.pVersionId));
 
                 if (objSITemplate != null)
                 {
@@ -439,7 +439,7 @@ namespace WEBBL
 
                     if (TBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSITemplate, false, ReqProduct, strOCTransactionId, out intSessionErroCode))
                     {
-                        strRetValue = Scrip.GetScripDecimalLocator(objSITemplate.OMConString, strRequest);
+                        strRetValue = Scrip.GetScripDecimalLocator(objSITemplate.OMConString, strDecryptResult);
                     }
                     else
                     {
@@ -662,9 +662,9 @@ namespace WEBBL
                 string strOCToken = GenericMethods.FindDictionaryVal(objReqDicAPI, "4");
                 string strCultureInfo = GenericMethods.FindDictionaryVal(objReqDicAPI, ((int)VendorAdaptor.VendorColumn.sLocalLanguage).ToString());
 
-                string strIsSIPSTPAllowed = CommonMethods.FindValue(strRequest, 5002);
+                string strIsSIPSTPAllowed = CommonMethods.FindValue(strDecryptResult, 5002);
 
-                string strIsHouseTerminal = CommonMethods.FindValue(strRequest, 5001);
+                string strIsHouseTerminal = CommonMethods.FindValue(strDecryptResult, 5001);
 
                 bool IsDPHold = false;
 
