@@ -64,6 +64,8 @@ namespace WEBBL
                     }
                     result += Encoding.ASCII.GetString(data);
                 }
+                reader.Close();
+                response.Close();
                 ErrorLogInfo.WriteInfoLog("VAS TWOWAYAUTH Request" + result);
                 if (result.Length > 0)
                 {
@@ -206,6 +208,8 @@ namespace WEBBL
                     }
                     result += Encoding.ASCII.GetString(data);
                 }
+                reader.Close();
+                response.Close();
                 ErrorLogInfo.WriteInfoLog("VAS User register strResponse" + result);
                 dynamic resultObject = Newtonsoft.Json.Linq.JObject.Parse(result);
 
