@@ -328,6 +328,11 @@ namespace WEBBL
                                         blUpdateFlag = false;
                                     }
                                 }
+                                else if (!CommonMethods.AuthenticateUserPassword(strOldPassword, strAccountNumber, objSITemplate.OCProfileDBConString))
+                                {
+                                    objWebGenericResponse.ResponseString = MsgManager.GetMsgCodeValue("NNSL175");
+                                    blUpdateFlag = false;
+                                }
 
                                 if (blUpdateFlag)
                                 {
@@ -341,7 +346,7 @@ namespace WEBBL
                                 }
 
 
-                                if (!objSSOUser.SSOEnabled)
+                                if (blUpdateFlag && !objSSOUser.SSOEnabled)
                                 {
                                     SSO.SetSecretQuestionAnswer(strAccountNumber, objSSOUser.APPId, tmpMessage, iSecretQuestionId, strSecretAns, GenericConfigManager.SSO_HOST_IP_ADDRESS);// Set secret details in other application
                                 }
