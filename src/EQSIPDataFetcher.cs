@@ -1399,6 +1399,7 @@ namespace WEBBL
             catch (Exception ex)
             {
                 webResponse.ResponseStatus = false;
+                strResponse = "Unable to validate order details";
                 ErrorLogInfo.WriteWCFErrorLog("EQSIPDataFetcher.cs", "ValidateOrderEntry", ex);
             }
             return strResponse;
