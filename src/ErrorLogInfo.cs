@@ -13,6 +13,7 @@ namespace WEBBL
         #region Global Declaration
         static  string FolderPath;
         static  string ErrorFolderPath;
+        [ThreadStatic]
         static StreamWriter sw;
         //Seperator for Info log data
         const char C_S_Alpha = 'à';    // Used to seperate data 
@@ -93,8 +94,8 @@ namespace WEBBL
             {
                 sw = new StreamWriter(ErrorFolderPath + "WCFLog" + DateTime.Now.Year.ToString("0000") + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00") + ".csv", true);
                 // Commas in the stack trace and exception text become '#' so the row keeps its CSV
-                // column count; a null StackTrace throws here and the entry is lost.
-                sw.WriteLine(DateTime.Now.ToString() + ",PageName: " + strPageName + ",Function: " + strFunctionName + "," + ex.StackTrace.Replace(',', '#') + "," + ex.ToString().Replace(',', '#'));
+                // column count; a null StackTrace is written as an empty column.
+                sw.WriteLine(DateTime.Now.ToString() + ",PageName: " + strPageName + ",Function: " + strFunctionName + "," + (ex.StackTrace ?? string.Empty).Replace(',', '#') + "," + ex.ToString().Replace(',', '#'));
                 sw.Close();
             }
             catch (Exception)
