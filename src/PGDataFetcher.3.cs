@@ -484,6 +484,8 @@ namespace WEBBL
                                 if (sWDFromProductId != "7" && sWDFromProductId != "8")
                                 {
                                     bSendDataToOMSSucess = objAllocFunds.SendDataToOMS(objUser);
+                                    if (!bSendDataToOMSSucess)
+                                        break;
                                 }
                                 else
                                 {
@@ -516,6 +518,8 @@ namespace WEBBL
                                     if (sWTAProductId != "7" && sWTAProductId != "8")
                                     {
                                         bSendDataToOMSSucess = objAllocFunds.SendDataToOMS(objUser);
+                                        if (!bSendDataToOMSSucess)
+                                            break;
                                     }
                                     else
                                     {
