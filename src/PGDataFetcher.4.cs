@@ -71,6 +71,12 @@ namespace WEBBL
 
                 double dAmt = Convert.ToDouble(dBalance);
                 double dWithdrawalAmt = dWitdrawalAmount;
+                if (dWithdrawalAmt < 0)
+                {
+                    objResult.ResponseStatus = false;
+                    objResult.ResponseString = "Error occurred, while Withdrawing funds";
+                    return objResult;
+                }
 
                 //PRODUCT WISE CUTOFF
                 clsPGFundAllocation clsPGFundAlloc;
@@ -268,7 +274,7 @@ namespace WEBBL
                                     // Send Fund Allocation MSG
                                     if (ConfigManager.DISALLOW_WITHDRAWAL_FROM_ODIN == null || ConfigManager.DISALLOW_WITHDRAWAL_FROM_ODIN == "OFF")
                                     {
-                                        bFAMsgStatus = clsPGFundAlloc.SendDataToOMS(oUser);
+                                        bFAMsgStatus = clsPGFundAlloc.SendDataToOMS(oUser) && (row == 0 || bFAMsgStatus);
                                     }
                                     else
                                     {
@@ -488,7 +494,7 @@ namespace WEBBL
                                                     objResult.ResponseString = "An Error occurred while inserting transaction.";
                                                     return objResult;
                                                 }
-                                                objResult.ResponseStatus = false;
+                                                objResult.ResponseStatus = true;
                                                 objResult.ResponseString = "Request for Withdraw Funds has been successfully sent, click on Refresh to view updated Funds View";
                                                 return objResult;
                                             }
@@ -517,7 +523,7 @@ namespace WEBBL
                                                 objResult.ResponseString = "An Error occurred while inserting transaction.";
                                                 return objResult;
                                             }
-                                            objResult.ResponseStatus = false;
+                                            objResult.ResponseStatus = true;
                                             objResult.ResponseString = "Request for Withdraw Funds has been successfully sent, click on Refresh to view updated Funds View";
                                             return objResult;
 
@@ -601,7 +607,7 @@ namespace WEBBL
                                                     objResult.ResponseString = "An Error occurred while inserting transaction.";
                                                     return objResult;
                                                 }
-                                                objResult.ResponseStatus = false;
+                                                objResult.ResponseStatus = true;
                                                 objResult.ResponseString = "Request for Withdraw Funds has been successfully sent, click on Refresh to view updated Funds View";
                                                 return objResult;
                                             }
@@ -800,18 +806,24 @@ namespace WEBBL
                     return objResult;
                 }
 
+                bool bCancelled = false;
                 if (sProductID != "7" && sProductID != "8")
                 {
                     if (SendToManager(sUserId, sGroupId, sManagerIP, siTemplate, sRefNo, isDelDirect, bGWMode, objResult))
                     {
-                        UpdateWithdrawalRequestStatus(sRefNo, "C", Convert.ToString(dAmount), sProductID, sUserId, sGroupId, siTemplate, objResult);
+                        bCancelled = UpdateWithdrawalRequestStatus(sRefNo, "C", Convert.ToString(dAmount), sProductID, sUserId, sGroupId, siTemplate, objResult);
                     }
                 }
                 else if (sProductID == "7" || sProductID == "8")
                 {
-                    UpdateWithdrawalRequestStatus(sRefNo, "C", Convert.ToString(dAmount), sProductID, sUserId, sGroupId, siTemplate, objResult);
+                    bCancelled = UpdateWithdrawalRequestStatus(sRefNo, "C", Convert.ToString(dAmount), sProductID, sUserId, sGroupId, siTemplate, objResult);
                     //Update Manager's Database
                     UpdateWithdrawalRequestStatusInManager(sRefNo, "C", sUserId, siTemplate, objResult);
+                }
+                if (!bCancelled)
+                {
+                    objResult.ResponseStatus = false;
+                    objResult.ResponseString = "Error occured while fund withdrawal cancellation request";
                 }
             }
             catch (Exception exc)
