@@ -286,6 +286,8 @@ namespace WEBBL
                             int nTimer = FT.GenericBL.PGConfigManager.PG_BOB_REQUEST_DBPOLL_COUNT;
                             Database db = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.PG_CONN_STRING);
                             DataSet dsBOBReqProcessed = new DataSet();
+                            oResponse.ResponseStatus = false;
+                            oResponse.ResponseString = "Unable to process your request";
                             for (int i = 1; i <= nTimer; i++)
                             {
                                 dsBOBReqProcessed = db.ExecuteDataSet("stp_PGCheckIfBOBRequestProcessed", strBankId, strTxnReference, strUserId, strGroupId, 1, true);
@@ -330,6 +332,7 @@ namespace WEBBL
 
                                             ErrorLogInfo.WriteInfoLog("PGDatafetcher.cs - GetBalanceForSelectedProduct: Amount --> Ledger Balance = " + dblLedgerBal +
                                                 " :: Available Balance = " + dblAvailBal + " :: Blocked Amount = " + dblBlockedBal);
+                                            oResponse.ResponseStatus = true;
                                             break;
                                         }
                                     }
@@ -370,7 +373,7 @@ namespace WEBBL
 
                             ErrorLogInfo.WriteInfoLog("SIB Check Balance Request --> " + sURL + "?" + Params);
                             proxyObject = new WebProxy(FT.GenericBL.PGConfigManager.PG_PROXY_IP, Convert.ToInt32(FT.GenericBL.PGConfigManager.PG_PROXY_PORT));
-                            Uri newUri = new Uri(sURL);
+                            Uri newUri = proxyObject.Address;
                             CredentialCache objNetCache = new CredentialCache();
                             objNetCache.Add(newUri, "Basic", objNetworkCredentials);
                             proxyObject.Credentials = objNetCache;
@@ -381,6 +384,7 @@ namespace WEBBL
                         HttpWebRequest objWebRequest = null;
 
                         //To deal with SSL certificate error start
+                        ServicePointManager.ServerCertificateValidationCallback -= new System.Net.Security.RemoteCertificateValidationCallback(customXertificateValidation);
                         ServicePointManager.ServerCertificateValidationCallback += new System.Net.Security.RemoteCertificateValidationCallback(customXertificateValidation);
                         ServicePointManager.Expect100Continue = true;
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -420,12 +424,19 @@ namespace WEBBL
                                 dblAvailBal = string.IsNullOrEmpty(response[3]) ? 0 : Convert.ToDouble(response[3]);
                                 resCode = "resCode=" + resCode1 + "|blockacid=" + blockAcid1 + "|blockedamount=" + response[2] + "|availablebalance=" + response[3];
                             }
+                            else
+                            {
+                                oResponse.ResponseStatus = false;
+                                oResponse.ResponseString = "Unable to process your request";
+                            }
                             ErrorLogInfo.WriteInfoLog("SIB Check Balance Response: " + StrResponse);
                             objResponse.Close();
                         }
                         catch (Exception exCMG)
                         {
                             ErrorLogInfo.WriteWCFErrorLog("PGDatafetcher.cs", "GetBalanceForSelectedProduct", exCMG);
+                            oResponse.ResponseStatus = false;
+                            oResponse.ResponseString = "Unable to process your request";
                         }
                     }
 
@@ -611,6 +622,7 @@ namespace WEBBL
             catch (Exception ex)
             {
                 ErrorLogInfo.WriteWCFErrorLog("PGDatafetcher.cs", "GetDepositAndHoldAmtFromFundsView", ex);
+                throw;
             }
 
             return dtValue;

@@ -107,7 +107,7 @@ namespace WEBBL.Tests
         {
             Assert.StartsWith("500.00|7500.00|8000.00|", (string)Post("GetBalanceForSelectedProduct", User + "1601|BOB|1")["ResponseString"]);
             Assert.Equal("250.00|2750.00|0.00|0.00", (string)Post("GetBalanceForSelectedProduct", User + "1601|SIB|1")["ResponseString"]);
-            Assert.Equal("0.00|0.00|0.00|0.00", (string)Post("GetBalanceForSelectedProduct", User + "1601|AXISHOLD|1")["ResponseString"]);
+            Assert.Equal("Unable to process your request", (string)Post("GetBalanceForSelectedProduct", User + "1601|AXISHOLD|1")["ResponseString"]);
 
             Host.Sql("UPDATE tbl_PGBanks SET bLinkUp = 0 WHERE sBankId = 'AXISHOLD'");
             JObject down = Post("GetBalanceForSelectedProduct", User + "1601|AXISHOLD|1");
