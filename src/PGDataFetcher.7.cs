@@ -270,6 +270,7 @@ namespace WEBBL
                     {
                         string url = strReturnURL;
                         //Connection to BOB server
+                        ServicePointManager.ServerCertificateValidationCallback -= customXertificateValidation;
                         ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
                         HttpWebRequest hReq = (HttpWebRequest)WebRequest.Create(new Uri(url));
                         hReq.Method = "GET";
@@ -283,6 +284,8 @@ namespace WEBBL
                         {
                             s = s + ASCIIEncoding.ASCII.GetString(data);
                         }
+                        reader.Close();
+                        hRes.Close();
                         if (s != "")
                         {
                             objResult.ResponseStatus = true;
