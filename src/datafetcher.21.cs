@@ -100,6 +100,8 @@ namespace WEBBL
                     // the body do not survive.
                     strResponse += System.Text.Encoding.ASCII.GetString(nbytes);
                 }
+                br.Close();
+                resp.Close();
 
                 ErrorLogInfo.WriteInfoLog("Basket strResponse" + strResponse);
 
