@@ -757,6 +757,7 @@ namespace WEBBL
                 if (_strConnectionURLType == "POST")
                 {
                     strRequestURL = strTargetUrl;
+                    ServicePointManager.ServerCertificateValidationCallback -= customXertificateValidation;
                     ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -1182,7 +1183,7 @@ namespace WEBBL
                         WebProxy myProxy = new WebProxy(FT.GenericBL.PGConfigManager.PG_PROXY_IP.Trim(), Convert.ToInt32(FT.GenericBL.PGConfigManager.PG_PROXY_PORT));
                         NetworkCredential myNetCred = new NetworkCredential(FT.GenericBL.PGConfigManager.PG_PROXY_USERNAME, FT.GenericBL.PGConfigManager.PG_PROXY_PWD);
                         ErrorLogInfo.WriteInfoLog("DPDataFetcher.cs ** ProcessINGRequest() **Proxy IP:" + FT.GenericBL.PGConfigManager.PG_PROXY_IP + "Proxy UserName:" + FT.GenericBL.PGConfigManager.PG_PROXY_USERNAME);
-                        Uri uri = new Uri(strTargetURL);
+                        Uri uri = myProxy.Address;
                         CredentialCache myCredentialCache = new CredentialCache();
                         myCredentialCache.Add(uri, "Basic", myNetCred);
                         myProxy.Credentials = myCredentialCache;
@@ -1193,6 +1194,7 @@ namespace WEBBL
                 ICredentials netcred = myCred.GetCredential(myUri, "Basic");
                 obj.Credentials = netcred;
 
+                ServicePointManager.ServerCertificateValidationCallback -= customXertificateValidation;
                 ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
 
                 string response = string.Empty;
