@@ -158,6 +158,8 @@ namespace WEBBL.Tests
             Assert.NotNull(QueueMessage("commqueue", "59=CMPOSCONV"));
             Assert.False((bool)Comm("64=250|4=" + strToken + "|5015=CMR|1=19|7=1901|12=5|59=CMPOSCONV")["ResponseStatus"]);
             Assert.False((bool)Comm("64=250|4=" + strToken + "|5015=NOSUCH|1=19|7=1901|12=5|59=CMPOSCONV")["ResponseStatus"]);
+            Assert.Equal(1, (int)Comm("64=250|4=dead-session|5015=CMQ|1=19|7=1901|12=5|59=CMDEADCONV")["ResponseCode"]);
+            Assert.Null(QueueMessage("commqueue", "59=CMDEADCONV"));
 
             Comm("64=259|4=" + strToken + "|5015=CMQ|1=19|7=1901|12=5|14=0|59=CMSOR");
             Assert.NotNull(QueueMessage("commqueue", "59=CMSOR"));
@@ -174,6 +176,9 @@ namespace WEBBL.Tests
             JObject refused = Comm("64=321|22=1|4=" + strToken + "|5015=CMR|397=1919|1=19|7=1906$1999|11=1$2|12=2|14=60013$61519|471=5|72=2|59=1");
             Assert.Equal("64=121|5022=Order Failed", (string)refused["ResponseString"]);
             Assert.Equal("0", Host.Scalar("SELECT COUNT(*) FROM tbl_Orders WHERE nUserId = 1919 AND nPrice = 60013"));
+
+            Assert.Equal(1, (int)Comm("64=321|22=1|4=dead-session|5015=CMR|397=1919|1=19|7=1906$1907|11=1$2|12=2|14=60021$61521|471=5|72=2|59=1")["ResponseCode"]);
+            Assert.Equal("0", Host.Scalar("SELECT COUNT(*) FROM tbl_Orders WHERE nUserId = 1919 AND nPrice = 60021"));
         }
 
         [Fact]

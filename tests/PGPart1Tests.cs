@@ -177,6 +177,7 @@ namespace WEBBL.Tests
             JObject done = Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||1501||9999|300||");
             string strTxn = ((string)done["ResponseString"]).Split(' ').Last();
             Assert.Equal("1501|300.00|P|PAB1", Host.Scalar("SELECT CONCAT(w.sProductCode, '|', w.nAmount, '|', w.sStatus, '|', d.sBankId) FROM tbl_PGFundWithdrawals w JOIN tbl_PGWithdrawalDetails d ON d.sTxnRefNo = w.sTxnRefNo WHERE w.sTxnRefNo = @p0", strTxn));
+            Assert.False((bool)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||1501||9999|-300||")["ResponseStatus"]);
             Assert.Equal("3700.00|1200.00", Balance(1) + "|" + Balance(2));
 
             Assert.Equal("The amount is more than the balance available for withdrawal.", (string)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||1501||99999|30000||")["ResponseString"]);
@@ -185,7 +186,8 @@ namespace WEBBL.Tests
             Assert.Equal("300.00", Wallet("7"));
 
             Assert.Equal("Insufficient Funds in all available Products", (string)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||300|2000||")["ResponseString"]);
-            Assert.StartsWith("Request for Withdraw Funds has been successfully sent", (string)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||300|900||")["ResponseString"]);
+            JObject priority = Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||300|900||");
+            Assert.StartsWith("True|Request for Withdraw Funds has been successfully sent", (string)priority["ResponseStatus"] + "|" + (string)priority["ResponseString"]);
             Assert.Equal("0.00|200.00", Wallet("7") + "|" + Wallet("8"));
         }
 
@@ -201,9 +203,9 @@ namespace WEBBL.Tests
             Assert.Contains(rows, x => x.StartsWith("PA Equity|" + strTxn + "|300.00|") && x.EndsWith("|P|True|PAB1||1501"));
             Assert.Contains(rows, x => x.StartsWith("PA Equity|PAOLD1|100.00|") && x.EndsWith("|P||||1501"));
 
-            Post("SubmitFundWithdrawalCancellationRequest", "PA1|G1|false|false|T1||||300|" + strTxn + "||1501");
-            Post("SubmitFundWithdrawalCancellationRequest", "PA1|G1|false|false|T1||||200|" + strWallet + "||7");
-            Post("SubmitFundWithdrawalCancellationRequest", "PA1|G1|false|false|T1||||100|PAOLD1||1501");
+            Assert.True((bool)Post("SubmitFundWithdrawalCancellationRequest", "PA1|G1|false|false|T1||||300|" + strTxn + "||1501")["ResponseStatus"]);
+            Assert.True((bool)Post("SubmitFundWithdrawalCancellationRequest", "PA1|G1|false|false|T1||||200|" + strWallet + "||7")["ResponseStatus"]);
+            Assert.False((bool)Post("SubmitFundWithdrawalCancellationRequest", "PA1|G1|false|false|T1||||100|PAOLD1||1501")["ResponseStatus"]);
 
             Assert.Equal("C|C|P", Host.Scalar("SELECT GROUP_CONCAT(sStatus ORDER BY FIELD(sTxnRefNo, @p0, @p1, 'PAOLD1') SEPARATOR '|') FROM tbl_PGFundWithdrawals WHERE sTxnRefNo IN (@p0, @p1, 'PAOLD1')", strTxn, strWallet));
             Assert.Equal("4000.00|1500.00|500.00", Balance(1) + "|" + Balance(2) + "|" + Wallet("7"));
