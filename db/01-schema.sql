@@ -92,7 +92,7 @@ BEGIN
 END//
 
 -- The exchanges of the segments GetExchangeData lists, their validities, order types (2 and 4 the
--- market ones CommDataFetcher prices) and product types (the numbers of DataFetcher.14's margin request).
+-- market ones CommDataFetcher prices) and product types (the numbers of DataFetcher.PayoutAndPaymentGateway.cs's margin request).
 INSERT INTO tbl_Lookups (sKind, sCode, sText) VALUES
   ('EXCHANGE', '1', 'NSE'), ('EXCHANGE', '2', 'NSE'), ('EXCHANGE', '3', 'BSE'), ('EXCHANGE', '4', 'BSE'), ('EXCHANGE', '5', 'MCX'), ('EXCHANGE', '7', 'NCDEX'),
   ('VALIDITY', '1', 'DAY'), ('VALIDITY', '2', 'IOC'), ('VALIDITY', '3', 'GTD'), ('VALIDITY', '4', 'GTC'), ('VALIDITY', '5', 'EOS'),

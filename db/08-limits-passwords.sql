@@ -1,4 +1,4 @@
--- Limits, reports, funds, passwords, links, cipher rules and charts (DataFetcher.8.cs, DataFetcher.9.cs):
+-- Limits, reports, funds, passwords, links, cipher rules and charts (DataFetcher.LimitsMarketMovementAndHistory.cs, DataFetcher.PasswordsLinksAndCharts.cs):
 -- the trading manager's report tables, the users' password settings and token ids, the SSO server's
 -- own credentials table, and the procedures the jobs and their stand-ins call.
 DELIMITER //

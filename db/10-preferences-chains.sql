@@ -1,12 +1,12 @@
 -- Order, pivot-point and options-chain preferences, the client mailbox, currencies, facility
 -- templates, pivot points and price ranges, derivative and options chains, hotkey templates and the
--- risk server's margins and limits of every periodicity (DataFetcher.12.cs, DataFetcher.13.cs).
+-- risk server's margins and limits of every periodicity (DataFetcher.PreferencesMailsAndPivotPoints.cs, DataFetcher.OptionsChainAndHotkeys.cs).
 DELIMITER //
 
 -- Reference rows: the cash segment under each derivative segment (NSE 2 -> 1, BSE 4 -> 3).
 INSERT IGNORE INTO tbl_Lookups (sKind, sCode, sText) VALUES ('UNDERLYINGSEGMENT', '2', '1'), ('UNDERLYINGSEGMENT', '4', '3')//
 
--- Market-watch preferences of a client (tbl_NetNetSLUserMWPreferences, saved by SaveUserMWPreferences, DataFetcher.11.cs).
+-- Market-watch preferences of a client (tbl_NetNetSLUserMWPreferences, saved by SaveUserMWPreferences, DataFetcher.MarginDepthAndPreferences.cs).
 CREATE PROCEDURE stp_NetNetSLRestoreUserMWPreferences(IN p_sClientId VARCHAR(50))
 BEGIN
   SELECT sClientId, nMarketDepth, sMarketWatchGroup, bAverageTraded, nClosePriceCalc, sPageId, sExchange

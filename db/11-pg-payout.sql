@@ -1,7 +1,7 @@
 -- Payment gateway (products, banks, balances, payouts, allocations, withdrawals, hold/release checks),
 -- disclaimers, and the trading manager's CRP margins, SPOS and pre-open status, exchange master,
--- multi-leg book, purchase power, holdings by token, trade ticker and scrip lists (DataFetcher.14.cs,
--- DataFetcher.15.cs).
+-- multi-leg book, purchase power, holdings by token, trade ticker and scrip lists (DataFetcher.PayoutAndPaymentGateway.cs,
+-- DataFetcher.OrderBooksAndPurchasePower.cs).
 DELIMITER //
 
 -- Disclaimers by id (FundAlloca, FundWithdr, PG-BA ...) and language.

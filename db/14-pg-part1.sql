@@ -1,4 +1,4 @@
--- Payment gateway, part 1 (PGDataFetcher.cs to PGDataFetcher.4.cs): product and bank mapping,
+-- Payment gateway, part 1 (PGDataFetcher.cs, PGDataFetcher.ProductBalances.cs, PGDataFetcher.FundAllocation.cs, PGDataFetcher.FundWithdrawal.cs): product and bank mapping,
 -- products by manager version, the ledger, payouts to the client's account, product balances over the
 -- risk server's periodicity funds (tbl_RMSMargins), allocations between periodicities and products,
 -- withdrawals and their cancellation, and the trading manager's side of a fund message.
@@ -383,7 +383,7 @@ BEGIN
 END//
 
 -- Funds allocated (blocked) by a payment-gateway transaction (paise). Seven values: the raw EXEC of
--- PGDataFetcher.8.cs passes seven; the callers that add the periodicity and the Odin flag have them dropped.
+-- PGDataFetcher.UserLimit.cs passes seven; the callers that add the periodicity and the Odin flag have them dropped.
 CREATE PROCEDURE stp_PGInsertFundAllocationRequest(IN p_nProductCode INT, IN p_sClientId VARCHAR(50), IN p_nAmount DECIMAL(18,2), IN p_sTxnRefNo VARCHAR(50),
   IN p_sType VARCHAR(10), IN p_sCreatedBy VARCHAR(50), IN p_sGroupId VARCHAR(20))
 BEGIN

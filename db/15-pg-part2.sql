@@ -1,4 +1,4 @@
--- Payment gateway, part 2 (PGDataFetcher.5.cs to PGDataFetcher.8.cs): the client's registered bank
+-- Payment gateway, part 2 (PGDataFetcher.ManagerAndBankLists.cs, PGDataFetcher.BankAccountsAndBalances.cs, PGDataFetcher.HoldReleaseAndPriorities.cs, PGDataFetcher.UserLimit.cs): the client's registered bank
 -- accounts and bank template, gateways, the banks' link status and error texts, balance enquiries over
 -- the BOB/AXIS link, releases, one-time codes of holds, priority settings and bank deposits.
 DELIMITER //

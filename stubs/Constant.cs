@@ -63,7 +63,7 @@ namespace FT.Constant
         }
 
         /// <summary>
-        /// Tags of the fund-report and collateral requests (DataFetcher.10.cs): ints, read both as
+        /// Tags of the fund-report and collateral requests (DataFetcher.FundReportsAndCollateral.cs): ints, read both as
         /// FindValue keys and through ToString(). Where src writes the same field as a literal, that
         /// number is used (67 dealing account, 396 group, 397 user id, 5015 template); the others are
         /// numbered here from 5401.
@@ -94,7 +94,7 @@ namespace FT.Constant
         }
 
         /// <summary>
-        /// Tags of the margin, depth, notice and preference requests (DataFetcher.11.cs), read as
+        /// Tags of the margin, depth, notice and preference requests (DataFetcher.MarginDepthAndPreferences.cs), read as
         /// numbers. Where src writes the same field as a literal, that number is used (4 session,
         /// 67 user, 396 group, 397 client, 5015 template); the others are numbered here from 5301.
         /// </summary>
@@ -141,7 +141,7 @@ namespace FT.Constant
             ExchangeBroadCast = 5334
         }
 
-        /// <summary>Risk-server message codes; the margin report is 7, as DataFetcher.13.cs writes it.</summary>
+        /// <summary>Risk-server message codes; the margin report is 7, as DataFetcher.OptionsChainAndHotkeys.cs writes it.</summary>
         public enum enumMsgCode
         {
             MARGIN_RPT = 7
@@ -167,7 +167,7 @@ namespace FT.Constant
             NETNET_HT_MOBILE = 3
         }
 
-        // Request tags of the preference, mailbox, bulk-order and pivot-point jobs (DataFetcher.12.cs).
+        // Request tags of the preference, mailbox, bulk-order and pivot-point jobs (DataFetcher.PreferencesMailsAndPivotPoints.cs).
         // Where src writes the same field as a literal, that number is used: 5015 template, 4 session,
         // 67 client, 1 segment, 7 token, 29 instrument, 31 symbol, 32 series, 33 expiry, 35 option type,
         // 72 order type, 471 product type (CommDataFetcher.cs); the others are numbered here from 5401.
@@ -213,10 +213,10 @@ namespace FT.Constant
         /// <summary>What a request to the risk server answers once it is queued (src compares it with "Y").</summary>
         public const string MESSAGEY = "Y";
 
-        // Keys of the chain, hotkey and funds jobs (DataFetcher.13.cs): ints, so that GetHashCode() and
+        // Keys of the chain, hotkey and funds jobs (DataFetcher.OptionsChainAndHotkeys.cs): ints, so that GetHashCode() and
         // ToString() both give the number. Literals of src for the same fields: 67 client, 5015 template,
         // 4 session, 397 login id, 1 segment; 5043-5052 and 5081-5082 are the column-template fields that
-        // DataFetcher.2.cs writes. The others are numbered here from 5431.
+        // DataFetcher.LoginAndMWProfiles.cs writes. The others are numbered here from 5431.
         public static class EXCHANGEREQUESTKEYS
         {
             public const int sClientCode = 67;
@@ -278,7 +278,7 @@ namespace FT.Constant
         }
 
         /// <summary>
-        /// Request tags of DataFetcher.5.cs. Where src writes the same field as a literal, that number
+        /// Request tags of DataFetcher.EventScannerIndicesAndBooks.cs. Where src writes the same field as a literal, that number
         /// is used: 4 session, 67 client (account), 68 password, 396 branch (group), 397 user id,
         /// 5015 template, 5016 manager version. The others are numbered here from 5401.
         /// </summary>
@@ -307,7 +307,7 @@ namespace FT.Constant
         }
 
         /// <summary>
-        /// Request and response tags of DataFetcher.7.cs, as DataFetcher.6.cs and the profile jobs
+        /// Request and response tags of DataFetcher.HoldingsAndMessages.cs, as DataFetcher.NetPositionAndStockView.cs and the profile jobs
         /// write them: 67 account, 396 sub-account, 397 login id, 5004 exchange order, 5016 company
         /// user number, 465 view, 5015 template (product list), 31 symbol; 1 segment, 7 token,
         /// 29 instrument, 33 expiry, 34 strike, 35 option type, 399 decimal locator (the alert
@@ -435,7 +435,7 @@ namespace FT.Constant
         }
 
         /// <summary>
-        /// Tags of the payout, margin and payment-gateway requests of DataFetcher.14.cs. Where src writes
+        /// Tags of the payout, margin and payment-gateway requests of DataFetcher.PayoutAndPaymentGateway.cs. Where src writes
         /// the same field as a literal, that number is used: 4 session, 7 scrip token, 67 user id, 396
         /// group, 397 client code, 5015 template (GetSITemplateObject reads Tag_OCToken), -106 the
         /// exchange and 6018 the amount (SubmitPayoutRequest reads those literals). The others are
@@ -471,7 +471,7 @@ namespace FT.Constant
 
         /// <summary>
         /// Tags of the hold/release, report, purchase-power, holdings and scrip-list requests of
-        /// DataFetcher.15.cs. Literals src writes for the same fields: 1 market segment, 4 session,
+        /// DataFetcher.OrderBooksAndPurchasePower.cs. Literals src writes for the same fields: 1 market segment, 4 session,
         /// 31 symbol (prefix), 33 expiry, 67 account, 396 account segments, 397 client code, 5015
         /// template, -106 exchange, 6018 amount (price). The others are numbered here from 5621.
         /// </summary>
@@ -498,7 +498,7 @@ namespace FT.Constant
             Series = 5628
         }
 
-        /// <summary>Messages to the risk server; 7 is the fund allocation (as PGDataFetcher.3.cs notes).</summary>
+        /// <summary>Messages to the risk server; 7 is the fund allocation (as PGDataFetcher.FundAllocation.cs notes).</summary>
         public enum MessageType
         {
             MSG_TYPE_FUND_ALLOCATIONS = 7
@@ -510,7 +510,7 @@ namespace FT.Constant
         /// <summary>The message code of App_Data/Messages.xml for a sell above the EDIS-approved quantity ({1} the exchange).</summary>
         public const string C_S_MSGCODE_INVALID_QTY_FOR_EDIS = "EDIS_INVALID_QTY";
 
-        // Tags of the limits, reports and funds requests (DataFetcher.8.cs). Where src writes the same field as a
+        // Tags of the limits, reports and funds requests (DataFetcher.LimitsMarketMovementAndHistory.cs). Where src writes the same field as a
         // literal, that number is used: 67 terminal (login id), 396 TM code (group), 5015 template, 5016 manager
         // version (service index), 1 segment, 7 scrip code; the others are numbered here from 5601.
         public const int UIO_MSG_SHARED_TERMINAL_ID = 67;

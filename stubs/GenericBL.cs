@@ -368,7 +368,7 @@ namespace FT.GenericBL
 
 namespace FT.GenericBL.Template
 {
-    /// <summary>Column-template kinds; 4 is the one DataFetcher.6.cs opens for net positions.</summary>
+    /// <summary>Column-template kinds; 4 is the one DataFetcher.NetPositionAndStockView.cs opens for net positions.</summary>
     public enum TemplateType
     {
         OPEN_POSITIONS = 4

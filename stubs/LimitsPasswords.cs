@@ -1,4 +1,4 @@
-// Stand-in for names of the maker's libraries that DataFetcher.8.cs and DataFetcher.9.cs use: the request
+// Stand-in for names of the maker's libraries that DataFetcher.LimitsMarketMovementAndHistory.cs and DataFetcher.PasswordsLinksAndCharts.cs use: the request
 // delimiters (Consts), the user and product fields of the logon requests, the user status and the
 // single-sign-on client (SSO), which asks the SSO server at SSO_HOST_IP_ADDRESS (web/stubs/SSO.ashx).
 // Tag numbers: where src writes the same field as a literal, that literal is used (67 user, 396 group,

@@ -60,7 +60,7 @@ namespace OMSDepositStruct
 
 namespace FT.PGBL.OMSDepositStruct
 {
-    /// <summary>The same deposit under the library's namespace (PGDataFetcher.8.cs imports it; PGDataFetcher.5.cs names it OMSDepositStruct).</summary>
+    /// <summary>The same deposit under the library's namespace (PGDataFetcher.UserLimit.cs imports it; PGDataFetcher.ManagerAndBankLists.cs names it OMSDepositStruct).</summary>
     public struct tagDepositStruct
     {
         public string DealerId;

@@ -49,7 +49,7 @@ namespace FT.TradingBL
             pProductId = 5006
         }
 
-        /// <summary>Fields of a profile answer, numbered as DataFetcher.2.cs writes them (305 record count, 5043 ... 5081).</summary>
+        /// <summary>Fields of a profile answer, numbered as DataFetcher.LoginAndMWProfiles.cs writes them (305 record count, 5043 ... 5081).</summary>
         public enum ReturnType
         {
             TotalRecords = 305,

@@ -1,4 +1,4 @@
-// Stand-in for names of the maker's libraries that WEBBL's files use: DataFetcher.16.cs imports only
+// Stand-in for names of the maker's libraries that WEBBL's files use: DataFetcher.ScripSearchAndMenus.cs imports only
 // FT.Constant (and the aliases GBL and TBL), yet names Scrip, Constants and VendorAdaptor unqualified.
 // Scrip and Constants are the trading library's Scrip and FT.Constant's Constants, seen from inside
 // namespace WEBBL; the settings of FT.GenericBL and its Constants tags are here too. User is the trading

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>DataFetcher.20.cs, datafetcher.21.cs and DataFetcher.22.cs: GTD details, dashboards, Axis SSO, GSM/ban, trade book, auto-hold, SIB menu, interop and the VAS server.</summary>
+    /// <summary>DataFetcher.DashboardAndAxisSSO.cs, DataFetcher.VASBasket.cs and DataFetcher.VASRegistration.cs: GTD details, dashboards, Axis SSO, GSM/ban, trade book, auto-hold, SIB menu, interop and the VAS server.</summary>
     public class DashboardVASTests
     {
         private readonly string strToken;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>Fund reports, collateral, margin, depth, SOR logs, positions, notices and preferences (DataFetcher.10.cs, DataFetcher.11.cs).</summary>
+    /// <summary>Fund reports, collateral, margin, depth, SOR logs, positions, notices and preferences (DataFetcher.FundReportsAndCollateral.cs, DataFetcher.MarginDepthAndPreferences.cs).</summary>
     public class FundPreferenceTests
     {
         private const string Account = "67=FP1|396=G1|397=FP1|5015=T1";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>Limits, reports, funds, passwords, cipher, links, indices, charts and the session check (DataFetcher.8.cs, DataFetcher.9.cs).</summary>
+    /// <summary>Limits, reports, funds, passwords, cipher, links, indices, charts and the session check (DataFetcher.LimitsMarketMovementAndHistory.cs, DataFetcher.PasswordsLinksAndCharts.cs).</summary>
     public class LimitPasswordTests
     {
         private const string Account = "67=I9T1|396=I9TG|5601=C|5015=T1|";

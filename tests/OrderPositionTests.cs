@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>Event scanners, indices, order and trade books, positions, holdings, scrip info and messages (DataFetcher.5-7.cs).</summary>
+    /// <summary>Event scanners, indices, order and trade books, positions, holdings, scrip info and messages (DataFetcher.EventScannerIndicesAndBooks.cs, DataFetcher.NetPositionAndStockView.cs, DataFetcher.HoldingsAndMessages.cs).</summary>
     public class OrderPositionTests
     {
         private const string Book = "397=8101|5015=T1|5409=0|396=G1|5410=|5401=C|67=|5411=0|5412=0|5016=9.1|5413=0";

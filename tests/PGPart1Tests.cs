@@ -9,7 +9,7 @@ namespace WEBBL.Tests
     /// <summary>
     /// Payment gateway, part 1: ledger and funds reports, banks, disclaimers, products, payout to the client's
     /// account, balances, allocation between periodicities and products, withdrawal and its cancellation
-    /// (PGDataFetcher.cs to PGDataFetcher.4.cs). Requests are positional.
+    /// (PGDataFetcher.cs, PGDataFetcher.ProductBalances.cs, PGDataFetcher.FundAllocation.cs, PGDataFetcher.FundWithdrawal.cs). Requests are positional.
     /// </summary>
     public class PGPart1Tests
     {

@@ -8,7 +8,7 @@ namespace WEBBL.Tests
     /// <summary>
     /// Payment gateway, part 2: active banks, broker-account products, bank lists and accounts, gateways,
     /// balances with BOB/AXIS/SIB, broker code, release and hold checks, priority settings, the BOB
-    /// transaction, the Diet entry points and the user-limit update (PGDataFetcher.5.cs to PGDataFetcher.8.cs).
+    /// transaction, the Diet entry points and the user-limit update (PGDataFetcher.ManagerAndBankLists.cs, PGDataFetcher.BankAccountsAndBalances.cs, PGDataFetcher.HoldReleaseAndPriorities.cs, PGDataFetcher.UserLimit.cs).
     /// </summary>
     public class PGPart2Tests
     {

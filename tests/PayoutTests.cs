@@ -9,7 +9,7 @@ namespace WEBBL.Tests
     /// <summary>
     /// CRP margins, SPOS status, payouts, bank and product lists, allocation and withdrawal with cancellation,
     /// hold/release checks, exchange master, multi-leg book, manager time, purchase power, holdings, trade ticker
-    /// and scrip lists (DataFetcher.14.cs, DataFetcher.15.cs).
+    /// and scrip lists (DataFetcher.PayoutAndPaymentGateway.cs, DataFetcher.OrderBooksAndPurchasePower.cs).
     /// </summary>
     public class PayoutTests
     {

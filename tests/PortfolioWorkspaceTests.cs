@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>DataFetcher.18.cs: portfolios through the risk server's stand-in, auctions, workspaces, scrip details and alerts.</summary>
+    /// <summary>DataFetcher.PortfoliosAndWorkspaces.cs: portfolios through the risk server's stand-in, auctions, workspaces, scrip details and alerts.</summary>
     public class PortfolioWorkspaceTests
     {
         private readonly string strToken;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>Preferences, mailbox, bulk order, currencies, facility templates, pivot points, chains, hotkeys and funds (DataFetcher.12.cs, DataFetcher.13.cs).</summary>
+    /// <summary>Preferences, mailbox, bulk order, currencies, facility templates, pivot points, chains, hotkeys and funds (DataFetcher.PreferencesMailsAndPivotPoints.cs, DataFetcher.OptionsChainAndHotkeys.cs).</summary>
     public class PreferenceChainTests
     {
         private readonly string strToken;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>Scrip look-ups, index profiles, NetNet menus, PTN, reference rates, bans and GTD books (DataFetcher.16.cs, DataFetcher.19.cs).</summary>
+    /// <summary>Scrip look-ups, index profiles, NetNet menus, PTN, reference rates, bans and GTD books (DataFetcher.ScripSearchAndMenus.cs, DataFetcher.OrderChecksAndGTDBooks.cs).</summary>
     public class ScripGTDTests
     {
         private readonly string strToken;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WEBBL.Tests
 {
-    /// <summary>DataFetcher.17.cs: second-level authentication through the vendor's stand-in, captcha, client pages, DP mapping and menus.</summary>
+    /// <summary>DataFetcher.SecondLevelAuthAndCaptcha.cs: second-level authentication through the vendor's stand-in, captcha, client pages, DP mapping and menus.</summary>
     public class SecondLevelAuthTests
     {
         private static string Cipher(string strUserId)
