@@ -757,8 +757,8 @@ namespace WEBBL
                 if (_strConnectionURLType == "POST")
                 {
                     strRequestURL = strTargetUrl;
-                    ServicePointManager.ServerCertificateValidationCallback -= customXertificateValidation;
-                    ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
+                    ServicePointManager.ServerCertificateValidationCallback -= CustomCertificateValidation;
+                    ServicePointManager.ServerCertificateValidationCallback += CustomCertificateValidation;
                     ServicePointManager.Expect100Continue = true;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     ServicePointManager.DefaultConnectionLimit = 9999;
@@ -1194,8 +1194,8 @@ namespace WEBBL
                 ICredentials netcred = myCred.GetCredential(myUri, "Basic");
                 obj.Credentials = netcred;
 
-                ServicePointManager.ServerCertificateValidationCallback -= customXertificateValidation;
-                ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
+                ServicePointManager.ServerCertificateValidationCallback -= CustomCertificateValidation;
+                ServicePointManager.ServerCertificateValidationCallback += CustomCertificateValidation;
 
                 string response = string.Empty;
                 if (objDPRequest.MessageType.Trim() == "AERQ")
@@ -1265,7 +1265,7 @@ namespace WEBBL
         /// <param name="chain"></param>
         /// <param name="error"></param>
         /// <returns></returns>
-        public static bool customXertificateValidation(System.Object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors error)
+        public static bool CustomCertificateValidation(System.Object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors error)
         {
             return error == System.Net.Security.SslPolicyErrors.None;
         }

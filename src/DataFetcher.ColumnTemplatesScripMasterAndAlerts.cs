@@ -77,10 +77,10 @@ namespace WEBBL
                 int iTemplateId = Convert.ToInt32(CommonMethods.FindValue(strDecryptRequest, 3));
                 string strTemplateName = CommonMethods.FindValue(strDecryptRequest, 509);
                 string strMarket = CommonMethods.FindValue(strDecryptRequest, 84);
-                string ContractTag = CommonMethods.FindValue(strDecryptRequest, 5015);
+                string strTemplateId = CommonMethods.FindValue(strDecryptRequest, 5015);
 
                 Dictionary<string, string> SLColumnDict = GetSLDictionaryFromCache((string)System.Web.HttpContext.Current.Cache["CultureValue"]);
-                SITemplate objSI = GenericMethods.GetSITemplateObject(ContractTag);
+                SITemplate objSI = GenericMethods.GetSITemplateObject(strTemplateId);
                 if (objSI == null)
                 {
                     objWebResponse.ResponseStatus = false;
@@ -357,18 +357,18 @@ namespace WEBBL
                     {
                         Dictionary<string, string> Params = strDecryptRequest.Split('|').Select(x => x.Split('=')).ToDictionary(y => y[0], y => y[1]);
 
-                        string strContractTag = GenericMethods.FindDictionaryVal(Params, 5015.ToString());
+                        string strTemplateId = GenericMethods.FindDictionaryVal(Params, 5015.ToString());
                         string strExch = GenericMethods.FindDictionaryVal(Params, 5026.ToString());
                         string strSeg = GenericMethods.FindDictionaryVal(Params, 31.ToString());
                         string strSymbol = GenericMethods.FindDictionaryVal(Params, 5006.ToString());
 
-                        objSI = GenericMethods.GetSITemplateObject(strContractTag);
+                        objSI = GenericMethods.GetSITemplateObject(strTemplateId);
                         if (objSI != null)
                         {
                             int iErrorCode = 0;
                             if (NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSI, EncOCToken, ReqProduct, strOCTransactionId, out iErrorCode))
                             {
-                                strScripMasterXML = Scrip.GetIndexScripMaster(strContractTag, strExch, strSeg, strSymbol);
+                                strScripMasterXML = Scrip.GetIndexScripMaster(strTemplateId, strExch, strSeg, strSymbol);
                             }
                             else
                             {
@@ -487,8 +487,8 @@ namespace WEBBL
                 if (ConfigManager.ALERT_ENGINE == 1)
                 {
                     string strSession = CommonMethods.FindValue(strDecryptRequest, 397);
-                    string ContractTag = CommonMethods.FindValue(strDecryptRequest, 5015);
-                    SITemplate objSi = GenericMethods.GetSITemplateObject(ContractTag);
+                    string strTemplateId = CommonMethods.FindValue(strDecryptRequest, 5015);
+                    SITemplate objSi = GenericMethods.GetSITemplateObject(strTemplateId);
                     if (objSi != null)
                     {
                         int iErrorCode = 0;
@@ -516,8 +516,8 @@ namespace WEBBL
                     string strMSID = CommonMethods.FindValue(strDecryptRequest, 67);
                     string strMarketType = CommonMethods.FindValue(strDecryptRequest, 397);
                     string strExchange = CommonMethods.FindValue(strDecryptRequest, 396);
-                    string ContractTag = CommonMethods.FindValue(strDecryptRequest, 5015);
-                    SITemplate objSi = GenericMethods.GetSITemplateObject(ContractTag);
+                    string strTemplateId = CommonMethods.FindValue(strDecryptRequest, 5015);
+                    SITemplate objSi = GenericMethods.GetSITemplateObject(strTemplateId);
                     if (objSi != null)
                     {
                         int iErrorCode = 0;
@@ -574,8 +574,8 @@ namespace WEBBL
                 if (ConfigManager.ALERT_ENGINE == 1)
                 {
                     string strSession = CommonMethods.FindValue(strDecryptRequest, 397);
-                    string ContractTag = CommonMethods.FindValue(strDecryptRequest, 5015);
-                    SITemplate objSi = GenericMethods.GetSITemplateObject(ContractTag);
+                    string strTemplateId = CommonMethods.FindValue(strDecryptRequest, 5015);
+                    SITemplate objSi = GenericMethods.GetSITemplateObject(strTemplateId);
                     if (objSi != null)
                     {
                         int iErrorCode = 0;
@@ -603,8 +603,8 @@ namespace WEBBL
                     string strMarketType = CommonMethods.FindValue(strDecryptRequest, 67);
                     string strExchange = CommonMethods.FindValue(strDecryptRequest, 396);
                     string WTDetails = CommonMethods.FindValue(strDecryptRequest, 397);
-                    string ContractTag = CommonMethods.FindValue(strDecryptRequest, 5015);
-                    SITemplate objSi = GenericMethods.GetSITemplateObject(ContractTag);
+                    string strTemplateId = CommonMethods.FindValue(strDecryptRequest, 5015);
+                    SITemplate objSi = GenericMethods.GetSITemplateObject(strTemplateId);
                     if (objSi != null)
                     {
                         int iErrorCode = 0;
@@ -647,8 +647,8 @@ namespace WEBBL
                 string strLocalAddr = CommonMethods.FindVal(strDecryptRequest, 5016);
                 string strSessionId = CommonMethods.FindVal(strDecryptRequest, 397);
                 string strMarketType = CommonMethods.FindVal(strDecryptRequest, 67);
-                string ContractTag = CommonMethods.FindVal(strDecryptRequest, 5015);
-                SITemplate objSi = GenericMethods.GetSITemplateObject(ContractTag);
+                string strTemplateId = CommonMethods.FindVal(strDecryptRequest, 5015);
+                SITemplate objSi = GenericMethods.GetSITemplateObject(strTemplateId);
 
                 if (objSi != null)
                 {
@@ -704,8 +704,8 @@ namespace WEBBL
                 string strLocalAddr = CommonMethods.FindVal(strDecryptRequest, 5016);
                 string strSessionId = CommonMethods.FindVal(strDecryptRequest, 397);
                 string strMarketType = CommonMethods.FindVal(strDecryptRequest, 67);
-                string ContractTag = CommonMethods.FindVal(strDecryptRequest, 5015);
-                SITemplate objSi = GenericMethods.GetSITemplateObject(ContractTag);
+                string strTemplateId = CommonMethods.FindVal(strDecryptRequest, 5015);
+                SITemplate objSi = GenericMethods.GetSITemplateObject(strTemplateId);
                 if (objSi != null)
                 {
                     int iErrorCode = 0;

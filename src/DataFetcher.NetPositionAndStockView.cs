@@ -34,12 +34,12 @@ namespace WEBBL
 
                 if (decdictFormData.Count > 0)
                 {
-                    string TransactionCode = GenericMethods.FindDictionaryVal(decdictFormData, "67");
-                    string EnumTransactions = GenericMethods.FindDictionaryVal(decdictFormData, "396");
+                    string strTradeAccountNumber = GenericMethods.FindDictionaryVal(decdictFormData, "67");
+                    string strSubtradeAcNo = GenericMethods.FindDictionaryVal(decdictFormData, "396");
 
-                    string ClassificationDatetime = GenericMethods.FindDictionaryVal(decdictFormData, "397");
+                    string strLoginId = GenericMethods.FindDictionaryVal(decdictFormData, "397");
 
-                    string OrderNo = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
+                    string strExchangeOrder = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
 
                     string POrderBy = GenericMethods.FindDictionaryVal(decdictFormData, "5023");
                     string POrderWay = GenericMethods.FindDictionaryVal(decdictFormData, "368");
@@ -77,7 +77,7 @@ namespace WEBBL
                                 // Position data is fetched only when the risk service answers "Y"
                                 // to the refresh request. The 2 passed here marks a net position
                                 // request; the stock view methods pass 4.
-                                if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, TransactionCode, EnumTransactions, ClassificationDatetime, OrderNo, 2, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
+                                if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, strLoginId, strExchangeOrder, 2, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
                                 {
                                     FT.TradingBL.Template oTemplate = null;
                                     string AssignedColumns = string.Empty;
@@ -87,7 +87,7 @@ namespace WEBBL
                                     // every later oTemplate use sits on the non-my-trades branch.
                                     if (!LoadMyTrades) //my trades template columns meta data updation not required
                                     {
-                                        oTemplate = new FT.TradingBL.Template(oSITemplate.OCProfileDBConString, ClassificationDatetime, 4, true, false);
+                                        oTemplate = new FT.TradingBL.Template(oSITemplate.OCProfileDBConString, strLoginId, 4, true, false);
                                         AssignedColumns = oTemplate.AssignedColumns;
                                     }
                                     else
@@ -122,7 +122,7 @@ namespace WEBBL
                                     // PositionType is parsed here rather than when it is read, so
                                     // a bad value fails only after the session and refresh steps
                                     // have already run.
-                                    dtdata = FT.TradingBL.Reports.GetNetPosition(oSITemplate.OMConString, POrderBy, POrderWay, TransactionCode, EnumTransactions, IsMWTransaction, Exchange, Symbol, dtTemplate, LoadMWTrades, LoadMyTrades, ReqProductBracketOrder, Convert.ToInt32(PositionType), "", "", "");
+                                    dtdata = FT.TradingBL.Reports.GetNetPosition(oSITemplate.OMConString, POrderBy, POrderWay, strTradeAccountNumber, strSubtradeAcNo, IsMWTransaction, Exchange, Symbol, dtTemplate, LoadMWTrades, LoadMyTrades, ReqProductBracketOrder, Convert.ToInt32(PositionType), "", "", "");
                                     dtdata.TableName = "dtData";
 
                                 }
@@ -208,10 +208,10 @@ namespace WEBBL
 
                 if (decdictFormData.Count > 0)
                 {
-                    string TransactionCode = GenericMethods.FindDictionaryVal(decdictFormData, "67");
-                    string EnumTransactions = GenericMethods.FindDictionaryVal(decdictFormData, "396");
-                    string ClassificationDatetime = GenericMethods.FindDictionaryVal(decdictFormData, "397");
-                    string OrderNo = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
+                    string strTradeAccountNumber = GenericMethods.FindDictionaryVal(decdictFormData, "67");
+                    string strSubtradeAcNo = GenericMethods.FindDictionaryVal(decdictFormData, "396");
+                    string strLoginId = GenericMethods.FindDictionaryVal(decdictFormData, "397");
+                    string strExchangeOrder = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
                     string ExchangeCode = GenericMethods.FindDictionaryVal(decdictFormData, "31");
                     string AppManagerVersion = GenericMethods.FindDictionaryVal(decdictFormData, "5016");
                     string ExchangeAllowed = GenericMethods.FindDictionaryVal(decdictFormData, "EA");
@@ -238,7 +238,7 @@ namespace WEBBL
                             // When the refresh does not answer "Y", dtdata stays null and nothing
                             // below it can be built. The call then fails in the outer catch with
                             // NNSL147.
-                            if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, TransactionCode, EnumTransactions, ClassificationDatetime, OrderNo, 4, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
+                            if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, strLoginId, strExchangeOrder, 4, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
                             {
 
                                 FT.TradingBL.Template oTemplate = null;
@@ -248,7 +248,7 @@ namespace WEBBL
                                 // below that reads oTemplate.AssignedColumns.
                                 if (!CheckSuspAutoproactive)
                                 {
-                                    oTemplate = new FT.TradingBL.Template(oSITemplate.OCProfileDBConString, ClassificationDatetime, 5, true, false);
+                                    oTemplate = new FT.TradingBL.Template(oSITemplate.OCProfileDBConString, strLoginId, 5, true, false);
                                     AssignedColumns = oTemplate.AssignedColumns;
                                 }
                                 else
@@ -267,7 +267,7 @@ namespace WEBBL
 
                                 dtAssignedColumns.Rows.Add(newrow);
 
-                                dtdata = FT.TradingBL.Reports.GetStockView(oSITemplate.OMConString, TransactionCode, EnumTransactions, ScripOrderNo, ExchangeCode.Trim().ToUpper(), strISIN.Trim().ToUpper(), dtTemplate, AppManagerVersion, ExchangeAllowed, oSITemplate.OFConString, 1, CheckSuspProactive, CheckSuspAutoproactive);
+                                dtdata = FT.TradingBL.Reports.GetStockView(oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, ScripOrderNo, ExchangeCode.Trim().ToUpper(), strISIN.Trim().ToUpper(), dtTemplate, AppManagerVersion, ExchangeAllowed, oSITemplate.OFConString, 1, CheckSuspProactive, CheckSuspAutoproactive);
 
                                 RecordCountTotal = dtdata.Rows.Count;
 
@@ -430,10 +430,10 @@ namespace WEBBL
 
                 if (decdictFormData.Count > 0)
                 {
-                    string TransactionCode = GenericMethods.FindDictionaryVal(decdictFormData, "67");
-                    string EnumTransactions = GenericMethods.FindDictionaryVal(decdictFormData, "396");
-                    string ClassificationDatetime = GenericMethods.FindDictionaryVal(decdictFormData, "397");
-                    string OrderNo = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
+                    string strTradeAccountNumber = GenericMethods.FindDictionaryVal(decdictFormData, "67");
+                    string strSubtradeAcNo = GenericMethods.FindDictionaryVal(decdictFormData, "396");
+                    string strLoginId = GenericMethods.FindDictionaryVal(decdictFormData, "397");
+                    string strExchangeOrder = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
                     string ExchangeCode = GenericMethods.FindDictionaryVal(decdictFormData, "31");
                     string AppManagerVersion = GenericMethods.FindDictionaryVal(decdictFormData, "5016");
                     string ExchangeAllowed = GenericMethods.FindDictionaryVal(decdictFormData, "EA");
@@ -451,7 +451,7 @@ namespace WEBBL
                         {
                             // If the refresh does not answer "Y", dtdata stays null. Both branches
                             // below then throw, and the call fails with NNSL147.
-                            if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, TransactionCode, EnumTransactions, ClassificationDatetime, OrderNo, 4, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
+                            if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, strLoginId, strExchangeOrder, 4, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
                             {
 
                                 FT.TradingBL.Template oTemplate = null;
@@ -459,7 +459,7 @@ namespace WEBBL
 
                                 if (!CheckSuspAutoproactive)
                                 {
-                                    oTemplate = new FT.TradingBL.Template(oSITemplate.OCProfileDBConString, ClassificationDatetime, 5, true, false);
+                                    oTemplate = new FT.TradingBL.Template(oSITemplate.OCProfileDBConString, strLoginId, 5, true, false);
                                     AssignedColumns = oTemplate.AssignedColumns;
                                 }
                                 else
@@ -467,7 +467,7 @@ namespace WEBBL
 
                                 dtTemplate = GetStockViewTemplateTable(AssignedColumns);
 
-                                dtdata = FT.TradingBL.Reports.GetStockView(oSITemplate.OMConString, TransactionCode, EnumTransactions, ScripOrderNo, ExchangeCode.Trim().ToUpper(), strISIN.Trim().ToUpper(), dtTemplate, AppManagerVersion, ExchangeAllowed, oSITemplate.OFConString, 1, CheckSuspProactive, CheckSuspAutoproactive);
+                                dtdata = FT.TradingBL.Reports.GetStockView(oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, ScripOrderNo, ExchangeCode.Trim().ToUpper(), strISIN.Trim().ToUpper(), dtTemplate, AppManagerVersion, ExchangeAllowed, oSITemplate.OFConString, 1, CheckSuspProactive, CheckSuspAutoproactive);
                             }
                             if (strISIN == string.Empty)
                             {
@@ -605,10 +605,10 @@ namespace WEBBL
 
                 if (decdictFormData.Count > 0)
                 {
-                    string TransactionCode = GenericMethods.FindDictionaryVal(decdictFormData, "67");
-                    string EnumTransactions = GenericMethods.FindDictionaryVal(decdictFormData, "396");
-                    string ClassificationDatetime = GenericMethods.FindDictionaryVal(decdictFormData, "397");
-                    string OrderNo = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
+                    string strTradeAccountNumber = GenericMethods.FindDictionaryVal(decdictFormData, "67");
+                    string strSubtradeAcNo = GenericMethods.FindDictionaryVal(decdictFormData, "396");
+                    string strLoginId = GenericMethods.FindDictionaryVal(decdictFormData, "397");
+                    string strExchangeOrder = GenericMethods.FindDictionaryVal(decdictFormData, "5004");
                     string ExchangeCode = GenericMethods.FindDictionaryVal(decdictFormData, "31");
                     string AppManagerVersion = GenericMethods.FindDictionaryVal(decdictFormData, "5016");
                     string ExchangeAllowed = GenericMethods.FindDictionaryVal(decdictFormData, "EA");
@@ -627,12 +627,12 @@ namespace WEBBL
                         int ResponseCode;
                         if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, oSITemplate, EncOCToken, ReqProduct, strOCTransactionId, out ResponseCode))
                         {
-                            if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, TransactionCode, EnumTransactions, ClassificationDatetime, OrderNo, 4, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
+                            if (FT.TradingBL.Reports.GenerateRMSQSRequest(oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, strLoginId, strExchangeOrder, 4, oSITemplate.RMSMsmqpath, AppManagerVersion, "") == "Y")
                             {
                                 // The leading 1 and the three trailing empty strings are passed
                                 // through exactly as given. dtTemplate is always null here, since
                                 // this method never builds a template.
-                                dtdata = FT.TradingBL.Reports.GetMyHolding(1, oSITemplate.OMConString, TransactionCode, EnumTransactions, ScripOrderNo, ExchangeCode.Trim().ToUpper(), strISIN.Trim().ToUpper(), dtTemplate, AppManagerVersion, ExchangeAllowed, oSITemplate.OFConString, 1, CheckSuspProactive, CheckSuspAutoproactive, "", "", "");
+                                dtdata = FT.TradingBL.Reports.GetMyHolding(1, oSITemplate.OMConString, strTradeAccountNumber, strSubtradeAcNo, ScripOrderNo, ExchangeCode.Trim().ToUpper(), strISIN.Trim().ToUpper(), dtTemplate, AppManagerVersion, ExchangeAllowed, oSITemplate.OFConString, 1, CheckSuspProactive, CheckSuspAutoproactive, "", "", "");
 
                                 // The arrays have one slot per row, and counter indexes them in
                                 // row order, so counter must advance exactly once per row.

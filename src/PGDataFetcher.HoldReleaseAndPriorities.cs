@@ -63,7 +63,7 @@ namespace WEBBL
 
 
                 int inObjectHeld = 0;
-                object objNegtAmount = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.PG_CONN_STRING, true).ExecuteScalar("stp_PGGetTodaysReleaseAmount", new object[] { strMainManagerClientID, strMainManagerGroupID, strclientid, releasefromYear, releasefromYear, strproductno });
+                object objTodaysReleaseAmount = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.PG_CONN_STRING, true).ExecuteScalar("stp_PGGetTodaysReleaseAmount", new object[] { strMainManagerClientID, strMainManagerGroupID, strclientid, releasefromYear, releasefromYear, strproductno });
                 if (inObjectHeld != 0)
                 {
                     objResult.ResponseStatus = false;
@@ -71,7 +71,7 @@ namespace WEBBL
                     return objResult;
                 }
 
-                double availableclobal = 0;
+                double dAvailableBalance = 0;
 
                 DataTable table = new DataTable();
                 string strsp = "Exec stp_PGGetAvailableBalance '" + strproductno.Trim() + "', '" + strMainManagerClientID + "', " + "'S', '" + strMainManagerGroupID + "'";
@@ -87,16 +87,16 @@ namespace WEBBL
                     objResult.ResponseString = "Error occured during validation.";
                     return objResult;
                 }
-                availableclobal = Convert.ToDouble(table.Rows[0]["nAmount"].ToString()) / 100;
+                dAvailableBalance = Convert.ToDouble(table.Rows[0]["nAmount"].ToString()) / 100;
 
-                if (Convert.ToDouble(strAmount) > availableclobal)
+                if (Convert.ToDouble(strAmount) > dAvailableBalance)
                 {
                     objResult.ResponseStatus = false;
                     objResult.ResponseString = "Amount marked for Release is greater than the amount available in the selected product, Please contact Administrator";
                     return objResult;
                 }
 
-                if (Convert.ToDouble(strAmount) > Convert.ToInt64(objNegtAmount))
+                if (Convert.ToDouble(strAmount) > Convert.ToInt64(objTodaysReleaseAmount))
                 {
                     objResult.ResponseStatus = false;
                     objResult.ResponseString = "Amount marked for Release is greater than the amount transferred today, Please contact Administrator";
@@ -270,8 +270,8 @@ namespace WEBBL
                     {
                         string url = strReturnURL;
                         //Connection to BOB server
-                        ServicePointManager.ServerCertificateValidationCallback -= customXertificateValidation;
-                        ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
+                        ServicePointManager.ServerCertificateValidationCallback -= CustomCertificateValidation;
+                        ServicePointManager.ServerCertificateValidationCallback += CustomCertificateValidation;
                         HttpWebRequest hReq = (HttpWebRequest)WebRequest.Create(new Uri(url));
                         hReq.Method = "GET";
                         hReq.ContentType = "application/x-www-form-urlencoded";
@@ -316,7 +316,7 @@ namespace WEBBL
             return objResult;
         }
 
-        private static bool customXertificateValidation(Object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors error)
+        private static bool CustomCertificateValidation(Object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors error)
         {
             return error == System.Net.Security.SslPolicyErrors.None;
         }
