@@ -127,7 +127,7 @@ namespace WEBBL
                     if (objSITempplate != null)
                     {
                         int intErrorCode;
-                        if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSITempplate, false, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out intErrorCode))
+                        if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSITempplate, false, ReqProduct, strOCTransactionId, out intErrorCode))
                         {
                             DataTable dtblExchangeMaster = new DataTable();
                             DataSet dsExchangeMaster = new DataSet();
@@ -197,7 +197,7 @@ namespace WEBBL
                     {
                         DataSet dsOrderBook = null;
                         int intErrorCode;
-                        if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, ObjSITemplate, false, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out intErrorCode))
+                        if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, ObjSITemplate, false, ReqProduct, strOCTransactionId, out intErrorCode))
                         {
                             dsOrderBook = FT.TradingBL.Reports.GetMultiLegOrderBook(ObjSITemplate.OCProfileDBConString, ObjSITemplate.OCTransactionDBConString, strClientCode, true);
 
@@ -261,7 +261,7 @@ namespace WEBBL
                 if (objSITemplate != null)
                 {
                     int intErrorCode;
-                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSITemplate, false, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out intErrorCode))
+                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strOCToken, objSITemplate, false, ReqProduct, strOCTransactionId, out intErrorCode))
                     {
                         DataSet dsServerTime;
                         dsServerTime = FT.TradingBL.CommonMethods.GetCurrentOCDateTime(objSITemplate.OCProfileDBConString, strClientCode);
@@ -303,7 +303,7 @@ namespace WEBBL
                 if (objSITemplate != null)//sitemplete sholud not me null
                 {
                     int intErrorCode;
-                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strToken, objSITemplate, false, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out intErrorCode))
+                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strToken, objSITemplate, false, ReqProduct, strOCTransactionId, out intErrorCode))
                     {
                         Database db = DatabaseFactory.CreateDatabase(objSITemplate.OMConString, true);
                         DataSet objResultSetPP = db.ExecuteDataSet("stp_PurchasePowerEquity", strAccountCode);
@@ -342,7 +342,7 @@ namespace WEBBL
                 if (objSITemplate != null)//sitemplete sholud not me null
                 {
                     int intErrorCode;
-                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strToken, objSITemplate, false, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out intErrorCode))
+                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strToken, objSITemplate, false, ReqProduct, strOCTransactionId, out intErrorCode))
                     {
                         Database db = DatabaseFactory.CreateDatabase(objSITemplate.OMConString, true);
                         DataSet objResultSetPP = db.ExecuteDataSet("stp_PurchasePowerEquity", strAccountCode);
@@ -382,7 +382,7 @@ namespace WEBBL
                 if (objSITemplate != null)
                 {
                     int intErrorCode;
-                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strToken, objSITemplate, false, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out intErrorCode))
+                    if (FT.TradingBL.NetNetSession.CheckAndUpdateWCFSession(strToken, objSITemplate, false, ReqProduct, strOCTransactionId, out intErrorCode))
                     {
                         Database db = DatabaseFactory.CreateDatabase(objSITemplate.OMConString, true);
                         DataSet objResultSetHoldings = null;

@@ -90,27 +90,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
@@ -202,27 +202,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
@@ -309,27 +309,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        blnIsAuthenticated = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        blnIsAuthenticated = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        blnIsAuthenticated = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        blnIsAuthenticated = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    blnIsAuthenticated = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    blnIsAuthenticated = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
 
                 if (blnIsAuthenticated == true && webResponse.ResponseStatus)
@@ -542,27 +542,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
@@ -633,27 +633,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)),strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct),strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
@@ -1060,27 +1060,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bFlag = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bFlag = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bFlag = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bFlag = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bFlag = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bFlag = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bFlag == true && webResponse.ResponseStatus)
                 {
@@ -1159,27 +1159,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
@@ -1488,7 +1488,7 @@ namespace WEBBL
                 if (objTemplate != null)
                 {
                     int nStatus;
-                    if (NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus))
+                    if (NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus))
                     {
                         strResponse = Scrip.GetScripSymbolsForEQSIP(strNNetNodeID, string.Empty, strScript_Type, strSymbol, strMktSegId, strSeries);
                     }
@@ -1552,27 +1552,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
@@ -1656,27 +1656,27 @@ namespace WEBBL
                 {
                     if (null != objTemplate)
                     {
-                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, (Constants.RequestProduct)ReqProduct, strOCTransactionId, out nStatus);
+                        bResult = NetNetSession.CheckAndUpdateWCFSession(strOCToken, objTemplate, EncOCToken, ReqProduct, strOCTransactionId, out nStatus);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.ePlatform == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eDiet == (Constants.RequestProduct)ReqProduct) || (Constants.RequestProduct.eApps == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.ePlatform == ReqProduct) || (Constants.RequestProduct.eDiet == ReqProduct) || (Constants.RequestProduct.eApps == ReqProduct))
                 {
                     if (null != objTemplate)
                     {
-                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                        bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                     }
                     else
                     {
                         webResponse.ResponseStatus = false;
                     }
                 }
-                else if ((Constants.RequestProduct.OtherProducts == (Constants.RequestProduct)ReqProduct))
+                else if ((Constants.RequestProduct.OtherProducts == ReqProduct))
                 {
-                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(((Constants.RequestProduct)ReqProduct)), strUserId_Req, strGroupId);
+                    bResult = User.CheckDietUserSession(strOCTransactionId, Convert.ToString(ReqProduct), strUserId_Req, strGroupId);
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
