@@ -53,8 +53,7 @@ namespace WEBBL
             {
                 req = "|" + req;
                 h = new Regex(@"[^0-9]" + strCheckFor + @"[ ]*=[ ]*([^|]*)");
-                string value = h.Match(req).Value.Split('=')[1].Trim();
-                return value;
+                return h.Match(req).Value.Split('=')[1].Trim();
             }
             catch (Exception)
             {
@@ -96,8 +95,7 @@ namespace WEBBL
         {
             try
             {
-                string strVal = strSource.Split("=".ToCharArray())[1];
-                return strVal;
+                return strSource.Split("=".ToCharArray())[1];
             }
             catch (Exception)
             {
@@ -232,8 +230,7 @@ namespace WEBBL
             {
                 DateTime st = new DateTime(1980, 1, 1);
                 st = st.AddSeconds(OffsetSeconds);
-                string convertedDate = st.ToString("dd/MM/yyyy HH:mm:ss");
-                return convertedDate;
+                return st.ToString("dd/MM/yyyy HH:mm:ss");
             }
             catch (Exception)
             {
@@ -1115,11 +1112,11 @@ namespace WEBBL
                                     if (!string.IsNullOrEmpty(PriceNum) && !string.IsNullOrEmpty(PriceDen))
                                     {
                                         value1 =
-                                            Convert.ToDouble((Convert.ToDouble(value) / (Convert.ToDouble(PriceNum) / Convert.ToDouble(PriceDen))));
+                                            Convert.ToDouble(value) / (Convert.ToDouble(PriceNum) / Convert.ToDouble(PriceDen));
                                     }
                                     else
                                     {
-                                        value1 = Convert.ToDouble((Convert.ToDouble(value)));
+                                        value1 = Convert.ToDouble(value);
                                     }
                                 }
                                 else
@@ -1190,11 +1187,11 @@ namespace WEBBL
                                     {
                                           if (intMktSegID == 1024)
                                           {
-                                              optionImpactVolatility = Convert.ToDouble(Convert.ToDouble(value.ToString().Trim()) * (100) / 10000.0);
+                                              optionImpactVolatility = Convert.ToDouble(value.ToString().Trim()) * (100) / 10000.0;
                                           }
                                           else if (intMktSegID == 4096)
                                           {
-                                              optionImpactVolatility = Convert.ToDouble(Convert.ToDouble(value.ToString().Trim()) * (100) / Convert.ToInt32(DecimalLocator));
+                                              optionImpactVolatility = Convert.ToDouble(value.ToString().Trim()) * (100) / Convert.ToInt32(DecimalLocator);
                                           }
                                           else
                                           {

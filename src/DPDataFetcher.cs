@@ -1688,8 +1688,8 @@ namespace WEBBL
                         {
                             dr[4] = Convert.ToDecimal((row["BuyAvgPrice"].ToString().Trim() == "NA" || row["BuyAvgPrice"].ToString().Trim() == "") ? 1 : row["BuyAvgPrice"]);
                             dr[5] = Convert.ToInt32(dr[2]) * Convert.ToDecimal((row["BuyAvgPrice"].ToString().Trim() == "NA" || row["BuyAvgPrice"].ToString().Trim() == "") ? 1 : row["BuyAvgPrice"]);
-                            dr[6] = Convert.ToDecimal(Convert.ToInt32(dr[2]) * Convert.ToDecimal(dr[3])) - Convert.ToDecimal(dr[5]);
-                            dr[7] = (Convert.ToDecimal(dr[5]) > 0 ? Convert.ToDecimal(Convert.ToDecimal(dr[6]) / Convert.ToDecimal(dr[5])) * 100 : 0);
+                            dr[6] = Convert.ToInt32(dr[2]) * Convert.ToDecimal(dr[3]) - Convert.ToDecimal(dr[5]);
+                            dr[7] = (Convert.ToDecimal(dr[5]) > 0 ? Convert.ToDecimal(dr[6]) / Convert.ToDecimal(dr[5]) * 100 : 0);
                             dr[8] = Convert.ToInt32(dr[2]) * Convert.ToDecimal(dr[3]);
                         }
                         dr[9] = Convert.ToInt32(row["nFreeDPBalanceQty"]);
@@ -1747,8 +1747,8 @@ namespace WEBBL
                         {
                             dr[4] = Convert.ToDecimal((row["BuyAvgPrice"].ToString().Trim() == "NA" || row["BuyAvgPrice"].ToString().Trim() == "") ? 1 : row["BuyAvgPrice"]);
                             dr[5] = Convert.ToInt32(dr[2]) * Convert.ToDecimal((row["BuyAvgPrice"].ToString().Trim() == "NA" || row["BuyAvgPrice"].ToString().Trim() == "") ? 1 : row["BuyAvgPrice"]);
-                            dr[6] = Convert.ToDecimal(Convert.ToInt32(dr[2]) * Convert.ToDecimal(dr[3])) - Convert.ToDecimal(dr[5]);
-                            dr[7] = (Convert.ToDecimal(dr[5]) > 0 ? Convert.ToDecimal(Convert.ToDecimal(dr[6]) / Convert.ToDecimal(dr[5])) * 100 : 0);
+                            dr[6] = Convert.ToInt32(dr[2]) * Convert.ToDecimal(dr[3]) - Convert.ToDecimal(dr[5]);
+                            dr[7] = (Convert.ToDecimal(dr[5]) > 0 ? Convert.ToDecimal(dr[6]) / Convert.ToDecimal(dr[5]) * 100 : 0);
                             dr[8] = Convert.ToInt32(dr[2]) * Convert.ToDecimal(dr[3]);
                         }
                         dr[9] = Convert.ToInt32(row["nFreeDPBalanceQty"]);
@@ -1786,7 +1786,7 @@ namespace WEBBL
                     }
                     else if (i == 7)
                     {
-                        drNewTot[7] = (Convert.ToDecimal(drNewTot[5]) > 0 ? Convert.ToDecimal(Convert.ToDecimal(drNewTot[6]) / Convert.ToDecimal(drNewTot[5])) * 100 : 0);
+                        drNewTot[7] = (Convert.ToDecimal(drNewTot[5]) > 0 ? Convert.ToDecimal(drNewTot[6]) / Convert.ToDecimal(drNewTot[5]) * 100 : 0);
 
                     }
                     else

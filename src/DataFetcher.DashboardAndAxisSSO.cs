@@ -123,11 +123,11 @@ namespace WEBBL
             try
             {
                 Dictionary<string, string> dTxtArray = DecryptData(strRequest).Split('|').Select(x => x.Split('=')).ToDictionary(y => y[0], y => y[1]);
-                string encSource = GenericMethods.FindDictionaryVal(dTxtArray, "4".ToString());
-                string encDealerCode = GenericMethods.FindDictionaryVal(dTxtArray, "67".ToString());
-                string encTimeStamp = GenericMethods.FindDictionaryVal(dTxtArray, "396".ToString());
-                string encUserCode = GenericMethods.FindDictionaryVal(dTxtArray, "5015".ToString());
-                string encMAC = GenericMethods.FindDictionaryVal(dTxtArray, "MID".ToString());
+                string encSource = GenericMethods.FindDictionaryVal(dTxtArray, "4");
+                string encDealerCode = GenericMethods.FindDictionaryVal(dTxtArray, "67");
+                string encTimeStamp = GenericMethods.FindDictionaryVal(dTxtArray, "396");
+                string encUserCode = GenericMethods.FindDictionaryVal(dTxtArray, "5015");
+                string encMAC = GenericMethods.FindDictionaryVal(dTxtArray, "MID");
 
                 if (encDealerCode != "")
                 {
@@ -224,12 +224,12 @@ namespace WEBBL
                 string strGSMKey = "";
                 string strePhySett = string.Empty;
                 string strPhyVal = string.Empty;
-                strGSMKey = Convert.ToString(iSeg + "|" + iScripCode);
+                strGSMKey = iSeg + "|" + iScripCode;
                 SITemplate objSITemplate = GenericMethods.GetSITemplateObject(user_code);
 
                 if (ConfigManager.BANNED_SCRIP_POPUP == "ON")
                 {
-                    if (FT.TradingBL.Scrip.GetBannedScripStatus(objSITemplate.OMConString, Convert.ToInt32(iSeg), Convert.ToInt32(iScripCode)) == 0)
+                    if (FT.TradingBL.Scrip.GetBannedScripStatus(objSITemplate.OMConString, iSeg, iScripCode) == 0)
                     { bIsBanScriplst = false; }
                     else
                     { bIsBanScriplst = true; }
@@ -299,23 +299,23 @@ namespace WEBBL
                 Dictionary<string, string> dTxtArray = DecryptData(strRequest).Split('|').Select(x => x.Split('=')).ToDictionary(y => y[0], y => y[1]);
                 if (dTxtArray.Count > 0)
                 {
-                    string strClientCode = GenericMethods.FindDictionaryVal(dTxtArray, "397".ToString());
-                    string strSegment = GenericMethods.FindDictionaryVal(dTxtArray, "1".ToString());
-                    string strDatagroup = GenericMethods.FindDictionaryVal(dTxtArray, "7".ToString());
-                    string strScripName = GenericMethods.FindDictionaryVal(dTxtArray, "28".ToString());
-                    string strDealerCode = GenericMethods.FindDictionaryVal(dTxtArray, "31".ToString());
+                    string strClientCode = GenericMethods.FindDictionaryVal(dTxtArray, "397");
+                    string strSegment = GenericMethods.FindDictionaryVal(dTxtArray, "1");
+                    string strDatagroup = GenericMethods.FindDictionaryVal(dTxtArray, "7");
+                    string strScripName = GenericMethods.FindDictionaryVal(dTxtArray, "28");
+                    string strDealerCode = GenericMethods.FindDictionaryVal(dTxtArray, "31");
                     string strBranch = "0";
                     string strChartStatus = "0";
                     string strGroup = "0";
-                    string strBackOffice = GenericMethods.FindDictionaryVal(dTxtArray, "72".ToString());
-                    string strInstType = GenericMethods.FindDictionaryVal(dTxtArray, "5016".ToString());
+                    string strBackOffice = GenericMethods.FindDictionaryVal(dTxtArray, "72");
+                    string strInstType = GenericMethods.FindDictionaryVal(dTxtArray, "5016");
 
-                    bool bTradesOnly = GenericMethods.FindDictionaryVal(dTxtArray, "465".ToString()) == "1";
-                    bool bOpenOnly = GenericMethods.FindDictionaryVal(dTxtArray, "465".ToString()) == "5";
-                    bool bExecutedOnly = GenericMethods.FindDictionaryVal(dTxtArray, "465".ToString()) == "6";
+                    bool bTradesOnly = GenericMethods.FindDictionaryVal(dTxtArray, "465") == "1";
+                    bool bOpenOnly = GenericMethods.FindDictionaryVal(dTxtArray, "465") == "5";
+                    bool bExecutedOnly = GenericMethods.FindDictionaryVal(dTxtArray, "465") == "6";
                     bool isMap = false;
 
-                    SITemplate objSITemplate = GenericMethods.GetSITemplateObject(GenericMethods.FindDictionaryVal(dTxtArray, "5015".ToString()));// get the sertemplate to check whether user exists or not
+                    SITemplate objSITemplate = GenericMethods.GetSITemplateObject(GenericMethods.FindDictionaryVal(dTxtArray, "5015"));// get the sertemplate to check whether user exists or not
 
                     if (bOpenOnly)
                     {

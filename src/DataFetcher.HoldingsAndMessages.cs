@@ -421,7 +421,7 @@ namespace WEBBL
                     strAssignedCol = strAssignedCol + "|" + (int)Constants.VisibleStocksColumns.Position;
                 }
 
-                if (!FindColumn(lstAssignedColumnList, Convert.ToString("5001")))
+                if (!FindColumn(lstAssignedColumnList, "5001"))
                 {
                     strAssignedCol = strAssignedCol + "|" + "5001";
                 }

@@ -596,14 +596,14 @@ namespace WEBBL
             try
             {
                 string[] reqData = strRequest.Split('|');
-                string _strExperanceTag = reqData[0].ToString();
-                string _strUserID = reqData[1].ToString();
+                string _strExperanceTag = reqData[0];
+                string _strUserID = reqData[1];
                 int _strFromIndex = Convert.ToInt32(reqData[2]) + 1;
                 int _strToIndex = Convert.ToInt32(reqData[3]);
 
                 string _strSITemplate;
-                _strSITemplate = reqData[4].ToString();
-                string _strFilterCriteria = reqData[5].ToString();
+                _strSITemplate = reqData[4];
+                string _strFilterCriteria = reqData[5];
 
                 SITemplate objItemplate = GenericMethods.GetSITemplateObject(_strSITemplate);
 

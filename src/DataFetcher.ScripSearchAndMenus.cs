@@ -574,12 +574,12 @@ namespace WEBBL
                     {
                         DataSet dsPortfolio = FT.TradingBL.Profile.GetPredefinedIndexProfileDetails(IndexCode, intPageNo, intRecordPerPage, objSITemplate.OMConString, out TotalRecords);
                         DataSet dsTemplateDetails = FT.TradingBL.Template.GetTemplateDetailsForSL(strProdId, IndexCode, 3);
-                        values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.TotalRecords) + "=" + TotalRecords) + "|");
-                        values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.TemplateName) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sTemplateName"]) + "|");
-                        values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.ColumnPreference) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sColumnPreference"]) + "|");
-                        values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.IsDefault) + "=" + dsTemplateDetails.Tables[0].Rows[0]["cIsDefault"]) + "|");
-                        values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.SortByColumn) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sSortByColumn"]) + "|");
-                        values.Append(Convert.ToString((int)(TBL.Profile.ReturnType.ColumFreezeTill) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sColumnFreezeTill"]) + "|");
+                        values.Append((int)(TBL.Profile.ReturnType.TotalRecords) + "=" + TotalRecords + "|");
+                        values.Append((int)(TBL.Profile.ReturnType.TemplateName) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sTemplateName"] + "|");
+                        values.Append((int)(TBL.Profile.ReturnType.ColumnPreference) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sColumnPreference"] + "|");
+                        values.Append((int)(TBL.Profile.ReturnType.IsDefault) + "=" + dsTemplateDetails.Tables[0].Rows[0]["cIsDefault"] + "|");
+                        values.Append((int)(TBL.Profile.ReturnType.SortByColumn) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sSortByColumn"] + "|");
+                        values.Append((int)(TBL.Profile.ReturnType.ColumFreezeTill) + "=" + dsTemplateDetails.Tables[0].Rows[0]["sColumnFreezeTill"] + "|");
                         string columnDefaultPreference1 = "1003$40$Remove$TrendIndicator$1001$2$3$5$6$8$9$73$74$75$77$78$76$79$88$99$80$81$82$380$393";
 
                         if (dsTemplateDetails.Tables[0].Rows[0]["sDefaultColumnPreference"] != DBNull.Value)

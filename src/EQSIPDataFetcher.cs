@@ -1004,8 +1004,7 @@ namespace WEBBL
             string strmonth = strInputDate.Substring(0, strInputDate.IndexOf(Convert.ToString('-')));
             string dt = strInputDate.Substring(strInputDate.IndexOf(Convert.ToString('-')) + 1, 2);
             string yr = strInputDate.Substring(strInputDate.LastIndexOf(Convert.ToString('-')) + 1);
-            string strdate = dt.PadLeft(2, '0').Trim() + Convert.ToString('-') + strmonth.PadLeft(2, '0').Trim() + Convert.ToString('-') + yr.Trim();
-            return strdate;
+            return dt.PadLeft(2, '0').Trim() + Convert.ToString('-') + strmonth.PadLeft(2, '0').Trim() + Convert.ToString('-') + yr.Trim();
         }
 
         public static WebGenericResponse ModifyOrderStatus(string strRequest, string strOCToken, bool EncOCToken, Constants.RequestProduct ReqProduct, string strOCTransactionId)

@@ -69,7 +69,7 @@ namespace WEBBL
 
                 User oUser = new User(sUserId, sGroupId, false, true, "", "");
 
-                double dAmt = Convert.ToDouble(dBalance);
+                double dAmt = dBalance;
                 double dWithdrawalAmt = dWitdrawalAmount;
                 if (dWithdrawalAmt < 0)
                 {
@@ -853,7 +853,7 @@ namespace WEBBL
                         status = "Cancelled";
 
                     string dordertime = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
-                    string product = FT.GenericBL.GenericMethods.GetProductName(Convert.ToString(strProductCode), "");
+                    string product = FT.GenericBL.GenericMethods.GetProductName(strProductCode, "");
 
                     eBuzzBL.Message.SendFundWithdraw(sClientID, sGroupID, product, strAmt, dordertime, status, strTxnRefNo);
                 }

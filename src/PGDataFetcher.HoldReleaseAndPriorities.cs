@@ -38,7 +38,7 @@ namespace WEBBL
 
             string strUserInfo = strArray[6];
             string strClientID = strArray[7];
-            double strAmount = Convert.ToDouble(strArray[8]);
+            double dAmount = Convert.ToDouble(strArray[8]);
             string strProductName = strArray[9];
             try
             {
@@ -89,14 +89,14 @@ namespace WEBBL
                 }
                 dAvailableBalance = Convert.ToDouble(table.Rows[0]["nAmount"].ToString()) / 100;
 
-                if (Convert.ToDouble(strAmount) > dAvailableBalance)
+                if (dAmount > dAvailableBalance)
                 {
                     objResult.ResponseStatus = false;
                     objResult.ResponseString = "Amount marked for Release is greater than the amount available in the selected product, Please contact Administrator";
                     return objResult;
                 }
 
-                if (Convert.ToDouble(strAmount) > Convert.ToInt64(objTodaysReleaseAmount))
+                if (dAmount > Convert.ToInt64(objTodaysReleaseAmount))
                 {
                     objResult.ResponseStatus = false;
                     objResult.ResponseString = "Amount marked for Release is greater than the amount transferred today, Please contact Administrator";
@@ -242,7 +242,7 @@ namespace WEBBL
 
                 string strUserInfo = strArray[6];
                 string strBankId = strArray[7];
-                double strAmount = Convert.ToDouble(strArray[8]);
+                double dAmount = Convert.ToDouble(strArray[8]);
                 string strProductID = strArray[9];
                 string strReturnURL = strArray[10];
                 strReturnURL = System.Web.HttpUtility.UrlDecode(strReturnURL);

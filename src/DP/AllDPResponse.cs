@@ -2559,8 +2559,8 @@ namespace WEBBL.DP
             try
             {
                 DataTable dtDPClientDetail = DatabaseFactory.CreateDatabase(GenericConfigManager.DPGATEWAY_CONN_STRING, true).ExecuteDataSet("stp_DPGetRequestInitiatedFrom", strUserId, strGroupId).Tables[0];
-                strReqIntFrom[0] = Convert.ToString(dtDPClientDetail.Rows[0]["sCallingProduct"].ToString());
-                strReqIntFrom[1] = Convert.ToString(dtDPClientDetail.Rows[0]["sCallingPage"].ToString());
+                strReqIntFrom[0] = dtDPClientDetail.Rows[0]["sCallingProduct"].ToString();
+                strReqIntFrom[1] = dtDPClientDetail.Rows[0]["sCallingPage"].ToString();
             }
             catch (Exception ex)
             {

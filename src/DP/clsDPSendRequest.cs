@@ -940,8 +940,8 @@ namespace WEBBL.DP
 
                 for (int i = 0; i < alphaCharacter.Length; i++)
                 {
-                    alphabasedNum.Add(alphaCharacter[i].ToString(), System.Convert.ToInt32(i + 1));
-                    numbasedAlpha.Add(System.Convert.ToInt32(i + 1), alphaCharacter[i].ToString());
+                    alphabasedNum.Add(alphaCharacter[i].ToString(), i + 1);
+                    numbasedAlpha.Add(i + 1, alphaCharacter[i].ToString());
                 }
 
                 int num = alphabasedNum[prefix.Substring(3, 1)];
