@@ -480,9 +480,9 @@ namespace WEBBL
                     string strLoggedInUserId = GenericMethods.FindDictionaryVal(requestDictionary, Tag_LoggedUserId.ToString());
                     string strLoggedInGroupCode = GenericMethods.FindDictionaryVal(requestDictionary, Tag_LoggedGroupCode.ToString());
 
-                    string strSelectedExchange = GenericMethods.FindDictionaryVal(requestDictionary, (-106).ToString());
+                    string strSelectedExchange = GenericMethods.FindDictionaryVal(requestDictionary, Constants.Tag_Exchange.ToString());
                     string strNarration = GenericMethods.FindDictionaryVal(requestDictionary, 6021.ToString());
-                    string strAmount = GenericMethods.FindDictionaryVal(requestDictionary, 6018.ToString());
+                    string strAmount = GenericMethods.FindDictionaryVal(requestDictionary, TAG_AMOUNT.ToString());
 
                     objNetNetWebResponse = SubmitPayoutRequest(strRequest, strOCToken, strSelectedExchange, strNarration, strAmount);
                 }
