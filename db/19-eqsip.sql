@@ -313,9 +313,13 @@ BEGIN
   UPDATE tbl_EQSIPOrders SET nStatus = p_nStatus, sModifiedBy = p_sUserId, dtModifiedDate = NOW() WHERE sSIPId = p_sSIPId;
 END//
 
--- A SIP and its instalments (all, or the one of p_nOrderDetailsId unless 0).
-CREATE PROCEDURE stp_WAEQSIPGetSystematicDetailedOrderBook(IN p_sSIPId VARCHAR(20), IN p_nOrderDetailsId INT)
+-- A SIP of the user given (its owner, or the login that placed it) and its instalments (all, or the one of
+-- p_nOrderDetailsId unless 0); another user's SIP is refused.
+CREATE PROCEDURE stp_WAEQSIPGetSystematicDetailedOrderBook(IN p_sSIPId VARCHAR(20), IN p_nOrderDetailsId INT, IN p_sUserId VARCHAR(50))
 BEGIN
+  IF NOT EXISTS (SELECT 1 FROM tbl_EQSIPOrders WHERE sSIPId = p_sSIPId AND (sUserId = p_sUserId OR sLoginUserId = p_sUserId)) THEN
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such SIP of this user';
+  END IF;
   SELECT o.sSIPId, o.sBasketName, tt.sTransactionType, f.sFrequencyName, o.nNoOfInstallments
   FROM tbl_EQSIPOrders o
   JOIN tbl_EQSIPTransactionTypes tt ON tt.nTransactionTypeId = o.nTransactionType
@@ -329,9 +333,13 @@ BEGIN
 END//
 
 -- What a SIP asked for (and, for an instalment id, what that instalment ordered): nInvestedBy is the quantity
--- or value (*100), nInvestedBy1 whether it is a quantity (1) or a value (2).
-CREATE PROCEDURE stp_WAEQSIPGetSIPRequestDetails(IN p_sSIPId VARCHAR(20), IN p_sOrderDetailsId VARCHAR(20))
+-- or value (*100), nInvestedBy1 whether it is a quantity (1) or a value (2). Only for the SIP's owner or the login
+-- that placed it.
+CREATE PROCEDURE stp_WAEQSIPGetSIPRequestDetails(IN p_sSIPId VARCHAR(20), IN p_sOrderDetailsId VARCHAR(20), IN p_sUserId VARCHAR(50))
 BEGIN
+  IF NOT EXISTS (SELECT 1 FROM tbl_EQSIPOrders WHERE sSIPId = p_sSIPId AND (sUserId = p_sUserId OR sLoginUserId = p_sUserId)) THEN
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such SIP of this user';
+  END IF;
   SELECT o.sSIPId, o.sBasketName, o.sSymbol, o.sSeries, o.nToken, o.nMarketId, tt.sTransactionType, o.nLTP, o.nCapPrice,
          o.nInvestedVal AS nInvestedBy, o.nInvestedBy AS nInvestedBy1, f.sFrequencyName, o.nNoOfInstallments,
          DATE_FORMAT(o.dtFrequencyStartDate, '%d-%m-%Y') AS dtFrequencyStartDate, st.sStatusName,

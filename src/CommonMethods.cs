@@ -344,7 +344,7 @@ namespace WEBBL
             }
             catch (Exception)
             {
-                xmlDoc.InnerXml = string.Empty;
+                xmlDoc.RemoveAll();
             }
 
             return xmlDoc.InnerXml;

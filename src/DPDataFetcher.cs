@@ -2323,10 +2323,9 @@ namespace WEBBL
                 if (FT.GenericBL.ConfigManager.PGDP_RALLETIX_SIBHOLD == "OFF" && strBankName != "SIB")
                 {
                     _getUsersDPDetails = DPDataFetcher.GetUsersDPDetailsFromDB(strRequest, strOCToken, EncOCToken, ReqProduct, strOCTransactionId);
+                    _response.ResponseStatus = _getUsersDPDetails.ResponseStatus;
+                    _response.ResponseString = _getUsersDPDetails.ResponseString;
                 }
-
-                _response.ResponseStatus = _getUsersDPDetails.ResponseStatus;
-                _response.ResponseString = _getUsersDPDetails.ResponseString;
             }
 
             return _response;

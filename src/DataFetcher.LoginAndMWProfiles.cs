@@ -115,7 +115,10 @@ namespace WEBBL
                             }
                         }
 
-                        loginAllowedString = loginAllowedString.Substring(0, loginAllowedString.Length - 1);
+                        if (loginAllowedString.Length > 0)
+                        {
+                            loginAllowedString = loginAllowedString.Substring(0, loginAllowedString.Length - 1);
+                        }
                         sbResponse.Append("LA").Append("=").Append(loginAllowedString).Append("|");
 
                         string exAllowedLIst = string.Empty;
@@ -128,7 +131,10 @@ namespace WEBBL
                             }
                         }
 
-                        exAllowedLIst = exAllowedLIst.Substring(0, exAllowedLIst.Length - 1);
+                        if (exAllowedLIst.Length > 0)
+                        {
+                            exAllowedLIst = exAllowedLIst.Substring(0, exAllowedLIst.Length - 1);
+                        }
                         sbResponse.Append("EA").Append("=").Append(exAllowedLIst).Append("|");
 
                         string BrokerageDetails = string.Empty;
@@ -209,10 +215,10 @@ namespace WEBBL
                             {
                                 str = Convert.ToString(ds.Tables[0].Rows[0][0]).Split('|');
                             }
-                            string strCODateTime = str[0] + "," + str[1] + "," + str[2] + "," + str[3] + "," + str[4] + "," + str[5];
+                            string strCODateTime = str.Length > 5 ? str[0] + "," + str[1] + "," + str[2] + "," + str[3] + "," + str[4] + "," + str[5] : "";
                             sbResponse.Append((int)FT.Constant.TagValues.Other.CO_DB_CurrentDateTime).Append("=").Append(strCODateTime).Append("|");
 
-                            DateTime DB_dt = new DateTime(Convert.ToInt32(str[0]), Convert.ToInt32(str[1]), Convert.ToInt32(str[2]), Convert.ToInt32(str[3]), Convert.ToInt32(str[4]), Convert.ToInt32(str[5]));
+                            DateTime DB_dt = str.Length > 5 ? new DateTime(Convert.ToInt32(str[0]), Convert.ToInt32(str[1]), Convert.ToInt32(str[2]), Convert.ToInt32(str[3]), Convert.ToInt32(str[4]), Convert.ToInt32(str[5])) : default(DateTime);
 
                             TimeSpan ts = DateTime.Now.Subtract(DB_dt);
                             sbResponse.Append((int)FT.Constant.TagValues.Other.Col_DateTimeDifference).Append("=").Append(ts).Append("|");

@@ -525,6 +525,12 @@ namespace WEBBL
                 param = new object[] { "1", segment, clientID, exchange, strSDate, strEDate, productType, pageNo, query };
 
                 SITemplate objItemplate = GenericMethods.GetSITemplateObject(SITemplate);
+                if (!NetNetSession.CheckAndUpdateWCFSession(strOCToken, objItemplate, EncOCToken, Constants.RequestProduct.NET, strOCTransactionId, out iReturnValue))
+                {
+                    objWebGenericResponse.ResponseStatus = false;
+                    objWebGenericResponse.ResponseCode = iReturnValue;
+                    return objWebGenericResponse;
+                }
                 DataSet ds = new DataSet();
                     ds = DatabaseFactory.CreateDatabase(objItemplate.OMConString).ExecuteDataSet("stp_GTDOrderBook", param);
                 if (ds == null || ds.Tables.Count == 0)
@@ -609,6 +615,13 @@ namespace WEBBL
 
                 if (objItemplate != null)
                 {
+                        int iResponseCode;
+                        if (!NetNetSession.CheckAndUpdateWCFSession(strOCToken, objItemplate, EncOCToken, Constants.RequestProduct.NET, strOCTransactionId, out iResponseCode))
+                        {
+                            objWebGenericResponse.ResponseStatus = false;
+                            objWebGenericResponse.ResponseCode = iResponseCode;
+                            return objWebGenericResponse;
+                        }
                         Database dbOmnext = DatabaseFactory.CreateDatabase(objItemplate.OMConString);
                         dsData = Reports.GetGTDOrderSummaryBook(objItemplate.OMConString, _strUserID, _strFromIndex, _strToIndex);
 

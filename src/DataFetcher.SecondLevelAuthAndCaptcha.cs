@@ -651,11 +651,11 @@ namespace WEBBL
                                     {
                                         if (child.Attributes["type"].Value == "text" || child.Attributes["type"].Value == "password")
                                         {
-                                            child.Attributes["placeholder"].Value = dicCustomPropertyDictionary[child.Attributes["cp"].Value];
+                                            child.SetAttributeValue("placeholder", dicCustomPropertyDictionary[child.Attributes["cp"].Value]);
                                         }
                                         else if (child.Attributes["type"].Value == "button")
                                         {
-                                            child.Attributes["value"].Value = dicCustomPropertyDictionary[child.Attributes["cp"].Value];
+                                            child.SetAttributeValue("value", dicCustomPropertyDictionary[child.Attributes["cp"].Value]);
                                         }
                                     }
                                 }

@@ -502,7 +502,7 @@ namespace WEBBL
 
                                 string strOCTime = "";
                     
-                                if (arrOCLastSyncTime.Length > 0)
+                                if (arrOCLastSyncTime.Length > 5)
                                     strOCTime = arrOCLastSyncTime[0] + ","
                                         + arrOCLastSyncTime[1] + ","
                                         + arrOCLastSyncTime[2] + ","
@@ -513,7 +513,7 @@ namespace WEBBL
                                 strbLoginResponse.Append(5080).Append(Constants.DELIMITER_EQUAL).Append(strOCTime).Append(Constants.DELIMITER_VERTICAL_BAR);
 
                                 DateTime OCLastSyncTime = default(DateTime);
-                                if (arrOCLastSyncTime.Length > 0)
+                                if (arrOCLastSyncTime.Length > 5)
                                     OCLastSyncTime = new DateTime(Convert.ToInt32(arrOCLastSyncTime[0]), Convert.ToInt32(arrOCLastSyncTime[1]), Convert.ToInt32(arrOCLastSyncTime[2]), Convert.ToInt32(arrOCLastSyncTime[3]), Convert.ToInt32(arrOCLastSyncTime[4]), Convert.ToInt32(arrOCLastSyncTime[5]));
 
                                 TimeSpan diff = DateTime.Now.Subtract(OCLastSyncTime);

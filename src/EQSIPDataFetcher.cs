@@ -1182,7 +1182,7 @@ namespace WEBBL
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
-                    dsData = dbWebAdmin.ExecuteDataSet("stp_WAEQSIPGetSystematicDetailedOrderBook", strSIPId, Convert.ToInt32(strOrderDetailsId));
+                    dsData = dbWebAdmin.ExecuteDataSet("stp_WAEQSIPGetSystematicDetailedOrderBook", strSIPId, Convert.ToInt32(strOrderDetailsId), strUserId_Req);
                     if (dsData != null && dsData.Tables.Count > 0 && dsData.Tables[1].Rows.Count > 0)
                     {
                         dsData.Tables[1].Columns.Add(new DataColumn("nTradedPrice1", typeof(string)));
@@ -1679,7 +1679,7 @@ namespace WEBBL
                 }
                 if (bResult == true && webResponse.ResponseStatus)
                 {
-                    dsData = dbWebAdmin.ExecuteDataSet("stp_WAEQSIPGetSIPRequestDetails", strSIPId, strOrderDetailsId);
+                    dsData = dbWebAdmin.ExecuteDataSet("stp_WAEQSIPGetSIPRequestDetails", strSIPId, strOrderDetailsId, strUserId_Req);
                     dsData.Tables[0].Rows[0]["nLTP"] = Convert.ToString(Convert.ToDouble(dsData.Tables[0].Rows[0]["nLTP"]) / 100); // LTP and Value should be divided by 100 as it is sent as *100 in the request
                     dsData.Tables[0].Rows[0]["nCapPrice"] = Convert.ToString(Convert.ToDouble(dsData.Tables[0].Rows[0]["nCapPrice"]) / 100);
                     if (Convert.ToString(dsData.Tables[0].Rows[0]["nInvestedBy1"]) == "2")

@@ -166,19 +166,19 @@ namespace WEBBL
                         bool bFAMsgStatus = false;
                         strIdColumn = "Exec stp_GetMappedPeriodicity " + Convert.ToInt32(sProductID) + " , '" + sBankId.Trim() + "'";
                         DataSet dsPeriodicity = dbPG.ExecuteDataSet("stp_GetMappedPeriodicity",Convert.ToInt32(sProductID),sBankId.Trim());
+                        double dMappedBalanceAmount = Convert.ToDouble(GetBalanceAmount(Convert.ToInt32(sProductID), sUserId, sGroupId, sBankId, siTemplate).Split(new char[] { '|' })[0]);
+                        dMappedBalanceAmount = dMappedBalanceAmount * 100;
+                        if (dWithdrawalAmt > dMappedBalanceAmount)
+                        {
+                            objResult.ResponseStatus = false;
+                            objResult.ResponseString = MsgManager.GetMsgCodeValue("PG10");
+                            return objResult;
+                        }
+
                         if (sProductID != "7" && sProductID != "8")
                         {
                             if (dsPeriodicity != null)
                             {
-                                double dMappedBalanceAmount = Convert.ToDouble(GetBalanceAmount(Convert.ToInt32(sProductID), sUserId, sGroupId, sBankId, siTemplate).Split(new char[] { '|' })[0]);
-                                dMappedBalanceAmount = dMappedBalanceAmount * 100;
-                                if (dWithdrawalAmt > dMappedBalanceAmount)
-                                {
-                                    objResult.ResponseStatus = false;
-                                    objResult.ResponseString = MsgManager.GetMsgCodeValue("PG10");
-                                    return objResult;
-                                }
-
                                 for (int row = 0; row < dsPeriodicity.Tables[0].Rows.Count; row++)
                                 {
                                     clsPGFundAlloc.DealerId = sUserId.Trim();

@@ -91,7 +91,7 @@ namespace WEBBL
                                     {
                                         objUsrLmt.ResponseStatus = false;
                                         objUsrLmt.ResponseObject = "NetNet Service is not running. Please contact administrator";
-                                        return objUsrLmt;
+                                        continue;
                                     }
                                     double dAmount1 = 0;
 
@@ -106,7 +106,7 @@ namespace WEBBL
                                         {
                                             objUsrLmt.ResponseStatus = false;
                                             objUsrLmt.ResponseObject = MsgManager.GetMsgCodeValue("PG10");
-                                            return objUsrLmt;
+                                            continue;
                                         }
                                         for (int j = 0; j < dsPeriodicitys.Tables[0].Rows.Count; j++)
                                         {
@@ -128,7 +128,7 @@ namespace WEBBL
                                             ErrorLogInfo.WriteInfoLog("PGDatafetcher.cs ** UpdateUserLimit ** Fund Allocation Message for Product ** " + strlogMessage);
 
                                             if (strProductIDFrom != "7" && strProductIDFrom != "8") //do not send for Module Products
-                                                bSendReqStatus = objDL.SendRequestToOMS(objTemplate);
+                                                bSendReqStatus = objDL.SendRequestToOMS(objTemplate) && (j == 0 || bSendReqStatus);
                                             else //no request for Module Products (Module - Client, Client to Module transfers are not allowed) 
                                                 bSendReqStatus = true;
                                         }
@@ -155,7 +155,7 @@ namespace WEBBL
                                                 ErrorLogInfo.WriteInfoLog("PGDatafetcher.cs ** UpdateUserLimit ** Fund Allocation Message for Product ** " + strlogMessage);
 
                                                 if (strProductIDTo != "7" && strProductIDTo != "8") //do not send for Module Products
-                                                    bSendReqStatus = objDL.SendRequestToOMS(objTemplate);
+                                                    bSendReqStatus = objDL.SendRequestToOMS(objTemplate) && (j == 0 || bSendReqStatus);
                                                 else //no request for Module Products (Module - Client, Client to Module transfers are not allowed) 
                                                     bSendReqStatus = true;
 
@@ -165,7 +165,7 @@ namespace WEBBL
                                     }
                                     if (bSendReqStatus)
                                     {
-                                        objUsrLmt.ResponseStatus = true;
+                                        objUsrLmt.ResponseStatus = index == 0 || objUsrLmt.ResponseStatus;
                                     }
                                     else
                                     {
@@ -273,7 +273,7 @@ namespace WEBBL
                                     {
                                         ErrorLogInfo.WriteInfoLog("PGDataFetcher.cs ** UpdateUserLimit **" + strErrorDesc);
                                     }
-                                    objUsrLmt.ResponseStatus = true;
+                                    objUsrLmt.ResponseStatus = index == 0 || objUsrLmt.ResponseStatus;
                                 }
                                 else
                                 {

@@ -557,6 +557,7 @@ namespace WEBBL
                         dt.Columns.Add("sProductName", System.Type.GetType("System.String"));
                         dt.Columns.Add("nActive", System.Type.GetType("System.Int32"));
                         dt.Columns.Add("nOMMktSegId", System.Type.GetType("System.String"));
+                        dt.Columns.Add("nSequenceId", System.Type.GetType("System.Int32"));
 
                         if (PGConfigManager.PG_EXCHANGES_ALLOWED == "OFF")
                         {
@@ -571,6 +572,7 @@ namespace WEBBL
                             dr[0] = dtProduct.Rows[i]["sProductId"].ToString().Trim();
                             dr[1] = dtProduct.Rows[i]["sProductName"].ToString().Trim();
                             dr[2] = 1;
+                            dr[4] = dtProduct.Rows[i]["nSequenceId"];
 
                             //Added if condition to map Nse with 99901 and Bse with 99902  for Access management in AdminNetNet
                             if (Convert.ToString(dr[0]) == "7")

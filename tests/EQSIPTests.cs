@@ -145,6 +145,10 @@ namespace WEBBL.Tests
             Assert.Contains(strSIPId + "|EQ20DET|Investment|Weekly|12|", strText);
             Assert.Contains("|EQ20ALPHA|NSE|10|10|", strText);
             Assert.Contains("|Traded|1200.00|12000.00|", strText);
+            Host.AddUser("EQ20U2", "EQ20G", "pw", "Other User");
+            string strOther = Host.Login("EQ20U2", "EQ20G", "pw")["4"];
+            Assert.False((bool)Post("GetSystematicDetailedOrderBook", User.Replace("EQ20U1", "EQ20U2") + "|5619=" + strSIPId + "|5628=0", "NET", strOther)["ResponseStatus"]);
+            Assert.False((bool)Post("GetSIPRequestDetails", User.Replace("EQ20U1", "EQ20U2") + "|5619=" + strSIPId + "|5628=0", "NET", strOther)["ResponseStatus"]);
         }
 
         [Fact]

@@ -53,6 +53,10 @@ namespace WEBBL.Tests
             Assert.Equal("Object User", live["5003"]);
             Assert.Equal("G4", live["300"]);
             Assert.Equal("False", stranger["5007"]);
+
+            Host.Sql("UPDATE tbl_UserSegments SET sLoginAllowed = 'OFF', sExchangeAllowed = 'OFF' WHERE sUserId = 'LT4'");
+            var none = Host.Fields(Host.Post("DataFetcher.GetUserObject", "67=LT4|4=" + strToken, "false"));
+            Assert.Equal("|", none["LA"] + "|" + none["EA"]);
         }
 
         [Fact]

@@ -184,6 +184,8 @@ namespace WEBBL.Tests
             Assert.Equal("Funds cannot be withdrawn from this product after its cut-off time 00:00.", (string)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB2|||1502||9999|100||")["ResponseString"]);
             Assert.True((bool)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||9999|200||")["ResponseStatus"]);
             Assert.Equal("300.00", Wallet("7"));
+            Assert.Equal("The amount is more than the balance available for withdrawal.", (string)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||9999|600||")["ResponseString"]);
+            Assert.Equal("300.00", Wallet("7"));
 
             Assert.Equal("Insufficient Funds in all available Products", (string)Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||300|2000||")["ResponseString"]);
             JObject priority = Post("SubmitFundWithdrawalRequest", "PA1|G1|false|false|T1|PAB1|||7||300|900||");

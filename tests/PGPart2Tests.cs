@@ -178,10 +178,13 @@ namespace WEBBL.Tests
             Host.Post("PGDataFetcher.UpdateUserLimit", "[" + strItem + "\"ProdFrm\":\"7\",\"ProdToId\":\"1602\",\"Amt\":100,\"TransactionRefNo\":\"PBT2\"}]");
             Assert.Equal("2800.00", Balance(3));
             Assert.Equal("The amount is more than the balance available for withdrawal.", (string)Host.Post("PGDataFetcher.UpdateUserLimit", "[" + strItem + "\"ProdFrm\":\"1601\",\"ProdToId\":\"1602\",\"Amt\":90000,\"TransactionRefNo\":\"PBT3\"}]")["ResponseObject"]);
+            Assert.False((bool)Host.Post("PGDataFetcher.UpdateUserLimit", "[" + strItem + "\"ProdFrm\":\"1601\",\"ProdToId\":\"1602\",\"Amt\":90000,\"TransactionRefNo\":\"PBT4\"},"
+                + strItem + "\"ProdFrm\":\"1601\",\"ProdToId\":\"1602\",\"Amt\":100,\"TransactionRefNo\":\"PBT5\"}]")["ResponseStatus"]);
+            Assert.Equal("2900.00", Balance(3));
 
             string strRef = "PBDEP" + DateTime.Now.Ticks;
             Assert.True((bool)Host.Post("PGDataFetcher.UpdateUserLimit", "[{\"UserID\":\"PB1\",\"GroupID\":\"G1\",\"TemplateId\":\"\",\"Action\":\"D\",\"ProdFrm\":\"1602\",\"ProdToId\":\"\",\"Amt\":300,\"TransactionRefNo\":\"" + strRef + "\"}]")["ResponseStatus"]);
-            Assert.Equal("3100.00", Balance(3));
+            Assert.Equal("3200.00", Balance(3));
             Assert.Equal("30000.00|PG", Host.Scalar("SELECT CONCAT(nAmount, '|', sType) FROM tbl_PGFundAllocationRequests WHERE sTxnRefNo = @p0 AND sClientId = 'PB1'", strRef));
             Assert.Equal("Request data is null", (string)Host.Post("PGDataFetcher.UpdateUserLimit", "[]")["ResponseObject"]);
         }

@@ -275,6 +275,8 @@ namespace WEBBL.Tests
             JObject response = Host.Post("DataFetcher.GetGTDOrderHistoryTable", "SG1|1|false|false|T1||MARGIN|0||01:01:2026|31:01:2026|NSE", strToken, "false", "");
 
             Assert.Matches(@"^\d+\|NSE\|TSBIN\|EQ\|S\|5\|640\.00\|Pending\|Open\|5\|0\|0#1$", (string)response["ResponseObject"]);
+            JObject dead = Host.Post("DataFetcher.GetGTDOrderHistoryTable", "SG1|1|false|false|T1||MARGIN|0||01:01:2026|31:01:2026|NSE", "dead-session", "false", "");
+            Assert.Equal("False|1|", (string)dead["ResponseStatus"] + "|" + (string)dead["ResponseCode"] + "|" + (string)dead["ResponseObject"]);
         }
 
         [Fact]
@@ -286,6 +288,8 @@ namespace WEBBL.Tests
             Assert.StartsWith("GTD Order ID|&|Order Date|&|Exchange|&|Symbol|&|", arrParts[0]);
             Assert.Equal(new[] { "TSBIN", "TNIFTY" }, arrParts[1].Split('$').Select(row => row.Split(new[] { "|&|" }, System.StringSplitOptions.None)[3]).ToArray());
             Assert.Equal("3", arrParts[2]);
+            JObject dead = Host.Post("DataFetcher.GetGTDOrderSummary", "0|SG1|1|3|T1|", "dead-session", "");
+            Assert.Equal("False|1|", (string)dead["ResponseStatus"] + "|" + (string)dead["ResponseCode"] + "|" + (string)dead["ResponseObject"]);
         }
     }
 }

@@ -90,6 +90,9 @@ namespace WEBBL.Tests
             Assert.Contains("placeholder=\"Upayogkarta Id\"", strLogin);
             Assert.Contains("value=\"Aage\"", strLogin);
             Assert.Contains("label=\"Naya\"", strCaptcha);
+            string strSearch = Answer(Host.Post("DataFetcher.LoadHTML", "login.html|searchWrapper|hi-IN"));
+            Assert.Contains("placeholder=\"Upayogkarta Id\"", strSearch);
+            Assert.Contains("value=\"Aage\"", strSearch);
             Assert.False((bool)missing["ResponseStatus"]);
             Assert.StartsWith("Kindly check the client URL", Answer(missing));
             Assert.StartsWith("<div id=\"loginWrapper\">", (string)Host.PostRaw("DataFetcher.GetHTMLPageFromCache", "login.html", "loginWrapper", "en-US"));

@@ -266,7 +266,7 @@ namespace WEBBL.DP
                                     Quantity = System.Convert.ToInt32(System.Convert.ToString(dr["Quantity"]).Trim());
                                 }
                             }
-                            retVal = SMID.PadRight(8) + BrokerId.PadRight(10) + MessageType + DateTime.PadRight(14) + DPBenificiaryId.PadRight(8) + ClientId + UserId.PadRight(16) + ClientName.PadRight(40) + ISIN.PadRight(12) + "BRKTESTBLOCK00001   ".PadRight(20) + "T" + System.Convert.ToString(TotalBlockedQty).PadRight(17) + "IN545678200603113" + " ".PadRight(8) + "00000000" + this._strDate.PadRight(8) + Description.PadRight(20) + strProcessCode.PadRight(9);
+                            retVal = SMID.PadRight(8) + BrokerId.PadRight(10) + MessageType + DateTime.PadRight(14) + DPBenificiaryId.PadRight(8) + ClientId + UserId.PadRight(16) + ClientName.PadRight(40) + ISIN.PadRight(12) + strActionId.PadRight(20) + "T" + System.Convert.ToString(TotalBlockedQty).PadRight(17) + "IN545678200603113" + " ".PadRight(8) + "00000000" + this._strDate.PadRight(8) + Description.PadRight(20) + strProcessCode.PadRight(9);
                         }
                         break;
                     case "4":
