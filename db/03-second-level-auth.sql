@@ -141,4 +141,18 @@ BEGIN
   WHERE (IFNULL(p_sDPId, '') = '' OR sDPId = p_sDPId) AND (IFNULL(p_sDPBankId, '') = '' OR sDPBankId = p_sDPBankId);
 END//
 
+-- Captchas solved once (the encrypted captcha the client sent back): a solved captcha is not taken again.
+CREATE TABLE tbl_UsedCaptchas (
+  sCaptcha VARCHAR(255) NOT NULL,
+  dUsed DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (sCaptcha)
+)//
+
+-- 1 the first time a captcha is used, 0 after.
+CREATE PROCEDURE stp_UseCaptcha(IN p_sCaptcha VARCHAR(255))
+BEGIN
+  INSERT IGNORE INTO tbl_UsedCaptchas (sCaptcha) VALUES (p_sCaptcha);
+  SELECT ROW_COUNT() AS nUsed;
+END//
+
 DELIMITER ;

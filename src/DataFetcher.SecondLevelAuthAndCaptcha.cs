@@ -593,7 +593,8 @@ namespace WEBBL
                 string strCaptcha = FT.TradingBL.CommonMethods.Decrypting(strRequest.Split("|".ToCharArray())[0]);
                 string strCaptchaEnt = strRequest.Split("|".ToCharArray())[1];
 
-                if (strCaptcha.Equals(strCaptchaEnt))
+                if (strCaptcha.Equals(strCaptchaEnt) && Convert.ToInt32(DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true)
+                    .ExecuteScalar("stp_UseCaptcha", strRequest.Split("|".ToCharArray())[0])) == 1)
                 {
                     oWebResp.ResponseStatus = true;
                 }

@@ -68,13 +68,16 @@ namespace WEBBL.Tests
         public void CaptchaDrawsEveryAllowedCharacterAndIsChecked()
         {
             string strDrawn = string.Concat(Enumerable.Range(0, 5).Select(i => Answer(Host.Post("DataFetcher.GetCaptcha", "A,B"))));
-            JObject right = Host.Post("DataFetcher.ValidateCaptcha", Host.Encrypt("K7P2QX") + "|K7P2QX");
+            string strCaptcha = Host.Encrypt("K7P2QX");
+            JObject right = Host.Post("DataFetcher.ValidateCaptcha", strCaptcha + "|K7P2QX");
+            JObject replayed = Host.Post("DataFetcher.ValidateCaptcha", strCaptcha + "|K7P2QX");
             JObject wrong = Host.Post("DataFetcher.ValidateCaptcha", Host.Encrypt("K7P2QX") + "|K7P2Q");
 
             Assert.Equal(30, strDrawn.Length);
             Assert.Contains("B", strDrawn);
             Assert.Contains("A", strDrawn);
             Assert.True((bool)right["ResponseStatus"]);
+            Assert.False((bool)replayed["ResponseStatus"]);
             Assert.False((bool)wrong["ResponseStatus"]);
             Assert.Equal("The captcha does not match.", Answer(wrong));
         }
