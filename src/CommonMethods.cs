@@ -1705,7 +1705,7 @@ namespace WEBBL
             }
             catch (Exception ex)
             {
-                xmlDoc.InnerXml = string.Empty;
+                xmlDoc.RemoveAll();
                 ErrorLog.WriteLog("CommonMethods.cs", "CreateScripXMDetailsXML", ex.Message.ToString());
             }
 

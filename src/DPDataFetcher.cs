@@ -3176,7 +3176,7 @@ namespace WEBBL
             }
             catch (Exception ex)
             {
-                xmlDoc.InnerXml = string.Empty;
+                xmlDoc.RemoveAll();
                 ErrorLogInfo.WriteWCFErrorLog("DPDatafetcher.cs", "GetLCPAndHairCutPerFromScripISINForAXIS", ex);
             }
             return dtScrips;

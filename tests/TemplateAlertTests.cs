@@ -193,6 +193,7 @@ namespace WEBBL.Tests
             Assert.Equal(new[] { "LTP > 95.00" }, Alerts("DataFetcher.GetAlertData").Select(x => (string)x["Alert Condition"]));
             Assert.Contains("Action=4|", LastQueueMessage());
             Assert.Equal("", (string)Host.PostRaw("CommonMethods.CreateScripXmlForAlert", "1|7045"));
+            Assert.Equal("", (string)Host.PostRaw("CommonMethods.CreateScripXMDetailsXML", "[\"INETA0000011\"]"));
         }
 
         [Fact]
