@@ -303,13 +303,20 @@ BEGIN
   ORDER BY o.nId DESC;
 END//
 
--- Changes the status of a SIP (2 cancel, 3 pause, 4 resume) of the user given: its owner, or the login that
--- placed it for another product's client; another user's SIP is refused and stays as it is.
-CREATE PROCEDURE stp_WAEQSIPInsertAndUpdateOrderStatus(IN p_sSIPId VARCHAR(20), IN p_nStatus INT, IN p_sUserId VARCHAR(50))
+-- Refuses (SIGNAL) a SIP that is not the user's: the user must be its owner, or the login that placed it for
+-- another product's client.
+CREATE PROCEDURE stp_WAEQSIPCheckOwner(IN p_sSIPId VARCHAR(20), IN p_sUserId VARCHAR(50))
 BEGIN
   IF NOT EXISTS (SELECT 1 FROM tbl_EQSIPOrders WHERE sSIPId = p_sSIPId AND (sUserId = p_sUserId OR sLoginUserId = p_sUserId)) THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such SIP of this user';
   END IF;
+END//
+
+-- Changes the status of a SIP (2 cancel, 3 pause, 4 resume) of the user given: its owner, or the login that
+-- placed it for another product's client; another user's SIP is refused and stays as it is.
+CREATE PROCEDURE stp_WAEQSIPInsertAndUpdateOrderStatus(IN p_sSIPId VARCHAR(20), IN p_nStatus INT, IN p_sUserId VARCHAR(50))
+BEGIN
+  CALL stp_WAEQSIPCheckOwner(p_sSIPId, p_sUserId);
   UPDATE tbl_EQSIPOrders SET nStatus = p_nStatus, sModifiedBy = p_sUserId, dtModifiedDate = NOW() WHERE sSIPId = p_sSIPId;
 END//
 
@@ -317,9 +324,7 @@ END//
 -- p_nOrderDetailsId unless 0); another user's SIP is refused.
 CREATE PROCEDURE stp_WAEQSIPGetSystematicDetailedOrderBook(IN p_sSIPId VARCHAR(20), IN p_nOrderDetailsId INT, IN p_sUserId VARCHAR(50))
 BEGIN
-  IF NOT EXISTS (SELECT 1 FROM tbl_EQSIPOrders WHERE sSIPId = p_sSIPId AND (sUserId = p_sUserId OR sLoginUserId = p_sUserId)) THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such SIP of this user';
-  END IF;
+  CALL stp_WAEQSIPCheckOwner(p_sSIPId, p_sUserId);
   SELECT o.sSIPId, o.sBasketName, tt.sTransactionType, f.sFrequencyName, o.nNoOfInstallments
   FROM tbl_EQSIPOrders o
   JOIN tbl_EQSIPTransactionTypes tt ON tt.nTransactionTypeId = o.nTransactionType
@@ -337,9 +342,7 @@ END//
 -- that placed it.
 CREATE PROCEDURE stp_WAEQSIPGetSIPRequestDetails(IN p_sSIPId VARCHAR(20), IN p_sOrderDetailsId VARCHAR(20), IN p_sUserId VARCHAR(50))
 BEGIN
-  IF NOT EXISTS (SELECT 1 FROM tbl_EQSIPOrders WHERE sSIPId = p_sSIPId AND (sUserId = p_sUserId OR sLoginUserId = p_sUserId)) THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No such SIP of this user';
-  END IF;
+  CALL stp_WAEQSIPCheckOwner(p_sSIPId, p_sUserId);
   SELECT o.sSIPId, o.sBasketName, o.sSymbol, o.sSeries, o.nToken, o.nMarketId, tt.sTransactionType, o.nLTP, o.nCapPrice,
          o.nInvestedVal AS nInvestedBy, o.nInvestedBy AS nInvestedBy1, f.sFrequencyName, o.nNoOfInstallments,
          DATE_FORMAT(o.dtFrequencyStartDate, '%d-%m-%Y') AS dtFrequencyStartDate, st.sStatusName,
